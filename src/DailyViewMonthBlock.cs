@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Shared;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One foldable month of daily pictures. Its grid cells are borrowed from a shared pool through
+/// GetFreeDailyViewElement and are handed back when they scroll out of view or the block folds.
+/// </summary>
+public class DailyViewMonthBlock : MonoBehaviour
+{
+    public enum FoldState
+    {
+        Undefined = 0,
+        Folded = 1,
+        Unfolded = 2
+    }
+
+    public delegate DailyViewElement GetFreeElementDelegate();
+
+    private GetFreeElementDelegate GetFreeDailyViewElement;
+    public Action OnSizeChanged;
+
+    private List<DailyImageInfo> m_imageInfos;
+    private Transform m_defaultElementsParent;
+    [SerializeField]
+    private CustomGrid m_grid;
+    [SerializeField]
+    private RectTransform m_titleBlock;
+    [SerializeField]
+    private Image m_foldImage;
+    [SerializeField]
+    private Sprite m_foldSprite;
+    [SerializeField]
+    private Sprite m_unfoldSprite;
+    [SerializeField]
+    private Text m_title;
+    [SerializeField]
+    private Text m_progressText;
+    [SerializeField]
+    private RectTransform m_childsBlock;
+    private Dictionary<string, DailyViewElement> m_elements = new Dictionary<string, DailyViewElement>();
+
+    public FoldState State { get; private set; }
+
+    /// <summary>
+    /// When folded, the block is only as tall as its title. OnSizeChanged fires on each fold change
+    /// so the owner can re-lay the blocks below.
+    /// </summary>
+    public float Size
+    {
+        get
+        {
+            return m_titleBlock.sizeDelta.y + (m_childsBlock.gameObject.activeSelf ? m_grid.SizeY : 0f);
+        }
+    }
+
+    public void Init(DateTime dateTime, List<DailyImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del, bool thisMonth)
+    {
+        GetFreeDailyViewElement = del;
+        m_defaultElementsParent = defaultElementsParent;
+        m_imageInfos = imageInfos;
+        // Month keys are zero-padded to two digits, e.g. March gives "month_03".
+        m_title.text = LocalizationManager.Instance.GetString("month_" + ((dateTime.Month < 10) ? "0" : string.Empty) + dateTime.Month).ToUpper();
+        // Only the first Init unfolds the block. A later Init keeps whatever fold state the user
+        // chose.
+        if (State == FoldState.Undefined)
+        {
+            ChangeFoldState(FoldState.Unfolded);
+        }
+        int savedImagesCountFromList = MainManager.Instance.SavedWorksList.GetSavedImagesCountFromList(imageInfos.Select(a => a.Id).ToList());
+        // The denominator is the number of days in the month, not the number of pictures in the
+        // list. A February of a non-leap year shows "x/28".
+        int num = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
+        m_progressText.text = savedImagesCountFromList + "/" + num;
+        // Integer division. With 2 columns, 7 images give (7+1)/2 = 4 rows.
+        m_grid.RowCount = (m_imageInfos.Count + 1) / m_grid.ColumnCount;
+    }
+
+    public float GetYPosInDailyViewForElement(DailyImageInfo imageInfo)
+    {
+        RectTransform rectTransform = m_childsBlock;
+        Vector2 one = Vector2.zero;
+        // Sums anchored positions up to the DailyView ancestor to get the block's offset in view
+        // space. It assumes such an ancestor exists.
+        while (rectTransform.GetComponent<DailyView>() == null)
+        {
+            one += rectTransform.anchoredPosition;
+            rectTransform = (RectTransform)rectTransform.parent;
+        }
+        // IndexOf returns -1 when the image is not in this month, and that -1 is passed to the
+        // grid as is.
+        int index = m_imageInfos.IndexOf(imageInfo);
+        float num = -m_grid.GetPositionForIndex(index);
+        return num + one.y;
+    }
+
+    public void UpdateChilds()
+    {
+        if (m_childsBlock.gameObject.activeSelf)
+        {
+            RectTransform rectTransform = m_childsBlock;
+            Vector2 one = Vector2.zero;
+            while (rectTransform.GetComponent<DailyView>() == null)
+            {
+                one += rectTransform.anchoredPosition;
+                rectTransform = (RectTransform)rectTransform.parent;
+            }
+            Rect rect = ((RectTransform)m_foldImage.canvas.transform).rect;
+            for (int i = 0; i < m_imageInfos.Count; i++)
+            {
+                float num = -m_grid.GetPositionForIndex(i);
+                float num2 = num + one.y;
+                // Cells more than 1000 units above the view top, or below its bottom, are released
+                // to the pool. Those inside the margin keep their cell, so short scrolls do not
+                // rebind.
+                if (num2 > 1000f || num2 < -rect.height - 1000f)
+                {
+                    if (m_elements.ContainsKey(m_imageInfos[i].Id))
+                    {
+                        m_elements[m_imageInfos[i].Id].Index = -1;
+                        m_elements[m_imageInfos[i].Id].State = DailyViewElement.BusynessState.Free;
+                        m_elements[m_imageInfos[i].Id].transform.SetParent(m_defaultElementsParent);
+                        m_elements.Remove(m_imageInfos[i].Id);
+                    }
+                    continue;
+                }
+                if (!m_elements.ContainsKey(m_imageInfos[i].Id))
+                {
+                    DailyViewElement freeDailyViewElement = GetFreeDailyViewElement();
+                    freeDailyViewElement.State = DailyViewElement.BusynessState.Busy;
+                    // The parent is cleared before the grid is set as parent, so the grid sees the
+                    // cell arrive as a new child.
+                    freeDailyViewElement.transform.SetParent(null);
+                    freeDailyViewElement.transform.SetParent(m_grid.transform);
+                    freeDailyViewElement.Init(m_imageInfos[i]);
+                    freeDailyViewElement.LoadContent();
+                    m_elements.Add(m_imageInfos[i].Id, freeDailyViewElement);
+                    m_elements[m_imageInfos[i].Id].Index = i;
+                }
+                else
+                {
+                    m_elements[m_imageInfos[i].Id].State = DailyViewElement.BusynessState.Busy;
+                    m_elements[m_imageInfos[i].Id].Index = i;
+                }
+            }
+            return;
+        }
+        // Folded: every held cell goes back to the pool. The keys are copied first because entries
+        // are removed while looping.
+        List<string> list = m_elements.Keys.ToList();
+        for (int num3 = list.Count - 1; num3 >= 0; num3--)
+        {
+            if (m_elements.ContainsKey(list[num3]))
+            {
+                m_elements[list[num3]].Index = -1;
+                m_elements[list[num3]].State = DailyViewElement.BusynessState.Free;
+                m_elements[list[num3]].transform.SetParent(m_defaultElementsParent);
+                m_elements.Remove(list[num3]);
+            }
+        }
+    }
+
+    public void Click()
+    {
+        ChangeFoldState();
+    }
+
+    public void ChangeFoldState(FoldState state = FoldState.Undefined)
+    {
+        // Undefined (0) means toggle. Any other value is applied as given.
+        if (state != 0)
+        {
+            State = state;
+        }
+        else if (State == FoldState.Folded)
+        {
+            State = FoldState.Unfolded;
+        }
+        else if (State == FoldState.Unfolded)
+        {
+            State = FoldState.Folded;
+        }
+        ApplyFoldState();
+    }
+
+    private void ApplyFoldState()
+    {
+        switch (State)
+        {
+            case FoldState.Folded:
+                Fold();
+                break;
+            case FoldState.Unfolded:
+                Unfold();
+                break;
+        }
+    }
+
+    private void Fold()
+    {
+        m_foldImage.sprite = m_foldSprite;
+        m_childsBlock.gameObject.SetActive(false);
+        OnSizeChanged.SafeInvoke();
+    }
+
+    private void Unfold()
+    {
+        m_foldImage.sprite = m_unfoldSprite;
+        m_childsBlock.gameObject.SetActive(true);
+        OnSizeChanged.SafeInvoke();
+    }
+}

@@ -1,0 +1,420 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
+
+public class HostNetworker : MonoBehaviour, INetworker {
+
+	public string PictureId;
+	public static HostNetworker Instance;
+
+	int noNullCOunt;
+	
+	NetworkClient m_hostClient;
+	
+	MatchInfo m_currentMatchInfo;
+    RoomInfo m_currentRoomInfo;
+
+    int domain = 5;
+	bool m_isLocal;
+
+    public bool IsConnected { get; set; }
+
+	public bool m_isHostReconnect;
+	DateTime m_backTime;
+	uint m_disconnectTimeout = 20; //seconds
+	int m_ActiveCoonnectionsCount;
+	bool m_needToFindNewHost;
+
+	UserInfo m_currentUserInfo;
+
+    private List<UserInfo> m_users = new List<UserInfo>();
+    public NumberColoring NumberColoring { get; set; }
+
+    void Awake()
+	{
+		Instance = this;
+		domain = CustomNetworkManager.Domain;
+	}
+
+	void OnApplicationPause(bool pause)
+	{
+		if (pause)
+		{	
+			if (IsConnected)
+            {
+                m_needToFindNewHost = m_ActiveCoonnectionsCount > 2;
+				m_backTime = DateTime.Now;
+				m_isHostReconnect = true;
+				SendHostInBackground();
+				BreakServerOnPause();
+			}
+		}
+		else
+		{
+			if (IsConnected)
+			RestartServer();
+		}
+	}
+
+    public void Create(ImageInfo info = null, bool local = true)
+    {
+	    m_currentUserInfo = CustomNetworkManager.CurrentUserInfo;
+        if (info != null)
+            PictureId = info.Id;
+        if (local)
+            StartLocalServer();
+        else
+            StartOnlineServer();
+    }
+
+    public void SetupRoomInfo(RoomInfo roomInfo)
+    {
+        m_currentRoomInfo = roomInfo;
+    }
+
+	public void StartOnlineServer(bool isReconnect = false)
+	{
+		NetworkManager.singleton.StartMatchMaker();
+		CustomNetworkManager.ClientRoomId = 0;
+        if (!isReconnect)
+        {
+            m_currentRoomInfo = new RoomInfo();
+            m_currentRoomInfo.pictureId = this.PictureId;
+            m_currentRoomInfo.uHostId = DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(0, 100);
+        }
+        string roomName = m_currentRoomInfo.pictureId + "," + m_currentRoomInfo.uHostId;
+        var matchCreate = NetworkManager.singleton.matchMaker.CreateMatch(roomName, 
+					4, 
+					true,
+					string.Empty, 
+					string.Empty, 
+					string.Empty,
+					0, 
+					domain,
+					(success, externedInfo, matchInfo) => 
+					{
+						if (success)
+						{
+							Debug.Log("Create match succeeded");
+							m_currentMatchInfo = matchInfo;
+							m_hostClient = NetworkManager.singleton.StartHost(m_currentMatchInfo);			
+							RegisterHandlers();
+							IsConnected = true;
+                            NewWorkbookManager.Instance.SetupServer();
+                            Debug.Log("online server is running");
+						} 
+						else 
+						{
+							Debug.LogError("Create match failed");
+						}
+					});
+	}
+
+	public void StartLocalServer()
+	{
+		if (IsConnected)
+			return;
+
+		m_isLocal = true;
+		NetworkManager.singleton.StartServer();
+        LocalDiscovery.Instance.StartBroadcast(PictureId);
+		RegisterHandlers();
+		IsConnected = true;
+		Debug.Log("local server is running");
+	}
+
+	public void RegisterHandlers()
+	{
+		NetworkServer.RegisterHandler(MsgType.Connect, OnConnectedClientConnect);	// new player has connected
+		NetworkServer.RegisterHandler(MsgType.Disconnect, OnConnectedClientDisconnect);
+		NetworkServer.RegisterHandler(MsgType.Error, OnClientError);
+
+		if (m_hostClient != null)
+			m_hostClient.RegisterHandler(MsgType.Disconnect, OnHostConnect);
+
+		NetworkServer.RegisterHandler(204, OnImageProgressRequest);
+		NetworkServer.RegisterHandler(205, OnImageProgressResponse);
+	    NetworkServer.RegisterHandler(206, OnUserInfoReceived);
+		NetworkServer.RegisterHandler(202, OnSetPixel);
+	}
+
+	void Update()
+	{
+		if (!IsConnected)
+			return;
+
+		m_ActiveCoonnectionsCount = NetworkServer.connections.Count(x => x != null);
+		noNullCOunt = NetworkServer.connections.Count(x => x != null);
+	}
+
+	public void Disconnect()
+	{
+		LocalDiscovery.Instance.StopDiscovery();
+		CloseRoom();
+
+		NetworkManager.singleton.StopHost();
+
+        IsConnected = false;
+		m_isHostReconnect = false;
+
+        if (!m_isLocal)
+        {
+            NetworkManager.singleton.StopMatchMaker();
+            NetworkManager.singleton.StopHost();
+        }
+	}
+
+	void CloseRoom()
+	{
+		Debug.Log("try1 to DESTROY");
+		if (m_currentMatchInfo != null && NetworkManager.singleton.matchMaker != null)
+		{
+			Debug.Log("try2 to DESTROY");
+			NetworkManager.singleton.matchMaker.DestroyMatch(m_currentMatchInfo.networkId, domain, (success, a) => 
+			{
+				Debug.Log("DESTROYED");
+			});
+		}
+	}
+
+	public void BreakServerOnPause()
+	{
+	}
+
+	public void RestartServer()
+	{
+		if (m_isHostReconnect && !m_isLocal)
+		{
+			StartOnlineServer(true);	
+		}
+	}
+
+	public void BecomeHost(RoomInfo roomInfo)
+    {
+        SetupRoomInfo(roomInfo);
+        StartOnlineServer(true);
+    }
+
+	IEnumerator RestartServerCoroutine ()
+	{
+	    int dif = (DateTime.Now - m_backTime).Seconds;
+		if(dif > m_disconnectTimeout)
+        {
+			BreakServerOnPause();
+
+            yield return null;
+            StartOnlineServer(true);
+		}
+		else
+        {
+            FindInternetMatch(m_currentRoomInfo.uHostId, match =>
+			{
+				if (match == null)
+				{
+					BreakServerOnPause();
+					StartOnlineServer(true);	
+				}
+			});
+		}
+	}
+
+    public void FindInternetMatch(string filter = "", Action<MatchInfoSnapshot> callback = null)
+	{	
+		NetworkManager.singleton.StartMatchMaker();
+		NetworkManager.singleton.matchMaker.ListMatches(0, 10, filter, true, 0, domain, (success, extendedInfo, matches) =>
+		{
+			if (success && matches != null && matches.Count > 0)
+				callback.SafeInvoke(matches[0]);
+			else
+				callback.SafeInvoke(null);
+		});
+	}
+
+	#region Test
+	//test for connection with pause
+	public void TestInPause()
+	{
+		if (IsConnected)
+		{
+			m_backTime = DateTime.Now;
+			m_isHostReconnect = true;
+			SendHostInBackground();
+			BreakServerOnPause();
+		}
+	}
+	
+	public void TestFromPause()
+	{
+		if (IsConnected)
+			RestartServer();
+	}
+
+	#endregion
+
+	void OnDestroy()
+	{
+		if (!m_isLocal && NetworkManager.singleton.matchMaker != null && m_currentMatchInfo != null)
+			Disconnect();
+	}
+
+    void OnImageProgressRequest(NetworkMessage netMsg)
+    {
+		ImageProgressMessage msgResponse = new ImageProgressMessage();
+		msgResponse.colors = NumberColoring.GetImageProgress();
+
+        Debug.Log("host img progress request");
+        SendToOneClient(205, msgResponse, netMsg.conn);
+    }
+
+    void OnImageProgressResponse(NetworkMessage netMsg)
+    {
+		ImageProgressMessage msg = netMsg.ReadMessage<ImageProgressMessage>();
+        NumberColoring.OnGetImageProgress(msg.colors);
+        SendToAnotherClients(205, msg, netMsg.conn);
+    }
+
+    void OnSetPixel(NetworkMessage netMsg)
+    {
+		PixelColorMessage msg = netMsg.ReadMessage<PixelColorMessage>();
+        NumberColoring.SetPixelColorFromPartner(msg.pos, msg.color, msg.isLasso, msg.isBomb, msg.senderId);
+
+		SendToAnotherClients(202, msg, netMsg.conn);
+        Debug.Log("Host on set pixel");
+    }
+
+    void OnUserInfoReceived(NetworkMessage netMsg)
+    {
+        UserInfoMessage msg = netMsg.ReadMessage<UserInfoMessage>();
+	    if (!m_users.Exists(x => x.staticId == msg.userInfo.staticId))
+	    {
+		    UserInfo newUser = msg.userInfo;
+		    newUser.roomId = m_users.Count + 1;
+		    m_users.Add(newUser);
+	    }
+
+	    UsersInfoMessage response = new UsersInfoMessage {usersInfo = m_users.ToArray()};
+        SendAllClient(207, response);
+    }
+
+	public void SendImageProgressRequest()
+	{
+		SendAllClient(204, new EmptyMessage());
+	}
+
+	public void SendSetPixelColor(Vector2 pixelPos, Color color, bool isLasso, bool isBomb)
+    {
+	    PixelColorMessage msg = new PixelColorMessage
+	    {
+		    pos = pixelPos,
+		    color = color,
+		    isLasso = isLasso,
+		    isBomb = isBomb,
+			senderId = 0//host always 0
+	    };
+        SendAllClient(202, msg);
+    }
+
+    public void SendHostInBackground()
+    {
+	    EmptyMessage msg = new EmptyMessage();
+        SendAllClient(208, msg);
+    }
+
+    public void SendHostFromBackground()
+    {
+	    EmptyMessage msg = new EmptyMessage();
+        SendAllClient(209, msg);
+    }
+
+	void SendAllClient(short msgType, MessageBase message)
+	{
+		if (NetworkServer.connections.Count < 1 || !IsConnected)
+			return;
+		
+		foreach (NetworkConnection t in NetworkServer.connections)
+		{
+			if (t == null)
+			    continue;
+            t.Send(msgType, message);
+		}	
+	}
+
+	void SendToOneClient(short msgType, MessageBase message, NetworkConnection connection)
+	{
+		if (NetworkServer.connections.Count < 1 || !IsConnected)
+			return;
+
+		if (connection != null)
+		{
+			connection.Send(msgType, message);
+		}
+	}
+
+	void SendToAnotherClients(short msgType, MessageBase message, NetworkConnection fromConnection)
+	{
+		if (NetworkServer.connections.Count < 1 || !IsConnected)
+			return;
+
+		foreach (NetworkConnection t in NetworkServer.connections)
+		{
+			if (t == null)
+			    continue;
+            
+			if (t != fromConnection)
+			{
+				t.Send(msgType, message);
+			}
+		}	
+	}
+
+	void OnClientError(NetworkMessage netMsg)
+	{
+		Debug.Log("client error");
+	}
+
+	void OnConnectedClientDisconnect(NetworkMessage netMsg)
+	{
+		Debug.Log("client disconnected");
+		if (netMsg.conn == null)
+			DebugControllerGUI.Instance.message = "ön host disconnect";
+	}
+
+    void OnConnectedClientConnect(NetworkMessage netMsg)
+	{
+		Debug.Log("client connected");
+		NetworkConnection conn = netMsg.conn;
+
+		conn.Send(204, new EmptyMessage());
+	}
+
+	void OnHostConnect(NetworkMessage netMsg)
+	{
+	}
+
+	void OnHostDisconnect(NetworkMessage netMsg)
+	{
+		DebugControllerGUI.Instance.message = "ön host disconnect";
+	}
+
+	public void OnServerDisconnect()
+    {
+		DebugControllerGUI.Instance.message = "önserver disconnect";
+	}
+}
+
+public class RoomInfo
+{
+    public string pictureId;
+    public string uHostId;
+
+    public static RoomInfo CreateRoomInfo(MatchInfoSnapshot match)
+    {
+        string[] roomNames = match.name.Split(',');
+        RoomInfo roomInfo = new RoomInfo {pictureId = roomNames[0], uHostId = roomNames[1]};
+        return roomInfo;
+    }
+}

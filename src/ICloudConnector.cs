@@ -1,0 +1,1011 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ads;
+using ArabicSupport;
+using Assets.Scripts.Shared;
+using I2.Loc;
+using Serialization;
+using UnityEngine;
+
+#if UNITY_IOS
+using UnityEngine.SocialPlatforms.GameCenter;
+#endif
+
+
+public class ICloudConnector : MonoBehaviour
+{
+
+    private CloudInfo m_cloudInfo = new CloudInfo();
+    private Dictionary<string, List<SavedWorkInfo>> m_localDict = new Dictionary<string, List<SavedWorkInfo>>();
+    private Dictionary<string, List<SavedWorkInfo>> m_cloudDict = new Dictionary<string, List<SavedWorkInfo>>();
+    private Dictionary<string, List<SavedWorkInfo>> m_cloudDeleteDict = new Dictionary<string, List<SavedWorkInfo>>();
+    private List<PhotoInfo> m_cloudPhotoList = new List<PhotoInfo>();
+    private List<PhotoInfo> m_cloudDeleteList = new List<PhotoInfo>();
+    private List<PhotoInfo> m_localPhotoList = new List<PhotoInfo>();
+
+    private GooglePlayConnector gpConnector;
+
+    public static ICloudConnector Instance { get; private set; }
+
+    public bool IsSavesSynced { get; private set; }
+
+    public bool IsPhotosSynced { get; private set; }
+
+    public bool IsSettingsSynced { get; private set; }
+
+    public Action<Dictionary<string, string>> OnGetSettings;
+
+    public bool isGotSettings;
+    private int m_coutReqeuests;
+
+    public void Awake()
+    {
+        Instance = this;
+    }
+
+    public void Init()
+    {
+        if (!AppData.IsDictionaryRewrited)
+        {
+            StartCoroutine(RewriteDictionary());
+        }
+
+
+        if (AppData.GPServiceEnable)
+        {
+
+            InitGP();
+        }
+    }
+
+    public void InitGP(Action<bool> handler = null)
+    {
+        if(gpConnector == null)
+        {
+            gpConnector = new GooglePlayConnector();
+        }
+        gpConnector.Init(handler);
+    }
+
+    IEnumerator WaiForInternetAndSyncCoroutine()
+    {
+
+        while (!InternetConnection.IsAvailable)
+        {
+            yield return new WaitForSeconds(5);
+        }
+
+        while (!AppData.IsDictionaryRewrited)
+            yield return null;
+
+        debugString = "try to get dict";
+
+
+        GetSettingsFromCloud(AppPathsConfig.SavesPath, "settings.sav");
+
+        GetCloudInfo(AppPathsConfig.SavesPath, "cloudInfo.swl");
+    }
+
+    public void SaveRecord(string shortPath, string fileName, string type = "Saves", bool isWork = false)
+    {
+        if (gpConnector != null && AppData.GPServiceEnable && Social.localUser.authenticated && !fileName.Contains(".his"))
+        {
+            gpConnector.Save(new RequestInfo(shortPath, fileName, true));
+
+        }
+
+    }
+
+    IEnumerator SaveRecordCoroutine(string fullPath, string name, string type)
+    {
+        yield return new WaitForSeconds(3);
+
+        if (!Directory.Exists("VirtualCloud"))
+        {
+            Directory.CreateDirectory("VirtualCloud");
+        }
+
+        File.Copy(fullPath, "VirtualCloud/" + name, true);
+    }
+
+    public void DeleteRecord(string name)
+    {
+
+    }
+
+    public void GetAllRecords(string folderPath)
+    {
+
+    }
+
+    public void GetDictFromCloud(string path, string fileName, string type)
+    {
+
+    }
+
+    public void GetCloudInfo(string path, string fileName)
+    {
+
+    }
+
+    public void GetOneRecordFromCloud(string shortPath, string fileName, bool isLast)
+    {
+
+        if (gpConnector != null && AppData.GPServiceEnable && Social.localUser.authenticated && !fileName.Contains(".his"))
+        {
+            gpConnector.Read(new RequestInfo(shortPath, fileName, false));
+        }
+
+
+    }
+
+    IEnumerator GetOneRecordFromCloudCoroutine(string shortPath, string fileName, bool isLast)
+    {
+
+        if (fileName.Contains(".ast"))
+            yield return new WaitForSeconds(1);
+        yield return new WaitForSeconds(0.5f);
+
+
+        if (File.Exists("VirtualCloud/" + fileName))
+        {
+            File.Copy("VirtualCloud/" + fileName, shortPath + fileName, true);
+            FinishDownload(fileName);
+        }
+    }
+
+
+    public void GetSettingsFromCloud(string path, string fileName)
+    {
+    }
+
+
+    public IEnumerator RewriteDictionary()
+    {
+        while (!DataManager.Instance.ImagesInfoExists)
+            yield return null;
+
+        m_localDict = MainManager.Instance.SavedWorksList.Dict;
+
+        foreach (string key in m_localDict.Keys)
+        {
+            List<SavedWorkInfo> lst = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out lst);
+            ImageInfo tInfo = DataManager.Instance.GetAnyImageInfo(key);
+
+            if (lst != null)
+            {
+                for (int i = 0; i < lst.Count; i++)
+                {
+                    if (tInfo != null)
+                    {
+                        lst[i].Is3D = tInfo.Is3D;
+                        lst[i].IsPhoto = tInfo.IsPhoto;
+                    }
+                    else
+                    {
+                        lst[i].IsPhoto = true;
+                        lst[i].Is3D = false;
+                    }
+                }
+            }
+        }
+
+        AppData.IsDictionaryRewrited = true;
+
+        MainManager.Instance.SavedWorksList.Save(false);
+    }
+
+    public void CheckExistFiles()
+    {
+        try
+        {
+            if (m_cloudDict == null)
+            {
+                return;
+            }
+            if (IsSavesSynced)
+            {
+                List<SavedWorkInfo> localList = MainManager.Instance.SavedWorksList.GetSavedWorkInfos();
+                List<SavedWorkInfo> cloudList = m_cloudDict.SelectMany(a => a.Value).OrderByDescending(b => b.DateTime).ToList();
+
+                foreach (string key in m_localDict.Keys)
+                {
+                    foreach (SavedWorkInfo localInfo in m_localDict[key])
+                    {
+                        SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == localInfo.Id);
+                        SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == localInfo.Id);
+
+                        bool hasNewWork = false;
+
+                        if (!localInfo.Completed || localInfo.IsPhoto)
+                        {
+                            if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extDat) || (linfo != null && cinfo != null && cinfo.DateTime > linfo.DateTime))
+                            {
+                                if (linfo != null && cinfo != null)
+                                    linfo.DateTime = cinfo.DateTime;
+                                GetOneRecordFromCloud(AppPathsConfig.SavesPath, localInfo.Id + extDat, true);
+                                hasNewWork = true;
+                            }
+                        }
+
+                        if (!localInfo.Is3D)
+                        {
+                            if (!localInfo.Completed || localInfo.IsPhoto)
+                            {
+                                if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis) || (linfo != null && cinfo != null && hasNewWork != false))
+                                {
+                                    GetOneRecordFromCloud(AppPathsConfig.SavesPath, localInfo.Id + extHis, true);
+                                }
+                            }
+                        }
+
+
+                        if (localInfo.Completed && !MainManager.Instance.SavedWorksList.CheckById(localInfo.Id))
+                        {
+                            GenerateCompletedWork(localInfo, key);
+                        }
+                    }
+                }
+
+            }
+
+
+            if (IsPhotosSynced)
+            {
+                List<PhotoInfo> localList = MainManager.Instance.SavedWorksList.PhotoList;
+                debugString = "local lisr count " + localList.Count;
+                foreach (PhotoInfo info in localList)
+                {
+                    debugString = "local lisy " + info.Id;
+                    if (info.Id != string.Empty && !File.Exists(AppPathsConfig.DownloadsPath + info.Id + ".ast"))
+                        GetOneRecordFromCloud(AppPathsConfig.DownloadsPath, info.Id + ".ast", true);
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e.Message);
+        }
+
+
+
+    }
+
+
+    public void FileInCloudNotFound(string id)
+    {
+
+        MainMenu menu = FindObjectOfType<MainMenu>();
+        if (id.Contains(".dat"))
+        {
+            string correctId = id.Replace(".dat", string.Empty);
+            SavedWorkInfo toDelete;
+
+            foreach (List<SavedWorkInfo> s in m_localDict.Values)
+            {
+                toDelete = s.Find(x => x.Id == correctId);
+                if (toDelete != null)
+                {
+                    s.Remove(toDelete);
+
+                    if (menu != null)
+                    {
+                        menu.MyWorksViewReinit();
+                    }
+                }
+
+            }
+        }
+        else
+        { 
+
+            string correctId = id.Replace(".ast", string.Empty);
+            PhotoInfo toDelete;
+
+            List<PhotoInfo> s = MainManager.Instance.SavedWorksList.PhotoList;
+        
+            toDelete = s.Find(x => x.Id == correctId);
+            if (toDelete != null)
+            {
+                s.Remove(toDelete);
+
+                List<SavedWorkInfo> t = null;
+                m_localDict.TryGetValue(correctId, out t);
+                if (t != null)
+                {
+                    foreach (SavedWorkInfo tt in t)
+                    {
+                        if (File.Exists(AppPathsConfig.SavesPath + tt.Id + ".dat"))
+                            File.Delete(AppPathsConfig.SavesPath + tt.Id + ".dat");
+                        if (File.Exists(AppPathsConfig.SavesPath + tt.Id + ".dat.his"))
+                            File.Delete(AppPathsConfig.SavesPath + tt.Id + ".dat.his");
+                    }
+                    m_localDict.Remove(correctId);
+                }
+
+                    if (menu != null)
+                    {
+                        menu.MyWorksViewReinit();
+                    }
+                
+            }
+
+        }
+    }
+
+
+    public void OnRecordSaved(string id)
+    {
+        AppData.ChangeSavedWorkId = String.Empty;
+    }
+
+
+    public void UploadLostFile()
+    {
+
+        if (AppData.ChangeSavedWorkId == String.Empty)
+        {
+            return;
+        }
+
+        if (AppData.ChangeSavedWorkId.Contains(".ast"))
+        {
+            SaveRecord(AppPathsConfig.DownloadsPath, AppData.ChangeSavedWorkId, "Photos");
+        }
+        else
+        {
+            SaveRecord(AppPathsConfig.SavesPath, AppData.ChangeSavedWorkId, "Saves");
+        }
+    }
+
+
+    public void CheckSettings(string message)
+    {
+        if (message != "empty")
+        {
+            Dictionary<string, string> cloudSettings = Serializer.LoadFromFile<Dictionary<string, string>>(message);
+
+            if (cloudSettings == null)
+            {
+                IsSettingsSynced = true;
+                return;
+            }
+
+            foreach (var cloudSetting in cloudSettings)
+            {
+                 DebugLogger.Log($"InsertLocalImages AppData.LocalSettings cloudSettings = {cloudSetting.Key}");
+            }
+
+
+
+            AppData.LocalSettings = cloudSettings;
+
+            if (!AppData.LocalSettings.ContainsKey("dateOnFirstLauch"))
+                AppData.LocalSettings.Add("dateOnFirstLauch", AppData.DateOnFirstLauch.ToString());
+
+            string openedBonusesList = string.Empty;
+
+
+            cloudSettings.TryGetValue("openedBonuses", out openedBonusesList);
+
+            if (!string.IsNullOrEmpty(openedBonusesList))
+            {
+                List<string> openedBonusesFromCloud = openedBonusesList.Split('\n').ToList();
+                List<string> localOpenedBonuses = AppData.OpenedBonuses;
+                IEnumerable<string> sumOfBonuses = openedBonusesFromCloud.Union(localOpenedBonuses);
+                AppData.OpenedBonuses = sumOfBonuses.ToList();
+            }
+
+            openedBonusesList = string.Empty;
+            cloudSettings.TryGetValue("openedBonusPictures", out openedBonusesList);
+
+            if (!string.IsNullOrEmpty(openedBonusesList))
+            {
+                List<string> openedBonusesFromCloud = openedBonusesList.Split('\n').ToList();
+                List<string> localOpenedBonuses = AppData.OpenedBonuses;
+                IEnumerable<string> sumOfBonuses = localOpenedBonuses.Union(openedBonusesFromCloud);
+                AppData.OpenedBonusPictures = sumOfBonuses.ToList();
+            }
+
+            IsSettingsSynced = true;
+
+            string noAdsSetting = string.Empty;
+
+            AppData.LocalSettings.TryGetValue("hasSaleSubcription", out noAdsSetting);
+
+            if (noAdsSetting == "1" && AppData.SessionId <= 1)
+            {
+                IAPWrapper.Instance.RestorePurchases((success) =>
+                {
+                    if (!success)
+                    {
+                        AppData.NoAds = false;
+                    }
+                });
+            }
+
+            DebugLogger.Log("InsertLocalImages AppData.SetPrefsFromSettings");
+
+
+            AppData.SetPrefsFromSettings();
+
+
+
+
+            SystemExtends.SafeInvoke(OnGetSettings, cloudSettings);
+
+        }
+
+        SaveRecord(AppPathsConfig.SavesPath, "settings.sav");
+        IsSettingsSynced = true;
+        isGotSettings = true;
+    }
+
+
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (gpConnector != null)
+            gpConnector.ApplicationBackground(pauseStatus);
+    }
+    
+
+
+    public void CheckCloudInfo(string message)
+    {
+        debugProgress = "SYNC WORKS START";
+
+        MainManager.Instance.SavedWorksList.GetPhotos();
+        m_localPhotoList = MainManager.Instance.SavedWorksList.PhotoList;
+        m_localDict = MainManager.Instance.SavedWorksList.Dict;
+
+        if (message != "empty")
+        {
+            m_cloudInfo = Serializer.LoadFromFile<CloudInfo>(message);
+
+            if (m_cloudInfo == null)
+            {
+                FillEmptyCloud();
+                IsSavesSynced = true;
+                IsPhotosSynced = true;
+                MainManager.Instance.SavedWorksList.CheckSavedWorks();
+                return;
+            }
+
+            m_cloudDict = m_cloudInfo.m_dict;
+            m_cloudDeleteDict = m_cloudInfo.m_deleteDict;
+            m_cloudPhotoList = m_cloudInfo.m_photoList;
+            m_cloudDeleteList = m_cloudInfo.m_photoDeleteList;
+
+            CheckSaves();
+
+            CheckPhotos();
+
+        }
+        else
+        {
+            FillEmptyCloud();
+        }
+
+
+        MainManager.Instance.SavedWorksList.SavePhotos(/*isFromCloud*/ false);
+
+    }
+
+    private void FillEmptyCloud()
+    {
+        foreach (PhotoInfo info in m_localPhotoList)
+        {
+            if (info.Id != string.Empty)
+                SaveRecord(AppPathsConfig.DownloadsPath, info.Id + ".ast", "Photos", true);
+        }
+
+        IsPhotosSynced = true;
+        UploadLocalToCloudAll();
+    }
+
+
+
+
+
+
+    private void ToAddDeleteDict()
+    {
+        Dictionary<string, List<SavedWorkInfo>> deleteDict = MainManager.Instance.SavedWorksList.DeleteDict;
+
+        foreach (string key in deleteDict.Keys)
+        {
+            List<SavedWorkInfo> lst;
+            deleteDict.TryGetValue(key, out lst);
+
+            if (lst != null)
+            {
+                if (!m_cloudDeleteDict.ContainsKey(key))
+                {
+                    m_cloudDeleteDict.Add(key, lst);
+                }
+                else
+                {
+                    List<SavedWorkInfo> lstCloud;
+                    m_cloudDeleteDict.TryGetValue(key, out lstCloud);
+
+                    if (lstCloud != null)
+                    {
+                        foreach (SavedWorkInfo item in lst)
+                        {
+                            if (!lstCloud.Exists(x => item.Id == x.Id))
+                            {
+                                lstCloud.Add(item);
+                            }
+                        }
+                    }
+                }
+            }
+
+
+
+        }
+    }
+
+    private void ToAddDeletePhotoList()
+    {
+        List<PhotoInfo> deleteList = MainManager.Instance.SavedWorksList.DeletePhotoList;
+
+        foreach (PhotoInfo item in deleteList)
+        {
+            if (item != null && !m_cloudDeleteList.Exists(x => x != null && x.Id == item.Id))
+            {
+                m_cloudDeleteList.Add(item);
+            }
+        }
+
+    }
+
+    private void CheckSaves()
+    {
+        ToAddDeleteDict();
+
+        foreach (string key in m_cloudDeleteDict.Keys)
+        {
+            debugString2 = "foreach key " + key;
+            List<SavedWorkInfo> lstCloudDel = new List<SavedWorkInfo>();
+            m_cloudDeleteDict.TryGetValue(key, out lstCloudDel);
+
+            foreach (SavedWorkInfo info in lstCloudDel)
+            {
+                List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
+                m_localDict.TryGetValue(key, out lstLocal);
+
+                List<SavedWorkInfo> lstCloud = new List<SavedWorkInfo>();
+                m_cloudDict.TryGetValue(key, out lstCloud);
+
+                if (lstLocal != null)
+                {
+                    if (lstLocal.Exists(x => x != null && x.Id == info.Id))
+                        MainManager.Instance.SavedWorksList.Delete(info.Id);
+                }
+
+                if (lstCloud != null)
+                {
+                    if (lstCloud.Exists(x => x != null && x.Id == info.Id))
+                    {
+                        SavedWorkInfo itemForRemove = lstCloud.Find(x => x.Id == info.Id);
+                        lstCloud.Remove(itemForRemove);
+
+                    }
+                }
+            }
+        }
+
+        UploadLocalToCloud();
+
+        if (m_cloudDict.Count < m_localDict.Count)
+        {
+            IsSavesSynced = true;
+            MainManager.Instance.SavedWorksList.CheckSavedWorks();
+        }
+
+        AnalyticsManager.Instance.Backup_restore();
+
+        DownloadCloudToLocal();
+    }
+
+    private void CheckPhotos()
+    {
+        ToAddDeletePhotoList();
+
+        foreach (PhotoInfo item in m_cloudDeleteList)
+        {
+            if (m_localPhotoList.Exists(x => x.Id == item.Id))
+            {
+                MainManager.Instance.SavedWorksList.DeletePhoto(item.Id);
+            }
+
+            if (m_cloudPhotoList.Exists(x => x.Id == item.Id))
+            {
+                PhotoInfo photo = m_cloudPhotoList.Find(x => x.Id == item.Id);
+                m_cloudPhotoList.Remove(photo);
+            }
+        }
+
+
+
+
+        foreach (PhotoInfo item in m_localPhotoList)
+        {
+            if (!m_cloudPhotoList.Exists(x => x.Id == item.Id) && item.Id != string.Empty)
+            {
+                SaveRecord(AppPathsConfig.DownloadsPath, item.Id + ".ast", "Photos", true);
+            }
+        }
+
+        foreach (PhotoInfo item in m_cloudPhotoList)
+        {
+            if (!m_localPhotoList.Exists(x => x.Id == item.Id))
+            {
+                MainManager.Instance.SavedWorksList.PhotoList.Add(item);
+                GetOneRecordFromCloud(AppPathsConfig.DownloadsPath, item.Id + ".ast", true);
+            }
+        }
+        IsPhotosSynced = true;
+    }
+
+    IEnumerator CheckSettingsCoroutine(string message)
+    {
+
+        Dictionary<string, string> settings = new Dictionary<string, string>();
+
+        settings.Add("f", "item");
+
+
+        SystemExtends.SafeInvoke(OnGetSettings, settings);
+
+        yield return new WaitForSeconds(1);
+    }
+
+    private void UploadLocalToCloud()
+    {
+        List<SavedWorkInfo> localList = MainManager.Instance.SavedWorksList.GetSavedWorkInfos();
+        List<SavedWorkInfo> cloudList = m_cloudDict.SelectMany(a => a.Value).OrderByDescending(b => b.DateTime).ToList();
+        for (int i = 0; i < localList.Count; i++)
+        {
+
+            SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == localList[i].Id);
+            SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == localList[i].Id);
+
+
+
+            if (cinfo == null || (cinfo != null && linfo != null && (cinfo.DateTime < linfo.DateTime || !linfo.IsCloudUpdated)))
+            {
+                
+                if (!linfo.Completed || linfo.IsPhoto)
+                {
+                    if (File.Exists(AppPathsConfig.SavesPath + linfo.Id + extDat))
+                        SaveRecord(AppPathsConfig.SavesPath, linfo.Id + extDat, "Saves", true);
+                }
+
+                if (!linfo.Completed || linfo.IsPhoto)
+                {
+                    if (File.Exists(AppPathsConfig.SavesPath + linfo.Id + extHis))
+                        SaveRecord(AppPathsConfig.SavesPath, linfo.Id + extHis, "Saves", false);
+
+                }
+
+            }
+        }
+    }
+
+
+    public void GenerateCompletedWork(SavedWorkInfo element, string key)
+    {
+        StartCoroutine(GenerateCompletedWorkCoroutine(element, key));
+    }
+
+    IEnumerator GenerateCompletedWorkCoroutine(SavedWorkInfo element, string key)
+    {
+
+        while (!DataManager.Instance.ImagesInfoExists)
+            yield return null;
+
+
+        ImageInfo imageInfo = DataManager.Instance.GetAnyImageInfo(key);
+
+        if (imageInfo == null)
+        {
+            List<SavedWorkInfo> s = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out s);
+            if (s != null)
+            {
+                if (m_localDict[key].Count == 1)
+                {
+                    m_localDict.Remove(key);
+                }
+
+
+
+                else
+                    m_localDict[key].Remove(element);
+            }
+        }
+        else
+        {
+            DataManager.Instance.GetImageAsset(imageInfo, (b, s, t) =>
+            {
+                if (t == null)
+                {
+                    List<SavedWorkInfo> s2 = new List<SavedWorkInfo>();
+                    m_localDict.TryGetValue(key, out s2);
+                    if (s2 != null)
+                    {
+                        if (m_localDict[key].Count == 1)
+                        {
+                            m_localDict.Remove(key);
+                        }
+                        else
+                            m_localDict[key].Remove(element);
+                    }
+
+                    return;
+                }
+                byte[] jpgImg = t.EncodeToPNG();
+                SavedWorkData savedWorkData = new SavedWorkData(element.Id);
+                savedWorkData.Init(imageInfo, jpgImg, 4, true);
+
+                if (element.Is3D)
+                {
+                    SavedWorkData3D savedWorkData3D = new SavedWorkData3D(element.Id);
+                    savedWorkData3D.SetFile(element.Id);
+                    savedWorkData3D.Init(imageInfo, jpgImg, 4, true);
+                    Serializer.SaveToFile(AppPathsConfig.SavesPath + element.Id + extDat, savedWorkData3D);
+                }
+                else
+
+                {
+                    savedWorkData.SetFile(element.Id);
+                    if (savedWorkData.FilterId == 0)
+                        savedWorkData.FilterId = element.FilterId;
+                    Serializer.SaveToFile(AppPathsConfig.SavesPath + element.Id + extDat, savedWorkData);
+                }
+            });
+        }
+    }
+
+    private string debugString;
+    public string debugString2;
+
+    bool finished;
+    private int fCount;
+    private int mCount;
+    private string debugProgress;
+
+    private void DownloadCloudToLocal()
+    {
+
+        debugProgress = "SYNCING";
+        List<string> listToSync = new List<string>();
+        List<string> unlockedImages = new List<string>();
+        unlockedImages.AddRange(AppData.UnlockedImages);
+
+        List<SavedWorkInfo> localList = MainManager.Instance.SavedWorksList.GetSavedWorkInfos();
+        List<SavedWorkInfo> cloudList = m_cloudDict.SelectMany(a => a.Value).OrderByDescending(b => b.DateTime).ToList();
+
+        foreach (string key in m_cloudDict.Keys)
+        {
+            List<SavedWorkInfo> lstCloud = new List<SavedWorkInfo>();
+            m_cloudDict.TryGetValue(key, out lstCloud);
+            List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out lstLocal);
+
+            if (!unlockedImages.Contains(key))
+                unlockedImages.Add(key);
+
+            if (lstCloud != null)
+            {
+
+                foreach (SavedWorkInfo info in lstCloud)
+                {
+
+                    SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == info.Id);
+                    SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == info.Id);
+                    
+                    if (lstLocal == null || (lstLocal != null && (!lstLocal.Exists(x => x.Id == info.Id) || (linfo != null && cinfo != null && cinfo.DateTime > linfo.DateTime)|| !MainManager.Instance.SavedWorksList.CheckById(info.Id))))
+                    {
+
+
+                        if (m_localDict.ContainsKey(key))
+                        {
+                            SavedWorkInfo local = m_localDict[key].Find(x => x.Id == info.Id);
+                            if (local != null)
+                            {
+                                m_localDict[key][m_localDict[key].IndexOf(local)] = info;
+                            }
+                            else
+                            {
+                                m_localDict[key].Add(info);
+                            }
+                        }
+                        else
+                        {
+                            m_localDict.Add(key, new List<SavedWorkInfo>());
+                            m_localDict[key].Add(info);
+
+
+                        }
+
+                        if (!info.Completed || info.IsPhoto)
+                        {
+                            listToSync.Add(info.Id + extDat);
+                            if (!info.Is3D)
+                                listToSync.Add(info.Id + extHis);
+                        }
+                        else
+                        {
+                            GenerateCompletedWork(info, key);
+                        }
+                    }
+                }
+            }
+        }
+
+        m_coutReqeuests = 0;
+        for (int i = 0; i < listToSync.Count; i++)
+        {
+            m_coutReqeuests++;
+            GetOneRecordFromCloud(AppPathsConfig.SavesPath, listToSync[i], true);
+        }
+
+        mCount = m_coutReqeuests;
+
+        AppData.UnlockedImages = unlockedImages;
+
+        IsSavesSynced = true;
+
+        var mainMenu = FindObjectOfType<MainMenu>();
+        if (mainMenu != null)
+        {
+            mainMenu.MyWorksViewReinit();
+            mainMenu.UpdateLibraryWorksList();
+        }
+    }
+
+    private void UploadLocalToCloudAll()
+    {
+
+        foreach (string key in m_localDict.Keys)
+        {
+            List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out lstLocal);
+
+            foreach (SavedWorkInfo lokalInfo in lstLocal)
+            {
+
+                if (!lokalInfo.Completed || lokalInfo.IsPhoto)
+                {
+                    if (File.Exists(AppPathsConfig.SavesPath + lokalInfo.Id + extDat))
+                        SaveRecord(AppPathsConfig.SavesPath, lokalInfo.Id + extDat, "Saves", true);
+                }
+
+                if (!lokalInfo.Completed || lokalInfo.IsPhoto)
+                {
+                    if (File.Exists(AppPathsConfig.SavesPath + lokalInfo.Id + extHis))
+                        SaveRecord(AppPathsConfig.SavesPath, lokalInfo.Id + extHis, "Saves", false);
+
+                }
+            }
+        }
+
+        IsSavesSynced = true;
+        
+        MainManager.Instance.SavedWorksList.CheckSavedWorks();
+    }
+
+    public void SaveWorkUpdated(string saveId)
+    {
+
+        List<SavedWorkInfo> savedWork = m_localDict.Values.FirstOrDefault(x => x.Exists(y => y.Id == saveId));
+        if (savedWork != null)
+        {
+            SavedWorkInfo saveInfo = savedWork.FirstOrDefault(z => z.Id == saveId);
+
+            if (saveInfo != null)
+            {
+                saveInfo.IsCloudUpdated = true;
+            }
+
+        }
+
+    }
+
+    public void PhotoUpdated(string saveId)
+    {
+       
+            PhotoInfo saveInfo = m_localPhotoList.FirstOrDefault(z => z.Id == saveId);
+            if(saveInfo != null)
+            saveInfo.IsCloudUpdated = true;
+
+    }
+
+
+    public void FinishDownload(string message)
+    {
+        if (message == null)
+        {
+            return;
+        }
+
+        MainMenu mainMenu = null;
+
+        if (WindowManager.Instance != null)
+        {
+
+            mainMenu = WindowManager.Instance.GetMainMenu();
+        }
+
+        if(message.Contains(".dat"))
+        {
+
+            m_coutReqeuests--;
+
+            if (m_coutReqeuests <= 0)
+            {
+
+
+
+
+                MainManager.Instance.SavedWorksList.CheckSavedWorks();
+
+                if (mainMenu != null && !finished)
+                { 
+                    finished = true;
+                    mainMenu.MyWorksViewReinit();
+
+                }
+
+            }
+
+
+            if (message.EndsWith(".dat"))
+            {
+                string id = message.Replace(".dat", string.Empty);
+                SaveWorkUpdated(id);
+                ISavedWorkData data = MainManager.Instance.SavedWorksList.LoadById(id);
+
+
+                if (mainMenu != null && data != null)
+                {
+                    mainMenu.UpdateSavedWork(data.Id, id);
+                }
+
+                MainManager.Instance.SavedWorksList.Save(/*isFromCloud*/true);
+            }
+
+
+
+        }
+
+        if(message.EndsWith(".ast"))
+        {
+            string id = message.Replace(".ast", string.Empty);
+
+            PhotoUpdated(id);
+
+            string saveid = MainManager.Instance.SavedWorksList.LastSaveOfImageId(id);
+
+            if (mainMenu != null && saveid != null)
+            {
+                mainMenu.UpdateSavedWork(id, saveid);
+            }
+
+            MainManager.Instance.SavedWorksList.SavePhotos(/*isFromCloud*/ true);
+        }
+    }
+
+    public void DeleteAllRecords() {}
+
+    private string extDat = ".dat";
+    private string extHis = ".dat.his";
+
+}

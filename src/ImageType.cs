@@ -1,0 +1,9 @@
+/// <summary>
+/// Simple is first, so it is value 0 and the type's default.
+/// </summary>
+public enum ImageType
+{
+	Simple,
+	Daily,
+	Bonus
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <inheritdoc cref="LassoButton"/>
+public class LassoButton3D : LassoButton { }

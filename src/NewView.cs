@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using Facebook.Unity;
+using Serialization;
+using UnityEngine;
+
+#pragma warning disable 0618
+
+// Token: 0x02000164 RID: 356
+public sealed class NewView : LibrarySubPageView
+{
+    private bool m_subscribed;
+
+    // Token: 0x1700046F RID: 1135
+    // (get) Token: 0x06001054 RID: 4180 RVA: 0x000BA7BC File Offset: 0x000B89BC
+    protected override string WindowName
+    {
+        get
+        {
+            return "mainMenu_libraryTab";
+        }
+    }
+
+    // Token: 0x06001056 RID: 4182 RVA: 0x000BA7E8 File Offset: 0x000B89E8
+    public override MainMenuPage GetMenuPage()
+    {
+        return MainMenuPage.Library;
+    }
+
+    // Token: 0x06001057 RID: 4183 RVA: 0x000BA7EC File Offset: 0x000B89EC
+    public override WindowOpenStyle GetOpenStyle(MainMenuPage prevMenuPage)
+    {
+        return WindowOpenStyle.FromLeft;
+    }
+
+    public override void Init(List<ImageInfo> images)
+    {
+        // Local images must be in the list before base.Init builds the elements.
+        if (AppData.NeedToInsertLocalImages)
+        {
+            this.InsertLocalImages(images);
+        }
+        base.Init(images);
+        // Elements are subscribed only once, because later Init calls reuse the same elements.
+        // Every element must be a NewViewElement.
+        if (!this.m_subscribed)
+        {
+            foreach (ViewableImageRenderer<ImageInfo> viewableImageRenderer in this.m_elements)
+            {
+                ((NewViewElement)viewableImageRenderer).OnImpressed += this.MarkAsImpressed;
+            }
+            this.m_subscribed = true;
+            // The first-library event is sent at most once and never for users flagged
+            // UpdateTo4_3.
+            if (!AppData.UpdateTo4_3 && !AppData.FirstLibrary)
+            {
+                AppData.FirstLibrary = true;
+                AnalyticsManager.Instance.SendFirstLibrary();
+            }
+        }
+    }
+
+    // Token: 0x0600105B RID: 4187 RVA: 0x000BA844 File Offset: 0x000B8A44
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        // Impression counts collected by MarkAsImpressed are written to disk when the view is
+        // destroyed.
+        Serializer.SaveToFile<ImageCounters>(AppPathsConfig.ImageCountersPath, this.m_libraryPageView.ImageCounters, false);
+    }
+
+    // Token: 0x0600105C RID: 4188 RVA: 0x000BA864 File Offset: 0x000B8A64
+    private void MarkAsImpressed(ImageInfo imageInfo)
+    {
+        this.m_libraryPageView.ImageCounters.NewImpression(imageInfo.Id);
+    }
+
+    protected override void StartNewImage(ImageInfo imageInfo, ImageOpenType imageOpenType)
+    {
+        // The first-click analytics event is sent before the image opens.
+        base.SendFirstImageClick(imageInfo);
+        base.StartNewImage(imageInfo, imageOpenType);
+    }
+}

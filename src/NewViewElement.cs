@@ -1,0 +1,30 @@
+using UnityEngine;
+
+// Token: 0x02000166 RID: 358
+public class NewViewElement : LibrarySubPageViewElement
+{
+    // Token: 0x06001089 RID: 4233 RVA: 0x000D2CFC File Offset: 0x000D0EFC
+    private void Update()
+    {
+        if (!this.m_counted)
+        {
+            RectTransform rt = (RectTransform)base.transform;
+            Vector2 position = rt.anchoredPosition + ((RectTransform)rt.parent).anchoredPosition;
+            // The whole tile must lie vertically inside the viewport, with y going negative
+            // downward. For example, with a 1000-high viewport, a 200-high tile at y -300 has its
+            // bottom at -500 > -1000, so it counts. It counts once per Init and only after
+            // loading.
+            if (position.y < 0f && position.y - rt.sizeDelta.y > -((RectTransform)rt.parent.parent).rect.height && this.Loaded)
+            {
+                this.m_counted = true;
+                if (this.OnImpressed != null)
+                {
+                    this.OnImpressed(this.m_viewableInfo);
+                }
+            }
+        }
+    }
+
+    // Token: 0x0400090C RID: 2316
+    public System.Action<ImageInfo> OnImpressed;
+}

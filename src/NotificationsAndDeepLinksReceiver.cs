@@ -1,0 +1,242 @@
+using UnityEngine;
+using System.Collections;
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.Shared;
+using Assets.Scripts.Core;
+using Assets.Scripts.ABTesting;
+using MiniJSON;
+
+public class NotificationsAndDeepLinksReceiver : MonoBehaviour
+{
+	public static Action<string, string> OnNewBonusOpened;
+	
+    void Awake()
+    {
+    }
+
+    public void OnOpenLocalNotification(string json)
+    {
+        DebugLogger.Log("session_start LoadBy.Local");
+        StartSessionEventParam.LoadByParam = StartSessionEventParam.LoadBy.Local;
+
+        DebugLogger.Log("OnReceiveLocalNotification " + json);
+        Dictionary<string, object> obj = (Dictionary < string, object>)MiniJSON.Json.Deserialize(json);
+        if (obj.ContainsKey ("day")) {
+			DebugLogger.Log ("obj.ContainsKey('day') " + obj ["day"]);
+			int day = (int)((long)obj ["day"]);
+			int text = (int)((long)obj ["text"]);
+			AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
+		}
+    }
+
+	public void OnOpenPushNotification(string json)
+    {
+        AnalyticsManager.Instance.PushOpened();
+
+        DebugLogger.Log("session_start LoadBy.Push");
+        StartSessionEventParam.LoadByParam = StartSessionEventParam.LoadBy.Push; 
+		if (!string.IsNullOrEmpty (json)) {
+			Debug.Log ("OnOpenPushNotification ZenDesk id = " + json);
+            ZenDeskWrapper.Instance.WaitInitializingAndOpenTicket(json);
+		}
+    }
+
+	public void OnOpenWithUrl(string s)
+    {
+        Dictionary<string, string> dict = Parse(s);
+		if (dict == null) {
+            return;
+        }
+        if (!dict.ContainsKey("host")) {
+            return;
+        }
+        if (dict ["host"] == "main") {
+            if (IAPWrapper.Instance != null && dict.ContainsKey("inapp"))
+                {
+                var inapp = dict["inapp"];
+                IAPWrapper.Instance.BuyProductStoreSpecific(inapp, "start", (result, type, reason) => {
+                    DebugLogger.Log(result + ": " + type);
+                    if (result && dict.ContainsKey("adid"))
+                    {
+                        var adid = dict["adid"];
+                        DebugLogger.Log(adid + " ... " + inapp);
+                        AnalyticsManager.Instance.PurchaseFromAd(inapp, adid);
+                    }
+                });
+                }
+            else if (dict.ContainsKey("from_image_local"))
+            {
+            }
+            else if (dict.ContainsKey ("localType")) {
+				DebugLogger.Log ("session_start LoadBy.Local");
+				StartSessionEventParam.LoadByParam = StartSessionEventParam.LoadBy.Local;
+				try {
+					string json = dict ["localType"];
+					json = json.Replace ("%22", "\"");
+                    json = json.Replace ("%7B", "{");
+                    json = json.Replace("%7D", "}");
+					DebugLogger.Log ("OnReceiveLocalNotification " + json);
+					Dictionary<string, object> obj = (Dictionary<string, object>)MiniJSON.Json.Deserialize (json);
+					if (obj.ContainsKey ("day")) {
+						DebugLogger.Log ("obj.ContainsKey('day') " + obj ["day"]);
+						int day = (int)((long)obj ["day"]);
+						int text = (int)((long)obj ["text"]);
+						DebugLogger.Log ("TrackLocalNotificationByDay " + json);
+						AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
+
+					}
+					if (obj.ContainsKey ("type")) {
+						string st = string.Empty;
+						st = (string)obj ["type"];
+						if (st.Equals ("first")) {
+							DebugLogger.Log ("TrackFirstInappWindowLocalOpened " + json);
+							AnalyticsManager.Instance.TrackFirstInappWindowLocalOpened ();
+						}
+					}
+				} catch (Exception e) {
+					DebugLogger.LogError (e.Message);
+				}
+			}
+        } else if (dict ["host"] == "pixelartsubscreen" || dict ["host"] == "pixelartsubscreenall") {
+			StartCoroutine (WaitWindowManagerAndOpenInappsWindow ());
+        } else if (dict ["host"] == "pixelartsubtrial") {
+            StartCoroutine(WaitIapWrapperAndBuyProduct(SubscriptionType.one_week_subscription, "deeplink", (res, type, reason) => { }));
+        } else if (dict ["host"] == "pixelartsubmonth") {
+			StartCoroutine (WaitIapWrapperAndBuyProduct (SubscriptionType.one_month_subscription, "deeplink", (res, type, reason) => { }));
+        } else if (dict ["host"] == "pixelartsubyear") {
+			StartCoroutine (WaitIapWrapperAndBuyProduct (SubscriptionType.one_year_subscription, "deeplink", (res, type, reason) => { }));
+        } else if (dict ["host"] == "bonus" || dict["host"] == "bonus_image") {
+            if (dict.ContainsKey("pack"))
+            {
+                string pack = dict["pack"];
+                DateTime exp_date = DateTime.MaxValue;
+                if (dict.ContainsKey("exp_date"))
+                {
+                    string exp_date_str = dict["exp_date"];
+                    int y = int.Parse(exp_date_str.Substring(0, 4));
+                    int m = int.Parse(exp_date_str.Substring(4, 2));
+                    int d = int.Parse(exp_date_str.Substring(6, 2));
+                    exp_date = new DateTime(y, m, d);
+
+                }
+                if (exp_date >= DateTime.Today)
+                {
+                    string picId = null;
+                    if (dict.ContainsKey("id"))
+                    {
+                        picId = dict["id"];
+                        var openedBonuses = AppData.OpenedBonusPictures;
+                        if (!openedBonuses.Contains(picId))
+                        {
+                            DebugLogger.Log("We're starting bonus_image " + picId + " in  \"" + pack + "\" now. exp_date = " + exp_date);
+							openedBonuses.Insert (0, picId);
+                            AppData.OpenedBonusPictures = openedBonuses;
+
+                        }
+                        else
+                        {
+                            DebugLogger.Log("Bonus picture has already opened");
+                            return;
+                        }                        
+                    }
+                    var openedBonuses1 = AppData.OpenedBonuses;
+
+                    if (picId == null)
+                    {
+						if (dict ["host"] == "bonus_image") {
+							DebugLogger.Log ("Picture id has missed");
+							return;
+						}
+					}
+
+                    if (picId != null)
+                    {
+                        pack += "#";
+                    }
+                    if (picId != null || !openedBonuses1.Contains(pack))
+                    {
+						DebugLogger.Log("We're starting campaign \"" + pack + "\" now. exp_date = " + exp_date);
+						AnalyticsManager.Instance.OpenBonusContent(pack);
+                        openedBonuses1.Remove(pack);
+						openedBonuses1.Add (pack);
+						AppData.OpenedBonuses = openedBonuses1;
+                        OnNewBonusOpened.SafeInvoke(pack, (picId==null?"":picId));
+                        if (ICloudConnector.Instance != null)
+                        {
+                            ICloudConnector.Instance.SaveRecord(AppPathsConfig.SavesPath, "settings.sav", "Saves");
+                        }
+                    }
+                    else
+                    {
+                        DebugLogger.Log("Campaign has already started");
+                    }
+                }
+                else
+                {
+                    DebugLogger.Log("Campaign has expired");
+                }
+            }
+        }
+    }
+
+    IEnumerator WaitIapWrapperAndBuyProduct(SubscriptionType subscrType, string place, Action<bool, SubscriptionType, UnityEngine.Purchasing.PurchaseFailureReason> handler)
+    {
+        var group = CalroRexPluginWrapper.Instance.GetAbTestGroup();
+        if (group != ABTestGroup.RewardedNo_ContentEasy)
+        {
+            while (IAPWrapper.Instance == null)
+            {
+                yield return null;
+            }
+
+            IAPWrapper.Instance.BuyProduct(subscrType, place, handler);
+        }
+    }
+
+    IEnumerator WaitWindowManagerAndOpenInappsWindow ()
+	{
+
+		while (CalroRexPluginWrapper.Instance.GetAbTestGroup () == ABTestGroup.None) {
+			yield return null;
+		}
+		ABTestGroup group = CalroRexPluginWrapper.Instance.GetAbTestGroup ();
+		DebugLogger.Log ("DeepLink Group = " + group);
+		if (group != ABTestGroup.RewardedNo_ContentEasy) {
+			while (WindowManager.Instance == null) {
+				yield return null;
+			}
+			TrialInappsWindow inappsWindow = WindowManager.Instance.OpenTrialInappsWindow (false);
+			inappsWindow.Init ("deeplink");
+		}
+	}
+
+    public static Dictionary<string, string> Parse(string par)
+    {
+		Debug.Log ("Parse " + par);
+		if (!string.IsNullOrEmpty(par))
+        {
+            Uri uri = new Uri(par);
+            if (uri != null)
+            {
+                string query = uri.Query.Replace("?", string.Empty);
+                string[] pars = query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+
+                var resDict = new Dictionary<string, string>();
+                resDict.Add("host", uri.Host);
+
+                if (pars.Length > 0)
+                {
+
+                    foreach (string elem in pars)
+                    {
+                        var vars = elem.Split('=');
+                        resDict.Add(vars[0], vars[1]);
+                    }
+                }
+                return resDict;
+            }
+        }
+        return null;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+// Token: 0x02000168 RID: 360
+public class PopularViewElement : LibrarySubPageViewElement
+{
+    // Token: 0x06001096 RID: 4246 RVA: 0x000D2F98 File Offset: 0x000D1198
+    public override void Init(ImageInfo imageInfo)
+    {
+        base.Init(imageInfo);
+        if (this.m_title != null)
+        {
+            // This replaces the base debug text with id and popularity. For example, id abc with
+            // popularity 12 shows "abc_12". Its visibility follows the debug toggle.
+            this.m_title.text = imageInfo.Id + "_" + imageInfo.Popularity;
+            this.m_title.gameObject.SetActive(DebugController.Instance.EnableDebugTexts);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Serialization {
+	public static class Serializer {
+
+        public static void SaveToFile<T>(string fileName, T serializableObject, bool compressed = false)
+		{
+            FileStream stream = null;
+			try
+			{				
+                BinaryFormatter formatter = new BinaryFormatter();
+                stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                formatter.Serialize(stream, serializableObject);
+			}
+			catch (Exception e)
+			{
+                Debug.LogError(e.Message);
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Close();
+                }
+            }
+		}
+
+        public static void SaveToFileAsync<T>(string fileName, T serializableObject, bool compressed = false)
+        {
+            Task.Run(() =>
+            {
+                SaveToFile<T>(fileName, serializableObject, compressed);
+            });
+        }
+
+        public static T LoadFromFile<T>(string fileName)
+		{
+            FileStream fileStream = null;
+            try
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                fileStream = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);              
+                fileStream.Position = 0;
+                T result = (T)formatter.Deserialize(fileStream);
+                return result;
+			}
+            catch (Exception e)
+            {
+                Debug.LogError(e.Message);
+                return default(T);
+            }
+            finally
+            {
+                if (fileStream != null)
+                {
+                    fileStream.Close();
+                }
+            }
+		}
+
+        public static T LoadFromStream<T>(Stream stream)
+        {
+            BinaryFormatter formatter = new BinaryFormatter();
+            T result = (T)formatter.Deserialize(stream);
+            return result;
+        }
+
+        private static void SetNormalAttributesForFile(string fileName)
+        {
+            var android_api_level  = SystemToolsWrapper.GetAndroidApiLevel();
+            if (android_api_level == 21 || android_api_level == 22)
+            {
+                return;
+            }
+            if (File.Exists(fileName))
+            {
+                FileAttributes attr = FileAttributes.Normal;
+                File.SetAttributes(fileName, attr);
+            }
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Banner showing today's picture; tap and long tap go to the main menu rather than the Button
+/// click path.
+/// </summary>
+public class TopBannerDaily : TopBanner
+{
+    [SerializeField] private RawImage m_todayPic;
+    [SerializeField] private GameObject m_imageWaiter;
+
+    private MainMenu m_mainMenu;
+    private string m_shownPic = string.Empty;
+
+    public override TopBannerTypes BannerType
+    {
+        get { return TopBannerTypes.Daily; }
+    }
+
+    public override bool IsNeedToShow
+    {
+        get { return true; }
+    }
+
+    /// <summary>
+    /// Left empty because taps are handled through ButtonPointer in Awake.
+    /// </summary>
+    protected override void ClickInternal()
+    {
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+
+        var tap = base.gameObject.AddComponent<ButtonPointer>();
+        tap.InitLongTap(OnLongTap);
+        tap.InitTap(OnTap);
+    }
+
+    public void OnLongTap()
+    {
+        GetMainMenu().TodayPicLongTapped();
+    }
+
+    public void OnTap()
+    {
+        GetMainMenu().TodayPicClicked();
+    }
+
+    protected void Start()
+    {
+        MainMenu mainMenu = GetMainMenu();
+        if (mainMenu != null) 
+        {
+            mainMenu.OnTodayPicLoaded += SetTodayPic;
+        }
+
+		// Each banner gets its own material instance, so setting _ResTex affects only this banner.
+		m_todayPic.material = new Material( Shader.Find("My/GrayAndResComposeShader") );
+
+        SetTodayPic();
+        MainManager.Instance.SavedWorksList.OnWorkDeleted += SavedWorksListOnOnWorkDeleted;
+    }
+
+    /// <summary>
+    /// Does not call base.OnDestroy, so the localisation handler from the base Awake stays
+    /// subscribed.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        if (MainManager.Instance != null)
+        {
+            MainManager.Instance.SavedWorksList.OnWorkDeleted -= SavedWorksListOnOnWorkDeleted;
+        }
+
+        var mainMenu = GetMainMenu();
+        if (mainMenu != null)
+        {
+            mainMenu.OnTodayPicLoaded -= SetTodayPic;
+        }
+    }
+
+    /// <summary>
+    /// Clears the coloured overlay only when the deleted work is the picture on show; the texture
+    /// is destroyed before the slot is cleared.
+    /// </summary>
+    private void SavedWorksListOnOnWorkDeleted(ImageInfo imageInfo)
+    {
+        if (imageInfo.Id == m_shownPic)
+        {
+            Destroy(m_todayPic.material.GetTexture("_ResTex"));
+            m_todayPic.material.SetTexture("_ResTex", null);
+        }
+    }
+
+    private MainMenu GetMainMenu()
+    {
+        if (m_mainMenu == null)
+        {
+            m_mainMenu = WindowManager.Instance.GetMainMenu();
+        }
+
+        return m_mainMenu;
+    }
+
+    /// <summary>
+    /// The waiter is shown while no texture is set; TodayPicColored is applied only when present,
+    /// so an earlier overlay stays otherwise.
+    /// </summary>
+    private void SetTodayPic()
+    {
+        var mainMenu = GetMainMenu();
+        if (mainMenu != null)
+        {
+            m_todayPic.texture = GetMainMenu().TodayPic;
+            m_shownPic = GetMainMenu().TodayPicId;
+
+			if (GetMainMenu ().TodayPicColored != null) {
+				m_todayPic.material.SetTexture ("_ResTex", GetMainMenu ().TodayPicColored);
+			}
+        }
+
+        if (m_todayPic.texture != null)
+        {
+            if (m_imageWaiter != null)
+            {
+                m_imageWaiter.SetActive(false);
+            }
+        }
+        else
+        {
+            if (m_imageWaiter != null)
+            {
+                m_imageWaiter.SetActive(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Right is first, so it is value 0 and the type's default.
+/// </summary>
+public enum VibroType
+{
+	Right,
+	Wrong,
+	Complete
+}

@@ -1,0 +1,248 @@
+using PublicEnums;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class VideoCreatorWrapper
+{
+    public static List<byte[]> m_frames;
+
+    public enum ShareType
+    {
+        Unidefined = -1,
+        SaveToDisk = 0,
+        Facebook = 1,
+        Instagram = 2,
+        ShareNative = 3
+    }
+
+    public static int m_size = 640;
+
+    private static Texture2D m_filter;
+
+    private static Texture2D m_lastTex;
+
+    private static ISavedWorkData _swd;
+    private static Popup _m_popup;
+
+    private static ShareType _typeShare = ShareType.SaveToDisk;
+
+    private static bool isStartCreateVideo;
+
+    public static void Init(Action<string> handle)
+    {
+        AndroidCapture.Init(handle, (int)_typeShare);
+    }
+
+    public static void CreateVideo()
+    {
+        AndroidCapture.ConverImageToVideo();
+    }
+
+    public static void AddFrame(byte[] bytes, int count, bool isLast)
+    {
+        AndroidCapture.AddFrame(bytes, count, isLast);
+    }
+    public static void AddFrame(byte[] bytes)
+    {
+    }
+    public static void AddFrameFromPrepare(byte[] bytes)
+    {
+        AndroidCapture.AddFrame(bytes);
+    }
+
+    public static void Init(ISavedWorkData swd, Popup m_popup)
+    {
+        _m_popup = m_popup;
+        _swd = swd;
+        VideoCreatorWrapper.m_frames = new List<byte[]>();
+        VideoCreatorWrapper.m_filter = MainManager.Instance.FilterManager.GetFilter(swd.FilterId);
+    }
+
+    public static void AddHistoryStep(Texture2D fullTex, Texture2D tex)
+    {
+        m_lastTex = tex;
+        MainManager.Instance.FreeImageSaver.GetFilteredImage(fullTex, tex, m_filter, new Rect(0, 0, 1, 1), m_size, false, png =>
+        {
+            m_frames.Add(png);
+            AddFrameFromPrepare(png);
+        });
+    }
+
+    public static void AddHistoryStep(byte[] png)
+    {
+        m_frames.Add(png);
+        AddFrameFromPrepare(png);
+    }
+
+    public static void CreateVideo(ISavedWorkData swd, VideoCreatorWrapper.ShareType typeShare, Action<string> handler)
+    {
+        _typeShare = typeShare;
+        if (!UniAndroidPermission.IsPermitted(AndroidPermission.WRITE_EXTERNAL_STORAGE))
+        {
+            UniAndroidPermission.RequestPremission(AndroidPermission.WRITE_EXTERNAL_STORAGE, delegate
+            {
+                if (swd.ImageInfo.Is3D)
+                {
+                    MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(swd, handler));
+                }
+                else
+                {
+                    MainManager.Instance.StartCoroutine(CreateVideoCoroutine(swd, handler));
+                }
+            }, delegate
+            {
+                Debug.LogError("Video Creator Wrapper denied  = WRITE_EXTERNAL_STORAGE");
+            });
+        }
+        else
+        {
+            if (isStartCreateVideo) return;
+            isStartCreateVideo = true; ;
+            if (swd.ImageInfo.Is3D)
+            {
+                MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(swd, handler));
+            }
+            else
+            {
+                MainManager.Instance.StartCoroutine(CreateVideoCoroutine(swd, handler));
+            }
+        }
+    }
+
+    void ShowMessage(string text)
+    {
+        if (_m_popup != null)
+        {
+            _m_popup.Show(LocalizationManager.Instance.GetString(text));
+        }
+    }
+
+    private static IEnumerator CreateVideoCoroutine(ISavedWorkData swd, Action<string> handler)
+    {
+        VideoCreatorWrapper.Init(handler);
+
+        Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
+        tex.filterMode = FilterMode.Point;
+        tex.LoadImage(swd.Preview);
+        byte[] resImage = null;
+
+        Texture2D fullTex = null;
+
+        if (!swd.Completed)
+        {
+            bool res = false;
+            DataManager.Instance.GetImageAsset(swd.ImageInfo, (res1, id, tex1) => { if (res1) fullTex = tex1; res = res1; });
+            while (!res)
+            {
+                yield return null;
+            }
+        }
+
+        MainManager.Instance.FreeImageSaver.GetFilteredImage(fullTex, tex, VideoCreatorWrapper.m_filter, new Rect(0, 0, 1, 1),
+            m_size, true, (png) => { resImage = png; });
+        while (resImage == null)
+        {
+            yield return null;
+        }
+        VideoCreatorWrapper.AddFrame(resImage, 15, false);
+
+        tex = new Texture2D(m_size, m_size, TextureFormat.RGB24, false);
+        tex.filterMode = FilterMode.Point;
+        Color[] pix = new Color[m_size * m_size];
+
+        Color white = Color.white;
+        for (int i = 0, imax = pix.Length; i < imax; i++)
+        {
+            pix[i] = white;
+        }
+        tex.SetPixels(pix);
+        tex.Apply();
+        resImage = tex.EncodeToPNG();
+        VideoCreatorWrapper.AddFrame(resImage, 7, false);
+
+        foreach (var png in m_frames)
+        {
+            VideoCreatorWrapper.AddFrame(png);
+        }
+
+        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, true);
+
+        resImage = null;
+        MainManager.Instance.FreeImageSaver.GetFilteredImage(fullTex, VideoCreatorWrapper.m_lastTex, VideoCreatorWrapper.m_filter, new Rect(0, 0, 1, 1),
+           m_size, true, (png) => { resImage = png; });
+        while (resImage == null)
+        {
+            yield return null;
+        }
+
+        VideoCreatorWrapper.AddFrame(resImage, 15, true);
+        Resources.UnloadUnusedAssets();
+        GC.Collect();
+        yield return null;
+
+        VideoCreatorWrapper.CreateVideo();
+
+        yield return new WaitForSeconds(1);
+        isStartCreateVideo = false;
+    }
+
+    private static IEnumerator CreateVideo3DCoroutine(ISavedWorkData swd, Action<string> handler)
+    {
+        VideoCreatorWrapper.Init(handler);
+        Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
+        tex.filterMode = FilterMode.Point;
+        tex.LoadImage(swd.Preview);
+
+        byte[] resImage = null;
+        UnityEngine.Debug.Log("Phone Wait!!!");
+        MainManager.Instance.FreeImageSaver.GetFilteredImage(null, tex, VideoCreatorWrapper.m_filter, new Rect(0, 0, 1, 1),
+            m_size, true, (png) => { resImage = png; });
+        while (resImage == null)
+        {
+            yield return null;
+        }
+        VideoCreatorWrapper.AddFrame(resImage, 15, false);
+
+        tex = new Texture2D(m_size, m_size, TextureFormat.RGB24, false);
+        tex.filterMode = FilterMode.Point;
+        Color[] pix = new Color[m_size * m_size];
+
+        Color white = Color.white;
+        for (int i = 0, imax = pix.Length; i < imax; i++)
+        {
+            pix[i] = white;
+        }
+        tex.SetPixels(pix);
+        tex.Apply();
+        resImage = tex.EncodeToPNG();
+        VideoCreatorWrapper.AddFrame(resImage, 7, false);
+
+        foreach (var png in m_frames)
+        {
+            VideoCreatorWrapper.AddFrame(png);
+        }
+
+        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, true);
+
+        resImage = null;
+        MainManager.Instance.FreeImageSaver.Get3DImage(m_frames[m_frames.Count - 1], m_size,
+            true, (png) => { resImage = png; });
+        while (resImage == null)
+        {
+            UnityEngine.Debug.Log("CODEC Wait!!!");
+            yield return null;
+        }
+
+        VideoCreatorWrapper.AddFrame(resImage, 15, true);
+        Resources.UnloadUnusedAssets();
+        GC.Collect();
+        yield return null;
+
+        VideoCreatorWrapper.CreateVideo();
+
+        yield return new WaitForSeconds(1);
+        isStartCreateVideo = false;
+    }    
+}

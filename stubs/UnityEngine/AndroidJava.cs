@@ -1,0 +1,89 @@
+// Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass: there is no Java side, so calls do nothing,
+// typed calls give default(T), and each request is noted in AndroidJavaObject.Calls as "class.member".
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        private const int MaxCalls = 200;
+
+        // The latest requests, oldest first, at most MaxCalls of them. Lock on the list to read it from another thread.
+        public static readonly List<string> Calls = new List<string>();
+
+        private readonly string m_ClassName;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            m_ClassName = className ?? string.Empty;
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+            Record(methodName);
+        }
+
+        public ReturnType Call<ReturnType>(string methodName, params object[] args)
+        {
+            Record(methodName);
+            return default(ReturnType);
+        }
+
+        public void CallStatic(string methodName, params object[] args)
+        {
+            Record(methodName);
+        }
+
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+        {
+            Record(methodName);
+            return default(ReturnType);
+        }
+
+        public FieldType Get<FieldType>(string fieldName)
+        {
+            Record(fieldName);
+            return default(FieldType);
+        }
+
+        public void Set<FieldType>(string fieldName, FieldType val)
+        {
+            Record(fieldName);
+        }
+
+        public FieldType GetStatic<FieldType>(string fieldName)
+        {
+            Record(fieldName);
+            return default(FieldType);
+        }
+
+        public void SetStatic<FieldType>(string fieldName, FieldType val)
+        {
+            Record(fieldName);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private void Record(string member)
+        {
+            lock (Calls)
+            {
+                Calls.Add(m_ClassName + "." + member);
+                if (Calls.Count > MaxCalls)
+                {
+                    Calls.RemoveRange(0, Calls.Count - MaxCalls);
+                }
+            }
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+    }
+}

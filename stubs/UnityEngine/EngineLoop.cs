@@ -203,6 +203,8 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Debug.Reset();
             Input.Reset();
+            Social.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

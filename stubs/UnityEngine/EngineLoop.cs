@@ -198,6 +198,7 @@ namespace UnityEngine
             Time.s_time = 0;
             Time.s_unscaledTime = 0;
             Time.timeScale = 1f;
+            Networking.Loopback.Reset();
             FrameEnded = null;
             Application.Reset();
             PlayerPrefs.Reload();

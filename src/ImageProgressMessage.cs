@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class ImageProgressMessage
+{
+    public Color32[] colors;
+}

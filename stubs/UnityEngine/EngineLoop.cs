@@ -49,6 +49,9 @@ namespace UnityEngine
 
         public static event Action FrameEnded;
 
+        // The SDK stand-ins forget their recorded state here.
+        internal static event Action Resetting;
+
         internal static void Register(MonoBehaviour behaviour)
         {
             s_behaviours.Add(behaviour);
@@ -203,6 +206,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Debug.Reset();
             Input.Reset();
+            Resetting?.Invoke();
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

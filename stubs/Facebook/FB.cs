@@ -1,0 +1,63 @@
+// Stand-in for the Facebook SDK (Facebook.Unity.FB): Init completes on the next frame; logged app events are kept in FB.LoggedEvents.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public sealed class LoggedAppEvent
+    {
+        public string Name;
+        public float? ValueToSum;
+        public Dictionary<string, object> Parameters;
+    }
+
+    public static class FB
+    {
+        // Stand-in record of the app events handed to the SDK, oldest first.
+        public static readonly List<LoggedAppEvent> LoggedEvents = new List<LoggedAppEvent>();
+
+        static FB()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                IsInitialized = false;
+                LoggedEvents.Clear();
+            };
+        }
+
+        public static bool IsInitialized { get; private set; }
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            EngineLoop.Post(() =>
+            {
+                IsInitialized = true;
+                onInitComplete?.Invoke();
+            });
+        }
+
+        public static void ActivateApp()
+        {
+            LogAppEvent("fb_mobile_activate_app");
+        }
+
+        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+        {
+            if (!IsInitialized)
+            {
+                throw new InvalidOperationException("FB.Init has not completed: the Facebook object is not loaded yet.");
+            }
+            LoggedEvents.Add(new LoggedAppEvent
+            {
+                Name = logEvent,
+                ValueToSum = valueToSum,
+                Parameters = parameters == null ? null : new Dictionary<string, object>(parameters)
+            });
+        }
+    }
+}

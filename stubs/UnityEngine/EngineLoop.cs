@@ -207,12 +207,9 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Debug.Reset();
             Input.Reset();
-<<<<<<< HEAD
             Social.Reset();
             GooglePlayGames.PlayGamesPlatform.Reset();
-=======
             Resetting?.Invoke();
->>>>>>> sdk
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

@@ -74,6 +74,9 @@ public enum AnalyticsEvents
 	time_total,
 	time_gamescreen,
 	previous_users,
+	// From here on: the subscription, purchase and A/B test events (sub_*, fire_avg_*, test_*) that
+	// FirebasePlatform forwards.
+	PURCHASE_START,
 	sub_promo_displayed,
 	sub_promo_action,
 	sub_promo_action_video,
@@ -167,7 +170,7 @@ public enum AnalyticsEvents
 	moreTab_share_app,
 	session_start_device,
 	/// <summary>
-	/// Last member, value 159, which makes 160 members in all.
+	/// Last member, value 160, which makes 161 members in all.
 	/// </summary>
 	gamescreen_first_longtap
 }

@@ -19,6 +19,7 @@ public class DailyViewElement : NewViewElement
     private Text m_dayField;
 
     public BusynessState State { get; set; }
+    private bool _materialsInited;
 
     private void Awake()
     {

@@ -327,7 +327,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
 
     protected virtual void StartNewImageIOS(ImageInfo imageInfo, ImageOpenType imageOpenType)
     {
-        if (imageInfo.CustomAccessStatus == CustomAccess.Free || IAPWrapper.Instance.Subscribed
+        if (imageInfo.CustomAccessStatus == AccessStatus.Free || IAPWrapper.Instance.Subscribed
             || AppData.UnlockedImages.Contains(imageInfo.Id))
         {
             StartCoroutine(StartNewImageCoroutine(imageInfo, imageOpenType));
@@ -353,7 +353,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
 
     protected virtual void StartNewImageAndroid(ImageInfo imageInfo, ImageOpenType imageOpenType)
     {
-        if (imageInfo.CustomAccessStatus == CustomAccess.Free
+        if (imageInfo.CustomAccessStatus == AccessStatus.Free
             || IAPWrapper.Instance.NoAds || AppData.UnlockedImages.Contains(imageInfo.Id))
         {
             StartCoroutine(StartNewImageCoroutine(imageInfo, imageOpenType));

@@ -161,12 +161,12 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         // Free or its id is in AppData.UnlockedImages.
         if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.None || CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.RewardedNo_ContentMedium_Old)
         {
-            this.m_adLocked.SetActive(!(this.m_viewableInfo.AccessStatus == ImageAccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id)));
+            this.m_adLocked.SetActive(!(this.m_viewableInfo.AccessStatus == AccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id)));
             return;
         }
         if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.RewardedNo_ContentMedium_Revealed)
         {
-            this.m_adLocked.SetActive(!(this.m_viewableInfo.AccessStatus == ImageAccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id)));
+            this.m_adLocked.SetActive(!(this.m_viewableInfo.AccessStatus == AccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id)));
             // activeInHierarchy is also false when a parent is inactive. In that case the mosaic
             // is hidden as well.
             if (!this.m_adLocked.activeInHierarchy)
@@ -179,7 +179,7 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         {
             // All other groups go by CustomAccessStatus and use m_locked with the other-group
             // mosaic.
-            bool active = !(this.m_viewableInfo.CustomAccessStatus == ImageAccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id));
+            bool active = !(this.m_viewableInfo.CustomAccessStatus == AccessStatus.Free || IAPWrapper.Instance.Subscribed || AppData.UnlockedImages.Contains(this.m_viewableInfo.Id));
             this.m_locked.SetActive(active);
             this.m_adLocked_mozaic_other_group.SetActive(active);
         }

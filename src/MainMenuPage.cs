@@ -13,5 +13,7 @@ public enum MainMenuPage : byte
 	Join,
 	MyWorks,
 	InProgress,
-	Category
+	Category,
+	Editor,
+	FavColor
 }

@@ -178,7 +178,7 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
         ImageInfo imageInfo = DataManager.Instance.GetImageInfo(savedWork.ImageInfo.Id);
         if (imageInfo == null)
             imageInfo = savedWork.ImageInfo;
-        if (imageInfo.CustomAccessStatus == CustomAccessStatus.Locked && !IAPWrapper.Instance.Subscribed &&
+        if (imageInfo.CustomAccessStatus == AccessStatus.Premium && !IAPWrapper.Instance.Subscribed &&
             !AppData.UnlockedImages.Contains(imageInfo.Id))
         {
             m_lock = true;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass: there is no Java side, so calls do nothing,
-// typed calls give default(T), and each request is noted in AndroidJavaObject.Calls as "class.member".
+// typed calls give default(T), and each request is noted in AndroidJavaObject.Calls as "class.member" (its arguments in CallArguments).
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,9 @@ namespace UnityEngine
         // The latest requests, oldest first, at most MaxCalls of them. Lock on the list to read it from another thread.
         public static readonly List<string> Calls = new List<string>();
 
+        // The arguments of each entry of Calls, in step with it.
+        public static readonly List<object[]> CallArguments = new List<object[]>();
+
         private readonly string m_ClassName;
 
         public AndroidJavaObject(string className, params object[] args)
@@ -21,23 +24,23 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            Record(methodName);
+            Record(methodName, args);
         }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            Record(methodName);
+            Record(methodName, args);
             return default(ReturnType);
         }
 
         public void CallStatic(string methodName, params object[] args)
         {
-            Record(methodName);
+            Record(methodName, args);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            Record(methodName);
+            Record(methodName, args);
             return default(ReturnType);
         }
 
@@ -67,14 +70,25 @@ namespace UnityEngine
         {
         }
 
-        private void Record(string member)
+        internal static void Reset()
+        {
+            lock (Calls)
+            {
+                Calls.Clear();
+                CallArguments.Clear();
+            }
+        }
+
+        private void Record(string member, object[] args = null)
         {
             lock (Calls)
             {
                 Calls.Add(m_ClassName + "." + member);
+                CallArguments.Add(args ?? new object[0]);
                 if (Calls.Count > MaxCalls)
                 {
                     Calls.RemoveRange(0, Calls.Count - MaxCalls);
+                    CallArguments.RemoveRange(0, CallArguments.Count - MaxCalls);
                 }
             }
         }

@@ -207,6 +207,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Debug.Reset();
             Input.Reset();
+            AndroidJavaObject.Reset();
             Social.Reset();
             GooglePlayGames.PlayGamesPlatform.Reset();
             Resetting?.Invoke();

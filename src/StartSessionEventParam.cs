@@ -34,6 +34,7 @@ public class StartSessionEventParam : MonoBehaviour {
         yield return new WaitForSeconds(5f);
         AnalyticsManager.Instance.StartSession(AppData.SessionId, SystemToolsWrapper.GetAppSize(false),
             LoadTypeParam.ToString(), LoadByParam.ToString());
+        LoadByParam = LoadBy.Icon;
 
     }
 }

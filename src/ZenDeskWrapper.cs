@@ -58,6 +58,7 @@ public class ZenDeskWrapper : MonoBehaviour
 
     public static void OpenHelp()
     {
+        bool hasNew = AppData.ZenDeskCount - AppData.PrevZenDeskCount > 0;
         AppData.PrevZenDeskCount = 0;
         AppData.ZenDeskCount = 0;
         OnCountChanged.Invoke(0);
@@ -81,7 +82,7 @@ public class ZenDeskWrapper : MonoBehaviour
         });
 
         SetCustomFields();
-        if (AppData.ZenDeskCount - AppData.PrevZenDeskCount > 0)
+        if (hasNew)
         {
             ZDKRequests.ShowRequestList();
         }

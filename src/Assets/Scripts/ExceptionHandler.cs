@@ -192,6 +192,7 @@ namespace Assets.Scripts
                     _headerLog.Append('\n');
 
                     SaveLogToFile(_fullLog.ToString());
+                    _fullLog.Length = 0;
                 }
                 catch (System.Exception error)
                 {
@@ -215,6 +216,12 @@ namespace Assets.Scripts
         {
             if (pauseStatus && _isNeedSave)
             {
+                if (_writeLog)
+                {
+                    SaveLogToFile(_fullLog.ToString());
+                    _fullLog.Length = 0;
+                    _writeLog = false;
+                }
             }
             else
             {

@@ -44,9 +44,7 @@ public partial class ButtonPointer : MonoBehaviour, IPointerDownHandler, IPointe
 #endif
 
         if (ScreenMove > ScreenTap) {
-            if(!longTapPressed) {
-                longTapPressed = false;
-            }
+            longTapPressed = false;
             isPressed = false;
             return;
         }

@@ -120,6 +120,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(false);
             SendToRunning(behaviours, "LateUpdate", 1);
+            Canvas.ForceUpdateCanvases();
             ResumeCoroutines(true);
             DestroyDue();
             Input.EndFrame();
@@ -203,6 +204,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Debug.Reset();
             Input.Reset();
+            EventSystems.PointerInput.Reset();
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

@@ -1,4 +1,6 @@
 using System;
+using UnityEngine;
+using UnityEngine.UI;
 
 public static class SystemExtends
 {
@@ -24,5 +26,23 @@ public static class SystemExtends
         {
             action(arg1, arg2);
         }
+    }
+
+    // Keeps the colour and changes only its alpha.
+    public static void SetAlpha(this Graphic graphic, float alpha)
+    {
+        Color color = graphic.color;
+        color.a = alpha;
+        graphic.color = color;
+    }
+
+    public static RectTransform GetRectTransform(this Transform transform)
+    {
+        return (RectTransform)transform;
+    }
+
+    public static RectTransform rectTransform(this Transform transform)
+    {
+        return (RectTransform)transform;
     }
 }

@@ -123,6 +123,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(false);
             SendToRunning(behaviours, "LateUpdate", 1);
+            Canvas.ForceUpdateCanvases();
             ResumeCoroutines(true);
             DestroyDue();
             Input.EndFrame();
@@ -211,6 +212,7 @@ namespace UnityEngine
             Social.Reset();
             GooglePlayGames.PlayGamesPlatform.Reset();
             Resetting?.Invoke();
+            EventSystems.PointerInput.Reset();
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The start: the object that the host creates first. It brings up the services that nothing else starts,
+/// makes the main scene and opens the main menu; it opens the colouring screen and brings the menu back.
+/// </summary>
+public partial class MainManager : MonoBehaviour
+{
+    public static MainManager Instance { get; private set; }
+
+    private Canvas m_canvas;
+    private MainMenu m_mainMenu;
+
+    public SavedWorksList SavedWorksList { get; private set; }
+    public FilterManager FilterManager { get; private set; }
+
+    private void Awake()
+    {
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+        LocalizationManager.Instance.Init();
+        SavedWorksList = new SavedWorksList();
+        FilterManager = new FilterManager();
+        BuildMainScene();
+    }
+
+    private void Start()
+    {
+        StartLibrary(MainMenuPage.Library, false);
+    }
+
+    // Opens the main menu on a page.
+    public void StartLibrary(MainMenuPage page, bool fromWorkbook)
+    {
+        m_mainMenu.gameObject.SetActive(true);
+        m_mainMenu.Init(page);
+    }
+
+    public void StartWorkbook(ImageInfo imageInfo, ImageOpenType openType, MainMenuPage fromPage, Action onStarted = null)
+    {
+        MainMenu.CurrentImageInfo = imageInfo;
+        OpenWorkbook(imageInfo, null, openType, onStarted);
+    }
+
+    public void StartWorkbook(ISavedWorkData savedWork, ImageOpenType openType, Action onStarted = null)
+    {
+        MainMenu.CurrentImageInfo = savedWork.ImageInfo;
+        OpenWorkbook(savedWork.ImageInfo, savedWork, openType, onStarted);
+    }
+
+    private void OpenWorkbook(ImageInfo imageInfo, ISavedWorkData savedWork, ImageOpenType openType, Action onStarted)
+    {
+        m_mainMenu.gameObject.SetActive(false);
+        onStarted.SafeInvoke();
+    }
+
+    // The main scene as the scene file would give it: the event system, the canvas, the window manager
+    // and the main menu with its pages and tabs.
+    private void BuildMainScene()
+    {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        m_canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
+        RectTransform menu = SceneLoader.Node("MainMenu", m_canvas.transform);
+        menu.gameObject.SetActive(false);
+        m_mainMenu = menu.gameObject.AddComponent<MainMenu>();
+        var windows = new GameObject("WindowManager").AddComponent<WindowManager>();
+        windows.Set("m_canvas", m_canvas).Set("m_mainMenu", m_mainMenu);
+        BuildMainMenu(menu);
+    }
+}

@@ -1,5 +1,5 @@
 /// <summary>
-/// Undefined is 0 and None is 1, so the two stay distinct values.
+/// Undefined is 0 and None is 1, so the two stay distinct values. SEARCHING: no group known yet.
 /// </summary>
 public enum ABTestGroup
 {
@@ -13,5 +13,6 @@ public enum ABTestGroup
 	RewardedNo_ContentMedium_Old,
 	Rewarded_yes_content_medium_no1screen,
 	Rewarded_yes_content_hard_no1screen,
-	RewardedNo_ContentMedium_Revealed
+	RewardedNo_ContentMedium_Revealed,
+	SEARCHING
 }

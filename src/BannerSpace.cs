@@ -33,7 +33,7 @@ public partial class BannerSpace: MonoBehaviour
 		while(!IAPWrapper.Ready)
 			yield return null;
 		
-		while(CalroRexPluginWrapper.Instance.GetAbTestGroup() == AbTestGroups.SEARCHING)
+		while(CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.SEARCHING)
 			yield return null;
 
 		var density = ScreenToolWrapper.Density;
@@ -52,7 +52,7 @@ public partial class BannerSpace: MonoBehaviour
 
 	void UpdateVisibility()
 	{
-		if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == AbTestGroups.SEARCHING)
+		if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.SEARCHING)
 			return;
 
 		if(IAPWrapper.Instance.NoAds)

@@ -29,7 +29,7 @@ public class ChangeColorDependsOnAds : MonoBehaviour
         // Wait at least one frame, then keep waiting until an A/B group is assigned, before the
         // first tint.
         yield return null;
-        while (CalroRexPluginWrapper.Instance.GetAbTestGroup() == CalroRexPluginWrapper.AbTestGroup.None)
+        while (CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.None)
         {
             yield return null;
         }
@@ -45,7 +45,7 @@ public class ChangeColorDependsOnAds : MonoBehaviour
     {
         // While no group is assigned, purchase events are ignored. The coroutine applies the color
         // once a group is set.
-        if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == CalroRexPluginWrapper.AbTestGroup.None)
+        if (CalroRexPluginWrapper.Instance.GetAbTestGroup() == ABTestGroup.None)
         {
             return;
         }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass: there is no Java side, so calls do nothing,
-// typed calls give default(T), and each request is noted in AndroidJavaObject.Calls as "class.member".
+// typed calls give default(T) (unless a plugin stand-in answers), and each request is noted in AndroidJavaObject.Calls
+// as "class.member".
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,21 @@ namespace UnityEngine
 
         private readonly string m_ClassName;
 
+        static AndroidJavaObject()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                lock (Calls)
+                {
+                    Calls.Clear();
+                }
+            };
+        }
+
+        // Plugins whose device side keeps state (stubs/<plugin>/) answer their class's calls.
+        private static readonly Dictionary<string, Func<string, object[], object>> s_plugins =
+            new Dictionary<string, Func<string, object[], object>> { { CalroRex.CalroRexNative.ClassName, CalroRex.CalroRexNative.Call } };
+
         public AndroidJavaObject(string className, params object[] args)
         {
             m_ClassName = className ?? string.Empty;
@@ -21,24 +37,29 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            Record(methodName);
+            Answer<object>(methodName, args);
         }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            Record(methodName);
-            return default(ReturnType);
+            return Answer<ReturnType>(methodName, args);
         }
 
         public void CallStatic(string methodName, params object[] args)
         {
-            Record(methodName);
+            Answer<object>(methodName, args);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
+            return Answer<ReturnType>(methodName, args);
+        }
+
+        private ReturnType Answer<ReturnType>(string methodName, object[] args)
+        {
             Record(methodName);
-            return default(ReturnType);
+            Func<string, object[], object> plugin;
+            return s_plugins.TryGetValue(m_ClassName, out plugin) && plugin(methodName, args) is ReturnType answer ? answer : default(ReturnType);
         }
 
         public FieldType Get<FieldType>(string fieldName)

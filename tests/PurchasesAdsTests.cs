@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.Linq;
+using CalroRex;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class PurchasesAdsTests : GameTest
+{
+    private readonly List<SubscriptionType> m_purchases = new List<SubscriptionType>();
+
+    private IAPWrapper StartStore()
+    {
+        var iap = new GameObject("IAPWrapper").AddComponent<IAPWrapper>();
+        iap.OnPurchase += (ok, type) => m_purchases.Add(type);
+        iap.Init();
+        EngineLoop.RunUntil(() => IAPWrapper.Ready);
+        return iap;
+    }
+
+    [Fact]
+    public void J14_PurchaseUnpaidFailsPaidUnlocksAndRestores()
+    {
+        IAPWrapper iap = StartStore();
+        var results = new List<string>();
+        iap.BuyProduct(SubscriptionType.remove_ads, "test", (ok, type, reason) => results.Add(ok + " " + type + " " + reason));
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(new[] { "False remove_ads UserCancelled" }, results);
+        Assert.False(iap.NoAds);
+        Assert.Empty(m_purchases);
+
+        iap.BuyProduct(SubscriptionType.one_month_subscription, "test", (ok, type, reason) => results.Add(ok + " " + type));
+        StandInStore.MarkOwned("one_month_subscription");
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal("True one_month_subscription", results[1]);
+        Assert.True(iap.Subscribed);
+        Assert.True(iap.NoAds);
+        Assert.Equal(new[] { SubscriptionType.one_month_subscription }, m_purchases);
+
+        bool restored = false;
+        iap.RestorePurchases(ok => restored = ok);
+        EngineLoop.RunFrames(2);
+
+        Assert.True(restored);
+        Assert.Equal(2, m_purchases.Count);
+    }
+
+    [Fact]
+    public void NoAdsSettingAloneUnlocksNothing()
+    {
+        AppData.NoAds = true;
+        IAPWrapper iap = StartStore();
+
+        Assert.False(iap.NoAds);
+        Assert.False(iap.Subscribed);
+    }
+
+    [Fact]
+    public void StoreLinkForUnknownProductFailsAndBuyBeforeReadyFails()
+    {
+        var iap = new GameObject("IAPWrapper").AddComponent<IAPWrapper>();
+        PurchaseFailureReason early = PurchaseFailureReason.Unknown;
+        iap.BuyProduct(SubscriptionType.remove_ads, "start", (ok, type, reason) => early = reason);
+        Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, early);
+
+        iap.Init();
+        EngineLoop.RunUntil(() => IAPWrapper.Ready);
+        PurchaseFailureReason unknown = PurchaseFailureReason.Unknown;
+        iap.BuyProductStoreSpecific("no_such_product", "start", (ok, type, reason) => unknown = reason);
+        Assert.Equal(PurchaseFailureReason.ProductUnavailable, unknown);
+    }
+
+    // J15: built once CalroRexPluginWrapper joins the build (it waits on AnalyticsManager, WindowManager,
+    // PromoBoostWindow, MySystemInfo); then drop this #if and its #endif.
+#if CALROREX_WRAPPER_BUILT
+    private static string LastAdsCall()
+    {
+        return AndroidJavaObject.Calls.Last(c => c.StartsWith(CalroRexNative.ClassName));
+    }
+
+    // The plugin's UnitySendMessage: the device posts it to the main thread, to the object it names.
+    private static void Native(string method)
+    {
+        EngineLoop.Post(() => GameObject.Find("CalroRexPluginWrapper").SendMessage(method, ""));
+        EngineLoop.RunFrame();
+    }
+
+    private CalroRexPluginWrapper StartAds()
+    {
+        StartStore();
+        CalroRexPluginWrapper.Instance.Init();
+        new GameObject("AdsWrapper").AddComponent<AdsWrapper>();
+        EngineLoop.RunFrame();
+        return CalroRexPluginWrapper.Instance;
+    }
+
+    [Fact]
+    public void J15_AbStringsMapToGroups()
+    {
+        CalroRexPluginWrapper ads = StartAds();
+        Assert.Equal(ABTestGroup.SEARCHING, ads.GetAbTestGroup());
+
+        CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_easy");
+        Assert.Equal(ABTestGroup.RewardedNo_ContentEasy, ads.GetAbTestGroup());
+        CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_hard");
+        Assert.Equal(ABTestGroup.Rewarded_yes_content_medium_no1screen, ads.GetAbTestGroup());
+        CalroRexNative.AssignGroup("EbGetAbTestGroup", "not_a_group");
+        Assert.Equal(ABTestGroup.Undefined, ads.GetAbTestGroup());
+    }
+
+    [Fact]
+    public void J15_RewardedVideoCallbacksArriveAsNativeMessages()
+    {
+        CalroRexPluginWrapper ads = StartAds();
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", LastAdsCall());
+        var results = new List<bool>();
+        ads.ShowRewardedVideo("icon", ok => results.Add(ok));
+
+        Native("OnRewardedDidAppear");
+        Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
+        Native("OnGetReward");
+        Native("OnRewardedWillDisappear");
+
+        Assert.Equal(new[] { true }, results);
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", LastAdsCall());
+    }
+
+    [Fact]
+    public void InterstitialHidesBannerUntilItCloses()
+    {
+        StartAds();
+        Native("OnInterShow");
+        Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
+        Native("OnInterHide");
+
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", LastAdsCall());
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void NoAdsPurchaseRemovesBanner()
+    {
+        StartAds();
+        StandInStore.MarkOwned("remove_ads");
+        EngineLoop.RunFrame();
+
+        Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
+        Assert.Contains(CalroRexNative.ClassName + ".EnableInterCache", AndroidJavaObject.Calls);
+    }
+#endif
+}

@@ -45,4 +45,12 @@ public static class SystemExtends
     {
         return (RectTransform)transform;
     }
+
+    public static void SafeInvoke<T1, T2, T3>(this Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
+    {
+        if (action != null)
+        {
+            action(arg1, arg2, arg3);
+        }
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The main menu: the bottom tabs (Library, Daily, My Works, Create), the page each opens, and the state
@@ -30,6 +31,7 @@ public class MainMenu : MonoBehaviour
     [SerializeField] private LibraryTabButton m_createTab;
     [SerializeField] private GameObject m_blockPlane;
     [SerializeField] private GameObject m_updatingImage;
+    [SerializeField] private Text m_supportBadge;
 
     private MainMenuPage m_menuPage;
     private IMainMenuSubWindow m_currentPage;
@@ -74,6 +76,19 @@ public class MainMenu : MonoBehaviour
     {
         m_dailyView.OnStartOpen += () => OnPageStartOpen(m_dailyView);
         m_photosView.OnStartOpen += () => OnPageStartOpen(m_photosView);
+        ZenDeskWrapper.OnCountChanged += OnSupportCountChanged;
+    }
+
+    private void OnDestroy()
+    {
+        ZenDeskWrapper.OnCountChanged -= OnSupportCountChanged;
+    }
+
+    // The help button shows how many support replies are unread.
+    private void OnSupportCountChanged(long count)
+    {
+        m_supportBadge.text = count.ToString();
+        m_supportBadge.gameObject.SetActive(count > 0);
     }
 
     // Opens the menu on the given page; the block plane stays until the page is ready.

@@ -108,6 +108,33 @@ public abstract class PageViewContainer<T> : BaseWindow, IMainMenuSubWindow wher
         AudioManager.Instance.PlayClick();
     }
 
+    // Opens a sub-window with the style for the page it comes from; the current window is set first, because the
+    // window's start-open handler reads it. From the tab button the container opens too, with the same style.
+    protected void OpenWindow(T window, bool openContainer = true, bool force = false)
+    {
+        T previous = m_currentWindow;
+        MainMenuPage prevPage = openContainer || previous == null ? m_mainMenu.MenuPage : previous.GetMenuPage();
+        m_mainMenu.ButtonsBlocked = true;
+        m_currentWindow = window;
+        if (openContainer)
+        {
+            Open(window.GetOpenStyle(prevPage));
+        }
+        if (previous != null && previous.GetMenuPage() != window.GetMenuPage())
+        {
+            previous.FastClose();
+        }
+        if (openContainer || (ReferenceEquals(previous, window) && !force))
+        {
+            window.FastOpen();
+        }
+        else
+        {
+            window.Open(window.GetOpenStyle(prevPage));
+        }
+        AudioManager.Instance.PlayClick();
+    }
+
     protected virtual void OnViewStartOpenHandler()
     {
         // Opening a view unblocks the menu buttons and syncs the menu page to the current window.

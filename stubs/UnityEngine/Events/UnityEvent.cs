@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners (not serialized, so a clone has none).
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners (not serialized, so a clone has none)
+// and persistent listeners (a target object and a method name, serialized, so a clone calls into the clone).
 using System;
 using System.Collections.Generic;
 
@@ -9,9 +10,23 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+    }
+
+    [Serializable]
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> m_Calls = new List<Delegate>();
+        [SerializeField]
+        private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistentCall(Delegate call)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
+        }
 
         protected void AddCall(Delegate call)
         {
@@ -31,6 +46,13 @@ namespace UnityEngine.Events
         // A listener that throws is logged and the others still run, as in Unity.
         protected void InvokeCalls(params object[] args)
         {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target != null)
+                {
+                    Messages.Send(call.m_Target, call.m_MethodName, args);
+                }
+            }
             foreach (Delegate call in m_Calls.ToArray())
             {
                 try

@@ -38,6 +38,7 @@ namespace UnityEngine.UI
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
@@ -72,6 +73,7 @@ namespace UnityEngine.UI
         }
 
         [Serializable]
+        [System.Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
         }

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The Library page as the main scene holds it: the sub-tab buttons, the category strip, the banner strip and the
+// New, Popular, Bonus, Join and Category grids.
+public partial class MainManager
+{
+    private const float LibraryHeaderHeight = 260f;
+
+    private LibraryPageView BuildLibraryPage(Transform pages)
+    {
+        RectTransform root = SceneLoader.Node("LibraryPage", pages);
+        var page = root.gameObject.AddComponent<LibraryPageView>();
+
+        RectTransform header = SceneLoader.Node("Header", root);
+        SetRect(header, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, LibraryHeaderHeight), new Vector2(0f, -LibraryHeaderHeight / 2f));
+        string[] tabs = { "NewButton", "PopularButton", "BonusButton", "JoinButton" };
+        UnityEngine.Events.UnityAction[] clicks = { page.NewButtonClick, page.PopularButtonClick, page.BonusButtonClick, page.JoinButtonClick };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            Button tab = SceneLoader.Button(tabs[i], header, tabs[i].Replace("Button", ""), clicks[i]);
+            SetRect(tab.transform, new Vector2(i / 4f, 0.5f), new Vector2((i + 1) / 4f, 1f), Vector2.zero, Vector2.zero);
+        }
+
+        ScrollRect categoryScroll = BuildScroll(header, false);
+        SetRect(categoryScroll.transform, Vector2.zero, new Vector2(1f, 0.5f), Vector2.zero, Vector2.zero);
+        RectTransform categories = categoryScroll.content;
+        categories.gameObject.AddComponent<HorizontalLayoutGroup>();
+        categories.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+        var categoryGrid = categoryScroll.gameObject.AddComponent<CustomCategoryGrid>().Set("transformPos", categories);
+        CategoryTab categoryTab = BuildCategoryTab(categories, categoryScroll);
+        GameObject categoryEmpty = SceneLoader.Node("CategoryEmpty", categories, new Vector2(40f, 100f), Vector2.zero).gameObject;
+        categoryEmpty.SetActive(false);
+
+        RectTransform views = SceneLoader.Node("Views", root);
+        views.offsetMax = new Vector2(0f, -LibraryHeaderHeight);
+        NewViewElement newElement = BuildLibraryElement<NewViewElement>();
+        NewView newView = BuildLibrarySubView<NewView>("NewView", views, newElement);
+        PopularView popularView = BuildLibrarySubView<PopularView>("PopularView", views, BuildLibraryElement<PopularViewElement>());
+        CategoryView categoryView = BuildLibrarySubView<CategoryView>("CategoryView", views, newElement);
+        BonusView bonusView = BuildBonusView(views);
+        JoinView joinView = BuildJoinView(views);
+        var subViews = new List<LibrarySubPageView> { newView, popularView, bonusView, joinView, categoryView };
+
+        var pageScroll = newView.gameObject.AddComponent<LibraryPageScroll>();
+        TopBannersController banners = BuildTopBanners(views, m_mainMenu, pageScroll);
+        pageScroll.Set("m_scrollRect", newView.transform.Find("Scroll").GetComponent<ScrollRect>()).Set("m_topBanners", banners)
+            .Set("banerFake", newView.gameObject.AddComponent<LayoutElement>()).Set("topBanner", banners.transform).Set("header", header);
+        subViews.ForEach(view => view.Set("m_topBanners", banners));
+
+        return page.Set("m_mainMenu", m_mainMenu).Set("m_mainSubView", newView).Set("m_subViews", subViews)
+            .Set("m_newView", newView).Set("m_popularView", popularView).Set("m_bonusView", bonusView)
+            .Set("m_joinView", joinView).Set("m_сategoryView", categoryView).Set("m_categoryTab", categoryTab)
+            .Set("m_categoryEmpty", categoryEmpty).Set("m_categoryScroll", categoryScroll).Set("categoryGrid", categoryGrid);
+    }
+
+    // The template tab that the page clones for each category.
+    private static CategoryTab BuildCategoryTab(Transform parent, ScrollRect scroll)
+    {
+        RectTransform rect = SceneLoader.Node("CategoryTab", parent, new Vector2(300f, 100f), Vector2.zero);
+        var tab = rect.gameObject.AddComponent<CategoryTab>();
+        SceneLoader.Button("Button", rect, null, tab.OnClick);
+        var tabButton = rect.gameObject.AddComponent<LibraryTabButton>().Set("m_text", SceneLoader.Label("Text", rect, ""));
+        var effect = rect.gameObject.AddComponent<ButtonEffectComponent>().Set("m_elements", new List<ButtonEffect>());
+        rect.gameObject.SetActive(false);
+        return tab.Set("libraryTabButton", tabButton).Set("buttonEffect", effect).Set("scrollRect", scroll).Set("trans", rect);
+    }
+
+    private BonusView BuildBonusView(Transform parent)
+    {
+        BonusViewElement element = BuildLibraryElement<BonusViewElement>();
+        BonusView view = BuildLibrarySubView<BonusView>("BonusView", parent, element, false);
+        GameObject noBonuses = SceneLoader.Label("NoBonusesBlock", view.transform, "no_bonuses").gameObject;
+        noBonuses.SetActive(false);
+        var packBlock = BuildPackBlock<BonusViewPackBlock>("BonusViewPackBlock", view.transform.Find("Scroll").GetComponent<ScrollRect>(), block => block.Click);
+        return view.Set("m_noBonusesBlock", noBonuses).Set("m_packBlockPrefab", packBlock).Set("m_elementPrefab", element);
+    }
+
+    private JoinView BuildJoinView(Transform parent)
+    {
+        JoinViewElement element = BuildLibraryElement<JoinViewElement>();
+        JoinView view = BuildLibrarySubView<JoinView>("JoinView", parent, element);
+        Transform scroll = view.transform.Find("Scroll");
+        var pull = scroll.gameObject.AddComponent<PullHandler>().Set("m_TargetRectTransform", scroll.GetComponent<ScrollRect>().content);
+        return view.Set("m_pullHandler", pull).Set("parent", scroll.GetComponent<ScrollRect>().content).Set("m_elementPrefab", element);
+    }
+}

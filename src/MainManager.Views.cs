@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The picture grids as their scene objects and prefabs would be: a scrolling list whose content is the grid,
+// the block plane over it and the big preview; each grid cell a prefab kept under the prefab holder.
+public partial class MainManager
+{
+    // Views that group their pictures in foldable blocks keep the grid of pooled cells apart from the list.
+    private T BuildImagesView<T>(string name, Transform parent, bool gridIsContent = true) where T : BaseWindow
+    {
+        RectTransform root = SceneLoader.Node(name, parent);
+        var view = root.gameObject.AddComponent<T>();
+        ScrollRect scroll = BuildScroll(root, true);
+        var grid = (gridIsContent ? scroll.content : SceneLoader.Node("Pool", root)).gameObject.AddComponent<CustomGrid>();
+        grid.Set("m_spacing", new Vector2(20f, 20f));
+        grid.padding = new RectOffset(20, 20, 20, 20);
+        GameObject blockPlane = SceneLoader.Add<Image>("BlockPlane", root).gameObject;
+        blockPlane.SetActive(false);
+        return view.Set("m_scrollRect", scroll).Set("m_grid", grid).Set("m_blockPlane", blockPlane).Set("m_bigPreview", BuildBigPreview(root));
+    }
+
+    // A list that scrolls its content, which is anchored at the top (or at the left for a horizontal list).
+    private static ScrollRect BuildScroll(Transform parent, bool vertical)
+    {
+        var scroll = SceneLoader.Add<ScrollRect>("Scroll", parent);
+        scroll.gameObject.AddComponent<Image>();
+        RectTransform viewport = SceneLoader.Node("Viewport", scroll.transform);
+        RectTransform content = SceneLoader.Node("Content", viewport);
+        content.anchorMin = vertical ? new Vector2(0f, 1f) : Vector2.zero;
+        content.anchorMax = vertical ? Vector2.one : new Vector2(0f, 1f);
+        content.pivot = vertical ? new Vector2(0.5f, 1f) : new Vector2(0f, 0.5f);
+        scroll.viewport = viewport;
+        scroll.content = content;
+        scroll.vertical = vertical;
+        scroll.horizontal = !vertical;
+        return scroll;
+    }
+
+    // A grid cell: the picture (a button with the pointer that tells taps from long taps), its filter, marks,
+    // lock badges and the waiter.
+    private static T BuildElement<T>(string name) where T : Component
+    {
+        RectTransform cell = SceneLoader.Node(name, SceneLoader.PrefabHolder());
+        var element = cell.gameObject.AddComponent<T>();
+        var image = SceneLoader.Add<RawImage>("Image", cell);
+        image.gameObject.AddComponent<Button>();
+        image.gameObject.AddComponent<ButtonPointer>();
+        element.Set("m_layoutElement", cell.GetComponent<CustomGridChild>())
+            .Set("m_button", image.GetComponent<Button>())
+            .Set("m_imageWaiter", Child("Waiter", cell, false));
+        return element;
+    }
+
+    // A foldable block kept inactive in the list as the template that the view clones: the title with its fold
+    // sign and progress, and the grid of its pictures.
+    private static T BuildPackBlock<T>(string name, ScrollRect list, System.Func<T, UnityEngine.Events.UnityAction> click) where T : Component
+    {
+        RectTransform block = SceneLoader.Node(name, list.content);
+        block.anchorMin = new Vector2(0f, 1f);
+        block.pivot = new Vector2(0.5f, 1f);
+        var packBlock = block.gameObject.AddComponent<T>();
+        RectTransform title = SceneLoader.Node("TitleBlock", block);
+        Button fold = SceneLoader.Button("FoldButton", title, null, click(packBlock));
+        RectTransform childs = SceneLoader.Node("Childs", block);
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+        packBlock.Set("m_grid", childs.gameObject.AddComponent<CustomGrid>()).Set("m_titleBlock", title)
+            .Set("m_foldImage", fold.GetComponent<Image>()).Set("m_foldSprite", sprite).Set("m_unfoldSprite", sprite)
+            .Set("m_title", SceneLoader.Label("Title", title, "")).Set("m_progressText", SceneLoader.Label("Progress", title, ""))
+            .Set("m_childsBlock", childs);
+        block.gameObject.SetActive(false);
+        return packBlock;
+    }
+
+    private static GameObject Child(string name, Transform parent, bool active)
+    {
+        GameObject child = SceneLoader.Add<Image>(name, parent).gameObject;
+        child.SetActive(active);
+        return child;
+    }
+
+    private static T BuildLibraryElement<T>() where T : LibrarySubPageViewElement
+    {
+        T element = BuildElement<T>(typeof(T).Name);
+        Transform cell = element.transform;
+        var image = cell.Find("Image").GetComponent<RawImage>();
+        return element.Set("m_imageButton", image.GetComponent<Button>()).Set("m_image", image)
+            .Set("m_filterImage", SceneLoader.Add<RawImage>("Filter", cell))
+            .Set("m_locked", Child("Locked", cell, false)).Set("m_adLocked", Child("AdLocked", cell, false))
+            .Set("m_adLocked_mozaic", Child("AdLockedMozaic", cell, false))
+            .Set("m_adLocked_mozaic_other_group", Child("AdLockedMozaicOther", cell, false))
+            .Set("m_adLocked_icon", Child("AdLockedIcon", cell, false))
+            .Set("m_title", SceneLoader.Label("Title", cell, ""))
+            .Set("m_completedMark", Child("CompletedMark", cell, false)).Set("m_3dMark", Child("3DMark", cell, false));
+    }
+
+    private T BuildLibrarySubView<T>(string name, Transform parent, LibrarySubPageViewElement prefab, bool gridIsContent = true) where T : LibrarySubPageView
+    {
+        T view = BuildImagesView<T>(name, parent, gridIsContent);
+        GameObject newContent = SceneLoader.Button("NewContentButton", view.transform, "new_content", view.NewContentButtonClick).gameObject;
+        return view.Set("m_prefab", prefab).Set("m_newContentButton", newContent);
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the editor's UnityEventTools: wires a persistent listener, as a scene or prefab file holds one.
+using UnityEngine.Events;
+
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call)
+        {
+            unityEvent.AddPersistentCall(call);
+        }
+
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
+        {
+            unityEvent.AddPersistentCall(call);
+        }
+    }
+}

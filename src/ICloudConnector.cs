@@ -406,7 +406,7 @@ public class ICloudConnector : MonoBehaviour
             if (!string.IsNullOrEmpty(openedBonusesList))
             {
                 List<string> openedBonusesFromCloud = openedBonusesList.Split('\n').ToList();
-                List<string> localOpenedBonuses = AppData.OpenedBonuses;
+                List<string> localOpenedBonuses = AppData.OpenedBonusPictures;
                 IEnumerable<string> sumOfBonuses = localOpenedBonuses.Union(openedBonusesFromCloud);
                 AppData.OpenedBonusPictures = sumOfBonuses.ToList();
             }
@@ -853,7 +853,8 @@ public class ICloudConnector : MonoBehaviour
         m_coutReqeuests = 0;
         for (int i = 0; i < listToSync.Count; i++)
         {
-            m_coutReqeuests++;
+            if (!listToSync[i].Contains(".his"))
+                m_coutReqeuests++;
             GetOneRecordFromCloud(AppPathsConfig.SavesPath, listToSync[i], true);
         }
 

@@ -38,7 +38,6 @@ namespace UnityEngine.UI
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
-        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
@@ -73,7 +72,6 @@ namespace UnityEngine.UI
         }
 
         [Serializable]
-        [System.Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
         }

@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -20,15 +21,27 @@ public partial class MainManager : MonoBehaviour
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
+        ExceptionHandler.Instance.Initialize();
+        ExceptionHandler.Instance.GetSystemInfo();
         LocalizationManager.Instance.Init();
         SavedWorksList = new SavedWorksList();
         FilterManager = new FilterManager();
+        gameObject.AddComponent<IAPWrapper>().Init();
+        CalroRexPluginWrapper.Instance.Init();
+        gameObject.AddComponent<AdsWrapper>();
+        ZenDeskWrapper.Instance.Init();
+        ShareWrapper.Init();
+        AnalyticsManager.Instance.Init();
+        gameObject.AddComponent<ICloudConnector>();
+        new GameObject("NotificationsAndDeepLinksReceiver").AddComponent<NotificationsAndDeepLinksReceiver>();
         BuildMainScene();
+        CalroRexPluginWrapper.Instance.SubscribeAdsBadge();
     }
 
     private void Start()
     {
         StartLibrary(MainMenuPage.Library, false);
+        ICloudConnector.Instance.Init();
     }
 
     // Opens the main menu on a page.

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class WindowManager
+{
+    public CreationWindow OpenCreationWindow()
+    {
+        var window = Create<CreationWindow>("CreationWindow");
+        PlaceButton(SceneLoader.Button("AlbumButton", window.transform, "Album", window.AlbumButtonClick), 150f);
+        PlaceButton(SceneLoader.Button("CameraButton", window.transform, "Camera", window.CameraButtonClick), -150f);
+        return Open(window);
+    }
+
+    private static void PlaceButton(Button button, float y)
+    {
+        var rect = (RectTransform)button.transform;
+        rect.anchorMin = rect.anchorMax = new Vector2(0.5f, 0.5f);
+        rect.sizeDelta = new Vector2(700f, 200f);
+        rect.anchoredPosition = new Vector2(0f, y);
+    }
+}

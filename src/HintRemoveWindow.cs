@@ -66,11 +66,10 @@ public class HintRemoveWindow : MonoBehaviour
         m_canvasGroup.alpha = 0;
     }
 
-    /// <summary>
-    /// Only plays the sound and reports the event; it does not hide the window.
-    /// </summary>
     public void CloseButtonClick()
     {
+        StopAllCoroutines();
+        Hide();
         AudioManager.Instance.PlayClick();
 		AnalyticsManager.Instance.AlertHideColoredAction(AppData.HideCompleted);
     }

@@ -428,6 +428,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
 
         MainManager.Instance.StartWorkbook(data, ImageOpenType.Continued, () =>
         {
+            m_lock = false;
         });
     }
 
@@ -523,6 +524,8 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     
     private void OnPurchaseHandler(bool res, SubscriptionType subscription)
     {
+        if (m_elements == null)
+            return;
         foreach (var element in m_elements)
         {
             (element as LibrarySubPageViewElement).ReinitLocks();

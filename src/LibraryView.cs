@@ -410,8 +410,8 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
                             break;
                         }
                     default:
-                        AbTestWindow abTestWindow = WindowManager.Instance.OpenAbTestWindow();
-                        abTestWindow.Init(imageInfo);
+                        AbTestWindow abTestWindow2 = WindowManager.Instance.OpenAbTestWindow();
+                        abTestWindow2.Init(imageInfo);
                         m_bigPreview.Close();
                         break;
                 }

@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// The library's popups: the paywall, the A/B offer for a locked picture and the "hide coloured pictures" setting.
+public partial class WindowManager
+{
+    public TrialInappsWindow OpenTrialInappsWindow(bool fast)
+    {
+        var window = Create<TrialInappsWindow>("TrialInappsWindow");
+        SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick);
+        return Open(window, true, fast ? WindowOpenStyle.None : WindowOpenStyle.FromBottom);
+    }
+
+    public AbTestWindow OpenAbTestWindow()
+    {
+        var window = Create<AbTestWindow>("AbTestWindow");
+        SceneLoader.Button("VideoButton", window.transform, "Watch video", window.WatchVideoButtonClick);
+        SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick);
+        return Open(window, true);
+    }
+
+    // The setting's picture: in the "on" layout the coloured tiles ("...Enable") are slid out, up and to the left.
+    public HintWindow OpenHintWindow()
+    {
+        var window = Create<HintWindow>("HintWindow");
+        RectTransform mozaic = SceneLoader.Node("Mozaic", window.transform, new Vector2(600f, 600f), new Vector2(0f, 300f));
+        Transform topPos = SceneLoader.Node("TopPos", mozaic, Vector2.zero, new Vector2(0f, 150f));
+        Transform bottomPos = SceneLoader.Node("BottomPos", mozaic, Vector2.zero, new Vector2(0f, -150f));
+        window.Set("mozaic_top_pos", topPos).Set("mozaic_bottom_pos", bottomPos)
+            .Set("mozaic_top_top_pos", SceneLoader.Node("TopTopPos", mozaic, Vector2.zero, new Vector2(0f, 450f)))
+            .Set("mozaic_top_right_pos", SceneLoader.Node("TopRightPos", mozaic, Vector2.zero, new Vector2(450f, 150f)))
+            .Set("mozaic_bottom_bottom_pos", SceneLoader.Node("BottomBottomPos", mozaic, Vector2.zero, new Vector2(0f, -450f)))
+            .Set("mozaic_bottom_left_pos", SceneLoader.Node("BottomLeftPos", mozaic, Vector2.zero, new Vector2(-450f, -150f)))
+            .Set("mozaic_right_top", Tile("RightTop", mozaic, new Vector2(0f, 150f)))
+            .Set("mozaic_right_top_enable", Tile("RightTopEnable", mozaic, new Vector2(0f, 450f)))
+            .Set("mozaic_left_bottom", Tile("LeftBottom", mozaic, new Vector2(0f, -150f)))
+            .Set("mozaic_left_bottom_enable", Tile("LeftBottomEnable", mozaic, new Vector2(-450f, -150f)));
+
+        RectTransform switchRect = SceneLoader.Node("Switcher", window.transform, new Vector2(160f, 80f), new Vector2(0f, -300f));
+        switchRect.gameObject.AddComponent<Button>().onClick.AddListener(window.OnClickSwitcher);
+        RectTransform knob = SceneLoader.Node("Knob", switchRect, new Vector2(70f, 70f), Vector2.zero);
+        knob.gameObject.AddComponent<Image>();
+        var switcher = switchRect.gameObject.AddComponent<Switcher>();
+        switcher.Set("m_knob", knob).Set("m_background", switchRect.gameObject.AddComponent<Image>());
+        SceneLoader.Button("MoreButton", window.transform, "More", window.ClickButtonMore);
+        window.Set("switcher", switcher);
+        Open(window);
+        window.Init();
+        return window;
+    }
+
+    private static Transform Tile(string name, Transform parent, Vector2 position)
+    {
+        RectTransform tile = SceneLoader.Node(name, parent, new Vector2(300f, 300f), position);
+        tile.gameObject.AddComponent<Image>();
+        return tile;
+    }
+}

@@ -63,6 +63,9 @@ public partial class MainManager
     private PhotosView BuildPhotosPage(Transform pages)
     {
         PhotosView view = BuildImagesView<PhotosView>("PhotosPage", pages);
-        return view.Set("m_prefab", BuildPhotosElement());
+        PhotosViewElement element = BuildElement<PhotosViewElement>("PhotosViewElement");
+        element.Set("m_image", element.transform.Find("Image").GetComponent<RawImage>())
+            .Set("m_createNew", SceneLoader.Label("CreateNew", element.transform, "+").gameObject);
+        return view.Set("m_prefab", element);
     }
 }

@@ -72,6 +72,20 @@ public partial class MainManager
         return packBlock;
     }
 
+    // The big preview of a long-tapped picture: hidden until a long tap, the picture at the centre with its
+    // progress, lock and completed marks.
+    private static BigPreview BuildBigPreview(Transform parent)
+    {
+        RectTransform root = SceneLoader.Node("BigPreview", parent);
+        var preview = root.gameObject.AddComponent<BigPreview>();
+        RectTransform picture = SceneLoader.Node("Picture", root, new Vector2(900f, 900f), Vector2.zero);
+        preview.Set("m_picture", picture).Set("m_image", picture.gameObject.AddComponent<RawImage>())
+            .Set("m_progress", SceneLoader.Add<RawImage>("Progress", picture))
+            .Set("m_lock", Child("Lock", picture, false)).Set("m_completedMark", Child("CompletedMark", picture, false));
+        root.gameObject.SetActive(false);
+        return preview;
+    }
+
     private static GameObject Child(string name, Transform parent, bool active)
     {
         GameObject child = SceneLoader.Add<Image>(name, parent).gameObject;

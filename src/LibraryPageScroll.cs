@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(ScrollRect))]
-public class LibraryPageScroll : MonoBehaviour
+public class LibraryPageScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     private bool m_isDragging;
 

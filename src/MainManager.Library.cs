@@ -7,14 +7,22 @@ using UnityEngine.UI;
 public partial class MainManager
 {
     private const float LibraryHeaderHeight = 260f;
+    private const float BannerHeight = 360f;
 
     private LibraryPageView BuildLibraryPage(Transform pages)
     {
         RectTransform root = SceneLoader.Node("LibraryPage", pages);
         var page = root.gameObject.AddComponent<LibraryPageView>();
 
-        RectTransform header = SceneLoader.Node("Header", root);
-        SetRect(header, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, LibraryHeaderHeight), new Vector2(0f, -LibraryHeaderHeight / 2f));
+        // The page scrolls as a whole first: the banner strip above the header goes away before the lists move.
+        ScrollRect pageScroll = BuildScroll(root, true);
+        float pageHeight = ((RectTransform)pages).rect.height;
+        RectTransform content = pageScroll.content;
+        content.sizeDelta = new Vector2(0f, BannerHeight + pageHeight);
+        RectTransform bannerPlace = SceneLoader.Node("BannerFake", content);
+        SetRect(bannerPlace, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, BannerHeight), new Vector2(0f, -BannerHeight / 2f));
+        RectTransform header = SceneLoader.Node("Header", content);
+        SetRect(header, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, LibraryHeaderHeight), new Vector2(0f, -BannerHeight - LibraryHeaderHeight / 2f));
         string[] tabs = { "NewButton", "PopularButton", "BonusButton", "JoinButton" };
         UnityEngine.Events.UnityAction[] clicks = { page.NewButtonClick, page.PopularButtonClick, page.BonusButtonClick, page.JoinButtonClick };
         for (int i = 0; i < tabs.Length; i++)
@@ -33,8 +41,9 @@ public partial class MainManager
         GameObject categoryEmpty = SceneLoader.Node("CategoryEmpty", categories, new Vector2(40f, 100f), Vector2.zero).gameObject;
         categoryEmpty.SetActive(false);
 
-        RectTransform views = SceneLoader.Node("Views", root);
-        views.offsetMax = new Vector2(0f, -LibraryHeaderHeight);
+        float viewsHeight = pageHeight - LibraryHeaderHeight;
+        RectTransform views = SceneLoader.Node("Views", content);
+        SetRect(views, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, viewsHeight), new Vector2(0f, -BannerHeight - LibraryHeaderHeight - viewsHeight / 2f));
         NewViewElement newElement = BuildLibraryElement<NewViewElement>();
         NewView newView = BuildLibrarySubView<NewView>("NewView", views, newElement);
         PopularView popularView = BuildLibrarySubView<PopularView>("PopularView", views, BuildLibraryElement<PopularViewElement>());
@@ -43,10 +52,9 @@ public partial class MainManager
         JoinView joinView = BuildJoinView(views);
         var subViews = new List<LibrarySubPageView> { newView, popularView, bonusView, joinView, categoryView };
 
-        var pageScroll = newView.gameObject.AddComponent<LibraryPageScroll>();
-        TopBannersController banners = BuildTopBanners(views, m_mainMenu, pageScroll);
-        pageScroll.Set("m_scrollRect", newView.transform.Find("Scroll").GetComponent<ScrollRect>()).Set("m_topBanners", banners)
-            .Set("banerFake", newView.gameObject.AddComponent<LayoutElement>()).Set("topBanner", banners.transform).Set("header", header);
+        var libraryPageScroll = pageScroll.gameObject.AddComponent<LibraryPageScroll>();
+        libraryPageScroll.Set("m_scrollRect", pageScroll).Set("banerFake", bannerPlace.gameObject.AddComponent<LayoutElement>()).Set("header", header);
+        TopBannersController banners = BuildTopBanners(bannerPlace, m_mainMenu, libraryPageScroll, newView.transform.Find("Scroll").GetComponent<ScrollRect>());
         subViews.ForEach(view => view.Set("m_topBanners", banners));
 
         return page.Set("m_mainMenu", m_mainMenu).Set("m_mainSubView", newView).Set("m_subViews", subViews)

@@ -10,3 +10,4 @@ namespace I2.Loc { }
 namespace InMobi { }
 namespace PublicEnums { }
 namespace Stores.Requests { }
+namespace UnityEngine.Profiling { }

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// The window that the ads badge's reward opens.
+public partial class WindowManager
+{
+    public PromoBoostWindow OpenPromoBoostWindow()
+    {
+        var window = Create<PromoBoostWindow>("PromoBoostWindow");
+        Transform root = window.transform;
+        GameObject background = SceneLoader.Add<Image>("Background", root).gameObject;
+        GameObject content = SceneLoader.Node("Content", root).gameObject;
+        Button lasso = SceneLoader.Button("LassoButton", content.transform, "lasso", window.LassoOnClick);
+        Button bomb = SceneLoader.Button("BombButton", content.transform, "bomb", window.BombOnClick);
+        SceneLoader.Button("CollectButton", content.transform, "collect", window.Collect);
+        window.Set("_lassoActivePointer", SceneLoader.Node("ActivePointer", lasso.transform).gameObject)
+            .Set("_bombActivePointer", SceneLoader.Node("ActivePointer", bomb.transform).gameObject)
+            .Set("targetForMoveLasso", SceneLoader.Node("LassoIcon", content.transform))
+            .Set("targetForMoveBomb", SceneLoader.Node("BombIcon", content.transform))
+            .Set("_rootForMove", SceneLoader.Node("RootForMove", root).gameObject)
+            .Set("_content", content).Set("_backGround", background)
+            .Set("rewardCountLasso", SceneLoader.Label("Count", lasso.transform, ""))
+            .Set("rewardCountBomb", SceneLoader.Label("Count", bomb.transform, ""));
+        return Open(window);
+    }
+}

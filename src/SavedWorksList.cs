@@ -128,6 +128,20 @@ public class SavedWorksList
         Save(false);
     }
 
+    // Writes the work and records it under its picture, in place of an older record with the same id.
+    public void Add(SavedWorkData data)
+    {
+        Serializer.SaveToFile(GetPathToSave(data.Id), data);
+        string imageId = data.ImageInfo.Id;
+        if (!Dict.ContainsKey(imageId))
+        {
+            Dict[imageId] = new List<SavedWorkInfo>();
+        }
+        Dict[imageId].RemoveAll(a => a.Id == data.Id);
+        Dict[imageId].Add(new SavedWorkInfo(data.Id, DateTime.Now, data.Completed, data.ImageInfo.IsPhoto, data.FilterId, data.ImageInfo.Is3D));
+        Save(false);
+    }
+
     public void Delete(string saveId)
     {
         ISavedWorkData data = LoadById(saveId);

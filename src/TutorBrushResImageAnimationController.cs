@@ -20,6 +20,12 @@ public class TutorBrushResImageAnimationController : MonoBehaviour
 
 	public void ResetTexture()
 	{
+		// The copy made by the previous reset goes; the authored texture stays.
+		if (m_resImage.sprite != null && m_resImage.sprite.texture != m_startTex)
+		{
+			Destroy (m_resImage.sprite.texture);
+			Destroy (m_resImage.sprite);
+		}
 		// An uncompressed copy that SetPixel can edit; point filtering keeps each painted pixel a
 		// sharp square.
 		Texture2D tmpTex = new Texture2D (m_startTex.width, m_startTex.height, TextureFormat.ARGB32, false);

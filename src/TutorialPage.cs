@@ -15,7 +15,7 @@ public class TutorialPage : MonoBehaviour
     {
         // Starts the "play" state on layer 0 from its beginning, so the Animator needs a state
         // with that name.
-        m_animator.Play("play", 0);
+        m_animator.Play("play", 0, 0f);
 
     }
 

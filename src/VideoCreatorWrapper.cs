@@ -132,9 +132,10 @@ public class VideoCreatorWrapper
 
         if (!swd.Completed)
         {
-            bool res = false;
-            DataManager.Instance.GetImageAsset(swd.ImageInfo, (res1, id, tex1) => { if (res1) fullTex = tex1; res = res1; });
-            while (!res)
+            // Without the art the video is made without the pale hints.
+            bool done = false;
+            DataManager.Instance.GetImageAsset(swd.ImageInfo, (res1, id, tex1) => { if (res1) fullTex = tex1; done = true; });
+            while (!done)
             {
                 yield return null;
             }
@@ -164,10 +165,10 @@ public class VideoCreatorWrapper
 
         foreach (var png in m_frames)
         {
-            VideoCreatorWrapper.AddFrame(png);
+            VideoCreatorWrapper.AddFrame(png, 1, false);
         }
 
-        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, true);
+        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, false);
 
         resImage = null;
         MainManager.Instance.FreeImageSaver.GetFilteredImage(fullTex, VideoCreatorWrapper.m_lastTex, VideoCreatorWrapper.m_filter, new Rect(0, 0, 1, 1),
@@ -221,10 +222,10 @@ public class VideoCreatorWrapper
 
         foreach (var png in m_frames)
         {
-            VideoCreatorWrapper.AddFrame(png);
+            VideoCreatorWrapper.AddFrame(png, 1, false);
         }
 
-        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, true);
+        VideoCreatorWrapper.AddFrame(m_frames[m_frames.Count - 1], 15, false);
 
         resImage = null;
         MainManager.Instance.FreeImageSaver.Get3DImage(m_frames[m_frames.Count - 1], m_size,

@@ -187,7 +187,7 @@ public class WinScreen : MonoBehaviour
             // frame 6 and holds.
             incr += 1 / 6f;
             txt.color = new Color(50 / 255f, 50 / 255f, 50 / 255f, incr);
-            textTransform.localScale = Vector2.Lerp(textTransform.localScale, new Vector2(1.6f, 1.6f), incr);
+            textTransform.localScale = Vector3.Lerp(textTransform.localScale, new Vector3(1.6f, 1.6f, 1f), incr);
 
             yield return null;
         }
@@ -199,7 +199,7 @@ public class WinScreen : MonoBehaviour
         for (int i = 0; i < 6; i++)
         {
             incr += 1 / 6f;
-            textTransform.localScale = Vector2.Lerp(textTransform.localScale, new Vector2(1, 1), incr);
+            textTransform.localScale = Vector3.Lerp(textTransform.localScale, Vector3.one, incr);
 
             yield return null;
         }
@@ -479,5 +479,15 @@ public class WinScreen : MonoBehaviour
         }
 
         OpenWinScreen();
+
+        // StopAllCoroutines cut AnimateCoroutine's tail, so save-on-pause is turned back on here.
+        if (is3d)
+        {
+            newWorkbook3d.DisableSaveOnPause = false;
+        }
+        else
+        {
+            NewWorkbookManager.Instance.DisableSaveOnPause = false;
+        }
     }
 }

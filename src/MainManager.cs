@@ -54,6 +54,10 @@ public partial class MainManager : MonoBehaviour
     public void StartWorkbook(ImageInfo imageInfo, ImageOpenType openType, MainMenuPage fromPage, Action onStarted = null)
     {
         MainMenu.CurrentImageInfo = imageInfo;
+        if (fromPage != MainMenuPage.Editor)
+        {
+            MainMenu.LastPage = fromPage;
+        }
         OpenWorkbook(imageInfo, null, openType, onStarted);
     }
 
@@ -65,6 +69,10 @@ public partial class MainManager : MonoBehaviour
 
     private void OpenWorkbook(ImageInfo imageInfo, ISavedWorkData savedWork, ImageOpenType openType, Action onStarted)
     {
+        if (BuildWorkbook(imageInfo, savedWork, openType) == null)
+        {
+            return;
+        }
         m_mainMenu.gameObject.SetActive(false);
         onStarted.SafeInvoke();
     }
@@ -75,6 +83,7 @@ public partial class MainManager : MonoBehaviour
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
         m_canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
+        m_canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
         RectTransform menu = SceneLoader.Node("MainMenu", m_canvas.transform);
         menu.gameObject.SetActive(false);
         m_mainMenu = menu.gameObject.AddComponent<MainMenu>();

@@ -1,5 +1,3 @@
-// J22 runs through the start (MainManager), which joins the build with MainMenu; then drop this #if and its #endif.
-#if CLOUD_CONNECTOR_BUILT
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -154,4 +152,3 @@ public class CloudTests : GameTest
         Assert.False(MainManager.Instance.SavedWorksList.Dict.ContainsKey("20251202_owl"));
     }
 }
-#endif

@@ -72,9 +72,6 @@ public class PurchasesAdsTests : GameTest
         Assert.Equal(PurchaseFailureReason.ProductUnavailable, unknown);
     }
 
-    // J15: built once CalroRexPluginWrapper joins the build (it waits on AnalyticsManager, WindowManager,
-    // PromoBoostWindow, MySystemInfo); then drop this #if and its #endif.
-#if CALROREX_WRAPPER_BUILT
     private static string LastAdsCall()
     {
         return AndroidJavaObject.Calls.Last(c => c.StartsWith(CalroRexNative.ClassName));
@@ -149,5 +146,4 @@ public class PurchasesAdsTests : GameTest
         Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
         Assert.Contains(CalroRexNative.ClassName + ".EnableInterCache", AndroidJavaObject.Calls);
     }
-#endif
 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class BannerSpace
+{
+    private Vector2 m_sizeDelta;
+}

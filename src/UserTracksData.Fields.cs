@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class CellInfo
+{
+    public Vector2 center;
+}

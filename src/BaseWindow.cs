@@ -64,13 +64,12 @@ public abstract class BaseWindow : MonoBehaviour, IBaseWindow
         Open(style);
     }
 
+    // Shows the window in its place at once, without the open events.
     public void FastOpen()
     {
         gameObject.SetActive(true);
         ((RectTransform)transform).anchoredPosition = Vector2.zero;
-        OnStartOpen.SafeInvoke();
         SendActiveScreenEvent();
-        OnOpen.SafeInvoke();
     }
 
     public bool Close()
@@ -95,9 +94,7 @@ public abstract class BaseWindow : MonoBehaviour, IBaseWindow
 
     public void FastClose()
     {
-        OnStartClose.SafeInvoke();
         gameObject.SetActive(false);
-        OnClose.SafeInvoke();
     }
 
     public void SendActiveScreenEvent()

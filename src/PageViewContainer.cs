@@ -127,6 +127,7 @@ public abstract class PageViewContainer<T> : BaseWindow, IMainMenuSubWindow wher
         if (openContainer || (ReferenceEquals(previous, window) && !force))
         {
             window.FastOpen();
+            OnViewStartOpenHandler();
         }
         else
         {

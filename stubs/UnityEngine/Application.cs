@@ -106,7 +106,7 @@ namespace UnityEngine
                 {
                     Errors.Add(message);
                 }
-                Console.Error.WriteLine("[" + type + "] " + message);
+                Console.Error.WriteLine("[" + type + "] " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
             }
             Application.RaiseLog(message, stackTrace, type);
         }

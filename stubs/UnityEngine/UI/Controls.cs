@@ -102,6 +102,7 @@ namespace UnityEngine.UI
         private Rect m_ViewBounds;
         private Rect m_ContentBounds;
         private Vector2 m_PrevPosition;
+        private bool m_PrevDataPending;
         private Rect m_PrevViewBounds;
         private Rect m_PrevContentBounds;
 
@@ -143,6 +144,13 @@ namespace UnityEngine.UI
         public void StopMovement()
         {
             m_Velocity = Vector2.zero;
+        }
+
+        // As after the layout pass that enabling asks for: the current place counts as seen, so no change is reported.
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            m_PrevDataPending = true;
         }
 
         protected override void OnDisable()
@@ -246,13 +254,18 @@ namespace UnityEngine.UI
             {
                 m_Velocity = Vector2.Lerp(m_Velocity, (m_Content.anchoredPosition - m_PrevPosition) / dt, dt * 10f);
             }
-            if (m_ViewBounds != m_PrevViewBounds || m_ContentBounds != m_PrevContentBounds || m_Content.anchoredPosition != m_PrevPosition)
+            bool changed = m_ViewBounds != m_PrevViewBounds || m_ContentBounds != m_PrevContentBounds || m_Content.anchoredPosition != m_PrevPosition;
+            if (changed)
             {
-                m_OnValueChanged.Invoke(normalizedPosition);
+                if (!m_PrevDataPending)
+                {
+                    m_OnValueChanged.Invoke(normalizedPosition);
+                }
                 m_PrevPosition = m_Content.anchoredPosition;
                 m_PrevViewBounds = m_ViewBounds;
                 m_PrevContentBounds = m_ContentBounds;
             }
+            m_PrevDataPending = false;
         }
 
         private void SetContentAnchoredPosition(Vector2 position)

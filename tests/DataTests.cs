@@ -35,6 +35,15 @@ public class DataTests : GameTest
         Assert.Equal("Январь", localization.GetString("month_01\n"));
         Assert.Equal("Close", localization.GetStringForLocale("close", "en-US"));
         Assert.Equal("no_such_key", localization.GetString("no_such_key"));
+
+        LocalizationManager.Instance.Init();
+        EngineLoop.RunFrame();
+        var label = new GameObject("Label", typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>();
+        label.text = "close";
+        label.gameObject.AddComponent<TranslatableText>();
+        EngineLoop.RunFrames(2);
+        Assert.NotEqual("close", label.text);
+        Assert.Equal(LocalizationManager.Instance.GetString("close"), label.text);
     }
 
     [Fact]

@@ -208,6 +208,7 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
                 {
                     MainManager.Instance.SavedWorksList.DeletePhoto(info.Id);
                     WindowManager.Instance.GetMainMenu().PhotosReinit();
+                    WindowManager.Instance.GetMainMenu().MyWorksViewReinit();
                 }
                 else
                 {

@@ -1,0 +1,217 @@
+using System.IO;
+using System.Linq;
+using Serialization;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class MyWorksPhotosTests : GameTest
+{
+    private const string Pages = "Canvas/MainMenu/Pages/";
+    private const string MyWorks = Pages + "MyWorksPage/Views/MyWorksView";
+    private const string InProgress = Pages + "MyWorksPage/Views/InProgressView";
+    private const string Photos = Pages + "PhotosPage";
+
+    private static byte[] Png()
+    {
+        var texture = new Texture2D(4, 4);
+        texture.SetPixels(Enumerable.Repeat(Color.red, 16).ToArray());
+        return texture.EncodeToPNG();
+    }
+
+    // A saved work as the colouring screen leaves it, recorded in the works list before the start.
+    private static void Seed(string id, ImageInfo info, bool completed)
+    {
+        var data = new SavedWorkData(id);
+        data.Init(info, Png(), 1, completed);
+        Serializer.SaveToFile(SavedWorksList.GetPathToSave(id), data);
+        var list = new SavedWorksList();
+        list.Dict[info.Id] = new System.Collections.Generic.List<SavedWorkInfo>
+        {
+            new SavedWorkInfo(id, System.DateTime.Now, completed, info.IsPhoto, 0, false)
+        };
+        list.Save(false);
+    }
+
+    private static void SeedPhoto(string id)
+    {
+        Directory.CreateDirectory(AppPathsConfig.DownloadsPath);
+        File.WriteAllBytes(AppPathsConfig.DownloadsPath + id + ".ast", Png());
+        var list = new SavedWorksList();
+        list.PhotoList.Add(new PhotoInfo(id, PhotoSource.Album));
+        list.SavePhotos(false);
+    }
+
+    private static void StartGame()
+    {
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+        // The start's own errors belong to other jobs; each test checks the errors of its steps.
+        Debug.Errors.Clear();
+    }
+
+    private static void Tap(string path)
+    {
+        PointerInput.Tap(GameObject.Find(path));
+        EngineLoop.RunFrames(30);
+    }
+
+    private static void Send(string name, string method, string arg)
+    {
+        EngineLoop.Post(() => GameObject.Find(name).SendMessage(method, arg));
+        EngineLoop.RunFrames(30);
+    }
+
+    // The bound cells of a grid, by their index.
+    private static Component[] Cells(string view)
+    {
+        return GameObject.Find(view).GetComponentsInChildren<CustomGridChild>().Where(c => c.Index >= 0)
+            .OrderBy(c => c.Index).ToArray();
+    }
+
+    private static GameObject Button(string view, int index)
+    {
+        return Cells(view)[index].transform.Find("Image").gameObject;
+    }
+
+    [Fact]
+    public void J10_MyWorks_AllAndInProgress_TapContinues()
+    {
+        Seed("done", DataManager.Instance.GetImageInfo("20251201_fox"), true);
+        Seed("open", DataManager.Instance.GetImageInfo("20251117_rose"), false);
+        StartGame();
+
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+        var ticks = Cells(MyWorks).ToDictionary(c => c.GetComponent<MyWorksViewElement>().ViewableInfo.Id,
+            c => c.transform.Find("CompletedTick").gameObject.activeSelf);
+        Assert.Equal(2, ticks.Count);
+        Assert.True(ticks["done"] && !ticks["open"]);
+        Assert.All(Cells(MyWorks), c => Assert.True(c.GetComponent<MyWorksViewElement>().Loaded));
+        Assert.False(GameObject.Find(MyWorks + "/NoWorksBlock"));
+
+        Tap(Pages + "MyWorksPage/Header/InProgressButton");
+        Assert.Equal("open", Cells(InProgress).Single().GetComponent<MyWorksViewElement>().ViewableInfo.Id);
+        PointerInput.Tap(Button(InProgress, 0));
+        EngineLoop.RunFrames(30);
+
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
+        Assert.Equal("open", MainMenu.WorkId);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void J11_CreateNew_PickedPhotoIsSavedAndColoured()
+    {
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+        PointerInput.Tap(Button(Photos, 0));
+        EngineLoop.RunFrames(30);
+        Tap("Canvas/CreationWindow/AlbumButton");
+        Assert.Equal("gallery", ElicitIce.ImagePicker.Request);
+
+        string picture = Path.Combine(DataPath, "picked.png");
+        File.WriteAllBytes(picture, Png());
+        Send("ImagePicker", "OnImagePicked", picture);
+
+        PhotoInfo photo = MainManager.Instance.SavedWorksList.GetPhotos().Single();
+        Assert.Equal(PhotoSource.Album, photo.Source);
+        Assert.True(File.Exists(AppPathsConfig.DownloadsPath + photo.Id + ".ast"));
+        Assert.False(GameObject.Find("Canvas/CreationWindow"));
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    // Long tap, then the sheet's choice (and the dialog's confirm for a delete).
+    private static void LongTapAndChoose(string view, int index, ActionSheetResult choice)
+    {
+        PointerInput.LongTap(Button(view, index), 1f);
+        EngineLoop.RunFrames(5);
+        Assert.True(GameObject.Find(view + "/BigPreview"));
+        Send("ActionSheetWrapper", "OnActionSheetResult", ((int)choice).ToString());
+        if (choice == ActionSheetResult.Delete)
+        {
+            Send("DialogToolWrapper", "OnDialogResult", "1");
+        }
+    }
+
+    [Fact]
+    public void MyWorks_DeleteWork_LeavesTheListAndShowsNoWorks()
+    {
+        Seed("open", DataManager.Instance.GetImageInfo("20251117_rose"), false);
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+
+        LongTapAndChoose(MyWorks, 0, ActionSheetResult.Delete);
+
+        Assert.Empty(Cells(MyWorks));
+        Assert.True(GameObject.Find(MyWorks + "/NoWorksBlock"));
+        Assert.False(File.Exists(SavedWorksList.GetPathToSave("open")));
+        Assert.Empty(Debug.Errors);
+    }
+
+    // MyWorksSubPageView.DeleteAction's photo branch refreshed only the Create tab.
+    [Fact]
+    public void MyWorks_DeletePhotoWork_LeavesMyWorksAndCreateTab()
+    {
+        SeedPhoto("p1");
+        Seed("pw", new ImageInfo("p1", "album"), false);
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+
+        LongTapAndChoose(MyWorks, 0, ActionSheetResult.Delete);
+
+        Assert.Empty(Cells(MyWorks));
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+        Assert.Single(Cells(Photos));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void Photos_SavedPhoto_RestartStartsFreshAndDropsTheSave()
+    {
+        SeedPhoto("p1");
+        Seed("pw", new ImageInfo("p1", "album"), false);
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+        Assert.True(Cells(Photos)[1].GetComponent<PhotosViewElement>().Loaded);
+
+        LongTapAndChoose(Photos, 1, ActionSheetResult.Restart);
+
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
+        Assert.Null(MainManager.Instance.SavedWorksList.LastSaveOfImageIdWithCompleted("p1"));
+        Assert.Single(MainManager.Instance.SavedWorksList.GetPhotos());
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void Photos_SavedPhoto_TapContinuesTheSave()
+    {
+        SeedPhoto("p1");
+        Seed("pw", new ImageInfo("p1", "album"), false);
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+
+        PointerInput.Tap(Button(Photos, 1));
+        EngineLoop.RunFrames(30);
+
+        Assert.Equal("pw", MainMenu.WorkId);
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void Photos_UnsavedPhoto_SheetHasNoRestart_DeleteRemovesIt()
+    {
+        SeedPhoto("p1");
+        StartGame();
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+
+        LongTapAndChoose(Photos, 1, ActionSheetResult.Delete);
+
+        int sheet = AndroidJavaObject.Calls.LastIndexOf("com.my.ActionSheetWrapper.showActionSheet");
+        Assert.DoesNotContain((int)ActionSheetResult.Restart, (int[])AndroidJavaObject.CallArguments[sheet][3]);
+        Assert.Single(Cells(Photos));
+        Assert.False(File.Exists(AppPathsConfig.DownloadsPath + "p1.ast"));
+        Assert.Empty(Debug.Errors);
+    }
+}

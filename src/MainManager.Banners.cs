@@ -38,9 +38,11 @@ public partial class MainManager
         cover.raycastTarget = false;
         var blockPlane = SceneLoader.Add<Image>("BlockPlane", strip);
 
-        // The scene's cover curve falls: clear while the strip is open (1), white once the list has closed it (0).
+        // The scene's cover curve falls: clear while the strip is open (1), white once the list has closed it (0). Its
+        // velocity curve keeps the settling push at full speed up to either end.
         var movement = strip.gameObject.AddComponent<TopBannersMovement>()
-            .Set("m_libraryPageScroll", scroll).Set("m_blockPlane", cover).Set("m_alfaCurve", AnimationCurve.EaseInOut(0f, 1f, 1f, 0f));
+            .Set("m_libraryPageScroll", scroll).Set("m_blockPlane", cover).Set("m_alfaCurve", AnimationCurve.EaseInOut(0f, 1f, 1f, 0f))
+            .Set("m_velocityCurve", AnimationCurve.Constant(0f, 1f, 1f));
         var switcher = strip.gameObject.AddComponent<TopBannersAutoSwitcher>().Set("m_positScrollRect", carousel);
         var controller = strip.gameObject.AddComponent<TopBannersController>()
             .Set("m_mainMenu", mainMenu).Set("m_movementComponent", movement).Set("m_autoSwitcherComponent", switcher)

@@ -153,8 +153,7 @@ public class TopBannersController : MonoBehaviour
             m_points.Add(pointInstance);
         }
         // With exactly two banners both are cloned, giving four items for the carousel while still
-        // only two dots, and each takes its Order as Index, so clones share the Index of their
-        // source.
+        // only two dots; clones share the Index (the dot) of their source.
         if (m_banners.Count == 2)
         {
             for (var i = 0; i < 2; i++)
@@ -165,7 +164,7 @@ public class TopBannersController : MonoBehaviour
                 b.BannersController                      = this;
                 m_banners.Add(b);
             }
-            for (var i = 0; i < m_banners.Count; i++) m_banners[i].Index = m_banners[i].Order;
+            for (var i = 0; i < m_banners.Count; i++) m_banners[i].Index = i % 2;
         }
         else
         {

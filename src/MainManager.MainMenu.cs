@@ -23,6 +23,8 @@ public partial class MainManager
         tabBar.pivot = new Vector2(0.5f, 0f);
         tabBar.sizeDelta = new Vector2(0f, TabBarHeight);
         tabBar.gameObject.AddComponent<Image>();
+        tabBar.gameObject.AddComponent<ChangeColorDependsOnAds>().Set("m_colorWithBanner", new Color(0.94f, 0.94f, 0.94f, 1f))
+            .Set("m_colorNoBanner", Color.white);
         DailyTabButton dailyTab = BuildTab<DailyTabButton>(tabBar, "DailyTab", 1, m_mainMenu.DailyTabClick);
         dailyTab.Set("m_dayField", SceneLoader.Label("Day", dailyTab.transform, ""));
 
@@ -33,6 +35,12 @@ public partial class MainManager
         RectTransform updating = SceneLoader.Node("UpdatingImage", menu, new Vector2(100f, 100f), new Vector2(-400f, 850f));
         updating.gameObject.AddComponent<Image>();
         updating.gameObject.SetActive(false);
+        // The room at the bottom that the ad banner takes; none without ads.
+        RectTransform bannerSpace = SceneLoader.Node("BannerSpace", menu);
+        bannerSpace.anchorMax = new Vector2(1f, 0f);
+        bannerSpace.pivot = new Vector2(0.5f, 0f);
+        bannerSpace.gameObject.AddComponent<LayoutElement>();
+        bannerSpace.gameObject.AddComponent<BannerSpace>().Set("m_canvas", (RectTransform)m_canvas.transform);
         GameObject blockPlane = SceneLoader.Add<Image>("BlockPlane", menu).gameObject;
 
         m_mainMenu.Set("m_canvas", m_canvas).Set("m_libraryPage", library).Set("m_dailyView", daily)

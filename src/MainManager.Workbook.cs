@@ -47,8 +47,10 @@ public partial class MainManager
         RectTransform topPanel = SceneLoader.Node("TopPanel", root, new Vector2(1080f, 200f), new Vector2(0f, 860f));
         topPanel.gameObject.AddComponent<CanvasGroup>();
         SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick);
-        var lasso = SceneLoader.Add<LassoButton>("LassoButton", topPanel);
+        // Named as the ads badge's reward window finds them (PromoBoostWindow.Collect).
+        var lasso = SceneLoader.Add<LassoButton>("lasso_button", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
+        SceneLoader.Add<Image>("bomb_button", topPanel);
         RectTransform coloringPanel = SceneLoader.Node("ColoringPanel", root, new Vector2(1080f, 300f), new Vector2(0f, -810f));
         coloringPanel.gameObject.AddComponent<Image>();
 

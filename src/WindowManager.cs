@@ -29,6 +29,7 @@ public partial class WindowManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        NotificationsAndDeepLinksReceiver.OnNewBonusOpened += OnNewBonusOpened;
     }
 
     public MainMenu GetMainMenu()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.EventSystems;
 using CalroRex;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -145,5 +146,77 @@ public class PurchasesAdsTests : GameTest
 
         Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
         Assert.Contains(CalroRexNative.ClassName + ".EnableInterCache", AndroidJavaObject.Calls);
+    }
+}
+
+public class PurchasesAdsGameTests : GameTest
+{
+    private static void StartGame()
+    {
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+    }
+
+    private static void Ads(string method, string arg = "")
+    {
+        EngineLoop.Post(() => GameObject.Find("CalroRexPluginWrapper").SendMessage(method, arg));
+        EngineLoop.RunFrame();
+    }
+
+    private static GameObject Tile(string id)
+    {
+        return GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/NewView/Scroll/Viewport/Content")
+            .GetComponentsInChildren<NewViewElement>().First(e => e.ViewableInfo.Id == id).transform.Find("Image").gameObject;
+    }
+
+    [Fact]
+    public void J15_BadgeClickPlaysRewardedVideo_PromoWindowCreditsLassos()
+    {
+        StartGame();
+        PointerInput.Tap(Tile("20250324_spiral"));
+        EngineLoop.RunFrames(10);
+        Assert.NotNull(GameObject.Find("lasso_button"));
+
+        Ads("EABadgeClick", "{\"reward\":3}");
+        Assert.Contains(CalroRexNative.ClassName + ".ShowVideo", AndroidJavaObject.Calls);
+        Ads("OnRewardedDidAppear");
+        Ads("OnGetReward");
+        Ads("OnRewardedWillDisappear");
+        PointerInput.Tap(GameObject.Find("Canvas/PromoBoostWindow/Content/LassoButton"));
+        PointerInput.Tap(GameObject.Find("Canvas/PromoBoostWindow/Content/CollectButton"));
+        EngineLoop.RunFrames(60);
+
+        Assert.Equal(3, WorkbookModel.Instance.SpecBoostersModel.Lassos);
+        Assert.Equal(0, WorkbookModel.Instance.SpecBoostersModel.Bombs);
+        Assert.Null(GameObject.Find("Canvas/PromoBoostWindow"));
+    }
+
+    [Fact]
+    public void J14_BannerPaywallStaysUnpaid_OwnedSubscriptionRefreshesLocksBannersAndSpace()
+    {
+        CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_hard");
+        StartGame();
+        GameObject locked = Tile("20250113_harbor").transform.parent.Find("Locked").gameObject;
+        var space = (RectTransform)GameObject.Find("Canvas/MainMenu/BannerSpace").transform;
+        Assert.True(space.sizeDelta.y > 0f);
+        var strip = Object.FindObjectOfType<TopBannersController>();
+        strip.GetComponentInChildren<PositScrollRectInfinity>().SetIndex(1);
+        EngineLoop.RunFrames(2);
+        PointerInput.Tap(strip.ActiveBanners[1].gameObject);
+        EngineLoop.RunFrames(20);
+
+        PointerInput.Tap(GameObject.Find("Canvas/TrialInappsWindow/SubscribeButton"));
+        EngineLoop.RunFrames(20);
+        Assert.NotNull(GameObject.Find("Canvas/TrialInappsWindow"));
+        Assert.True(locked.activeSelf);
+
+        PointerInput.Tap(GameObject.Find("Canvas/TrialInappsWindow/SubscribeButton"));
+        StandInStore.MarkOwned("one_week_subscription");
+        EngineLoop.RunFrames(20);
+
+        Assert.Null(GameObject.Find("Canvas/TrialInappsWindow"));
+        Assert.False(locked.activeSelf);
+        Assert.DoesNotContain(strip.ActiveBanners, b => b is TopBannerSubscription);
+        Assert.Equal(0f, space.sizeDelta.y);
     }
 }

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using Xunit;
+using ZendeskSDK;
+
+public class DeepLinksTests : GameTest
+{
+    public DeepLinksTests()
+    {
+        StartSessionEventParam.LoadByParam = StartSessionEventParam.LoadBy.Icon;
+    }
+
+    private static void StartGame()
+    {
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+    }
+
+    private static void Native(string method, string arg)
+    {
+        EngineLoop.Post(() => GameObject.Find("NotificationsAndDeepLinksReceiver").SendMessage(method, arg));
+        EngineLoop.RunFrames(20);
+    }
+
+    private static string Date(int days)
+    {
+        return DateTime.Today.AddDays(days).ToString("yyyyMMdd");
+    }
+
+    private string CloudSettings()
+    {
+        string path = Path.Combine(DataPath, "SavedGamesCloud", "settings.sav");
+        return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
+    }
+
+    [Fact]
+    public void J13_BonusLinkUnlocksOnceBeforeItsDate_SavesToCloud_WindowLeadsToBonusTab()
+    {
+        AppData.GPServiceEnable = true;
+        StartGame();
+        int errors = Debug.Errors.Count;
+
+        Native("OnOpenWithUrl", "colorbox://bonus?pack=bonus_pack_winter&exp_date=" + Date(-1));
+        Assert.DoesNotContain("bonus_pack_winter", AppData.OpenedBonuses);
+        Assert.Null(GameObject.Find("Canvas/UnlockBonusWindow"));
+
+        Native("OnOpenWithUrl", "colorbox://bonus?pack=bonus_pack_winter&exp_date=" + Date(0));
+        Native("OnOpenWithUrl", "colorbox://bonus?pack=bonus_pack_winter");
+        Assert.Contains("bonus_pack_winter", AppData.OpenedBonuses);
+        Assert.Contains("bonus_pack_winter", CloudSettings());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<UnlockBonusWindow>());
+        Assert.Equal("Bonus pack Winter is unlocked!", GameObject.Find("Canvas/UnlockBonusWindow/Text").GetComponent<UnityEngine.UI.Text>().text);
+
+        PointerInput.Tap(GameObject.Find("Canvas/UnlockBonusWindow/GoToLibraryButton"));
+        EngineLoop.RunFrames(30);
+
+        Assert.Null(GameObject.Find("Canvas/UnlockBonusWindow"));
+        Assert.Equal(MainMenuPage.Bonus, UnityEngine.Object.FindObjectOfType<MainMenu>().MenuPage);
+        Assert.True(UnityEngine.Object.FindObjectOfType<BonusView>().isActiveAndEnabled);
+        Assert.Equal(errors, Debug.Errors.Count);
+    }
+
+    // A picture link unlocks only its picture (the pack is kept as "pack#"); the window speaks of the picture.
+    [Fact]
+    public void PictureLinkUnlocksThePictureOnce_LinkWithoutIdUnlocksNothing()
+    {
+        StartGame();
+        Native("OnOpenWithUrl", "colorbox://bonus_image?pack=bonus_pack_sea");
+        Assert.Empty(AppData.OpenedBonuses);
+
+        Native("OnOpenWithUrl", "colorbox://bonus_image?pack=bonus_pack_sea&id=20250701_shell");
+        Native("OnOpenWithUrl", "colorbox://bonus_image?pack=bonus_pack_sea&id=20250701_shell");
+
+        Assert.Equal(new[] { "20250701_shell" }, AppData.OpenedBonusPictures);
+        Assert.Equal(new[] { "bonus_pack_sea#" }, AppData.OpenedBonuses);
+        Assert.Equal("A bonus picture is unlocked!", Assert.Single(UnityEngine.Object.FindObjectsOfType<UnlockBonusWindow>())
+            .transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    // The store answers unpaid unless the test pays while its sheet is up; a push opens its ticket and is the
+    // launch source that the session start reports.
+    [Fact]
+    public void InAppLinkReachesStoreUnpaid_PushOpensTicketAndIsTheLaunchSource()
+    {
+        StartGame();
+        Native("OnOpenPushNotification", "ticket7");
+        Assert.Equal("ticket7", AndroidJavaObject.CallArguments[AndroidJavaObject.Calls.LastIndexOf("com.my.ZendeskWrapper.OpenTicket")][1]);
+        Native("OnOpenWithUrl", "colorbox://main?inapp=remove_ads&adid=ad7");
+        Native("OnOpenWithUrl", "colorbox://pixelartsubmonth");
+        Assert.False(IAPWrapper.Instance.NoAds);
+        Assert.False(IAPWrapper.Instance.Subscribed);
+        Assert.DoesNotContain(FB.LoggedEvents, e => e.Name == "purchase_from_ad");
+
+        EngineLoop.Post(() => GameObject.Find("NotificationsAndDeepLinksReceiver").SendMessage("OnOpenWithUrl", "colorbox://main?inapp=remove_ads&adid=ad7"));
+        EngineLoop.Post(() => StandInStore.MarkOwned("remove_ads"));
+        EngineLoop.RunSeconds(5f);
+
+        Assert.Equal("ad7", FB.LoggedEvents.Single(e => e.Name == "purchase_from_ad").Parameters["ad_id"]);
+        Assert.True(IAPWrapper.Instance.NoAds);
+        Assert.Equal("Push", FB.LoggedEvents.Single(e => e.Name == "session_start_device").Parameters["load_by"]);
+    }
+
+    // The paywall link waits for the A/B group (NotificationsAndDeepLinksReceiver waited on None, a group the plugin never gives).
+    [Fact]
+    public void PaywallLinkWaitsForTheGroup()
+    {
+        StartGame();
+        Native("OnOpenWithUrl", "colorbox://pixelartsubscreen");
+        Assert.Null(GameObject.Find("Canvas/TrialInappsWindow"));
+
+        CalroRex.CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_hard");
+        EngineLoop.RunFrames(5);
+        Assert.NotNull(GameObject.Find("Canvas/TrialInappsWindow"));
+    }
+}

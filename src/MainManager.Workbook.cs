@@ -109,6 +109,7 @@ public partial class MainManager
         Transform model = new GameObject("Model").transform;
         model.SetParent(world, false);
         Texture2D full = coloring.GetFullTexture();
+        var cubeMesh = new Mesh { vertices = new Vector3[24] };
         for (int y = 0; y < full.height; y++)
         {
             for (int x = 0; x < full.width; x++)
@@ -120,6 +121,7 @@ public partial class MainManager
                 var cube = new GameObject("Cube").AddComponent<VoxCubeItem>();
                 cube.transform.SetParent(model, false);
                 cube.transform.localPosition = new Vector3(x - full.width / 2 + 0.5f, y - full.height / 2 + 0.5f, 0f);
+                cube.gameObject.AddComponent<MeshFilter>().sharedMesh = cubeMesh;
                 cube.gameObject.AddComponent<MeshRenderer>().sharedMaterial = material;
                 cube.Set("m_colorIndex", coloring.GetNumber(x, y));
                 controller.VoxCubeItems.Add(cube);

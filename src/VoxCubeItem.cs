@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 // One cube of a 3D picture; its colour index counts from 1 in the palette.
@@ -16,8 +17,10 @@ public class VoxCubeItem : MonoBehaviour
         GetComponentInChildren<MeshRenderer>().enabled = visible;
     }
 
+    // In the mesh's vertex colours, as the tutorial cubes hold theirs: the material stays the one shared by every cube.
     public void SetColored(Color color)
     {
-        GetComponentInChildren<MeshRenderer>().material.color = color;
+        Mesh mesh = GetComponentInChildren<MeshFilter>().mesh;
+        mesh.colors = Enumerable.Repeat(color, mesh.vertexCount).ToArray();
     }
 }

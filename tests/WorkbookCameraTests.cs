@@ -1,8 +1,7 @@
-using System;
 using UnityEngine;
 using Xunit;
 
-// J19: CameraManager3D and Loupe3D made as the 3D workbook scene holds them.
+// J19: CameraManager3D and Loupe3D of the 3D colouring screen.
 public class WorkbookCameraTests : GameTest
 {
     private readonly CameraManager3D m_manager;
@@ -11,40 +10,15 @@ public class WorkbookCameraTests : GameTest
     private readonly Loupe3D m_loupe;
     private readonly Transform m_loupeCamera;
 
+    // The 3D picture opened from its library tile.
     public WorkbookCameraTests()
     {
-        new GameObject("IAPWrapper").AddComponent<IAPWrapper>();
-        var canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
-        RectTransform space = SceneLoader.Node("CameraSpace", canvas.transform, new Vector2(1080f, 1200f), new Vector2(0f, 100f));
-        m_camera = Camera(21f);
-        m_camera.transform.position = new Vector3(0f, 0f, -50f);
-        Camera save = Camera(12f);
-        m_cubes = new Material(Shader.Find("Vox"));
-        new GameObject("GameController").AddComponent<GameController>().Set("m_cubeMaterial", m_cubes);
-        var centrate = SceneLoader.Add<Animator>("Centrate", canvas.transform);
-        RectTransform lens = SceneLoader.Node("Loupe", canvas.transform, new Vector2(300f, 300f), Vector2.zero);
-        m_loupeCamera = Camera(1f).transform;
-        lens.gameObject.SetActive(false);
-        m_loupe = lens.gameObject.AddComponent<Loupe3D>();
-        var go = new GameObject("CameraManager3D");
-        go.SetActive(false);
-        m_manager = go.AddComponent<CameraManager3D>();
-        m_manager.Set("m_canvasRectTransform", (RectTransform)canvas.transform).Set("m_camera", m_camera).Set("m_cameraSpace", space)
-            .Set("_voxTransform", new GameObject("Model").transform).Set("m_loupe", m_loupe).Set("m_centrateButtonAnimator", centrate)
-            .Set("m_saveCamera", save);
-        m_loupe.Set("m_canvas", canvas).Set("m_loupeCamera", m_loupeCamera).Set("m_loupeRect", SceneLoader.Node("Lens", lens))
-            .Set("m_cameraManager", m_manager).Set("m_workspaceRect", space);
-        go.SetActive(true);
-        m_manager.Init();
-        EngineLoop.RunFrames(2);
-    }
-
-    private static Camera Camera(float size)
-    {
-        var camera = new GameObject("Camera").AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = size;
-        return camera;
+        WorkbookTests.OpenFromLibrary("20250811_cat");
+        m_manager = Object.FindObjectOfType<CameraManager3D>();
+        m_camera = m_manager.MainCamera;
+        m_cubes = Object.FindObjectOfType<VoxCubeItem>().GetComponent<MeshRenderer>().sharedMaterial;
+        m_loupe = m_manager.Loupe;
+        m_loupeCamera = GameObject.Find("LoupeCamera").transform;
     }
 
     private float Pitch()

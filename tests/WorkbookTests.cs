@@ -1,10 +1,43 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 public class WorkbookTests : GameTest
 {
+    // The game from its start with the picture's library tile tapped.
+    internal static void OpenFromLibrary(string imageId)
+    {
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+        NewViewElement tile = Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
+        PointerInput.Tap(tile.transform.Find("Image").gameObject);
+        EngineLoop.RunFrames(2);
+    }
+
+    [Fact]
+    public void J18_CompletedPictureRunsTheWinScreen_SkipSavesAndReturnsToLibrary()
+    {
+        OpenFromLibrary("20251201_fox");
+        Debug.Errors.Clear();
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/LassoButton"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
+
+        Assert.Null(GameObject.Find("Canvas/Workbook/TopPanel"));
+        Assert.Contains(GameObject.Find("Canvas/Workbook/WinScreen/WinTop/Title").GetComponent<Text>().text,
+            LocalizationManager.Instance.GetString("congratz_words"));
+        Assert.True(NewWorkbookManager.Instance.DisableSaveOnPause);
+
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
+        EngineLoop.RunFrames(2);
+        Assert.Null(GameObject.Find("Canvas/Workbook"));
+        Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
+        Assert.True(MainManager.Instance.SavedWorksList.CheckSaveOfImageId("20251201_fox"));
+        Assert.Empty(Debug.Errors);
+    }
+
     // A cube as the tutorial prefab holds it: 24 vertices, one number cell per face.
     private static GameObject Cube(Transform parent, int colorIndex)
     {

@@ -44,7 +44,9 @@ namespace UnityEngine
 
         // Plugins whose device side keeps state (stubs/<plugin>/) answer their class's calls.
         private static readonly Dictionary<string, Func<string, object[], object>> s_plugins =
-            new Dictionary<string, Func<string, object[], object>> { { CalroRex.CalroRexNative.ClassName, CalroRex.CalroRexNative.Call } };
+            new Dictionary<string, Func<string, object[], object>> { { CalroRex.CalroRexNative.ClassName, CalroRex.CalroRexNative.Call },
+                { ShareTool.ShareToolNative.ClassName, ShareTool.ShareToolNative.Call }, { ShareTool.ShareToolNative.ClipboardClassName, ShareTool.ShareToolNative.Call },
+                { SystemTools.SystemToolsNative.ClassName, SystemTools.SystemToolsNative.Call } };
 
         private ReturnType Answer<ReturnType>(string methodName, object[] args)
         {

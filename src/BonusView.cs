@@ -160,8 +160,7 @@ public class BonusView : LibrarySubPageView
 
     /// <summary>
     /// Whole opened packs come first in image-list order, then single opened pictures in the order
-    /// they were opened. A picture from a pack that is also fully open appears twice. If either
-    /// list is null, the result is empty.
+    /// they were opened. If either list is null, the result is empty.
     /// </summary>
     private List<BonusImageInfo> FilterAndOrderBonusImages()
     {
@@ -178,7 +177,7 @@ public class BonusView : LibrarySubPageView
             {
                 var bonus = images.FirstOrDefault(a => a.Id == openedPictures[i]);
 
-                if (bonus != null)
+                if (bonus != null && !orderedImages.Contains(bonus))
                 {
                     orderedImages.Add(bonus);
                 }
@@ -228,6 +227,7 @@ public class BonusView : LibrarySubPageView
         {
             return;
         }
+        MainMenu.CurrentImagesInfo[GetMenuPage()] = image;
 
         var saveId = MainManager.Instance.SavedWorksList.LastSaveOfImageId(image.Id);
 

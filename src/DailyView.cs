@@ -363,6 +363,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
         {
             return;
         }
+        MainMenu.CurrentImagesInfo[GetMenuPage()] = image;
 
         string saveId = MainManager.Instance.SavedWorksList.LastSaveOfImageId(image.Id);
         if (saveId == null)

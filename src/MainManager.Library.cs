@@ -80,7 +80,11 @@ public partial class MainManager
         BonusViewElement element = BuildLibraryElement<BonusViewElement>();
         BonusView view = BuildLibrarySubView<BonusView>("BonusView", parent, element, false);
         GameObject noBonuses = SceneLoader.Label("NoBonusesBlock", view.transform, "no_bonuses").gameObject;
+        Button fbPage = SceneLoader.Button("FbPageButton", noBonuses.transform, "facebook", view.OpenFbPage);
+        SetRect(fbPage.transform, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(500f, 120f), new Vector2(0f, -200f));
         noBonuses.SetActive(false);
+        Button foldAll = SceneLoader.Button("FoldAllButton", view.transform, "-", view.FoldAll);
+        SetRect(foldAll.transform, Vector2.one, Vector2.one, new Vector2(100f, 100f), new Vector2(-60f, -60f));
         var packBlock = BuildPackBlock<BonusViewPackBlock>("BonusViewPackBlock", view.transform.Find("Scroll").GetComponent<ScrollRect>(), block => block.Click);
         return view.Set("m_noBonusesBlock", noBonuses).Set("m_packBlockPrefab", packBlock).Set("m_elementPrefab", element);
     }

@@ -10,7 +10,7 @@ public partial class MainManager
         DailyView view = BuildImagesView<DailyView>("DailyPage", pages, false);
         ScrollRect list = view.transform.Find("Scroll").GetComponent<ScrollRect>();
         RectTransform todayPanel = SceneLoader.Node("TodayPanel", list.content);
-        SetRect(todayPanel, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, 600f), new Vector2(0f, -300f));
+        SetRect(todayPanel, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, 510f), Vector2.zero).pivot = new Vector2(0.5f, 1f);
         RectTransform todayContainer = SceneLoader.Node("TodayContainer", todayPanel);
         GameObject whitePlane = Child("WhitePlane", todayPanel, false);
         DailyViewElement element = BuildLibraryElement<DailyViewElement>();

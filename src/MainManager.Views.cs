@@ -52,21 +52,28 @@ public partial class MainManager
         return element;
     }
 
-    // A foldable block kept inactive in the list as the template that the view clones: the title with its fold
-    // sign and progress, and the grid of its pictures.
+    // A foldable block kept inactive in the list as the template that the view clones: the title (a button that
+    // folds the block) with its fold sign and progress, and below it the grid of its pictures, as tall as its rows.
     private static T BuildPackBlock<T>(string name, ScrollRect list, System.Func<T, UnityEngine.Events.UnityAction> click) where T : Component
     {
+        const float titleHeight = 120f;
         RectTransform block = SceneLoader.Node(name, list.content);
-        block.anchorMin = new Vector2(0f, 1f);
-        block.pivot = new Vector2(0.5f, 1f);
+        SetRect(block, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, titleHeight), Vector2.zero).pivot = new Vector2(0.5f, 1f);
         var packBlock = block.gameObject.AddComponent<T>();
-        RectTransform title = SceneLoader.Node("TitleBlock", block);
+        RectTransform title = SetRect(SceneLoader.Node("TitleBlock", block), new Vector2(0f, 1f), Vector2.one, new Vector2(0f, titleHeight), Vector2.zero);
+        title.pivot = new Vector2(0.5f, 1f);
         Button fold = SceneLoader.Button("FoldButton", title, null, click(packBlock));
-        RectTransform childs = SceneLoader.Node("Childs", block);
+        RectTransform sign = SceneLoader.Node("FoldSign", fold.transform, new Vector2(60f, 60f), Vector2.zero);
+        sign.anchorMin = sign.anchorMax = new Vector2(1f, 0.5f);
+        sign.anchoredPosition = new Vector2(-60f, 0f);
+        RectTransform childs = SetRect(SceneLoader.Node("Childs", block), new Vector2(0f, 1f), Vector2.one, Vector2.zero, new Vector2(0f, -titleHeight));
+        childs.pivot = new Vector2(0.5f, 1f);
+        var grid = childs.gameObject.AddComponent<CustomGrid>().Set("m_spacing", new Vector2(20f, 20f));
+        grid.padding = new RectOffset(20, 20, 20, 20);
         Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
-        packBlock.Set("m_grid", childs.gameObject.AddComponent<CustomGrid>()).Set("m_titleBlock", title)
-            .Set("m_foldImage", fold.GetComponent<Image>()).Set("m_foldSprite", sprite).Set("m_unfoldSprite", sprite)
-            .Set("m_title", SceneLoader.Label("Title", title, "")).Set("m_progressText", SceneLoader.Label("Progress", title, ""))
+        packBlock.Set("m_grid", grid).Set("m_titleBlock", title)
+            .Set("m_foldImage", sign.gameObject.AddComponent<Image>()).Set("m_foldSprite", sprite).Set("m_unfoldSprite", sprite)
+            .Set("m_title", SceneLoader.Label("Title", fold.transform, "")).Set("m_progressText", SceneLoader.Label("Progress", fold.transform, ""))
             .Set("m_childsBlock", childs);
         block.gameObject.SetActive(false);
         return packBlock;

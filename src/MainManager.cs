@@ -38,8 +38,11 @@ public partial class MainManager : MonoBehaviour
         CalroRexPluginWrapper.Instance.SubscribeAdsBadge();
     }
 
-    private void Start()
+    // The menu opens once the language table has loaded, as the scene that loads the main one would wait: its
+    // pages and banners translate their texts as they come up.
+    private System.Collections.IEnumerator Start()
     {
+        yield return new WaitUntil(() => LocalizationManager.Instance.Inited);
         StartLibrary(MainMenuPage.Library, false);
         ICloudConnector.Instance.Init();
     }

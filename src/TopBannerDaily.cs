@@ -64,12 +64,9 @@ public class TopBannerDaily : TopBanner
         MainManager.Instance.SavedWorksList.OnWorkDeleted += SavedWorksListOnOnWorkDeleted;
     }
 
-    /// <summary>
-    /// Does not call base.OnDestroy, so the localisation handler from the base Awake stays
-    /// subscribed.
-    /// </summary>
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         if (MainManager.Instance != null)
         {
             MainManager.Instance.SavedWorksList.OnWorkDeleted -= SavedWorksListOnOnWorkDeleted;

@@ -26,6 +26,7 @@ public class HintWindow : BaseWindow {
 
 	private bool isShow;
 	private bool isProccess;
+	private int movesRunning;
 	private float speed = 1000;
 
 	#endregion
@@ -55,7 +56,7 @@ public class HintWindow : BaseWindow {
 	}
 
 	public void OnClickSwitcher () {
-		// Ignores clicks until a tile move ends, so tiles never get two overlapping moves.
+		// Ignores clicks until every tile move ends, so tiles never get two overlapping moves.
 		if (isProccess) return;
 
 		AppData.HideCompleted = !AppData.HideCompleted;
@@ -105,6 +106,7 @@ public class HintWindow : BaseWindow {
 
 	private IEnumerator MoveFromTo (Transform objectToMove, Vector3 a, Vector3 b, float speed) {
 	    //	Speed correction = speed/distance
+	    movesRunning++;
 	    objectToMove.transform.localPosition = a;
 	    // Steps are scaled by distance so every tile moves at the same speed. For example, speed
 	    // 1000 over 500 units with a 0.02 s fixed step gives 0.04 per tick, about 25 ticks or half
@@ -117,7 +119,7 @@ public class HintWindow : BaseWindow {
 	        yield return new WaitForFixedUpdate(); // Leave the routine and return here at the next fixed update
 	    }
 	    objectToMove.position = b;
-	    isProccess = false;
+	    isProccess = --movesRunning > 0;
 	}
 
 	#endregion

@@ -68,9 +68,10 @@ public partial class MainManager
     {
         RectTransform rect = SceneLoader.Node("CategoryTab", parent, new Vector2(300f, 100f), Vector2.zero);
         var tab = rect.gameObject.AddComponent<CategoryTab>();
-        SceneLoader.Button("Button", rect, null, tab.OnClick);
-        var tabButton = rect.gameObject.AddComponent<LibraryTabButton>().Set("m_text", SceneLoader.Label("Text", rect, ""));
+        Transform button = SceneLoader.Button("Button", rect, null, tab.OnClick).transform;
+        var tabButton = rect.gameObject.AddComponent<LibraryTabButton>().Set("m_text", SceneLoader.Label("Text", button, ""));
         var effect = rect.gameObject.AddComponent<ButtonEffectComponent>().Set("m_elements", new List<ButtonEffect>());
+        rect.gameObject.AddComponent<LayoutElement>().preferredWidth = 300f;
         rect.gameObject.SetActive(false);
         return tab.Set("libraryTabButton", tabButton).Set("buttonEffect", effect).Set("scrollRect", scroll).Set("trans", rect);
     }

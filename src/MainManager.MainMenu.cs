@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The main menu as the main scene holds it: the four pages, the tab bar, the block plane, the sync icon and the
-// help button with its unread-replies badge.
+// help button with its unread-replies badge, and the settings button that opens the hide-filters window.
 public partial class MainManager
 {
     private const float TabBarHeight = 160f;
@@ -30,6 +30,8 @@ public partial class MainManager
         SetRect(help.transform, new Vector2(1f, 1f), new Vector2(1f, 1f), new Vector2(120f, 120f), new Vector2(-70f, -70f));
         Text badge = SceneLoader.Label("Badge", help.transform, "");
         badge.gameObject.SetActive(false);
+        Button settings = SceneLoader.Button("SettingsButton", menu, "settings", () => WindowManager.Instance.OpenHintWindow());
+        SetRect(settings.transform, new Vector2(0f, 1f), new Vector2(0f, 1f), new Vector2(120f, 120f), new Vector2(70f, -70f));
         RectTransform updating = SceneLoader.Node("UpdatingImage", menu, new Vector2(100f, 100f), new Vector2(-400f, 850f));
         updating.gameObject.AddComponent<Image>();
         updating.gameObject.SetActive(false);

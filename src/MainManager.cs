@@ -38,8 +38,10 @@ public partial class MainManager : MonoBehaviour
         CalroRexPluginWrapper.Instance.SubscribeAdsBadge();
     }
 
-    private void Start()
+    // The menu opens once the language table is in, so the texts and the pages' first toasts are translated.
+    private System.Collections.IEnumerator Start()
     {
+        yield return new WaitUntil(() => LocalizationManager.Instance.Inited);
         StartLibrary(MainMenuPage.Library, false);
         ICloudConnector.Instance.Init();
     }

@@ -184,6 +184,11 @@ namespace UnityEngine
                     Messages.Send(behaviour, "OnApplicationQuit");
                 }
             }
+            // Then the scene is torn down: every object gets OnDisable and OnDestroy.
+            foreach (GameObject root in GameObject.All().Where(go => go.transform.parent == null).ToList())
+            {
+                Object.DestroyImmediate(root);
+            }
         }
 
         // Clears the scene, the scheduler, time and the stand-ins' recorded state: each test starts from nothing.

@@ -449,8 +449,9 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
         RegisterHandlers();
 
-        if (!isReconnect)
-            OpenPicture(m_broadcatData);
+        m_reconnect = isReconnect;
+        m_currentUserInfo = CustomNetworkManager.CurrentUserInfo;
+        SetupRoomInfo(new RoomInfo { pictureId = m_broadcatData });
 
         IsConnected = true;
         m_isLeftGame = false;

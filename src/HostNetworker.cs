@@ -134,7 +134,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		NetworkServer.RegisterHandler(MsgType.Error, OnClientError);
 
 		if (m_hostClient != null)
-			m_hostClient.RegisterHandler(MsgType.Disconnect, OnHostConnect);
+			m_hostClient.RegisterHandler(MsgType.Disconnect, OnHostDisconnect);
 
 		NetworkServer.RegisterHandler(204, OnImageProgressRequest);
 		NetworkServer.RegisterHandler(205, OnImageProgressResponse);

@@ -88,9 +88,19 @@ public partial class MainManager
     private JoinView BuildJoinView(Transform parent)
     {
         JoinViewElement element = BuildLibraryElement<JoinViewElement>();
-        JoinView view = BuildLibrarySubView<JoinView>("JoinView", parent, element);
+        JoinView view = BuildLibrarySubView<JoinView>("JoinView", parent, element, false);
         Transform scroll = view.transform.Find("Scroll");
+        // The rooms, kept out of the pool's grid, stack down the list.
+        RectTransform rooms = scroll.GetComponent<ScrollRect>().content;
+        var stack = rooms.gameObject.AddComponent<VerticalLayoutGroup>();
+        stack.padding = new RectOffset(20, 20, 20, 20);
+        stack.spacing = 20f;
+        stack.childControlHeight = stack.childForceExpandHeight = false;
+        rooms.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+        ((RectTransform)element.transform).sizeDelta = new Vector2(0f, 500f);
+        // Each room's picture joins that room.
+        UnityEditor.Events.UnityEventTools.AddObjectPersistentListener<JoinViewElement>(element.transform.Find("Image").GetComponent<Button>().onClick, view.Join, element);
         var pull = scroll.gameObject.AddComponent<PullHandler>().Set("m_TargetRectTransform", scroll.GetComponent<ScrollRect>().content);
-        return view.Set("m_pullHandler", pull).Set("parent", scroll.GetComponent<ScrollRect>().content).Set("m_elementPrefab", element);
+        return view.Set("m_pullHandler", pull).Set("parent", rooms).Set("m_elementPrefab", element);
     }
 }

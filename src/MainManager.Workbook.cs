@@ -49,6 +49,7 @@ public partial class MainManager
         SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick);
         var lasso = SceneLoader.Add<LassoButton>("LassoButton", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
+        BuildCreateRoomButton(topPanel);
         RectTransform coloringPanel = SceneLoader.Node("ColoringPanel", root, new Vector2(1080f, 300f), new Vector2(0f, -810f));
         coloringPanel.gameObject.AddComponent<Image>();
 

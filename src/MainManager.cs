@@ -82,6 +82,7 @@ public partial class MainManager : MonoBehaviour
     private void BuildMainScene()
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
+        BuildNetwork();
         m_canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
         m_canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
         RectTransform menu = SceneLoader.Node("MainMenu", m_canvas.transform);

@@ -43,6 +43,11 @@ public class NewWorkbookManager : MonoBehaviour
         VideoCreatorWrapper.Init(MakeSaveData(), m_popup);
         NumberColoring.OnChanged += () => VideoCreatorWrapper.AddHistoryStep(NumberColoring.GetFullTexture(), NumberColoring.GetResTexture());
         SetupClient();
+        // A partner who has just joined asks for the host's progress.
+        if (ClientNetworker.Instance != null && ClientNetworker.Instance.IsConnected)
+        {
+            ClientNetworker.Instance.SendImageProgressRequest();
+        }
         if (HostNetworker.Instance != null && HostNetworker.Instance.IsConnected)
         {
             SetupServer();

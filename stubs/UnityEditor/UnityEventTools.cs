@@ -14,5 +14,11 @@ namespace UnityEditor.Events
         {
             unityEvent.AddPersistentCall(call);
         }
+
+        // The call gets the given object (remapped into a clone, as any serialized reference).
+        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
+        {
+            unityEvent.AddPersistentCall(call, argument);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners (not serialized, so a clone has none)
-// and persistent listeners (a target object and a method name, serialized, so a clone calls into the clone).
+// and persistent listeners (a target object, a method name and an optional object argument, serialized, so a clone calls into
+// the clone).
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ namespace UnityEngine.Events
     {
         public Object m_Target;
         public string m_MethodName;
+        public Object m_Argument;
     }
 
     [Serializable]
@@ -26,6 +28,11 @@ namespace UnityEngine.Events
         internal void AddPersistentCall(Delegate call)
         {
             m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
+        }
+
+        internal void AddPersistentCall(Delegate call, Object argument)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name, m_Argument = argument });
         }
 
         protected void AddCall(Delegate call)
@@ -50,7 +57,7 @@ namespace UnityEngine.Events
             {
                 if (call.m_Target != null)
                 {
-                    Messages.Send(call.m_Target, call.m_MethodName, args);
+                    Messages.Send(call.m_Target, call.m_MethodName, call.m_Argument != null ? new object[] { call.m_Argument } : args);
                 }
             }
             foreach (Delegate call in m_Calls.ToArray())

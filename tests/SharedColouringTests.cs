@@ -1,0 +1,143 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
+using Xunit;
+
+// Both sides of a room run in this one process, as the engine is one process. The main scene holds one
+// LocalDiscovery, one ClientNetworker and one HostNetworker, and opens one picture at a time, so: the host is the
+// scene's HostNetworker serving the picture opened first; the joining side is the same UI back in the menu, with a
+// LocalDiscovery of its own (its device's); and when the joiner's picture opens, NewWorkbookManager.Init also points
+// the (connected) HostNetworker at that picture, so the test points it back at the host's own, as its device would.
+public class SharedColouringTests : GameTest
+{
+    private const string Views = "Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/";
+
+    private static void StartGame()
+    {
+        CustomNetworkManager.ClientRoomId = 0;
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+    }
+
+    // Opens the first free 2D picture of the New tab, as a tap on it does; returns its colouring.
+    private static NumberColoring OpenPicture()
+    {
+        Transform grid = GameObject.Find(Views + "NewView/Scroll/Viewport/Content").transform;
+        GameObject cell = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i))
+            .First(c => !c.Find("Locked").gameObject.activeSelf && !c.Find("3DMark").gameObject.activeSelf).gameObject;
+        PointerInput.Tap(cell.transform.Find("Image").gameObject);
+        EngineLoop.RunFrames(5);
+        return NewWorkbookManager.Instance.NumberColoring;
+    }
+
+    // The host device's room, then the joining device in the menu on the Join tab.
+    private static NumberColoring HostThenJoinTab(string createButton, out string pictureId)
+    {
+        NumberColoring host = OpenPicture();
+        pictureId = MainMenu.CurrentImageInfo.Id;
+        host.ColorPixel(FirstNumbered(host), 0, false, false);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/CreateRoomButton/" + createButton));
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new Color(0.28f, 0.86f, 0.3f, 1f), GameObject.Find("Canvas/Workbook/TopPanel/CreateRoomButton/Icon").GetComponent<UnityEngine.UI.Image>().color);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+        new GameObject("JoinerDiscovery").AddComponent<LocalDiscovery>();
+        EngineLoop.RunFrames(3);
+        PointerInput.Tap(GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Header/JoinButton"));
+        EngineLoop.RunFrames(10);
+        Debug.Errors.Clear();
+        return host;
+    }
+
+    private static int FirstNumbered(NumberColoring coloring, int from = 0)
+    {
+        return Enumerable.Range(from, coloring.GetFullTexture().width).First(x => coloring.GetNumber(x, 0) != 0);
+    }
+
+    private static GameObject RoomCell()
+    {
+        Transform list = GameObject.Find(Views + "JoinView/Scroll/Viewport/Content").transform;
+        return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).gameObject).FirstOrDefault(c => c.name.StartsWith("JoinViewElement"));
+    }
+
+    // The joiner taps the room; its picture opens on connecting, and the messages pass.
+    private static NumberColoring JoinAndColour(NumberColoring host)
+    {
+        PointerInput.Tap(RoomCell().transform.Find("Image").gameObject);
+        Assert.True(EngineLoop.RunUntil(() => NewWorkbookManager.Instance != null, 60));
+        NumberColoring joiner = NewWorkbookManager.Instance.NumberColoring;
+        HostNetworker.Instance.NumberColoring = host;
+        Assert.True(EngineLoop.RunUntil(() => CustomNetworkManager.ClientRoomId == 1, 30));
+        EngineLoop.RunFrames(3);
+
+        int hostPixel = FirstNumbered(host), joinerPixel = FirstNumbered(joiner, hostPixel + 1);
+        Assert.Equal(host.GetFullTexture().GetPixel(hostPixel, 0), joiner.GetResTexture().GetPixel(hostPixel, 0));
+        NewWorkbookManager.Instance.ColorPixel(joinerPixel, 0, false, false);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(joiner.GetFullTexture().GetPixel(joinerPixel, 0), host.GetResTexture().GetPixel(joinerPixel, 0));
+        return joiner;
+    }
+
+    [Fact]
+    public void J16_LanRoom_CreatedListedByPull_Joined_ProgressAndColoursPass()
+    {
+        StartGame();
+        NumberColoring host = HostThenJoinTab("LocalButton", out string pictureId);
+        Assert.True(NetworkServer.active);
+
+        PointerInput.Drag(GameObject.Find(Views + "JoinView/Scroll"), new Vector2(0f, -300f), 5);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 120));
+        NumberColoring joiner = JoinAndColour(host);
+        Assert.Equal(pictureId, MainMenu.CurrentImageInfo.Id);
+
+        int hostPixel = FirstNumbered(host, FirstNumbered(joiner, FirstNumbered(host) + 1) + 1);
+        host.ColorPixel(hostPixel, 0, false, false);
+        HostNetworker.Instance.SendSetPixelColor(new Vector2(hostPixel, 0), host.GetFullTexture().GetPixel(hostPixel, 0), false, false);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(host.GetFullTexture().GetPixel(hostPixel, 0), joiner.GetResTexture().GetPixel(hostPixel, 0));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void J17_OnlineMatch_NamedPictureAndHost_ListedJoined_ProgressAndColoursPass()
+    {
+        StartGame();
+        NumberColoring host = HostThenJoinTab("OnlineButton", out string pictureId);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 30));
+        Assert.Equal(pictureId, RoomCell().GetComponent<JoinViewElement>().roomInfo.pictureId);
+
+        JoinAndColour(host);
+        Assert.Equal(pictureId, MainMenu.CurrentImageInfo.Id);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void HostNetworker_HostClientDisconnect_ReachesOnHostDisconnect()
+    {
+        StartGame();
+        OpenPicture();
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/CreateRoomButton/OnlineButton"));
+        Assert.True(EngineLoop.RunUntil(() => HostNetworker.Instance.IsConnected, 10));
+        EngineLoop.RunFrames(3);
+
+        NetworkManager.singleton.client.Disconnect();
+        EngineLoop.RunFrames(3);
+        Assert.Equal("ön host disconnect", DebugControllerGUI.Instance.message);
+    }
+
+    [Fact]
+    public void ClientNetworker_LanJoin_OpensTheBroadcastPictureOnceConnected()
+    {
+        StartGame();
+        string id = GameObject.Find(Views + "NewView/Scroll/Viewport/Content").GetComponentInChildren<NewViewElement>().ViewableInfo.Id;
+        HostNetworker.Instance.Create(DataManager.Instance.GetAnyImageInfo(id), true);
+        Debug.Errors.Clear();
+
+        ClientNetworker.Instance.JoinLocal(new LanConnectionInfo("127.0.0.1", id));
+        Assert.True(NewWorkbookManager.Instance == null);
+        Assert.True(EngineLoop.RunUntil(() => CustomNetworkManager.ClientRoomId == 1, 30));
+        Assert.Equal(id, MainMenu.CurrentImageInfo.Id);
+        Assert.Empty(Debug.Errors);
+    }
+}

@@ -51,6 +51,7 @@ public partial class MainManager
         var lasso = SceneLoader.Add<LassoButton>("lasso_button", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
         SceneLoader.Add<Image>("bomb_button", topPanel);
+        BuildCreateRoomButton(topPanel);
         RectTransform coloringPanel = SceneLoader.Node("ColoringPanel", root, new Vector2(1080f, 300f), new Vector2(0f, -810f));
         coloringPanel.gameObject.AddComponent<Image>();
 

@@ -12,7 +12,7 @@ public class ShareTests : GameTest
         WorkbookTests.OpenFromLibrary("20251201_fox");
         Debug.Errors.Clear();
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
-        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/LassoButton"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
         EngineLoop.RunUntil(() => GameObject.Find("Canvas/MainMenu") != null);
         SavedWorksList works = MainManager.Instance.SavedWorksList;

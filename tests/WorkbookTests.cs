@@ -21,7 +21,7 @@ public class WorkbookTests : GameTest
     {
         OpenFromLibrary("20251201_fox");
         Debug.Errors.Clear();
-        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/LassoButton"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
         EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
 

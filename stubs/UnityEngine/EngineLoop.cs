@@ -194,6 +194,11 @@ namespace UnityEngine
         // Clears the scene, the scheduler, time and the stand-ins' recorded state: each test starts from nothing.
         public static void Reset()
         {
+            // The scene unloads first, so objects get OnDisable / OnDestroy and leave the static events they joined.
+            foreach (GameObject root in GameObject.All().Where(go => go.transform.parent == null).ToList())
+            {
+                Object.DestroyImmediate(root);
+            }
             GameObject.DestroyAllSilently();
             s_behaviours.Clear();
             s_coroutines.Clear();

@@ -53,6 +53,8 @@ public class BannerTests : GameTest
 
         Tap("news");
         Tap("other_app");
+        // The other app's analytics ping is a real request to this machine: its answer comes in real time.
+        Assert.True(EngineLoop.RunUntil(() => Application.OpenedUrls.Count == 2));
         Assert.Equal(new[] { "http://localhost/news", "market://details?id=com.example.otherapp" }, Application.OpenedUrls);
         Tap("daily");
         Assert.Equal(DateTime.Today.ToString("yyyyMMdd") + "_daily", MainMenu.CurrentImageInfo.Id);

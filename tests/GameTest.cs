@@ -15,6 +15,12 @@ public abstract class GameTest : IDisposable
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(Application.DataPathVariable, DataPath);
         EngineLoop.Reset();
+        // As in a new process, the menu's shared state starts empty.
+        MainMenu.LastPage = MainMenuPage.None;
+        MainMenu.CatID = -1;
+        MainMenu.CurrentImagesInfo.Clear();
+        MainMenu.CurrentImagesInfoCategory.Clear();
+        MainMenu.CurrentImageInfo = null;
     }
 
     public virtual void Dispose()

@@ -34,6 +34,7 @@ public class MainMenu : MonoBehaviour
     [SerializeField] private Text m_supportBadge;
 
     private MainMenuPage m_menuPage;
+    private bool m_inited;
     private IMainMenuSubWindow m_currentPage;
 
     public MainMenuPage MenuPage
@@ -91,10 +92,11 @@ public class MainMenu : MonoBehaviour
         m_supportBadge.gameObject.SetActive(count > 0);
     }
 
-    // Opens the menu on the given page; the block plane stays until the page is ready.
+    // Opens the menu on the given page; the first time, the block plane stays until the library is ready.
     public void Init(MainMenuPage page)
     {
-        SetBlockPlane(true);
+        SetBlockPlane(!m_inited);
+        m_inited = true;
         m_libraryTab.SetTabButtonText("mainMenu_library");
         m_dailyTab.SetTabButtonText("mainMenu_daily");
         m_myWorksTab.SetTabButtonText("mainMenu_myWorks");

@@ -46,9 +46,6 @@ public class BonusDailyTests : GameTest
         EngineLoop.RunSeconds(seconds);
     }
 
-    // The Join view's networker is not in the scene yet (J16): its enable and disable throw.
-    private static List<string> Errors() => Debug.Errors.Where(e => !e.StartsWith("NullReferenceException")).ToList();
-
     [Fact]
     public void J8_BonusTab_PacksFoldTapLongTapAndFacebookPage()
     {
@@ -86,7 +83,7 @@ public class BonusDailyTests : GameTest
         Assert.Null(WindowManager.Instance.GetMainMenu());
         Assert.Equal("s1", MainMenu.WorkId);
         Assert.Equal(MainMenuPage.Bonus, MainMenu.LastPage);
-        Assert.Empty(Errors());
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
@@ -124,7 +121,7 @@ public class BonusDailyTests : GameTest
         Assert.Null(WindowManager.Instance.GetMainMenu());
         Assert.Equal(today.ToString("yyyyMMdd") + "_daily", MainMenu.CurrentImageInfo.Id);
         Assert.Equal(MainMenuPage.Daily, MainMenu.LastPage);
-        Assert.Empty(Errors());
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]

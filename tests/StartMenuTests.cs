@@ -36,6 +36,7 @@ public class StartMenuTests : GameTest
         Assert.All(shown, e => Assert.Contains(e.ViewableInfo.Id, catalogue));
         EngineLoop.RunSeconds(5f);
         Assert.Contains(FB.LoggedEvents, e => e.Name == AnalyticsEvents.session_start_device.ToString());
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]

@@ -34,6 +34,7 @@ public class WorkbookTests : GameTest
         EngineLoop.RunFrames(2);
         Assert.Null(GameObject.Find("Canvas/Workbook"));
         Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
+        Assert.Null(GameObject.Find("Canvas/MainMenu/BlockPlane"));
         Assert.True(MainManager.Instance.SavedWorksList.CheckSaveOfImageId("20251201_fox"));
         Assert.Empty(Debug.Errors);
     }

@@ -75,7 +75,8 @@ public class AnalyticsTests : GameTest
     [Fact]
     public void J24_Support_AgentReplyCountPublished_PushOpensTicket()
     {
-        ZenDeskWrapper.Instance.Init();
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
         ZenDeskWrapper.ContactUs();
         string id = ZendeskService.CreateRequest("The picture does not open");
         ZendeskService.AddAgentReply(id, "Fixed in the next version");
@@ -87,6 +88,7 @@ public class AnalyticsTests : GameTest
         Assert.Equal(new[] { "HelpCenter" }, ZendeskService.ShownScreens);
         Assert.Equal(SystemInfo.deviceModel, ZendeskService.Requests[0].CustomFields["360000836112"]);
         Assert.Equal(new long[] { 0, 1 }, m_counts);
+        Assert.Equal("1", GameObject.Find("Canvas/MainMenu/HelpButton/Badge").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(1, AppData.ZenDeskCount);
         int open = AndroidJavaObject.Calls.LastIndexOf("com.my.ZendeskWrapper.OpenTicket");
         Assert.Equal(id, AndroidJavaObject.CallArguments[open][1]);
@@ -113,8 +115,8 @@ public class AnalyticsTests : GameTest
     public void J25_DiagnosticsLog_SystemInfoAndErrorsInLogFile_SentByMail()
     {
         File.WriteAllText(AppPathsConfig.SavesPath + "work1.dat", "save");
-        ExceptionHandler.Instance.Initialize();
-        ExceptionHandler.Instance.GetSystemInfo();
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
 
         Debug.LogError("Texture failed to load");
         EngineLoop.SendApplicationPause(true);

@@ -41,11 +41,6 @@ namespace Facebook.Unity
             });
         }
 
-        public static void ActivateApp()
-        {
-            LogAppEvent("fb_mobile_activate_app");
-        }
-
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
             if (!IsInitialized)

@@ -10,11 +10,6 @@ namespace UnityEditor.Events
             unityEvent.AddPersistentCall(call);
         }
 
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
-        {
-            unityEvent.AddPersistentCall(call);
-        }
-
         // The call gets the given object (remapped into a clone, as any serialized reference).
         public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
         {

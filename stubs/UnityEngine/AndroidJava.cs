@@ -22,11 +22,6 @@ namespace UnityEngine
             m_ClassName = className ?? string.Empty;
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-            Answer<object>(methodName, args);
-        }
-
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             return Answer<ReturnType>(methodName, args);
@@ -55,26 +50,10 @@ namespace UnityEngine
             return s_plugins.TryGetValue(m_ClassName, out plugin) && plugin(methodName, args) is ReturnType answer ? answer : default(ReturnType);
         }
 
-        public FieldType Get<FieldType>(string fieldName)
-        {
-            Record(fieldName);
-            return default(FieldType);
-        }
-
-        public void Set<FieldType>(string fieldName, FieldType val)
-        {
-            Record(fieldName);
-        }
-
         public FieldType GetStatic<FieldType>(string fieldName)
         {
             Record(fieldName);
             return default(FieldType);
-        }
-
-        public void SetStatic<FieldType>(string fieldName, FieldType val)
-        {
-            Record(fieldName);
         }
 
         public void Dispose()

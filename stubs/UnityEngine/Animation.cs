@@ -23,11 +23,6 @@ namespace UnityEngine
         {
             m_bools[name] = value;
         }
-
-        public bool GetBool(string name)
-        {
-            return m_bools.TryGetValue(name, out bool value) && value;
-        }
     }
 
     public class RuntimeAnimatorController : Object

@@ -35,20 +35,9 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(persistentDataPath, "cache")).FullName;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version => "1.0";
-        public static string identifier => "com.standin.colouring";
-        public static string productName => "Colouring";
-        public static string companyName => "Stand-in";
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static bool isFocused { get; internal set; } = true;
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
         public static bool IsQuitRequested { get; private set; }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -57,11 +46,6 @@ namespace UnityEngine
         {
             OpenedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
-        }
-
-        public static void Quit()
-        {
-            IsQuitRequested = true;
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
@@ -112,44 +96,9 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, Convert.ToString(message, CultureInfo.InvariantCulture), "");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Convert.ToString(message, CultureInfo.InvariantCulture), "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, Convert.ToString(message, CultureInfo.InvariantCulture), Environment.StackTrace);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, "Assertion failed", Environment.StackTrace);
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, Convert.ToString(message, CultureInfo.InvariantCulture), Environment.StackTrace);
-            }
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
     }
 
     public static class PlayerPrefs
@@ -206,15 +155,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock)
-            {
-                Values().Remove(key);
-                Save();
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (s_lock)
@@ -235,9 +175,6 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => int.TryParse(Get(key, "int"), NumberStyles.Integer, CultureInfo.InvariantCulture, out int value) ? value : defaultValue;
         public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => float.TryParse(Get(key, "float"), NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : defaultValue;
-        public static void SetFloat(string key, float value) => Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, "string") ?? defaultValue;
         public static void SetString(string key, string value) => Set(key, "string", value ?? "");

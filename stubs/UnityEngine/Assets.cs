@@ -46,12 +46,6 @@ namespace UnityEngine
             get { return m_Rect; }
         }
 
-        // In pixels from the rect's bottom-left corner, as Unity reports it.
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-        }
-
         public float pixelsPerUnit
         {
             get { return m_PixelsPerUnit; }
@@ -116,7 +110,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private const string MainTexture = "_MainTex";
-        private const string MainColor = "_Color";
 
         private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         private Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
@@ -143,34 +136,10 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get { return GetColor(MainColor); }
-            set { SetColor(MainColor, value); }
-        }
-
-        public Texture mainTexture
-        {
-            get { return GetTexture(MainTexture); }
-            set { SetTexture(MainTexture, value); }
-        }
-
         public Vector2 mainTextureScale
         {
             get { return GetTextureScale(MainTexture); }
             set { SetTextureScale(MainTexture, value); }
-        }
-
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset(MainTexture); }
-            set { SetTextureOffset(MainTexture, value); }
-        }
-
-        public bool HasProperty(string name)
-        {
-            return name != null && (m_Textures.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name)
-                || m_TextureScales.ContainsKey(name) || m_TextureOffsets.ContainsKey(name));
         }
 
         public Texture GetTexture(string name)
@@ -195,17 +164,6 @@ namespace UnityEngine
             m_TextureScales[name] = value;
         }
 
-        public Vector2 GetTextureOffset(string name)
-        {
-            Vector2 offset;
-            return name != null && m_TextureOffsets.TryGetValue(name, out offset) ? offset : new Vector2(0f, 0f);
-        }
-
-        public void SetTextureOffset(string name, Vector2 value)
-        {
-            m_TextureOffsets[name] = value;
-        }
-
         public float GetFloat(string name)
         {
             float value;
@@ -215,28 +173,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             m_Floats[name] = value;
-        }
-
-        public int GetInt(string name)
-        {
-            return (int)GetFloat(name);
-        }
-
-        public void SetInt(string name, int value)
-        {
-            SetFloat(name, value);
-        }
-
-        // An unset colour reads as white, the usual default of a shader's colour properties.
-        public Color GetColor(string name)
-        {
-            Color value;
-            return name != null && m_Colors.TryGetValue(name, out value) ? value : new Color(1f, 1f, 1f, 1f);
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            m_Colors[name] = value;
         }
 
         public void CopyPropertiesFromMaterial(Material mat)
@@ -264,26 +200,11 @@ namespace UnityEngine
         public Font()
         {
         }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
     }
 
     // No asset database here: Load finds nothing.
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return null;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return null;
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation();

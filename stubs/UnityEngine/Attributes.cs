@@ -9,8 +9,6 @@ namespace UnityEngine
         protected PropertyAttribute()
         {
         }
-
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -51,19 +49,6 @@ namespace UnityEngine
         {
             m_Type0 = requiredComponent;
         }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
@@ -82,10 +67,6 @@ namespace UnityEngine
         {
         }
 
-        public ContextMenu(string itemName, bool isValidateFunction) : this(itemName, isValidateFunction, 1000000)
-        {
-        }
-
         public ContextMenu(string itemName, bool isValidateFunction, int priority)
         {
             menuItem = itemName;
@@ -100,26 +81,10 @@ namespace UnityEngine
         private readonly string m_AddComponentMenu;
         private readonly int m_Ordering;
 
-        public AddComponentMenu(string menuName)
-        {
-            m_AddComponentMenu = menuName;
-            m_Ordering = 0;
-        }
-
         public AddComponentMenu(string menuName, int order)
         {
             m_AddComponentMenu = menuName;
             m_Ordering = order;
-        }
-
-        public string componentMenu
-        {
-            get { return m_AddComponentMenu; }
-        }
-
-        public int componentOrder
-        {
-            get { return m_Ordering; }
         }
     }
 }

@@ -8,11 +8,7 @@ namespace UnityEngine
         [SerializeField] private bool m_orthographic;
         [SerializeField] private float m_orthographicSize = 5f;
         [SerializeField] private float m_fieldOfView = 60f;
-        [SerializeField] private float m_nearClipPlane = 0.3f;
-        [SerializeField] private float m_farClipPlane = 1000f;
         [SerializeField] private Rect m_rect = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] private float m_depth;
-        [SerializeField] private int m_cullingMask = -1;
 
         // The first enabled camera on an active object tagged "MainCamera".
         public static Camera main => GameObject.All().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera"))
@@ -20,11 +16,6 @@ namespace UnityEngine
 
         public bool orthographic { get => m_orthographic; set => m_orthographic = value; }
         public float orthographicSize { get => m_orthographicSize; set => m_orthographicSize = value; }
-        public float fieldOfView { get => m_fieldOfView; set => m_fieldOfView = value; }
-        public float nearClipPlane { get => m_nearClipPlane; set => m_nearClipPlane = value; }
-        public float farClipPlane { get => m_farClipPlane; set => m_farClipPlane = value; }
-        public float depth { get => m_depth; set => m_depth = value; }
-        public int cullingMask { get => m_cullingMask; set => m_cullingMask = value; }
 
         // Normalised viewport rect (0..1 of the screen).
         public Rect rect { get => m_rect; set => m_rect = value; }

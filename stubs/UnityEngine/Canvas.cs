@@ -27,7 +27,6 @@ namespace UnityEngine
         }
 
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas => isRootCanvas ? this : transform.parent.GetComponentInParent<Canvas>().rootCanvas;
 
         private void OnEnable()
         {
@@ -152,12 +151,6 @@ namespace UnityEngine
         Overflow = 1
     }
 
-    public enum VerticalWrapMode
-    {
-        Truncate = 0,
-        Overflow = 1
-    }
-
     public struct TextGenerationSettings
     {
         public Font font;
@@ -216,7 +209,6 @@ namespace UnityEngine
         public Vector3 position;
         public Vector3 normal;
         public Color32 color;
-        public Vector2 uv0;
 
         public static UIVertex simpleVert = new UIVertex { normal = new Vector3(0f, 0f, -1f), color = new Color32(255, 255, 255, 255) };
     }

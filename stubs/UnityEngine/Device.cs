@@ -159,21 +159,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; set; }
 
-        public static bool GetMouseButton(int button)
-        {
-            return s_Held[CheckButton(button)];
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return s_Down[CheckButton(button)];
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return s_Up[CheckButton(button)];
-        }
-
         public static void SetMouse(Vector3 position, bool pressed)
         {
             SetMouse(position, pressed, 0);
@@ -219,14 +204,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         public static string deviceModel
-        {
-            get { return "Stand-in device"; }
-        }
-
-        public static string deviceName
         {
             get { return "Stand-in device"; }
         }
@@ -338,28 +316,9 @@ namespace UnityEngine
         public readonly DateTime time;
         public readonly string text;
 
-        private CrashReport(DateTime time, string text)
-        {
-            this.time = time;
-            this.text = text;
-        }
-
-        public static CrashReport[] reports
-        {
-            get { return new CrashReport[0]; }
-        }
-
         public static CrashReport lastReport
         {
             get { return null; }
-        }
-
-        public static void RemoveAll()
-        {
-        }
-
-        public void Remove()
-        {
         }
     }
 }

@@ -16,14 +16,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => s_frameCount;
         public static float time => (float)s_time;
-        public static float unscaledTime => (float)s_unscaledTime;
-        public static float realtimeSinceStartup => (float)s_unscaledTime;
         public static float timeSinceLevelLoad => (float)s_time;
         public static float deltaTime => EngineLoop.FrameStep * timeScale;
         public static float unscaledDeltaTime => EngineLoop.FrameStep;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)s_time;
     }
 
     public static class EngineLoop
@@ -287,11 +283,6 @@ namespace UnityEngine
             s_invokes.RemoveAll(c => c.Owner == (object)owner && (method == null || c.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_invokes.Any(c => c.Owner == (object)owner && (method == null || c.Method == method));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeCall call in s_invokes.Where(c => c.Due <= Time.s_time + 1e-6).ToList())
@@ -460,11 +451,6 @@ namespace UnityEngine
 
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
         public float waitTime { get; set; }
         public override bool keepWaiting => false;
     }
@@ -479,18 +465,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_predicate();
     }
 
     public class AsyncOperation : YieldInstruction
@@ -520,8 +494,6 @@ namespace UnityEngine
         }
 
         public float progress => m_isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
     }
 }

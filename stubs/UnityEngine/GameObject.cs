@@ -45,12 +45,10 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
         public string tag { get; set; }
         public int layer { get; set; }
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
 
         public bool CompareTag(string value)
         {
@@ -239,26 +237,9 @@ namespace UnityEngine
             return m_components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public Component GetComponent(string type)
-        {
-            return m_components.FirstOrDefault(c => c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return m_components.OfType<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(m_components.OfType<T>());
         }
 
         public T GetComponentInChildren<T>()
@@ -283,12 +264,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(includeInactive, results);
-        }
-
         private void CollectInChildren<T>(bool includeInactive, List<T> result)
         {
             if (!includeInactive && !activeInHierarchy)
@@ -310,11 +285,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>(bool includeInactive)
         {
             return GetComponentsInParent<T>(includeInactive).FirstOrDefault();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -361,11 +331,6 @@ namespace UnityEngine
         public void SendMessageUpwards(string methodName, object value)
         {
             SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            SendMessageUpwards(methodName, null, options);
         }
 
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
@@ -434,16 +399,6 @@ namespace UnityEngine
                 return null;
             }
             return s_all.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return s_all.FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return s_all.Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
         }
     }
 }

@@ -56,7 +56,6 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_enabled = true;
         [SerializeField] private Material[] m_materials = new Material[0];
-        private readonly HashSet<Material> m_instances = new HashSet<Material>();
 
         public bool enabled { get => m_enabled; set => m_enabled = value; }
 
@@ -71,47 +70,6 @@ namespace UnityEngine
                 }
                 m_materials[0] = value;
             }
-        }
-
-        public Material[] sharedMaterials { get => (Material[])m_materials.Clone(); set => m_materials = (Material[])value.Clone(); }
-
-        // Reading material(s) gives this renderer its own copies of its shared materials, so edits stay on this object.
-        public Material material
-        {
-            get => m_materials.Length > 0 ? Own(0) : null;
-            set
-            {
-                sharedMaterial = value;
-                m_instances.Add(value);
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_materials.Length; i++)
-                {
-                    Own(i);
-                }
-                return (Material[])m_materials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
-                m_instances.UnionWith(value);
-            }
-        }
-
-        private Material Own(int index)
-        {
-            Material shared = m_materials[index];
-            if (shared != null && !m_instances.Contains(shared))
-            {
-                m_materials[index] = new Material(shared) { name = shared.name + " (Instance)" };
-                m_instances.Add(m_materials[index]);
-            }
-            return m_materials[index];
         }
     }
 

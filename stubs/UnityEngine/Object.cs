@@ -9,20 +9,6 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public class Object
     {
         private static int s_nextId;
@@ -37,8 +23,6 @@ namespace UnityEngine
             set { SetName(value); }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         internal virtual string GetName()
         {
             return m_name;
@@ -47,11 +31,6 @@ namespace UnityEngine
         internal virtual void SetName(string value)
         {
             m_name = value;
-        }
-
-        public int GetInstanceID()
-        {
-            return m_instanceId;
         }
 
         public override int GetHashCode()
@@ -100,16 +79,6 @@ namespace UnityEngine
             return IsAlive(obj);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Clone(original, null, false);
@@ -118,26 +87,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Clone(original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Clone(original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)Clone(original, parent, false, true);
-            Transform t = clone is GameObject go ? go.transform : ((Component)(Object)clone).transform;
-            t.position = position;
-            t.rotation = rotation;
-            GameObject.Activate(t.gameObject);
-            return clone;
         }
 
         private static Object Clone(Object original, Transform parent, bool worldPositionStays, bool deferActivation = false)
@@ -224,11 +173,6 @@ namespace UnityEngine
             return FindObjectsOfType<T>().FirstOrDefault();
         }
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            return FindObjectsOfType<T>(includeInactive).FirstOrDefault();
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return FindObjectsOfType<T>(false);
@@ -241,12 +185,6 @@ namespace UnityEngine
                 .SelectMany(go => go.AllObjects())
                 .OfType<T>()
                 .ToArray();
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            return GameObject.All().Where(go => go.activeInHierarchy).SelectMany(go => go.AllObjects())
-                .FirstOrDefault(o => type.IsInstanceOfType(o));
         }
     }
 

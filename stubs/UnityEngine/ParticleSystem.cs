@@ -14,14 +14,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.isPlaying = false;
-            }
-        }
-
         private ParticleSystem[] Systems(bool withChildren)
         {
             return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };

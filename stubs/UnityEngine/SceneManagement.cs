@@ -20,16 +20,6 @@ namespace UnityEngine.SceneManagement
             get { return m_Name; }
         }
 
-        public int buildIndex
-        {
-            get { return m_BuildIndex; }
-        }
-
-        public bool isLoaded
-        {
-            get { return m_Name != null; }
-        }
-
         public bool IsValid()
         {
             return m_Name != null;

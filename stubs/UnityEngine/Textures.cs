@@ -96,11 +96,6 @@ namespace UnityEngine
             Allocate(width, height);
         }
 
-        public TextureFormat format
-        {
-            get { return m_Format; }
-        }
-
         public Color GetPixel(int x, int y)
         {
             return ToColor(m_Pixels[Index(x, y)]);
@@ -173,14 +168,6 @@ namespace UnityEngine
         }
 
         public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
         }
 

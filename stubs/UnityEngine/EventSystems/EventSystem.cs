@@ -56,7 +56,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public bool used { get; private set; }
-        public GameObject selectedObject { get; set; }
 
         public void Use()
         {
@@ -84,19 +83,15 @@ namespace UnityEngine.EventSystems
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public int clickCount { get; set; }
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
-
-        public bool isValid => gameObject != null;
     }
 
     public interface IEventSystemHandler

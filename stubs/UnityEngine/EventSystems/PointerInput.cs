@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
     {
         private static PointerEventData s_Data;
 
-        public static bool IsPressed => s_Data != null;
-
         // The centre of the object's rect in screen pixels (the position of an object without one).
         public static Vector2 ScreenPoint(GameObject target)
         {

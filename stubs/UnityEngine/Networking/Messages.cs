@@ -47,10 +47,6 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Networking.NetworkSystem
 {
-    public class EmptyMessage : MessageBase
-    {
-    }
-
     // The body of a MsgType.Error message.
     public class ErrorMessage : MessageBase
     {

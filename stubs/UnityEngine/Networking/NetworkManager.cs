@@ -27,11 +27,6 @@ namespace UnityEngine.Networking
             return NetworkServer.Listen(networkPort);
         }
 
-        public NetworkClient StartHost()
-        {
-            return StartServer() ? ConnectLocalClient() : null;
-        }
-
         // The server listens on the match rather than on a port; StartClient(MatchInfo) reaches it there.
         public NetworkClient StartHost(Match.MatchInfo info)
         {

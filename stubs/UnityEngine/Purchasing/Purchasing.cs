@@ -39,11 +39,6 @@ namespace UnityEngine.Purchasing
         AppNotKnown
     }
 
-    public static class AppleAppStore
-    {
-        public const string Name = "AppleAppStore";
-    }
-
     public static class GooglePlay
     {
         public const string Name = "GooglePlay";
@@ -58,23 +53,9 @@ namespace UnityEngine.Purchasing
             this.type = type;
         }
 
-        public ProductDefinition(string id, ProductType type) : this(id, id, type)
-        {
-        }
-
         public string id { get; }
         public string storeSpecificId { get; }
         public ProductType type { get; }
-    }
-
-    public class ProductMetadata
-    {
-        // The stand-in store has no price list: prices and titles are empty.
-        public string localizedPriceString { get; internal set; } = "";
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
-        public string isoCurrencyCode { get; internal set; } = "";
-        public decimal localizedPrice { get; internal set; }
     }
 
     public class Product
@@ -85,8 +66,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
-        public bool availableToPurchase => true;
         public bool hasReceipt => receipt != null;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
@@ -128,8 +107,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension
@@ -143,7 +120,6 @@ namespace UnityEngine.Purchasing
 
     public interface IAppleExtensions : IStoreExtension
     {
-        void RestoreTransactions(Action<bool> callback);
     }
 
     public interface IGooglePlayStoreExtensions : IStoreExtension
@@ -222,8 +198,6 @@ namespace UnityEngine.Purchasing
             public IStoreListener Listener;
             public ProductCollection products { get; set; }
 
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
             public void InitiatePurchase(Product product)
             {
                 if (product == null)
@@ -246,10 +220,6 @@ namespace UnityEngine.Purchasing
                         Listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
                     }
                 });
-            }
-
-            public void ConfirmPendingPurchase(Product product)
-            {
             }
 
             public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;

@@ -11,18 +11,10 @@ namespace UnityEngine.UI
         private bool m_Interactable = true;
         private bool m_PointerDown;
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
         public virtual bool IsInteractable()
         {
             return m_Interactable && CanvasGroup.Allows(gameObject, g => g.interactable);
         }
-
-        protected bool IsPressed() => IsActive() && m_PointerDown;
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
@@ -111,9 +103,7 @@ namespace UnityEngine.UI
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 

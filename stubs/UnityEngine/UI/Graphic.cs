@@ -87,14 +87,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     public class Image : MaskableGraphic, ILayoutElement
@@ -227,9 +219,6 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> m_Verts = new List<UIVertex>();
         private readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount => m_Verts.Count;
-        public int currentIndexCount => m_Indices.Count;
-
         public void Clear()
         {
             m_Verts.Clear();
@@ -259,7 +248,6 @@ namespace UnityEngine.UI
 
     public interface IMeshModifier
     {
-        void ModifyMesh(VertexHelper verts);
     }
 
     public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier

@@ -401,7 +401,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private float m_AspectRatio = 1f;
 
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
         public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
 
         // The ratio is width over height.

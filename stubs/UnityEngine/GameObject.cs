@@ -317,10 +317,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Receive(methodName, value) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
+            Deliver(new[] { this }, "SendMessage", methodName, value, options);
         }
 
         public void SendMessageUpwards(string methodName)
@@ -335,15 +332,7 @@ namespace UnityEngine
 
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
-            bool received = false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                received |= t.gameObject.Receive(methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
+            Deliver(GetComponentsInParent<Transform>(true).Select(t => t.gameObject), "SendMessage", methodName, value, options);
         }
 
         public void BroadcastMessage(string methodName)
@@ -358,14 +347,19 @@ namespace UnityEngine
 
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
         {
+            Deliver(GetComponentsInChildren<Transform>().Select(t => t.gameObject), "BroadcastMessage", methodName, value, options);
+        }
+
+        private static void Deliver(IEnumerable<GameObject> receivers, string kind, string methodName, object value, SendMessageOptions options)
+        {
             bool received = false;
-            foreach (GameObject go in GetComponentsInChildren<Transform>().Select(t => t.gameObject))
+            foreach (GameObject go in receivers.ToList())
             {
                 received |= go.Receive(methodName, value);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+                Debug.LogError(kind + " " + methodName + " has no receiver!");
             }
         }
 

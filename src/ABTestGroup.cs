@@ -1,5 +1,5 @@
 /// <summary>
-/// Undefined is 0 and None is 1, so the two stay distinct values. SEARCHING: no group known yet.
+/// Undefined is 0 and None is 1, so the two stay distinct values.
 /// </summary>
 public enum ABTestGroup
 {

@@ -332,8 +332,8 @@ public class CalroRexPluginWrapper : MonoBehaviour
         if (m_wrapper != null) {
             var groupStr = m_wrapper.CallStatic<string>("EbGetAbTestGroup");
             if (groupStr != null) {
-                // The table is built once and shared across instances. Strings not listed here
-                // yield Undefined; no string yet (or no Init) yields SEARCHING.
+                // The table is built once and shared across instances. Strings not listed here,
+                // and null, yield Undefined.
                 if (dik == null) dik = new Dictionary<string, int>(10) {
                     {"iap_ab_testing_out", 10},
                     {"rewarded_no_content_easy", 5},
@@ -364,11 +364,10 @@ public class CalroRexPluginWrapper : MonoBehaviour
                             return ABTestGroup.Rewarded_yes_content_medium_no1screen;
                     }
                 }
-                return ABTestGroup.Undefined;
             }
         }
 
-        return ABTestGroup.SEARCHING;
+        return ABTestGroup.Undefined;
     }
     public string GetAbTestGroupStr()
     {

@@ -33,6 +33,7 @@ public partial class MainManager
         root.gameObject.SetActive(false);
         var manager = root.gameObject.AddComponent<NewWorkbookManager>();
         NewWorkbook workbook = imageInfo.Is3D ? root.gameObject.AddComponent<NewWorkbook3D>() : root.gameObject.AddComponent<NewWorkbook>();
+        root.gameObject.AddComponent<WorkbookScene>();
 
         // Under the top panel, its width the screen's; the 3D camera's viewport is fitted to it.
         RectTransform space = SceneLoader.Node("ColoringSpace", root);

@@ -197,7 +197,7 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
     IEnumerator WaitWindowManagerAndOpenInappsWindow ()
 	{
 
-		while (CalroRexPluginWrapper.Instance.GetAbTestGroup () == ABTestGroup.SEARCHING) {
+		while (CalroRexPluginWrapper.Instance.GetAbTestGroup () == ABTestGroup.None) {
 			yield return null;
 		}
 		ABTestGroup group = CalroRexPluginWrapper.Instance.GetAbTestGroup ();

@@ -37,10 +37,10 @@ public partial class WindowManager : MonoBehaviour
         return m_mainMenu != null && m_mainMenu.isActiveAndEnabled ? m_mainMenu : null;
     }
 
-    // The base screen counts as one.
+    // The base screen counts as one, and the main menu over the colouring screen as another.
     public int GetCountActiveWindows()
     {
-        return m_windows.Count + 1;
+        return m_windows.Count + (GetMainMenu() != null ? 2 : 1);
     }
 
     public bool IsAnyInappWindow()

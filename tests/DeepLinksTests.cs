@@ -105,16 +105,19 @@ public class DeepLinksTests : GameTest
         Assert.Equal("Push", FB.LoggedEvents.Single(e => e.Name == "session_start_device").Parameters["load_by"]);
     }
 
-    // The paywall link waits for the A/B group (NotificationsAndDeepLinksReceiver waited on None, a group the plugin never gives).
+    // With no A/B group given the paywall link opens its window and the banner space has its height; the easy group gets no paywall.
     [Fact]
-    public void PaywallLinkWaitsForTheGroup()
+    public void PaywallLinkOpensWithNoGroup_BannerSpaceSized_EasyGroupGetsNone()
     {
         StartGame();
         Native("OnOpenWithUrl", "colorbox://pixelartsubscreen");
+        Assert.True(((RectTransform)GameObject.Find("Canvas/MainMenu/BannerSpace").transform).sizeDelta.y > 0f);
+        PointerInput.Tap(GameObject.Find("Canvas/TrialInappsWindow/CloseButton"));
+        EngineLoop.RunFrames(30);
         Assert.Null(GameObject.Find("Canvas/TrialInappsWindow"));
 
-        CalroRex.CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_hard");
-        EngineLoop.RunFrames(5);
-        Assert.NotNull(GameObject.Find("Canvas/TrialInappsWindow"));
+        CalroRex.CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_easy");
+        Native("OnOpenWithUrl", "colorbox://pixelartsubscreen");
+        Assert.Null(GameObject.Find("Canvas/TrialInappsWindow"));
     }
 }

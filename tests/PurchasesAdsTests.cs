@@ -98,7 +98,7 @@ public class PurchasesAdsTests : GameTest
     public void J15_AbStringsMapToGroups()
     {
         CalroRexPluginWrapper ads = StartAds();
-        Assert.Equal(ABTestGroup.SEARCHING, ads.GetAbTestGroup());
+        Assert.Equal(ABTestGroup.Undefined, ads.GetAbTestGroup());
 
         CalroRexNative.AssignGroup("EbGetAbTestGroup", "rewarded_no_content_easy");
         Assert.Equal(ABTestGroup.RewardedNo_ContentEasy, ads.GetAbTestGroup());
@@ -189,6 +189,22 @@ public class PurchasesAdsGameTests : GameTest
         Assert.Equal(3, WorkbookModel.Instance.SpecBoostersModel.Lassos);
         Assert.Equal(0, WorkbookModel.Instance.SpecBoostersModel.Bombs);
         Assert.Null(GameObject.Find("Canvas/PromoBoostWindow"));
+    }
+
+    // The colouring screen is the workbook scene (2D) or the game scene (3D): the badge shows on it and ends as the menu comes back.
+    [Fact]
+    public void ColouringScreenStartsTheBadge_LeavingEndsIt()
+    {
+        StartGame();
+        foreach (string id in new[] { "20251201_fox", "20251103_sun" })
+        {
+            PointerInput.Tap(Tile(id));
+            EngineLoop.RunFrames(10);
+            Assert.Equal(CalroRexNative.ClassName + ".onGameStart", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
+            PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+            EngineLoop.RunFrames(10);
+            Assert.Equal(CalroRexNative.ClassName + ".onGameEnd", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
+        }
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 // Stand-in for the device side of the ads / A-B plugin (Java class com.my.CalroRexWrapper): it keeps the A/B groups
-// that the game sets or the host assigns (standing for the A/B server) and answers their getters; other calls do nothing.
+// that the game sets or the A/B server gives (the setting CALROREX_AB_GROUPS, or a test's AssignGroup) and answers
+// their getters; it prints the ads badge's start and end; other calls do nothing.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +10,10 @@ namespace CalroRex
     public static class CalroRexNative
     {
         public const string ClassName = "com.my.CalroRexWrapper";
+
+        // The A/B server's groups for this device, read when the plugin starts: getter=group pairs, comma separated,
+        // e.g. "EbGetCatGroup=test_categories_displayed,EbGetAbTestGroup=rewarded_no_content_hard".
+        public const string GroupsVariable = "CALROREX_AB_GROUPS";
 
         // Each setter the game calls, with the getter that reads the same group back.
         private static readonly Dictionary<string, string> s_setters = new Dictionary<string, string>
@@ -33,6 +39,22 @@ namespace CalroRex
 
         internal static object Call(string method, object[] args)
         {
+            switch (method)
+            {
+                case "Init":
+                    foreach (string pair in (Environment.GetEnvironmentVariable(GroupsVariable) ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        string[] parts = pair.Split('=');
+                        AssignGroup(parts[0].Trim(), parts[1].Trim());
+                    }
+                    return null;
+                case "onGameStart":
+                    Console.WriteLine("ads badge: shown at " + args[0] + ", " + args[1]);
+                    return null;
+                case "onGameEnd":
+                    Console.WriteLine("ads badge: hidden");
+                    return null;
+            }
             string getter;
             if (s_setters.TryGetValue(method, out getter))
             {

@@ -27,7 +27,7 @@ public partial class MainManager
         UnityEngine.Events.UnityAction[] clicks = { page.NewButtonClick, page.PopularButtonClick, page.BonusButtonClick, page.JoinButtonClick };
         for (int i = 0; i < tabs.Length; i++)
         {
-            Button tab = SceneLoader.Button(tabs[i], header, tabs[i].Replace("Button", ""), clicks[i]);
+            Button tab = SceneLoader.TranslatedButton(tabs[i], header, "library_" + tabs[i].Replace("Button", "").ToLowerInvariant(), clicks[i]);
             SetRect(tab.transform, new Vector2(i / 4f, 0.5f), new Vector2((i + 1) / 4f, 1f), Vector2.zero, Vector2.zero);
         }
 
@@ -70,7 +70,9 @@ public partial class MainManager
         var tab = rect.gameObject.AddComponent<CategoryTab>();
         Transform button = SceneLoader.Button("Button", rect, null, tab.OnClick).transform;
         var tabButton = rect.gameObject.AddComponent<LibraryTabButton>().Set("m_text", SceneLoader.Label("Text", button, ""));
-        var effect = rect.gameObject.AddComponent<ButtonEffectComponent>().Set("m_elements", new List<ButtonEffect>());
+        // The tab's own graphic takes the pressed colour.
+        var pressed = new ButtonEffect { element = button.GetComponent<Image>(), activeColor = new Color(0.85f, 0.85f, 0.85f), defaultColor = Color.white };
+        var effect = rect.gameObject.AddComponent<ButtonEffectComponent>().Set("m_elements", new List<ButtonEffect> { pressed });
         rect.gameObject.AddComponent<LayoutElement>().preferredWidth = 300f;
         rect.gameObject.SetActive(false);
         return tab.Set("libraryTabButton", tabButton).Set("buttonEffect", effect).Set("scrollRect", scroll).Set("trans", rect);
@@ -80,8 +82,8 @@ public partial class MainManager
     {
         BonusViewElement element = BuildLibraryElement<BonusViewElement>();
         BonusView view = BuildLibrarySubView<BonusView>("BonusView", parent, element, false);
-        GameObject noBonuses = SceneLoader.Label("NoBonusesBlock", view.transform, "no_bonuses").gameObject;
-        Button fbPage = SceneLoader.Button("FbPageButton", noBonuses.transform, "facebook", view.OpenFbPage);
+        GameObject noBonuses = SceneLoader.TranslatedLabel("NoBonusesBlock", view.transform, "no_bonuses").gameObject;
+        Button fbPage = SceneLoader.TranslatedButton("FbPageButton", noBonuses.transform, "facebook", view.OpenFbPage);
         SetRect(fbPage.transform, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(500f, 120f), new Vector2(0f, -200f));
         noBonuses.SetActive(false);
         Button foldAll = SceneLoader.Button("FoldAllButton", view.transform, "-", view.FoldAll);

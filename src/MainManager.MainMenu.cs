@@ -32,7 +32,7 @@ public partial class MainManager
         SetRect(help.transform, new Vector2(1f, 1f), new Vector2(1f, 1f), new Vector2(120f, 120f), new Vector2(-70f, -70f));
         Text badge = SceneLoader.Label("Badge", help.transform, "");
         badge.gameObject.SetActive(false);
-        Button settings = SceneLoader.Button("SettingsButton", menu, "settings", () => WindowManager.Instance.OpenHintWindow());
+        Button settings = SceneLoader.TranslatedButton("SettingsButton", menu, "settings", () => WindowManager.Instance.OpenHintWindow());
         SetRect(settings.transform, new Vector2(0f, 1f), new Vector2(0f, 1f), new Vector2(120f, 120f), new Vector2(70f, -70f));
         RectTransform updating = SceneLoader.Node("UpdatingImage", menu, new Vector2(100f, 100f), new Vector2(-400f, 850f));
         updating.gameObject.AddComponent<Image>();

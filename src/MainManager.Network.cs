@@ -20,7 +20,7 @@ public partial class MainManager
         RectTransform root = SceneLoader.Node("CreateRoomButton", topPanel, new Vector2(300f, 150f), new Vector2(300f, 0f));
         var button = root.gameObject.AddComponent<CreateRoomButton>();
         button.Set("buttonIcon", SceneLoader.Add<Image>("Icon", root));
-        SceneLoader.Button("LocalButton", root, "LAN", button.CreateLocal);
-        SceneLoader.Button("OnlineButton", root, "Online", button.CreateOnline);
+        SceneLoader.TranslatedButton("LocalButton", root, "room_lan", button.CreateLocal);
+        SceneLoader.TranslatedButton("OnlineButton", root, "room_online", button.CreateOnline);
     }
 }

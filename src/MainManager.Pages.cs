@@ -27,9 +27,9 @@ public partial class MainManager
         var page = root.gameObject.AddComponent<MyWorksPageView>();
         RectTransform header = SceneLoader.Node("Header", root);
         SetRect(header, new Vector2(0f, 1f), Vector2.one, new Vector2(0f, 130f), new Vector2(0f, -65f));
-        Button all = SceneLoader.Button("MyWorksButton", header, "my_works", page.MyWorksSegmentedClick);
+        Button all = SceneLoader.TranslatedButton("MyWorksButton", header, "my_works", page.MyWorksSegmentedClick);
         SetRect(all.transform, Vector2.zero, new Vector2(0.5f, 1f), Vector2.zero, Vector2.zero);
-        Button inProgress = SceneLoader.Button("InProgressButton", header, "in_progress", page.InProgressSegmentedClick);
+        Button inProgress = SceneLoader.TranslatedButton("InProgressButton", header, "in_progress", page.InProgressSegmentedClick);
         SetRect(inProgress.transform, new Vector2(0.5f, 0f), Vector2.one, Vector2.zero, Vector2.zero);
         RectTransform views = SceneLoader.Node("Views", root);
         views.offsetMax = new Vector2(0f, -130f);
@@ -44,7 +44,7 @@ public partial class MainManager
     private T BuildMyWorksSubView<T>(string name, Transform parent, MyWorksViewElement prefab) where T : MyWorksSubPageView
     {
         T view = BuildImagesView<T>(name, parent);
-        GameObject noWorks = SceneLoader.Label("NoWorksBlock", view.transform, "no_works").gameObject;
+        GameObject noWorks = SceneLoader.TranslatedLabel("NoWorksBlock", view.transform, "no_works").gameObject;
         noWorks.SetActive(false);
         GameObject updating = Child("UpdatingBlock", view.transform, false);
         Child("UpdatingIcon", updating.transform, true);

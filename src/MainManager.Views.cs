@@ -118,7 +118,7 @@ public partial class MainManager
     private T BuildLibrarySubView<T>(string name, Transform parent, LibrarySubPageViewElement prefab, bool gridIsContent = true) where T : LibrarySubPageView
     {
         T view = BuildImagesView<T>(name, parent, gridIsContent);
-        GameObject newContent = SceneLoader.Button("NewContentButton", view.transform, "new_content", view.NewContentButtonClick).gameObject;
+        GameObject newContent = SceneLoader.TranslatedButton("NewContentButton", view.transform, "new_content", view.NewContentButtonClick).gameObject;
         return view.Set("m_prefab", prefab).Set("m_newContentButton", newContent);
     }
 }

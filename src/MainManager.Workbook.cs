@@ -63,7 +63,7 @@ public partial class MainManager
         RectTransform top = SceneLoader.Node("WinTop", win.transform, new Vector2(1080f, 200f), new Vector2(0f, 700f));
         top.gameObject.SetActive(false);
         Text title = SceneLoader.Label("Title", top, string.Empty);
-        Button skip = SceneLoader.Button("SkipButton", win.transform, "Skip", null);
+        Button skip = SceneLoader.TranslatedButton("SkipButton", win.transform, "skip", null);
         skip.gameObject.SetActive(false);
         var particles = new List<ParticleSystem>();
         for (int i = 0; i < 2; i++)

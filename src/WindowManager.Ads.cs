@@ -10,9 +10,9 @@ public partial class WindowManager
         Transform root = window.transform;
         GameObject background = SceneLoader.Add<Image>("Background", root).gameObject;
         GameObject content = SceneLoader.Node("Content", root).gameObject;
-        Button lasso = SceneLoader.Button("LassoButton", content.transform, "lasso", window.LassoOnClick);
-        Button bomb = SceneLoader.Button("BombButton", content.transform, "bomb", window.BombOnClick);
-        SceneLoader.Button("CollectButton", content.transform, "collect", window.Collect);
+        Button lasso = SceneLoader.TranslatedButton("LassoButton", content.transform, "lasso", window.LassoOnClick);
+        Button bomb = SceneLoader.TranslatedButton("BombButton", content.transform, "bomb", window.BombOnClick);
+        SceneLoader.TranslatedButton("CollectButton", content.transform, "collect", window.Collect);
         window.Set("_lassoActivePointer", SceneLoader.Node("ActivePointer", lasso.transform).gameObject)
             .Set("_bombActivePointer", SceneLoader.Node("ActivePointer", bomb.transform).gameObject)
             .Set("targetForMoveLasso", SceneLoader.Node("LassoIcon", content.transform))

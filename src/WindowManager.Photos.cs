@@ -6,8 +6,8 @@ public partial class WindowManager
     public CreationWindow OpenCreationWindow()
     {
         var window = Create<CreationWindow>("CreationWindow");
-        PlaceButton(SceneLoader.Button("AlbumButton", window.transform, "Album", window.AlbumButtonClick), 150f);
-        PlaceButton(SceneLoader.Button("CameraButton", window.transform, "Camera", window.CameraButtonClick), -150f);
+        PlaceButton(SceneLoader.TranslatedButton("AlbumButton", window.transform, "album", window.AlbumButtonClick), 150f);
+        PlaceButton(SceneLoader.TranslatedButton("CameraButton", window.transform, "camera", window.CameraButtonClick), -150f);
         return Open(window);
     }
 

@@ -47,6 +47,21 @@ public class DataTests : GameTest
     }
 
     [Fact]
+    public void J26_RussianStart_MenuLabelsInRussian()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+        new GameObject("MainManager").AddComponent<MainManager>();
+        EngineLoop.RunFrames(30);
+
+        const string header = "Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Header/";
+        string[] labels = { header + "NewButton", header + "PopularButton", header + "BonusButton", header + "JoinButton", "Canvas/MainMenu/SettingsButton" };
+        Assert.Equal(new[] { "Новые", "Популярные", "Бонусы", "Присоединиться", "Настройки" },
+            labels.Select(path => GameObject.Find(path + "/Text").GetComponent<UnityEngine.UI.Text>().text));
+        Assert.Equal(SystemLanguage.Russian, LocalizationManager.Instance.CurrentLanguage);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void Lockit_FallsBackToSameLanguageThenEnglish()
     {
         NewLockitInfo lockit = null;

@@ -127,6 +127,8 @@ public class LibraryTests : GameTest
         Assert.All(Tiles("CategoryView"), t => Assert.Equal(2, t.ViewableInfo.Category));
         Assert.True(GameObject.Find(Library + "Views/CategoryView").activeInHierarchy);
         Assert.Equal(new[] { true }, tabs.Where(t => t.IsClicked).Select(t => t.Id == 2));
+        // The tapped tab's graphic shows its pressed state.
+        Assert.Equal(new[] { 2 }, tabs.Where(t => t.transform.Find("Button").GetComponent<Image>().color != Color.white).Select(t => t.Id));
         Assert.Empty(Debug.Errors);
     }
 

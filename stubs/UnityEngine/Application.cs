@@ -39,7 +39,17 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
         public static bool IsQuitRequested { get; private set; }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        // The system's language, as the device reports it: the language of the system culture (LANG on the host).
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                string language = (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
+                return Enum.TryParse(language, out SystemLanguage value) ? value : SystemLanguage.Unknown;
+            }
+        }
+
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url)
@@ -60,7 +70,6 @@ namespace UnityEngine
             logMessageReceived = null;
             logMessageReceivedThreaded = null;
             IsQuitRequested = false;
-            systemLanguage = SystemLanguage.English;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }

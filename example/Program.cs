@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    private const string Help = "commands: frames N | seconds S | tap PATH | longtap PATH | drag PATH DX DY | "
+    private const string Help = "commands: frames N | seconds S | tap PATH [X Y] | longtap PATH [X Y] | drag PATH DX DY | "
         + "message OBJECT METHOD [ARG] | pause | resume | screen [PATH] | quit";
 
     public static void Main()
@@ -51,19 +51,19 @@ public static class Program
                 EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
                 break;
             case "tap":
-                PointerInput.Tap(Find(words[1]));
+                PointerInput.Tap(Point(words));
                 EngineLoop.RunSeconds(0.5f);
                 break;
             case "longtap":
-                PointerInput.LongTap(Find(words[1]), 1f);
+                PointerInput.LongTap(Point(words), 1f);
                 EngineLoop.RunSeconds(0.5f);
                 break;
             case "drag":
-                PointerInput.Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])), 10);
+                PointerInput.Drag(PointerInput.ScreenPoint(Find(words[1])), new Vector2(Number(words[2]), Number(words[3])), 10);
                 EngineLoop.RunSeconds(0.5f);
                 break;
             case "message":
-                string arg = words.Length > 3 ? string.Join(" ", words.Skip(3)) : null;
+                string arg = words.Length > 3 ? string.Join(" ", words.Skip(3)) : "";
                 EngineLoop.Post(() => Find(words[1]).SendMessage(words[2], arg));
                 EngineLoop.RunSeconds(0.5f);
                 break;
@@ -86,6 +86,13 @@ public static class Program
     private static float Number(string word)
     {
         return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    // A finger on the object's centre on the screen, or X Y pixels from it when they follow the path.
+    private static Vector2 Point(string[] words)
+    {
+        Vector2 centre = PointerInput.ScreenPoint(Find(words[1]));
+        return words.Length > 3 ? centre + new Vector2(Number(words[2]), Number(words[3])) : centre;
     }
 
     private static GameObject Find(string path)

@@ -20,7 +20,7 @@ public partial class MainManager
         RectTransform root = SceneLoader.Node("CreateRoomButton", topPanel, new Vector2(300f, 150f), new Vector2(300f, 0f));
         var button = root.gameObject.AddComponent<CreateRoomButton>();
         button.Set("buttonIcon", SceneLoader.Add<Image>("Icon", root));
-        SceneLoader.Button("LocalButton", root, "LAN", button.CreateLocal);
-        SceneLoader.Button("OnlineButton", root, "Online", button.CreateOnline);
+        SetRect(SceneLoader.Button("LocalButton", root, "LAN", button.CreateLocal).transform, Vector2.zero, new Vector2(0.5f, 1f), Vector2.zero, Vector2.zero);
+        SetRect(SceneLoader.Button("OnlineButton", root, "Online", button.CreateOnline).transform, new Vector2(0.5f, 0f), Vector2.one, Vector2.zero, Vector2.zero);
     }
 }

@@ -64,8 +64,10 @@ public partial class MainManager
     {
         PhotosView view = BuildImagesView<PhotosView>("PhotosPage", pages);
         PhotosViewElement element = BuildElement<PhotosViewElement>("PhotosViewElement");
-        element.Set("m_image", element.transform.Find("Image").GetComponent<RawImage>())
-            .Set("m_createNew", SceneLoader.Label("CreateNew", element.transform, "+").gameObject);
+        // The placeholder's picture is off, so its "+" takes the finger for the picture's button.
+        Text createNew = SceneLoader.Label("CreateNew", element.transform.Find("Image"), "+");
+        createNew.raycastTarget = true;
+        element.Set("m_image", element.transform.Find("Image").GetComponent<RawImage>()).Set("m_createNew", createNew.gameObject);
         return view.Set("m_prefab", element);
     }
 }

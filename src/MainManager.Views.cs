@@ -95,9 +95,10 @@ public partial class MainManager
 
     private static GameObject Child(string name, Transform parent, bool active)
     {
-        GameObject child = SceneLoader.Add<Image>(name, parent).gameObject;
-        child.SetActive(active);
-        return child;
+        Image child = SceneLoader.Add<Image>(name, parent);
+        child.raycastTarget = false;
+        child.gameObject.SetActive(active);
+        return child.gameObject;
     }
 
     private static T BuildLibraryElement<T>() where T : LibrarySubPageViewElement
@@ -119,6 +120,7 @@ public partial class MainManager
     {
         T view = BuildImagesView<T>(name, parent, gridIsContent);
         GameObject newContent = SceneLoader.Button("NewContentButton", view.transform, "new_content", view.NewContentButtonClick).gameObject;
+        newContent.SetActive(false);
         return view.Set("m_prefab", prefab).Set("m_newContentButton", newContent);
     }
 }

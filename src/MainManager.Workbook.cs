@@ -46,11 +46,14 @@ public partial class MainManager
 
         RectTransform topPanel = SceneLoader.Node("TopPanel", root, new Vector2(1080f, 200f), new Vector2(0f, 860f));
         topPanel.gameObject.AddComponent<CanvasGroup>();
-        SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick);
+        // Side by side along the panel, so that each takes the finger on its own place.
+        Vector2 middle = new Vector2(0.5f, 0.5f), size = new Vector2(150f, 150f);
+        SetRect(SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick).transform, middle, middle, size, new Vector2(-440f, 0f));
         // Named as the ads badge's reward window finds them (PromoBoostWindow.Collect).
         var lasso = SceneLoader.Add<LassoButton>("lasso_button", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
-        SceneLoader.Add<Image>("bomb_button", topPanel);
+        SetRect(lasso.transform, middle, middle, size, new Vector2(-240f, 0f));
+        SetRect(SceneLoader.Add<Image>("bomb_button", topPanel).transform, middle, middle, size, new Vector2(-60f, 0f));
         BuildCreateRoomButton(topPanel);
         RectTransform coloringPanel = SceneLoader.Node("ColoringPanel", root, new Vector2(1080f, 300f), new Vector2(0f, -810f));
         coloringPanel.gameObject.AddComponent<Image>();

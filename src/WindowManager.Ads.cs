@@ -9,10 +9,13 @@ public partial class WindowManager
         var window = Create<PromoBoostWindow>("PromoBoostWindow");
         Transform root = window.transform;
         GameObject background = SceneLoader.Add<Image>("Background", root).gameObject;
+        background.transform.SetSiblingIndex(0);
         GameObject content = SceneLoader.Node("Content", root).gameObject;
         Button lasso = SceneLoader.Button("LassoButton", content.transform, "lasso", window.LassoOnClick);
         Button bomb = SceneLoader.Button("BombButton", content.transform, "bomb", window.BombOnClick);
-        SceneLoader.Button("CollectButton", content.transform, "collect", window.Collect);
+        PlaceButton(lasso, 300f);
+        PlaceButton(bomb, 0f);
+        PlaceButton(SceneLoader.Button("CollectButton", content.transform, "collect", window.Collect), -300f);
         window.Set("_lassoActivePointer", SceneLoader.Node("ActivePointer", lasso.transform).gameObject)
             .Set("_bombActivePointer", SceneLoader.Node("ActivePointer", bomb.transform).gameObject)
             .Set("targetForMoveLasso", SceneLoader.Node("LassoIcon", content.transform))

@@ -17,7 +17,7 @@ public partial class WindowManager
     {
         var window = Create<UnlockBonusWindow>("UnlockBonusWindow");
         window.Set("m_text", SceneLoader.Label("Text", window.transform, string.Empty));
-        SceneLoader.Button("GoToLibraryButton", window.transform, "OK", window.GoToLibraryButtonClick);
+        PlaceButton(SceneLoader.Button("GoToLibraryButton", window.transform, "OK", window.GoToLibraryButtonClick), -300f);
         Open(window);
         window.Init(pack, string.IsNullOrEmpty(pictureId) ? null : pictureId);
         return window;

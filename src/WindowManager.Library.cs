@@ -7,15 +7,15 @@ public partial class WindowManager
     public TrialInappsWindow OpenTrialInappsWindow(bool fast)
     {
         var window = Create<TrialInappsWindow>("TrialInappsWindow");
-        SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick);
+        PlaceButton(SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick), -300f);
         return Open(window, true, fast ? WindowOpenStyle.None : WindowOpenStyle.FromBottom);
     }
 
     public AbTestWindow OpenAbTestWindow()
     {
         var window = Create<AbTestWindow>("AbTestWindow");
-        SceneLoader.Button("VideoButton", window.transform, "Watch video", window.WatchVideoButtonClick);
-        SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick);
+        PlaceButton(SceneLoader.Button("VideoButton", window.transform, "Watch video", window.WatchVideoButtonClick), 150f);
+        PlaceButton(SceneLoader.Button("SubscribeButton", window.transform, "Subscribe", window.SubscribeButtonClick), -150f);
         return Open(window, true);
     }
 
@@ -42,7 +42,7 @@ public partial class WindowManager
         knob.gameObject.AddComponent<Image>();
         var switcher = switchRect.gameObject.AddComponent<Switcher>();
         switcher.Set("m_knob", knob).Set("m_background", switchRect.gameObject.AddComponent<Image>());
-        SceneLoader.Button("MoreButton", window.transform, "More", window.ClickButtonMore);
+        PlaceButton(SceneLoader.Button("MoreButton", window.transform, "More", window.ClickButtonMore), -500f);
         window.Set("switcher", switcher);
         Open(window);
         window.Init();

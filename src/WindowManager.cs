@@ -62,13 +62,16 @@ public partial class WindowManager : MonoBehaviour
         return window;
     }
 
-    // A popup made as its prefab would be: a full-screen panel with a close button.
+    // A popup made as its prefab would be: a full-screen panel with a close button at its top right corner.
     private static T Create<T>(string name) where T : BaseWindow
     {
         RectTransform panel = SceneLoader.Node(name, null);
         panel.gameObject.AddComponent<Image>();
         var window = panel.gameObject.AddComponent<T>();
-        SceneLoader.Button("CloseButton", panel, "X", window.CloseButtonClick);
+        var close = (RectTransform)SceneLoader.Button("CloseButton", panel, "X", window.CloseButtonClick).transform;
+        close.anchorMin = close.anchorMax = Vector2.one;
+        close.sizeDelta = new Vector2(120f, 120f);
+        close.anchoredPosition = new Vector2(-80f, -80f);
         return window;
     }
 

@@ -11,6 +11,11 @@ public class WorkbookTests : GameTest
     {
         new GameObject("MainManager").AddComponent<MainManager>();
         EngineLoop.RunFrames(30);
+        TapTile(imageId);
+    }
+
+    private static void TapTile(string imageId)
+    {
         NewViewElement tile = Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
         PointerInput.Tap(tile.transform.Find("Image").gameObject);
         EngineLoop.RunFrames(2);
@@ -36,6 +41,27 @@ public class WorkbookTests : GameTest
         Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
         Assert.Null(GameObject.Find("Canvas/MainMenu/BlockPlane"));
         Assert.True(MainManager.Instance.SavedWorksList.CheckSaveOfImageId("20251201_fox"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    // Left and opened again in one run, a 3D picture's screen finds its own new controller, not the destroyed one.
+    [Fact]
+    public void J19_3DPictureOpenedTwiceInOneRun_KeepsItsCubesAndCentreButton()
+    {
+        OpenFromLibrary("20250811_cat");
+        int cubes = GameController.Instance.VoxCubeItems.Count;
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+        EngineLoop.RunFrames(30);
+        Assert.Empty(Object.FindObjectsOfType<GameController>());
+
+        TapTile("20250811_cat");
+        Debug.Errors.Clear();
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/CentrateButton"));
+        EngineLoop.RunSeconds(0.5f);
+
+        Assert.True(cubes > 0);
+        Assert.Equal(cubes, GameController.Instance.VoxCubeItems.Count);
+        Assert.Same(GameController.Instance, Object.FindObjectOfType<GameController>());
         Assert.Empty(Debug.Errors);
     }
 

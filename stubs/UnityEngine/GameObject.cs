@@ -142,8 +142,8 @@ namespace UnityEngine
             {
                 behaviour.Destroyed();
             }
-            component.m_destroyed = true;
             m_components.Remove(component);
+            component.m_destroyed = true;
         }
 
         internal void DestroyHierarchy()
@@ -164,9 +164,9 @@ namespace UnityEngine
                 }
             }
             transform.SetParentInternal(null, false, false);
+            s_all.Remove(this);
             transform.m_destroyed = true;
             m_destroyed = true;
-            s_all.Remove(this);
         }
 
         internal static void DestroyAllSilently()

@@ -158,11 +158,36 @@ namespace UnityEngine.EventSystems
             Up();
         }
 
+        // A finger at a screen point: the press goes to the front object that the hit test finds there.
+        public static void Tap(Vector2 screenPosition)
+        {
+            Down(screenPosition);
+            Up();
+        }
+
+        public static void LongTap(Vector2 screenPosition, float seconds)
+        {
+            Down(screenPosition);
+            EngineLoop.RunSeconds(seconds);
+            Up();
+        }
+
+        public static void Drag(Vector2 from, Vector2 delta, int frames)
+        {
+            Down(from);
+            Slide(from, delta, frames);
+        }
+
         // Presses at the object's centre, moves by delta in even steps with a frame after each, then releases.
         public static void Drag(GameObject target, Vector2 delta, int frames)
         {
             Vector2 from = ScreenPoint(target);
             Down(target, from);
+            Slide(from, delta, frames);
+        }
+
+        private static void Slide(Vector2 from, Vector2 delta, int frames)
+        {
             for (int i = 1; i <= frames; i++)
             {
                 Move(from + delta * ((float)i / frames));

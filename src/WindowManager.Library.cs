@@ -7,15 +7,15 @@ public partial class WindowManager
     public TrialInappsWindow OpenTrialInappsWindow(bool fast)
     {
         var window = Create<TrialInappsWindow>("TrialInappsWindow");
-        SceneLoader.TranslatedButton("SubscribeButton", window.transform, "subscribe", window.SubscribeButtonClick);
+        PlaceButton(SceneLoader.TranslatedButton("SubscribeButton", window.transform, "subscribe", window.SubscribeButtonClick), -300f);
         return Open(window, true, fast ? WindowOpenStyle.None : WindowOpenStyle.FromBottom);
     }
 
     public AbTestWindow OpenAbTestWindow()
     {
         var window = Create<AbTestWindow>("AbTestWindow");
-        SceneLoader.TranslatedButton("VideoButton", window.transform, "watch_video", window.WatchVideoButtonClick);
-        SceneLoader.TranslatedButton("SubscribeButton", window.transform, "subscribe", window.SubscribeButtonClick);
+        PlaceButton(SceneLoader.TranslatedButton("VideoButton", window.transform, "watch_video", window.WatchVideoButtonClick), 150f);
+        PlaceButton(SceneLoader.TranslatedButton("SubscribeButton", window.transform, "subscribe", window.SubscribeButtonClick), -150f);
         return Open(window, true);
     }
 
@@ -42,7 +42,7 @@ public partial class WindowManager
         knob.gameObject.AddComponent<Image>();
         var switcher = switchRect.gameObject.AddComponent<Switcher>();
         switcher.Set("m_knob", knob).Set("m_background", switchRect.gameObject.AddComponent<Image>());
-        SceneLoader.TranslatedButton("MoreButton", window.transform, "more", window.ClickButtonMore);
+        PlaceButton(SceneLoader.TranslatedButton("MoreButton", window.transform, "more", window.ClickButtonMore), -500f);
         window.Set("switcher", switcher);
         Open(window);
         window.Init();

@@ -62,6 +62,29 @@ public static class Program
                 PointerInput.Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])), 10);
                 EngineLoop.RunSeconds(0.5f);
                 break;
+            case "pinch":
+                PointerInput.Pinch(Find(words[1]), Number(words[2]),
+                    words.Length > 4 ? new Vector2(Number(words[3]), Number(words[4])) : Vector2.zero, 10);
+                EngineLoop.RunSeconds(0.5f);
+                break;
+            case "down":
+                PointerInput.Down(Find(words[1]));
+                break;
+            case "move":
+                Vector2 from = Input.mousePosition;
+                for (int i = 1; i <= 10; i++)
+                {
+                    PointerInput.Move(from + new Vector2(Number(words[1]), Number(words[2])) * (i / 10f));
+                    EngineLoop.RunFrame();
+                }
+                break;
+            case "up":
+                PointerInput.Up();
+                EngineLoop.RunSeconds(0.5f);
+                break;
+            case "where":
+                Where(Find(words[1]));
+                break;
             case "message":
                 string arg = words.Length > 3 ? string.Join(" ", words.Skip(3)) : null;
                 EngineLoop.Post(() => Find(words[1]).SendMessage(words[2], arg));
@@ -90,12 +113,32 @@ public static class Program
 
     private static GameObject Find(string path)
     {
-        GameObject found = GameObject.Find(path);
+        GameObject found = path.Contains('#') ? FindNth(path) : GameObject.Find(path);
         if (found == null)
         {
             throw new ArgumentException("no active object " + path);
         }
         return found;
+    }
+
+    // A path whose parts may name the Nth (from 0) of the children so named: NewViewElement(Clone)#3.
+    private static GameObject FindNth(string path)
+    {
+        string[] parts = path.Split('/');
+        Transform found = GameObject.Find(parts[0])?.transform;
+        foreach (string[] part in parts.Skip(1).Select(p => p.Split('#')))
+        {
+            found = found?.Cast<Transform>().Where(c => c.name == part[0]).Skip(part.Length > 1 ? int.Parse(part[1]) : 0).FirstOrDefault();
+        }
+        return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+    }
+
+    // Where an object is (screen pixels under the canvas), how it is turned, and a camera's size.
+    private static void Where(GameObject found)
+    {
+        Camera camera = found.GetComponent<Camera>();
+        Console.WriteLine(found.name + " position " + found.transform.position + " rotation " + found.transform.rotation.eulerAngles
+            + (camera != null ? " size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture) : ""));
     }
 
     // What is on screen: the active objects under the canvas (or under PATH) with their texts.

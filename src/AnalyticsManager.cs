@@ -149,4 +149,33 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
     {
         Send(AnalyticsEvents.fire_avg_impression_7d);
     }
+
+    public void TutorialOpened()
+    {
+        Send(AnalyticsEvents.tutorial_opened);
+    }
+
+    public void TutorialClosed()
+    {
+        Send(AnalyticsEvents.tutorial_closed);
+    }
+
+    public void ShareScreenOpened()
+    {
+        Send(AnalyticsEvents.ShareScr_opened);
+    }
+
+    // A share window button: its own event where it has one, then share_action naming it.
+    public void ShareAction(string action)
+    {
+        if (action == "share")
+        {
+            Send(AnalyticsEvents.ShareBtn_tapped);
+        }
+        else if (action == "save")
+        {
+            Send(AnalyticsEvents.SaveBtn_tapped);
+        }
+        Send(AnalyticsEvents.share_action, new Dictionary<string, object> { { "action", action } });
+    }
 }

@@ -218,6 +218,13 @@ public static class AppData
         get { return GetBool("loupeEnabled", true); }
     }
 
+    // Set when the tutorial has been opened on this device.
+    public static bool TutorialShown
+    {
+        get { return PlayerPrefsWrapper.GetBool("tutorialShown"); }
+        set { PlayerPrefsWrapper.SetBool("tutorialShown", value); }
+    }
+
     public static bool GPCheater
     {
         get { return PlayerPrefsWrapper.GetBool("gpCheater"); }

@@ -46,10 +46,12 @@ public partial class MainManager
 
         RectTransform topPanel = SceneLoader.Node("TopPanel", root, new Vector2(1080f, 200f), new Vector2(0f, 860f));
         topPanel.gameObject.AddComponent<CanvasGroup>();
-        SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick);
+        SceneLoader.Button("BackButton", topPanel, "<", workbook.BackButtonClick);
         // Named as the ads badge's reward window finds them (PromoBoostWindow.Collect).
         var lasso = SceneLoader.Add<LassoButton>("lasso_button", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
+        // A button, so the press stays on it and is not taken by the 3D screen's touch handling.
+        lasso.gameObject.AddComponent<Button>();
         SceneLoader.Add<Image>("bomb_button", topPanel);
         BuildCreateRoomButton(topPanel);
         RectTransform coloringPanel = SceneLoader.Node("ColoringPanel", root, new Vector2(1080f, 300f), new Vector2(0f, -810f));
@@ -91,6 +93,7 @@ public partial class MainManager
         }
         manager.Init(imageInfo, savedWork, openType, coloring);
         root.gameObject.SetActive(true);
+        WindowManager.Instance.OpenTutorialOnce();
         return manager;
     }
 

@@ -37,7 +37,7 @@ public class NewWorkbook : MonoBehaviour, IPointerClickHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         int x, y;
-        if (!PixelAt(eventData.position, out x, out y))
+        if (eventData.dragging || !PixelAt(eventData.position, out x, out y))
         {
             return;
         }
@@ -59,8 +59,15 @@ public class NewWorkbook : MonoBehaviour, IPointerClickHandler
         return x >= 0 && y >= 0 && x < tex.width && y < tex.height;
     }
 
-    // The win screen's OK: the work is saved and the library comes back on the page it was left on.
+    // The win screen's OK: the work is saved and its share window opens; closing it leaves the screen.
     public void OkButtonClick()
+    {
+        NewWorkbookManager.Instance.SaveWork();
+        WindowManager.Instance.OpenShareWindow(NewWorkbookManager.Instance.MakeSaveData(), BackButtonClick);
+    }
+
+    // Back: the work is saved and the library comes back on the page it was left on.
+    public void BackButtonClick()
     {
         NewWorkbookManager.Instance.SaveWork();
         Destroy(NewWorkbookManager.Instance.gameObject);

@@ -1,12 +1,17 @@
 using System.Collections.Generic;
 using Assets.Scripts.Helper;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 // The 3D colouring screen ("GameScene"): the picture's numbered pixels are cubes of one layer; a tap colours the cube
-// under it, seen through the 3D camera.
-public class NewWorkbook3D : NewWorkbook
+// under it, seen through the 3D camera. A drag turns the view round the model, two fingers zoom by their spread and
+// move the view with their midpoint, and a finger held still shows the loupe, which follows it until it lifts.
+public class NewWorkbook3D : NewWorkbook, IPointerDownHandler, IPointerUpHandler, IDragHandler
 {
+    private const float LoupeHoldTime = 0.5f;
+    private const float DegreesPerPixel = 0.2f;
+
     [SerializeField]
     private CameraManager3D m_cameraManager;
     [SerializeField]
@@ -14,6 +19,10 @@ public class NewWorkbook3D : NewWorkbook
 
     private readonly Dictionary<int, VoxCubeItem> m_cubes = new Dictionary<int, VoxCubeItem>();
     private Scene m_previousScene;
+    private bool m_pressed;
+    private bool m_loupeShown;
+    private float m_pressTime;
+    private Vector2 m_finger;
 
     private void Awake()
     {
@@ -41,6 +50,60 @@ public class NewWorkbook3D : NewWorkbook
         Coloring.OnChanged += ShowColored;
         ShowColored();
         m_cameraManager.Init();
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        m_pressed = true;
+        m_pressTime = Time.time;
+        m_finger = eventData.position;
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        m_finger = eventData.position;
+        if (m_loupeShown || Input.touchCount > 1)
+        {
+            return;
+        }
+        m_pressed = false;
+        m_cameraManager.RotateCamera(eventData.delta.x * DegreesPerPixel, eventData.delta.y * DegreesPerPixel);
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        m_pressed = false;
+        if (m_loupeShown)
+        {
+            m_loupeShown = false;
+            m_cameraManager.SwitchLoupeOnOff(false);
+        }
+    }
+
+    private void Update()
+    {
+        if (Input.touchCount == 2)
+        {
+            Pinch(Input.GetTouch(0), Input.GetTouch(1));
+        }
+        else if (m_pressed && !m_loupeShown && Time.time - m_pressTime >= LoupeHoldTime)
+        {
+            m_loupeShown = true;
+            m_cameraManager.SwitchLoupeOnOff(true);
+        }
+        if (m_loupeShown)
+        {
+            m_cameraManager.UpdateLoupe(m_finger);
+        }
+    }
+
+    private void Pinch(Touch first, Touch second)
+    {
+        Camera camera = m_cameraManager.MainCamera;
+        Vector2 wasFirst = first.position - first.deltaPosition, wasSecond = second.position - second.deltaPosition;
+        float size = camera.orthographicSize * Vector2.Distance(wasFirst, wasSecond) / Vector2.Distance(first.position, second.position);
+        m_cameraManager.ChangeOrtoSize(Mathf.Clamp(size, m_cameraManager.MinOrtoSize, m_cameraManager.MaxOrtoSize));
+        m_cameraManager.MoveCamera(camera.ScreenToWorldPoint((wasFirst + wasSecond) / 2f) - camera.ScreenToWorldPoint((first.position + second.position) / 2f));
     }
 
     private void ShowColored()

@@ -104,7 +104,7 @@ public class NewWorkbookManager : MonoBehaviour
         }
     }
 
-    private SavedWorkData MakeSaveData()
+    public SavedWorkData MakeSaveData()
     {
         SavedWorkData data = m_imageInfo.Is3D ? new SavedWorkData3D(m_saveId) : new SavedWorkData(m_saveId);
         data.Init(m_imageInfo, NumberColoring.GetResTexture().EncodeToPNG(), 1, NumberColoring.IsCompleted);

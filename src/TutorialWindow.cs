@@ -2,15 +2,21 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The tutorial: its pages play one after another; the last page's close button closes it.
-public class TutorialWindow : MonoBehaviour
+public class TutorialWindow : BaseWindow
 {
     [SerializeField]
     private List<TutorialPage> m_pages = new List<TutorialPage>();
 
     private int m_current = -1;
 
+    protected override string WindowName
+    {
+        get { return null; }
+    }
+
     private void Start()
     {
+        AnalyticsManager.Instance.TutorialOpened();
         NextPage();
     }
 
@@ -31,8 +37,9 @@ public class TutorialWindow : MonoBehaviour
         m_pages[m_current].Play();
     }
 
-    public void CloseButtonClick()
+    public override void CloseButtonClick()
     {
-        Destroy(gameObject);
+        AnalyticsManager.Instance.TutorialClosed();
+        base.CloseButtonClick();
     }
 }

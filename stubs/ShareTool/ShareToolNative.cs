@@ -1,4 +1,4 @@
-// Stand-in for the device side of the share plugin (Java class com.share_tool.ShareTool) and the clipboard plugin (com.my.MyClipboardManager): the share sheet keeps what it was given, the gallery is a folder under the data folder, the clipboard keeps its text.
+// Stand-in for the device side of the share plugin (Java class com.share_tool.ShareTool) and the clipboard plugin (com.my.MyClipboardManager): the share sheet keeps and prints what it was given, the gallery is a folder under the data folder, the clipboard keeps its text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,17 +32,23 @@ namespace ShareTool
             switch (method)
             {
                 case "share":
-                    Shared.Add((string)args[2]);
-                    return null;
+                    return Share((string)args[2]);
                 case "shareImage":
-                    Shared.Add((string)args[3]);
-                    return null;
+                    return Share((string)args[3]);
                 case "saveIntoGallery":
                     return SaveIntoGallery((string)args[0], (string)args[1]);
                 case "copyToClipboard":
                     Clipboard = (string)args[1];
                     return null;
             }
+            return null;
+        }
+
+        // The share sheet prints what it got.
+        private static object Share(string item)
+        {
+            Shared.Add(item);
+            Console.WriteLine("share sheet: " + item);
             return null;
         }
 

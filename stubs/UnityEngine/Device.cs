@@ -147,8 +147,15 @@ namespace UnityEngine
         }
     }
 
-    // The host moves the pointer and presses buttons with SetMouse; the frame loop calls EndFrame, which ends the
-    // one-frame Down and Up states.
+    // A finger on the screen: where it is and how far it moved since the last frame.
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+    }
+
+    // The host moves the pointer and presses buttons with SetMouse, and puts fingers on the screen with SetTouches; the
+    // frame loop calls EndFrame, which ends the one-frame Down and Up states.
     public static class Input
     {
         private const int ButtonCount = 3;
@@ -157,7 +164,22 @@ namespace UnityEngine
         private static readonly bool[] s_Down = new bool[ButtonCount];
         private static readonly bool[] s_Up = new bool[ButtonCount];
 
+        private static Touch[] s_Touches = new Touch[0];
+
         public static Vector3 mousePosition { get; set; }
+
+        public static int touchCount => s_Touches.Length;
+
+        public static Touch GetTouch(int index)
+        {
+            return s_Touches[index];
+        }
+
+        // Stand-in only: the fingers on the screen from now on.
+        public static void SetTouches(params Touch[] touches)
+        {
+            s_Touches = touches;
+        }
 
         public static void SetMouse(Vector3 position, bool pressed)
         {
@@ -188,6 +210,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             mousePosition = new Vector3(0f, 0f, 0f);
+            s_Touches = new Touch[0];
             Array.Clear(s_Held, 0, ButtonCount);
             EndFrame();
         }

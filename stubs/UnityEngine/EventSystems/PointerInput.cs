@@ -171,6 +171,25 @@ namespace UnityEngine.EventSystems
             Up();
         }
 
+        // Two fingers 200 px apart across the object's centre: in even steps, with a frame after each, their spread
+        // grows scale times and their midpoint moves by delta; then they lift. They reach Input's touches only.
+        public static void Pinch(GameObject target, float scale, Vector2 delta, int frames)
+        {
+            Vector2 centre = ScreenPoint(target), half = new Vector2(100f, 0f);
+            Vector2 a = centre - half, b = centre + half;
+            for (int i = 1; i <= frames; i++)
+            {
+                float t = (float)i / frames;
+                Vector2 mid = centre + delta * t, spread = half * Mathf.Lerp(1f, scale, t);
+                Input.SetTouches(new Touch { position = mid - spread, deltaPosition = mid - spread - a },
+                    new Touch { position = mid + spread, deltaPosition = mid + spread - b });
+                a = mid - spread;
+                b = mid + spread;
+                EngineLoop.RunFrame();
+            }
+            Input.SetTouches();
+        }
+
         internal static void Reset()
         {
             s_Data = null;

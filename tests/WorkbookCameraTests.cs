@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // J19: CameraManager3D and Loupe3D of the 3D colouring screen.
@@ -27,31 +28,40 @@ public class WorkbookCameraTests : GameTest
         return x > 180f ? x - 360f : x;
     }
 
+    // Through the screen's touch handling: a tap colours, two fingers zoom within the limits and move the view, a drag turns it without
+    // colouring, a finger held still shows the loupe over it until it lifts; the centre button frames the model again.
     [Fact]
-    public void J19_ZoomPanOrbitCentreAndLoupe()
+    public void J19_TapColours_PinchZoomsWithinLimitsAndMoves_DragTurns_HeldFingerShowsLoupe_CentreButton()
     {
-        m_manager.ChangeOrtoSize(m_manager.MinOrtoSize);
+        GameObject picture = GameObject.Find("Canvas/Workbook/ColoringSpace/Picture");
+        PointerInput.Tap(picture);
+        Assert.Single(NewWorkbookManager.Instance.NumberColoring.GetHistory().Steps);
+        PointerInput.Pinch(picture, 10f, Vector2.zero, 10);
+        Assert.Equal(m_manager.MinOrtoSize, m_camera.orthographicSize);
         Assert.Equal(1f, m_cubes.GetFloat("_CamDepth"));
-        m_manager.ChangeOrtoSize(m_manager.MaxOrtoSize);
+        PointerInput.Pinch(picture, 0.1f, Vector2.zero, 10);
+        Assert.Equal(m_manager.MaxOrtoSize, m_camera.orthographicSize);
         Assert.Equal(0f, m_cubes.GetFloat("_CamDepth"));
 
-        m_manager.MoveCamera(new Vector3(500f, 0f, 0f));
-        Assert.InRange(m_camera.WorldToViewportPoint(Vector3.zero).x, -0.001f, 1.001f);
+        PointerInput.Pinch(picture, 1f, new Vector2(200f, 0f), 10);
+        Assert.True(m_camera.transform.position.x < -1f);
 
-        for (int i = 0; i < 30; i++)
-        {
-            m_manager.RotateCamera(5f, 10f);
-        }
+        PointerInput.Drag(picture, new Vector2(0f, 600f), 10);
         Assert.InRange(Pitch(), -90f, -70f);
+        Assert.Single(NewWorkbookManager.Instance.NumberColoring.GetHistory().Steps);
 
-        m_manager.CenterateCamera();
+        PointerInput.Down(picture);
+        EngineLoop.RunSeconds(0.6f);
+        PointerInput.Move(new Vector2(300f, 900f));
+        EngineLoop.RunFrame();
+        Assert.True(m_loupe.gameObject.activeSelf);
+        Assert.Equal(m_camera.ScreenToWorldPoint(new Vector2(300f, 900f)), m_loupeCamera.position);
+        PointerInput.Up();
+        Assert.False(m_loupe.gameObject.activeSelf);
+
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/CentrateButton"));
         EngineLoop.RunSeconds(0.5f);
         Assert.Equal(21f, m_camera.orthographicSize);
-        Assert.True(m_manager.GetComponent<CameraManager3D>().Loupe != null);
-
-        m_loupe.SwitchOnOff(true);
-        m_manager.UpdateLoupe(new Vector2(300f, 900f));
-        Assert.Equal(m_camera.ScreenToWorldPoint(new Vector2(300f, 900f)), m_loupeCamera.position);
     }
 
     // While the win screen holds the camera, input is ignored.

@@ -1,4 +1,5 @@
 using System.Linq;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,13 +12,18 @@ public class WorkbookTests : GameTest
     {
         new GameObject("MainManager").AddComponent<MainManager>();
         EngineLoop.RunFrames(30);
+        TapTile(imageId);
+    }
+
+    private static void TapTile(string imageId)
+    {
         NewViewElement tile = Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
         PointerInput.Tap(tile.transform.Find("Image").gameObject);
         EngineLoop.RunFrames(2);
     }
 
     [Fact]
-    public void J18_CompletedPictureRunsTheWinScreen_SkipSavesAndReturnsToLibrary()
+    public void J18_CompletedPictureRunsTheWinScreen_SkipSavesAndItsShareWindowReturnsToLibrary()
     {
         OpenFromLibrary("20251201_fox");
         Debug.Errors.Clear();
@@ -31,6 +37,7 @@ public class WorkbookTests : GameTest
         Assert.True(NewWorkbookManager.Instance.DisableSaveOnPause);
 
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
+        PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
         EngineLoop.RunFrames(2);
         Assert.Null(GameObject.Find("Canvas/Workbook"));
         Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
@@ -50,15 +57,6 @@ public class WorkbookTests : GameTest
         return go;
     }
 
-    private static TutorialPage Page(Transform parent)
-    {
-        var page = new GameObject("Page").AddComponent<TutorialPage>();
-        page.transform.SetParent(parent, false);
-        var close = new GameObject("Close");
-        close.SetActive(false);
-        return page.Set("m_animator", page.gameObject.AddComponent<Animator>()).Set("m_closeButton", close);
-    }
-
     private static Texture2D Blank(int size)
     {
         var texture = new Texture2D(size, size);
@@ -67,49 +65,45 @@ public class WorkbookTests : GameTest
         return texture;
     }
 
+    // The first colouring screen on the device opens the tutorial, the second does not. Its pages play in turn (the
+    // animations' events are called as the engine would), the brush paints, the overlay fades and the cubes get numbers.
     [Fact]
-    public void J20_TutorialCubesGetNumbersAndColours_BrushPaints_OverlayFades_PagesPlay()
+    public void J20_FirstColouringScreenOpensTheTutorialOnce_BrushPaints_OverlayFades_CubesNumbered()
     {
-        var window = new GameObject("TutorialWindow");
-        window.SetActive(false);
-        TutorialPage first = Page(window.transform), second = Page(window.transform);
-        window.AddComponent<TutorialWindow>().Set("m_pages", new System.Collections.Generic.List<TutorialPage> { first, second });
-        var model = new GameObject("Model").AddComponent<Tutorial3DMoveVox>();
-        model.transform.SetParent(window.transform, false);
-        model.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        GameObject cube = Cube(model.transform, 6);
-        var material = new Material(Shader.Find("TutorGray"));
-        var gray = new GameObject("Gray").AddComponent<TutorGrayImageAnimationController>();
-        gray.Set("m_material", material);
-        var image = new GameObject("Res").AddComponent<Image>();
-        image.sprite = Sprite.Create(Blank(32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f));
-        Texture2D authored = image.sprite.texture;
-        var loupe = new GameObject("LoupeRes").AddComponent<Image>();
-        var brush = new GameObject("Brush");
-        brush.SetActive(false);
-        var controller = brush.AddComponent<TutorBrushResImageAnimationController>().Set("m_resImage", image).Set("m_loupeResImage", loupe);
-        brush.SetActive(true);
-        window.SetActive(true);
-        EngineLoop.RunFrames(2);
-
-        Mesh mesh = cube.GetComponent<MeshFilter>().mesh;
-        Assert.Equal(new Vector2(0.2f, 0.2f), mesh.uv[7]);
-        Assert.All(mesh.colors, c => Assert.Equal(new Color(220 / 255f, 77 / 255f, 110 / 255f, 0f).ToString(), c.ToString()));
-        Assert.Equal(Vector3.one, model.transform.localScale);
-
-        controller.AnimationEventHandler(0);
-        controller.AnimationEventHandler(6);
-        Assert.Equal(new Color(174 / 255f, 204 / 255f, 85 / 255f).ToString(), loupe.sprite.texture.GetPixel(15, 11).ToString());
-        Assert.Equal(Color.white, authored.GetPixel(14, 14));
-
-        gray.Set("m_alpha", 0.25f);
+        OpenFromLibrary("20251201_fox");
+        var colour = GameObject.Find("Canvas/TutorialWindow/ColourPage").GetComponent<TutorialPage>();
+        Assert.Equal("play", colour.GetComponent<Animator>().CurrentState);
+        var brush = colour.GetComponent<TutorBrushResImageAnimationController>();
+        brush.AnimationEventHandler(0);
+        brush.AnimationEventHandler(6);
+        Assert.Equal(new Color(174 / 255f, 204 / 255f, 85 / 255f).ToString(),
+            colour.transform.Find("LoupePicture").GetComponent<Image>().sprite.texture.GetPixel(15, 11).ToString());
+        var gray = colour.GetComponentInChildren<TutorGrayImageAnimationController>().Set("m_alpha", 0.25f);
         EngineLoop.RunFrame();
-        Assert.Equal(0.25f, material.GetFloat("_Alpha"));
+        Assert.Equal(0.25f, gray.GetComponent<Image>().material.GetFloat("_Alpha"));
 
-        Assert.Equal("play", first.GetComponent<Animator>().CurrentState);
-        window.GetComponent<TutorialWindow>().NextPage();
-        Assert.False(first.gameObject.activeSelf);
-        Assert.Equal("play", second.GetComponent<Animator>().CurrentState);
+        colour.EnableCloseButton();
+        PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/ColourPage/CloseButton"));
+        EngineLoop.RunFrames(2);
+        Assert.False(colour.gameObject.activeSelf);
+        GameObject model = GameObject.Find("Canvas/TutorialWindow/ModelPage");
+        Assert.Equal("play", model.GetComponent<Animator>().CurrentState);
+        Mesh mesh = model.GetComponentInChildren<MeshFilter>().mesh;
+        Assert.Equal(new Vector2(0f, 0.2f), mesh.uv[7]);
+        Assert.Equal(new Color(240 / 255f, 116 / 255f, 28 / 255f, 0f).ToString(), mesh.colors[0].ToString());
+
+        model.GetComponent<TutorialPage>().EnableCloseButton();
+        PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/ModelPage/CloseButton"));
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find("Canvas/TutorialWindow"));
+        Assert.Contains(FB.LoggedEvents, e => e.Name == "tutorial_opened");
+        Assert.Contains(FB.LoggedEvents, e => e.Name == "tutorial_closed");
+
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+        EngineLoop.RunFrames(2);
+        TapTile("20251201_fox");
+        Assert.NotNull(GameObject.Find("Canvas/Workbook"));
+        Assert.Null(GameObject.Find("Canvas/TutorialWindow"));
     }
 
     // The cube's own colour index reaches the tutorial component; with the serialized -1 Start threw.

@@ -49,10 +49,12 @@ public partial class MainManager
         topPanel.gameObject.AddComponent<CanvasGroup>();
         // Side by side along the panel, so that each takes the finger on its own place.
         Vector2 middle = new Vector2(0.5f, 0.5f), size = new Vector2(150f, 150f);
-        SetRect(SceneLoader.Button("BackButton", topPanel, "<", workbook.OkButtonClick).transform, middle, middle, size, new Vector2(-440f, 0f));
+        SetRect(SceneLoader.Button("BackButton", topPanel, "<", workbook.BackButtonClick).transform, middle, middle, size, new Vector2(-440f, 0f));
         // Named as the ads badge's reward window finds them (PromoBoostWindow.Collect).
         var lasso = SceneLoader.Add<LassoButton>("lasso_button", topPanel);
         lasso.Set("m_icon", lasso.gameObject.AddComponent<Image>());
+        // A button, so the press stays on it and is not taken by the 3D screen's touch handling.
+        lasso.gameObject.AddComponent<Button>();
         SetRect(lasso.transform, middle, middle, size, new Vector2(-240f, 0f));
         SetRect(SceneLoader.Add<Image>("bomb_button", topPanel).transform, middle, middle, size, new Vector2(-60f, 0f));
         BuildCreateRoomButton(topPanel);
@@ -95,6 +97,7 @@ public partial class MainManager
         }
         manager.Init(imageInfo, savedWork, openType, coloring);
         root.gameObject.SetActive(true);
+        WindowManager.Instance.OpenTutorialOnce();
         return manager;
     }
 

@@ -200,6 +200,13 @@ public class PurchasesAdsGameTests : GameTest
         {
             PointerInput.Tap(Tile(id));
             EngineLoop.RunFrames(10);
+            if (id == "20251201_fox")
+            {
+                // The first colouring screen opens the tutorial over it: the badge starts once it closes.
+                Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Contains(".onGameStart"));
+                PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/CloseButton"));
+                EngineLoop.RunFrames(10);
+            }
             Assert.Equal(CalroRexNative.ClassName + ".onGameStart", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
             PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
             EngineLoop.RunFrames(10);

@@ -13,6 +13,7 @@ public static class Program
 
     public static void Main()
     {
+        EngineLoop.Paced = true;
         new GameObject("MainManager").AddComponent<MainManager>();
         EngineLoop.RunSeconds(1f);
         Console.WriteLine(Help);

@@ -63,6 +63,15 @@ public class NewWorkbook : MonoBehaviour, IPointerClickHandler
     public void OkButtonClick()
     {
         NewWorkbookManager.Instance.SaveWork();
+        // Leaving a shared picture leaves its room.
+        if (HostNetworker.Instance != null && HostNetworker.Instance.IsConnected)
+        {
+            HostNetworker.Instance.Disconnect();
+        }
+        if (ClientNetworker.Instance != null && ClientNetworker.Instance.IsConnected)
+        {
+            ClientNetworker.Instance.Disconnect();
+        }
         Destroy(NewWorkbookManager.Instance.gameObject);
         MainManager.Instance.StartLibrary(MainMenu.LastPage, true);
     }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,9 +12,17 @@ using Xunit;
 // scene's HostNetworker serving the picture opened first; the joining side is the same UI back in the menu, with a
 // LocalDiscovery of its own (its device's); and when the joiner's picture opens, NewWorkbookManager.Init also points
 // the (connected) HostNetworker at that picture, so the test points it back at the host's own, as its device would.
+// The two sides still talk through the stand-in's sockets, and the match table is this test's own folder.
 public class SharedColouringTests : GameTest
 {
     private const string Views = "Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/";
+    private readonly string m_matches;
+
+    public SharedColouringTests()
+    {
+        m_matches = Path.Combine(DataPath, "matches");
+        Environment.SetEnvironmentVariable(NetworkMatch.TableVariable, m_matches);
+    }
 
     private static void StartGame()
     {
@@ -41,7 +51,9 @@ public class SharedColouringTests : GameTest
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/CreateRoomButton/" + createButton));
         EngineLoop.RunFrames(3);
         Assert.Equal(new Color(0.28f, 0.86f, 0.3f, 1f), GameObject.Find("Canvas/Workbook/TopPanel/CreateRoomButton/Icon").GetComponent<UnityEngine.UI.Image>().color);
-        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+        // The host's device stays in its room; this UI leaves the picture as the joining device's, without Back.
+        UnityEngine.Object.Destroy(NewWorkbookManager.Instance.gameObject);
+        MainManager.Instance.StartLibrary(MainMenu.LastPage, true);
         new GameObject("JoinerDiscovery").AddComponent<LocalDiscovery>();
         EngineLoop.RunFrames(3);
         PointerInput.Tap(GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Header/JoinButton"));
@@ -110,6 +122,12 @@ public class SharedColouringTests : GameTest
         JoinAndColour(host);
         Assert.Equal(pictureId, MainMenu.CurrentImageInfo.Id);
         Assert.Empty(Debug.Errors);
+
+        // Back leaves the room: here both sides' (one process), so the match is gone and nobody stays connected.
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
+        EngineLoop.RunFrames(3);
+        Assert.False(NetworkServer.active || ClientNetworker.Instance.IsConnected || NetworkManager.singleton.client != null);
+        Assert.Empty(Directory.GetFiles(m_matches));
     }
 
     [Fact]

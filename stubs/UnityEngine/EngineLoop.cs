@@ -3,7 +3,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -44,6 +46,11 @@ namespace UnityEngine
         private static readonly Queue<Action> s_mainThread = new Queue<Action>();
 
         public static event Action FrameEnded;
+
+        // Set by the host: a frame starts no sooner than a frame step after the one before, so frames follow the clock.
+        public static bool Paced { get; set; }
+        private static readonly Stopwatch s_clock = Stopwatch.StartNew();
+        private static double s_frameDue;
 
         // The SDK stand-ins forget their recorded state here.
         internal static event Action Resetting;
@@ -89,6 +96,15 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
+            if (Paced)
+            {
+                double wait = s_frameDue - s_clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+                s_frameDue = Math.Max(s_frameDue, s_clock.Elapsed.TotalSeconds) + FrameStep;
+            }
             Time.s_frameCount++;
             Time.s_time += Time.deltaTime;
             Time.s_unscaledTime += FrameStep;

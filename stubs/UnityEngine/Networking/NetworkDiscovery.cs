@@ -1,12 +1,19 @@
-// Stand-in for UNet's NetworkDiscovery: a server sends broadcastData every broadcastInterval ms to the listening
-// clients of this process with the same port and key; each reception lands on the next frame.
+// Stand-in for UNet's NetworkDiscovery over UDP on the loopback network: a server sends its key and broadcastData
+// every broadcastInterval ms to 127.255.255.255 on broadcastPort; a client listens there with address reuse (so every
+// listener on this machine hears it) and hands on each reception with the same key, read at the end of a frame.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 
 namespace UnityEngine.Networking
 {
     public class NetworkDiscovery : MonoBehaviour
     {
         internal static readonly List<NetworkDiscovery> s_running = new List<NetworkDiscovery>();
+        private static readonly IPAddress s_broadcast = IPAddress.Parse("127.255.255.255");
 
         [field: SerializeField] public int broadcastPort { get; set; } = 47777;
         [field: SerializeField] public int broadcastKey { get; set; } = 2222;
@@ -19,6 +26,7 @@ namespace UnityEngine.Networking
 
         private bool m_initialized;
         private float m_nextBroadcast;
+        private Socket m_socket;
 
         public bool Initialize()
         {
@@ -53,6 +61,22 @@ namespace UnityEngine.Networking
                 Debug.LogError("NetworkDiscovery " + (running ? "already running" : "not initialized"));
                 return false;
             }
+            m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            try
+            {
+                m_socket.EnableBroadcast = server;
+                if (!server)
+                {
+                    m_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                    m_socket.Bind(new IPEndPoint(s_broadcast, broadcastPort));
+                }
+            }
+            catch (SocketException e)
+            {
+                Debug.LogError("NetworkDiscovery cannot listen on port " + broadcastPort + ": " + e.Message);
+                m_socket.Close();
+                return false;
+            }
             running = true;
             isServer = server;
             isClient = !server;
@@ -72,6 +96,7 @@ namespace UnityEngine.Networking
             isServer = false;
             isClient = false;
             s_running.Remove(this);
+            m_socket.Close();
         }
 
         public virtual void OnReceivedBroadcast(string fromAddress, string data)
@@ -80,22 +105,48 @@ namespace UnityEngine.Networking
 
         internal static void Broadcast()
         {
-            s_running.RemoveAll(d => d == null);
-            foreach (NetworkDiscovery server in s_running.FindAll(d => d.isServer && Time.time >= d.m_nextBroadcast))
+            foreach (NetworkDiscovery gone in s_running.FindAll(d => d == null))
             {
-                server.m_nextBroadcast = Time.time + server.broadcastInterval / 1000f;
-                string data = server.broadcastData;
-                foreach (NetworkDiscovery listener in s_running.FindAll(d => d.isClient && d.broadcastPort == server.broadcastPort && d.broadcastKey == server.broadcastKey))
+                gone.m_socket.Close();
+                s_running.Remove(gone);
+            }
+            foreach (NetworkDiscovery discovery in s_running.ToList())
+            {
+                try
                 {
-                    Loopback.Enqueue(() =>
-                    {
-                        if (listener != null && listener.isClient)
-                        {
-                            listener.OnReceivedBroadcast("127.0.0.1", data);
-                        }
-                    });
+                    discovery.Poll();
+                }
+                catch (SocketException e)
+                {
+                    Debug.LogWarning("NetworkDiscovery: " + e.Message);
                 }
             }
+        }
+
+        private void Poll()
+        {
+            if (isServer && Time.time >= m_nextBroadcast)
+            {
+                m_nextBroadcast = Time.time + broadcastInterval / 1000f;
+                byte[] packet = BitConverter.GetBytes(broadcastKey).Concat(Encoding.UTF8.GetBytes(broadcastData)).ToArray();
+                m_socket.SendTo(packet, new IPEndPoint(s_broadcast, broadcastPort));
+            }
+            while (isClient && m_socket.Available > 0)
+            {
+                var packet = new byte[m_socket.Available];
+                EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                int count = m_socket.ReceiveFrom(packet, ref from);
+                if (count >= 4 && BitConverter.ToInt32(packet, 0) == broadcastKey)
+                {
+                    OnReceivedBroadcast(((IPEndPoint)from).Address.ToString(), Encoding.UTF8.GetString(packet, 4, count - 4));
+                }
+            }
+        }
+
+        internal static void Reset()
+        {
+            s_running.ForEach(d => d.m_socket.Close());
+            s_running.Clear();
         }
     }
 }

@@ -1,17 +1,20 @@
-// Stand-in for UNet's NetworkServer, NetworkClient and NetworkConnection: an in-process transport. The server
-// listens on a port (or on a match); a client on this machine's address connects to it; messages travel as the
-// bytes their Serialize wrote and arrive on the next frame.
+// Stand-in for UNet's NetworkServer, NetworkClient and NetworkConnection: a transport over loopback TCP. The server
+// listens on 127.0.0.1 (on its port, or for a match on a free port the match table names); a client on this machine's
+// address connects to it, a message travels as its length, its type and the bytes its Serialize wrote, and the
+// frames that arrived are read at the end of each frame. The host's own client is joined to the server in process.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using UnityEngine.Networking.Match;
 using UnityEngine.Networking.NetworkSystem;
 using UnityEngine.Networking.Types;
 
 namespace UnityEngine.Networking
 {
-    // Deliveries queued in frame N run at the end of frame N+1; discovery broadcasts are driven from here too.
+    // Deliveries queued in frame N run at the end of frame N+1, after what the sockets brought in by then.
     internal static class Loopback
     {
         private static readonly List<KeyValuePair<int, Action>> s_queue = new List<KeyValuePair<int, Action>>();
@@ -35,6 +38,8 @@ namespace UnityEngine.Networking
         private static void Drain()
         {
             NetworkDiscovery.Broadcast();
+            NetworkServer.Accept();
+            NetworkConnection.ReadAll();
             List<KeyValuePair<int, Action>> due = s_queue.FindAll(p => p.Key < Time.frameCount);
             s_queue.RemoveAll(p => p.Key < Time.frameCount);
             foreach (KeyValuePair<int, Action> delivery in due)
@@ -60,9 +65,9 @@ namespace UnityEngine.Networking
         internal static void Reset()
         {
             NetworkServer.Shutdown();
-            NetworkMatch.s_matches.Clear();
-            NetworkMatch.s_lastId = 0;
-            NetworkDiscovery.s_running.Clear();
+            NetworkConnection.CloseAll();
+            NetworkMatch.Reset();
+            NetworkDiscovery.Reset();
             s_queue.Clear();
             s_hooked = false;
         }
@@ -72,7 +77,7 @@ namespace UnityEngine.Networking
     {
         internal static readonly Dictionary<short, NetworkMessageDelegate> s_handlers = new Dictionary<short, NetworkMessageDelegate>();
         private static readonly List<NetworkConnection> s_connections = new List<NetworkConnection>();
-        private static int s_port = -1;
+        private static TcpListener s_listener;
         private static NetworkID s_match = NetworkID.Invalid;
 
         public static bool active { get; private set; }
@@ -92,10 +97,22 @@ namespace UnityEngine.Networking
                 Debug.LogError("NetworkServer is already listening");
                 return false;
             }
+            try
+            {
+                s_listener = new TcpListener(IPAddress.Loopback, match != NetworkID.Invalid ? 0 : port);
+                s_listener.Start();
+            }
+            catch (SocketException e)
+            {
+                Debug.LogError("NetworkServer cannot listen on port " + port + ": " + e.Message);
+                s_listener = null;
+                return false;
+            }
+            Loopback.Hook();
             active = true;
-            s_port = port;
             s_match = match;
             s_connections.Add(null);
+            Publish();
             return true;
         }
 
@@ -112,46 +129,49 @@ namespace UnityEngine.Networking
                 {
                     conn.m_connected = false;
                     conn.m_closed = true;
-                    conn.m_peer.Drop();
+                    conn.Close();
+                    conn.m_peer?.Drop();
                 }
             }
+            s_listener?.Stop();
+            s_listener = null;
             s_connections.Clear();
             s_handlers.Clear();
             active = false;
-            s_port = -1;
             s_match = NetworkID.Invalid;
         }
 
-        internal static bool Serves(int port, NetworkID match)
+        // A match's entry in the table names the port its host listens on and how many players it holds.
+        private static void Publish()
         {
-            return active && s_match == match && (match != NetworkID.Invalid ? NetworkMatch.s_matches.ContainsKey(match) : s_port == port);
+            if (active && s_match != NetworkID.Invalid)
+            {
+                NetworkMatch.Publish(s_match, ((IPEndPoint)s_listener.LocalEndpoint).Port, s_connections.Count(c => c != null));
+            }
         }
 
-        internal static int PlayerCount(NetworkID match)
+        // The host's own client, joined in process.
+        internal static void AcceptLocal(NetworkConnection clientSide)
         {
-            return active && s_match == match ? s_connections.FindAll(c => c != null).Count : 0;
-        }
-
-        internal static void Accept(NetworkConnection clientSide, bool local)
-        {
-            var serverSide = new NetworkConnection(s_handlers, local ? "localClient" : "127.0.0.1")
-            {
-                connectionId = local ? 0 : s_connections.Count,
-                m_peer = clientSide,
-                m_connected = true
-            };
-            if (local)
-            {
-                s_connections[0] = serverSide;
-            }
-            else
-            {
-                s_connections.Add(serverSide);
-            }
+            var serverSide = new NetworkConnection(s_handlers, "localClient") { m_peer = clientSide, m_connected = true };
+            s_connections[0] = serverSide;
             clientSide.m_peer = serverSide;
             clientSide.m_connected = true;
+            Publish();
             serverSide.Invoke(MsgType.Connect, new byte[0]);
             clientSide.Invoke(MsgType.Connect, new byte[0]);
+        }
+
+        internal static void Accept()
+        {
+            while (active && s_listener.Pending())
+            {
+                var serverSide = new NetworkConnection(s_handlers, "127.0.0.1") { connectionId = s_connections.Count, m_connected = true };
+                serverSide.Attach(s_listener.AcceptSocket());
+                s_connections.Add(serverSide);
+                Publish();
+                serverSide.Invoke(MsgType.Connect, new byte[0]);
+            }
         }
 
         internal static void Forget(NetworkConnection conn)
@@ -160,16 +180,20 @@ namespace UnityEngine.Networking
             if (slot >= 0)
             {
                 s_connections[slot] = null;
+                Publish();
             }
         }
     }
 
     public class NetworkConnection
     {
+        private static readonly List<NetworkConnection> s_open = new List<NetworkConnection>();
         internal readonly Dictionary<short, NetworkMessageDelegate> m_handlers;
         internal NetworkConnection m_peer;
         internal bool m_connected;
         internal bool m_closed;
+        private Socket m_socket;
+        private byte[] m_received = new byte[0];
 
         internal NetworkConnection(Dictionary<short, NetworkMessageDelegate> handlers, string address)
         {
@@ -191,14 +215,28 @@ namespace UnityEngine.Networking
             msg.Serialize(writer);
             byte[] bytes = writer.ToArray();
             NetworkConnection peer = m_peer;
-            Loopback.Enqueue(() =>
+            if (m_socket == null)
             {
-                if (peer.m_connected)
+                Loopback.Enqueue(() =>
                 {
-                    peer.Invoke(msgType, bytes);
-                }
-            });
-            return true;
+                    if (peer.m_connected)
+                    {
+                        peer.Invoke(msgType, bytes);
+                    }
+                });
+                return true;
+            }
+            byte[] frame = BitConverter.GetBytes(bytes.Length).Concat(BitConverter.GetBytes(msgType)).Concat(bytes).ToArray();
+            try
+            {
+                m_socket.Send(frame);
+                return true;
+            }
+            catch (SocketException)
+            {
+                Drop();
+                return false;
+            }
         }
 
         // Ends the connection (or a pending connect); each side gets MsgType.Disconnect on the next frame.
@@ -208,7 +246,7 @@ namespace UnityEngine.Networking
             if (m_connected)
             {
                 Drop();
-                m_peer.Drop();
+                m_peer?.Drop();
             }
         }
 
@@ -216,8 +254,69 @@ namespace UnityEngine.Networking
         {
             m_connected = false;
             m_closed = true;
+            Close();
             NetworkServer.Forget(this);
             Loopback.Enqueue(() => Invoke(MsgType.Disconnect, new byte[0]));
+        }
+
+        internal void Attach(Socket socket)
+        {
+            m_socket = socket;
+            m_socket.NoDelay = true;
+            s_open.Add(this);
+        }
+
+        internal void Close()
+        {
+            m_socket?.Close();
+            s_open.Remove(this);
+        }
+
+        internal static void CloseAll()
+        {
+            foreach (NetworkConnection conn in s_open.ToList())
+            {
+                conn.Close();
+            }
+        }
+
+        // The frames that have arrived on every open socket; a socket the other side closed ends its connection.
+        internal static void ReadAll()
+        {
+            foreach (NetworkConnection conn in s_open.ToList())
+            {
+                try
+                {
+                    conn.Read();
+                }
+                catch (SocketException)
+                {
+                    conn.Drop();
+                }
+            }
+        }
+
+        private void Read()
+        {
+            if (m_socket.Available == 0)
+            {
+                if (m_socket.Poll(0, SelectMode.SelectRead))
+                {
+                    Drop();
+                }
+                return;
+            }
+            var chunk = new byte[m_socket.Available];
+            int count = m_socket.Receive(chunk);
+            m_received = m_received.Concat(chunk.Take(count)).ToArray();
+            while (m_connected && m_received.Length >= 6 && m_received.Length >= 6 + BitConverter.ToInt32(m_received, 0))
+            {
+                int length = BitConverter.ToInt32(m_received, 0);
+                short msgType = BitConverter.ToInt16(m_received, 4);
+                byte[] bytes = m_received.Skip(6).Take(length).ToArray();
+                m_received = m_received.Skip(6 + length).ToArray();
+                Invoke(msgType, bytes);
+            }
         }
 
         internal void Invoke(short msgType, byte[] bytes)
@@ -247,22 +346,35 @@ namespace UnityEngine.Networking
 
         public void Connect(string serverIp, int serverPort)
         {
-            Open(serverIp, () => Loopback.IsLocal(serverIp) && NetworkServer.Serves(serverPort, NetworkID.Invalid), false);
+            Open(serverIp, () => Loopback.IsLocal(serverIp) ? serverPort : 0);
         }
 
         public void Connect(MatchInfo matchInfo)
         {
-            Open("127.0.0.1", () => NetworkServer.Serves(0, matchInfo.networkId), false);
+            Open("127.0.0.1", () => NetworkMatch.PortOf(matchInfo.networkId));
         }
 
         internal void ConnectLocal()
         {
-            Open("localClient", () => NetworkServer.active, true);
+            NetworkConnection conn = new NetworkConnection(m_handlers, "localClient");
+            connection = conn;
+            Loopback.Enqueue(() =>
+            {
+                if (!conn.m_closed && NetworkServer.active)
+                {
+                    NetworkServer.AcceptLocal(conn);
+                }
+                else if (!conn.m_closed)
+                {
+                    Fail(conn, NetworkError.Timeout);
+                }
+            });
         }
 
-        private void Open(string address, Func<bool> reachable, bool local)
+        // Connects on the next frame to the port that port() then gives (0: none), on 127.0.0.1 only.
+        private void Open(string address, Func<int> port)
         {
-            NetworkConnection conn = new NetworkConnection(m_handlers, address) { connectionId = local ? 0 : 1 };
+            NetworkConnection conn = new NetworkConnection(m_handlers, address) { connectionId = 1 };
             connection = conn;
             Loopback.Enqueue(() =>
             {
@@ -270,17 +382,35 @@ namespace UnityEngine.Networking
                 {
                     return;
                 }
-                if (reachable())
+                int serverPort = port();
+                var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                try
                 {
-                    NetworkServer.Accept(conn, local);
+                    if (serverPort <= 0)
+                    {
+                        throw new SocketException((int)SocketError.ConnectionRefused);
+                    }
+                    socket.Connect(IPAddress.Loopback, serverPort);
+                }
+                catch (SocketException)
+                {
+                    socket.Close();
+                    Fail(conn, Loopback.IsLocal(address) ? NetworkError.Timeout : NetworkError.DNSFailure);
                     return;
                 }
-                conn.m_closed = true;
-                var writer = new NetworkWriter();
-                new ErrorMessage { errorCode = (int)(local || Loopback.IsLocal(address) ? NetworkError.Timeout : NetworkError.DNSFailure) }.Serialize(writer);
-                conn.Invoke(MsgType.Error, writer.ToArray());
-                conn.Invoke(MsgType.Disconnect, new byte[0]);
+                conn.Attach(socket);
+                conn.m_connected = true;
+                conn.Invoke(MsgType.Connect, new byte[0]);
             });
+        }
+
+        private static void Fail(NetworkConnection conn, NetworkError error)
+        {
+            conn.m_closed = true;
+            var writer = new NetworkWriter();
+            new ErrorMessage { errorCode = (int)error }.Serialize(writer);
+            conn.Invoke(MsgType.Error, writer.ToArray());
+            conn.Invoke(MsgType.Disconnect, new byte[0]);
         }
 
         public bool Send(short msgType, MessageBase message)

@@ -298,16 +298,17 @@ namespace UnityEngine.Networking
 
         private void Read()
         {
-            if (m_socket.Available == 0)
+            if (!m_socket.Poll(0, SelectMode.SelectRead))
             {
-                if (m_socket.Poll(0, SelectMode.SelectRead))
-                {
-                    Drop();
-                }
                 return;
             }
-            var chunk = new byte[m_socket.Available];
+            var chunk = new byte[Math.Max(m_socket.Available, 1)];
             int count = m_socket.Receive(chunk);
+            if (count == 0)
+            {
+                Drop();
+                return;
+            }
             m_received = m_received.Concat(chunk.Take(count)).ToArray();
             while (m_connected && m_received.Length >= 6 && m_received.Length >= 6 + BitConverter.ToInt32(m_received, 0))
             {

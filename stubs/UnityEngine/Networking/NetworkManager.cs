@@ -1,4 +1,4 @@
-// Stand-in for UNet's NetworkManager: starts the in-process server, host and client, and the matchmaker.
+// Stand-in for UNet's NetworkManager: starts the server (on loopback TCP), the host and the client, and the matchmaker.
 namespace UnityEngine.Networking
 {
     public class ConnectionConfig

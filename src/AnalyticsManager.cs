@@ -109,6 +109,12 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
         Send(AnalyticsEvents.alert_hideColored_action, new Dictionary<string, object> { { "hide", hideColored ? "on" : "off" } });
     }
 
+    // A control of the settings page (the moreTab_ events).
+    public void SendSettingsEvent(AnalyticsEvents eventType)
+    {
+        Send(eventType);
+    }
+
     public void Backup_permission_action(bool granted)
     {
         Send(AnalyticsEvents.backup_permission_action, new Dictionary<string, object> { { "granted", granted ? "yes" : "no" } });

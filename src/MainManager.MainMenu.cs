@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-// The main menu as the main scene holds it: the four pages, the tab bar, the block plane, the sync icon and the
+// The main menu as the main scene holds it: the five pages, the tab bar, the block plane, the sync icon and the
 // help button with its unread-replies badge, and the settings button that opens the hide-filters window.
 public partial class MainManager
 {
@@ -17,6 +17,7 @@ public partial class MainManager
         DailyView daily = BuildDailyPage(pages);
         MyWorksPageView myWorks = BuildMyWorksPage(pages);
         PhotosView photos = BuildPhotosPage(pages);
+        SettingsView settingsPage = BuildSettingsPage(pages);
 
         RectTransform tabBar = SceneLoader.Node("TabBar", menu);
         tabBar.anchorMax = new Vector2(1f, 0f);
@@ -51,13 +52,14 @@ public partial class MainManager
             .Set("m_dailyTab", dailyTab)
             .Set("m_myWorksTab", BuildTab<LibraryTabButton>(tabBar, "MyWorksTab", 2, m_mainMenu.MyWorksTabClick))
             .Set("m_createTab", BuildTab<LibraryTabButton>(tabBar, "CreateTab", 3, m_mainMenu.CreateTabClick))
+            .Set("m_settingsView", settingsPage).Set("m_settingsTab", BuildTab<LibraryTabButton>(tabBar, "SettingsTab", 4, m_mainMenu.SettingsTabClick))
             .Set("m_blockPlane", blockPlane).Set("m_updatingImage", updating.gameObject).Set("m_supportBadge", badge);
     }
 
     private static T BuildTab<T>(Transform bar, string name, int index, UnityAction onClick) where T : LibraryTabButton
     {
         Button button = SceneLoader.Button(name, bar, null, onClick);
-        SetRect(button.transform, new Vector2(index / 4f, 0f), new Vector2((index + 1) / 4f, 1f), Vector2.zero, Vector2.zero);
+        SetRect(button.transform, new Vector2(index / 5f, 0f), new Vector2((index + 1) / 5f, 1f), Vector2.zero, Vector2.zero);
         var tab = button.gameObject.AddComponent<T>();
         tab.Set("m_text", SceneLoader.Label("Text", button.transform, "")).Set("m_icon", button.GetComponent<Image>());
         return tab;

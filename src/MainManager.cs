@@ -21,6 +21,9 @@ public partial class MainManager : MonoBehaviour
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
+        // Each launch is a new session, counted before the log and the session-start event read it.
+        AppData.SessionId++;
+        AppData.SessionIdException++;
         ExceptionHandler.Instance.Initialize();
         ExceptionHandler.Instance.GetSystemInfo();
         LocalizationManager.Instance.Init();
@@ -45,6 +48,15 @@ public partial class MainManager : MonoBehaviour
         yield return new WaitUntil(() => LocalizationManager.Instance.Inited);
         StartLibrary(MainMenuPage.Library, false);
         ICloudConnector.Instance.Init();
+    }
+
+    // Back in the app, the support replies that came while the help screens were open show on the badge.
+    private void OnApplicationPause(bool pause)
+    {
+        if (!pause)
+        {
+            ZenDeskWrapper.Instance.UpdateMessagesIfWaiting();
+        }
     }
 
     // Opens the main menu on a page.

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The main menu: the bottom tabs (Library, Daily, My Works, Create), the page each opens, and the state
+/// The main menu: the bottom tabs (Library, Daily, My Works, Create, Settings), the page each opens, and the state
 /// that the pages share. Buttons stay blocked while a page opens.
 /// </summary>
 public class MainMenu : MonoBehaviour
@@ -29,6 +29,8 @@ public class MainMenu : MonoBehaviour
     [SerializeField] private LibraryTabButton m_dailyTab;
     [SerializeField] private LibraryTabButton m_myWorksTab;
     [SerializeField] private LibraryTabButton m_createTab;
+    [SerializeField] private SettingsView m_settingsView;
+    [SerializeField] private LibraryTabButton m_settingsTab;
     [SerializeField] private GameObject m_blockPlane;
     [SerializeField] private GameObject m_updatingImage;
     [SerializeField] private Text m_supportBadge;
@@ -47,6 +49,7 @@ public class MainMenu : MonoBehaviour
             m_dailyTab.SetHighlighted(value == MainMenuPage.Daily);
             m_myWorksTab.SetHighlighted(value == MainMenuPage.MyWorks || value == MainMenuPage.InProgress);
             m_createTab.SetHighlighted(value == MainMenuPage.Photos);
+            m_settingsTab.SetHighlighted(value == MainMenuPage.Settings);
         }
     }
 
@@ -77,6 +80,7 @@ public class MainMenu : MonoBehaviour
     {
         m_dailyView.OnStartOpen += () => OnPageStartOpen(m_dailyView);
         m_photosView.OnStartOpen += () => OnPageStartOpen(m_photosView);
+        m_settingsView.OnStartOpen += () => OnPageStartOpen(m_settingsView);
         ZenDeskWrapper.OnCountChanged += OnSupportCountChanged;
     }
 
@@ -101,10 +105,12 @@ public class MainMenu : MonoBehaviour
         m_dailyTab.SetTabButtonText("mainMenu_daily");
         m_myWorksTab.SetTabButtonText("mainMenu_myWorks");
         m_createTab.SetTabButtonText("mainMenu_create");
+        m_settingsTab.SetTabButtonText("mainMenu_settings");
         m_libraryPage.InitCanvas(m_canvas);
         m_dailyView.InitCanvas(m_canvas);
         m_myWorksPage.InitCanvas(m_canvas);
         m_photosView.InitCanvas(m_canvas);
+        m_settingsView.InitCanvas(m_canvas);
         m_dailyView.Init();
         m_photosView.Init(MainManager.Instance.SavedWorksList.GetPhotos());
         m_libraryPage.Init(page);
@@ -164,6 +170,11 @@ public class MainMenu : MonoBehaviour
     public void CreateTabClick()
     {
         OpenPage(m_photosView, m_photosView.MoveToTop);
+    }
+
+    public void SettingsTabClick()
+    {
+        OpenPage(m_settingsView, () => { });
     }
 
     // A second tap on the current tab scrolls its page to the top.

@@ -1,6 +1,8 @@
-// Stand-in for the Facebook SDK (Facebook.Unity.FB): Init completes on the next frame; logged app events are kept in FB.LoggedEvents.
+// Stand-in for the Facebook SDK (Facebook.Unity.FB): Init completes on the next frame; logged app events are printed and kept in FB.LoggedEvents.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -47,6 +49,8 @@ namespace Facebook.Unity
             {
                 throw new InvalidOperationException("FB.Init has not completed: the Facebook object is not loaded yet.");
             }
+            Console.WriteLine("Facebook event: " + logEvent + (valueToSum == null ? "" : " " + valueToSum.Value.ToString(CultureInfo.InvariantCulture))
+                + (parameters == null ? "" : " " + JsonSerializer.Serialize(parameters)));
             LoggedEvents.Add(new LoggedAppEvent
             {
                 Name = logEvent,

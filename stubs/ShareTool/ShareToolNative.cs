@@ -1,4 +1,4 @@
-// Stand-in for the device side of the share plugin (Java class com.share_tool.ShareTool) and the clipboard plugin (com.my.MyClipboardManager): the share sheet keeps what it was given, the gallery is a folder under the data folder, the clipboard keeps its text.
+// Stand-in for the device side of the share plugin (Java class com.share_tool.ShareTool) and the clipboard plugin (com.my.MyClipboardManager): the share sheet prints and keeps what it was given, the gallery is a folder under the data folder, the clipboard keeps its text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,10 +32,10 @@ namespace ShareTool
             switch (method)
             {
                 case "share":
-                    Shared.Add((string)args[2]);
+                    Share((string)args[2]);
                     return null;
                 case "shareImage":
-                    Shared.Add((string)args[3]);
+                    Share((string)args[3]);
                     return null;
                 case "saveIntoGallery":
                     return SaveIntoGallery((string)args[0], (string)args[1]);
@@ -44,6 +44,12 @@ namespace ShareTool
                     return null;
             }
             return null;
+        }
+
+        private static void Share(string shared)
+        {
+            Console.WriteLine("Share sheet: " + shared);
+            Shared.Add(shared);
         }
 
         // The picture is copied into the gallery under its title; false when there is no such file.

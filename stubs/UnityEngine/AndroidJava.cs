@@ -41,7 +41,8 @@ namespace UnityEngine
         private static readonly Dictionary<string, Func<string, object[], object>> s_plugins =
             new Dictionary<string, Func<string, object[], object>> { { CalroRex.CalroRexNative.ClassName, CalroRex.CalroRexNative.Call },
                 { ShareTool.ShareToolNative.ClassName, ShareTool.ShareToolNative.Call }, { ShareTool.ShareToolNative.ClipboardClassName, ShareTool.ShareToolNative.Call },
-                { SystemTools.SystemToolsNative.ClassName, SystemTools.SystemToolsNative.Call } };
+                { SystemTools.SystemToolsNative.ClassName, SystemTools.SystemToolsNative.Call },
+                { Firebase.FirebaseWrapperNative.ClassName, Firebase.FirebaseWrapperNative.Call }, { AndroidEmail.SendEmailNative.ClassName, AndroidEmail.SendEmailNative.Call } };
 
         private ReturnType Answer<ReturnType>(string methodName, object[] args)
         {

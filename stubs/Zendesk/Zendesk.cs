@@ -1,5 +1,5 @@
-// Stand-in for the Zendesk support SDK (ZendeskSDK): the support service is kept in memory and in zendesk/requests.json
-// under the data folder. Answers come on the next frame through the OnZendeskCallback message of the GameObject given
+// Stand-in for the Zendesk support SDK (ZendeskSDK): the support service keeps its requests in zendesk/requests.json
+// under the data folder, read each time the game asks for them. Answers come on the next frame through the OnZendeskCallback message of the GameObject given
 // to ZDKConfig.Initialize, which hands them back to ZDKConfig.CallbackResponse.
 using System;
 using System.Collections;
@@ -147,16 +147,13 @@ namespace ZendeskSDK
             };
         }
 
+        // Read from the file each time, so the agents' replies written there during a run are seen.
         public static IReadOnlyList<SupportRequest> Requests
         {
             get
             {
-                string path = Path.Combine(Application.persistentDataPath, "zendesk", "requests.json");
-                if (s_requests == null || s_path != path)
-                {
-                    s_path = path;
-                    s_requests = File.Exists(path) ? JsonSerializer.Deserialize<List<SupportRequest>>(File.ReadAllText(path)) : new List<SupportRequest>();
-                }
+                s_path = Path.Combine(Application.persistentDataPath, "zendesk", "requests.json");
+                s_requests = File.Exists(s_path) ? JsonSerializer.Deserialize<List<SupportRequest>>(File.ReadAllText(s_path)) : new List<SupportRequest>();
                 return s_requests;
             }
         }

@@ -41,12 +41,14 @@ public class SettingsView : BaseWindow, IMainMenuSubWindow
 
     public void HideColoredClick()
     {
+        AudioManager.Instance.PlayClick();
         AppData.HideCompleted = !AppData.HideCompleted;
         SwitchChanged(m_hideColored, AppData.HideCompleted, AnalyticsEvents.moreTab_hideColored_on, AnalyticsEvents.moreTab_hideColored_off);
     }
 
     public void Hide3DClick()
     {
+        AudioManager.Instance.PlayClick();
         AppData.Hide3D = !AppData.Hide3D;
         SwitchChanged(m_hide3D, AppData.Hide3D, AnalyticsEvents.moreTab_hide3D_on, AnalyticsEvents.moreTab_hide3D_off);
     }
@@ -55,6 +57,7 @@ public class SettingsView : BaseWindow, IMainMenuSubWindow
     // A user already signed in gets no sign-in answer, only the sync.
     public void BackupClick()
     {
+        AudioManager.Instance.PlayClick();
         if (AppData.GPServiceEnable)
         {
             SetBackup(false);
@@ -82,7 +85,6 @@ public class SettingsView : BaseWindow, IMainMenuSubWindow
     private void SwitchChanged(Switcher switcher, bool on, AnalyticsEvents onEvent, AnalyticsEvents offEvent)
     {
         switcher.UpdateState(on, false);
-        AudioManager.Instance.PlayClick();
         AnalyticsManager.Instance.SendSettingsEvent(on ? onEvent : offEvent);
     }
 

@@ -114,6 +114,11 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
         Send(AnalyticsEvents.backup_permission_action, new Dictionary<string, object> { { "granted", granted ? "yes" : "no" } });
     }
 
+    public void Backup_pictureSaved()
+    {
+        Send(AnalyticsEvents.backup_pictureSaved);
+    }
+
     public void Backup_restore()
     {
         Send(AnalyticsEvents.backup_restore);

@@ -94,6 +94,7 @@ public class GooglePlayConnector
         // info (or on a failure), so the icon stays up until the second read finishes.
         Read(new RequestInfo(AppPathsConfig.SavesPath, "settings.sav", false));
         Read(new RequestInfo(AppPathsConfig.SavesPath, cloudInfoName, false));
+        ICloudConnector.Instance.UploadLostFile();
     }
 
     /// <summary>
@@ -457,6 +458,10 @@ public class GooglePlayConnector
             // handle updataing error
 
             debugString3 = "data updated " + status;
+        }
+        else if (meta.Filename == AppData.ChangeSavedWorkId)
+        {
+            ICloudConnector.Instance.OnRecordSaved(meta.Filename);
         }
 
         debugString = "data updated " + status.ToString();

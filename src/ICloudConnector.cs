@@ -340,6 +340,7 @@ public class ICloudConnector : MonoBehaviour
 
     public void OnRecordSaved(string id)
     {
+        AnalyticsManager.Instance.Backup_pictureSaved();
         AppData.ChangeSavedWorkId = String.Empty;
     }
 

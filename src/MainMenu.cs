@@ -78,11 +78,19 @@ public class MainMenu : MonoBehaviour
         m_dailyView.OnStartOpen += () => OnPageStartOpen(m_dailyView);
         m_photosView.OnStartOpen += () => OnPageStartOpen(m_photosView);
         ZenDeskWrapper.OnCountChanged += OnSupportCountChanged;
+        ICloudConnector.Instance.OnGetSettings += OnCloudSettings;
     }
 
     private void OnDestroy()
     {
         ZenDeskWrapper.OnCountChanged -= OnSupportCountChanged;
+        ICloudConnector.Instance.OnGetSettings -= OnCloudSettings;
+    }
+
+    // Settings merged from the cloud: the bonus packs they open show on the Bonus tab.
+    private void OnCloudSettings(Dictionary<string, string> settings)
+    {
+        UpdateBonusTab(false);
     }
 
     // The help button shows how many support replies are unread.
@@ -238,9 +246,11 @@ public class MainMenu : MonoBehaviour
         m_blockPlane.SetActive(active);
     }
 
+    // The menu's icon and the My Works views' updating block show while the cloud syncs.
     public void SetActiveUpdatingImage(bool active)
     {
         m_updatingImage.SetActive(active);
+        m_myWorksPage.SetActiveNoWorksBlock(active);
     }
 
     public void QuestionButtonClick()

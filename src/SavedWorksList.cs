@@ -49,9 +49,14 @@ public class SavedWorksList
         return AppPathsConfig.SavesPath + saveId + ".dat";
     }
 
+    // A local change goes to the cloud too; a list just merged from the cloud (isFromCloud) stays here.
     public void Save(bool isFromCloud)
     {
         Serializer.SaveToFile(AppPathsConfig.SavesPath + ListFile, m_info);
+        if (!isFromCloud && ICloudConnector.Instance != null)
+        {
+            ICloudConnector.Instance.SaveRecord(AppPathsConfig.SavesPath, ListFile);
+        }
     }
 
     public void SavePhotos(bool isFromCloud)
@@ -128,10 +133,17 @@ public class SavedWorksList
         Save(false);
     }
 
-    // Writes the work and records it under its picture, in place of an older record with the same id.
+    // Writes the work and records it under its picture, in place of an older record with the same id. A work in
+    // progress or a photo's work goes to the cloud, remembered until the upload is done; a completed one is
+    // made again from its picture on the other device.
     public void Add(SavedWorkData data)
     {
         Serializer.SaveToFile(GetPathToSave(data.Id), data);
+        if ((!data.Completed || data.ImageInfo.IsPhoto) && ICloudConnector.Instance != null)
+        {
+            AppData.ChangeSavedWorkId = data.Id + ".dat";
+            ICloudConnector.Instance.SaveRecord(AppPathsConfig.SavesPath, AppData.ChangeSavedWorkId, "Saves", true);
+        }
         string imageId = data.ImageInfo.Id;
         if (!Dict.ContainsKey(imageId))
         {

@@ -5,83 +5,129 @@ using System.Linq;
 using GooglePlayGames;
 using Serialization;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
+// Two devices signed in to one account: each a data folder of its own, one after the other, sharing the
+// account's cloud folder.
 public class CloudTests : GameTest
 {
-    private const string Picture = "20251201_fox";
+    private const string Fox = "20251201_fox";
+    private const string Castle = "20251020_castle";
+    private const string Pages = "Canvas/MainMenu/Pages/";
+    private readonly string m_cloud;
+
+    public CloudTests()
+    {
+        m_cloud = Path.Combine(DataPath, "cloud");
+    }
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("SAVED_GAMES_CLOUD", null);
+        base.Dispose();
+    }
 
     private string Cloud(string name)
     {
-        return Path.Combine(Directory.CreateDirectory(Path.Combine(DataPath, "SavedGamesCloud")).FullName, name);
+        return Path.Combine(m_cloud, name);
     }
 
-    private static SavedWorkInfo Work(string id, int day)
+    // A new process on the device, backup on.
+    private void Device(string name)
     {
-        return new SavedWorkInfo(id, new DateTime(2025, 3, day), false, false, 0, false);
-    }
-
-    private static void WriteWork(string path, string id)
-    {
-        var data = new SavedWorkData(id);
-        data.Init(DataManager.Instance.GetImageInfo(Picture), new byte[] { 7 }, 1, false);
-        Serializer.SaveToFile(path, data);
-    }
-
-    // Local: one work and the given bonus lists. Cloud: settings and an index holding cloudWorks.
-    private void Prepare(Dictionary<string, List<SavedWorkInfo>> localWorks, Dictionary<string, List<SavedWorkInfo>> cloudWorks)
-    {
+        EngineLoop.Reset();
+        MainMenu.CurrentImagesInfo.Clear();
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(DataPath, name));
+        Environment.SetEnvironmentVariable("SAVED_GAMES_CLOUD", m_cloud);
         AppData.GPServiceEnable = true;
-        AppData.OpenedBonuses = new List<string> { "packA" };
-        AppData.OpenedBonusPictures = new List<string> { "picA" };
-        var list = new SavedWorksList();
-        foreach (var pair in localWorks)
-        {
-            list.Dict[pair.Key] = pair.Value;
-        }
-        list.Save(false);
-        Serializer.SaveToFile(Cloud("settings.sav"), new Dictionary<string, string>
-        {
-            { "openedBonuses", "packB" },
-            { "openedBonusPictures", "picB" }
-        });
-        Serializer.SaveToFile(Cloud("cloudInfo.swl"), new CloudInfo
-        {
-            m_dict = cloudWorks,
-            m_deleteDict = new Dictionary<string, List<SavedWorkInfo>>(),
-            m_photoList = new List<PhotoInfo>(),
-            m_photoDeleteList = new List<PhotoInfo>()
-        });
     }
 
     private static void StartGame()
     {
         new GameObject("MainManager").AddComponent<MainManager>();
-        EngineLoop.RunFrames(10);
+        EngineLoop.RunFrames(30);
+    }
+
+    private static void Tap(string path)
+    {
+        PointerInput.Tap(GameObject.Find(path));
+        EngineLoop.RunFrames(30);
+    }
+
+    private static void Open(string imageId)
+    {
+        NewViewElement tile = UnityEngine.Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
+        PointerInput.Tap(tile.transform.Find("Image").gameObject);
+        EngineLoop.RunFrames(2);
+    }
+
+    private static void Link(string url)
+    {
+        EngineLoop.Post(() => GameObject.Find("NotificationsAndDeepLinksReceiver").SendMessage("OnOpenWithUrl", url));
+        EngineLoop.RunFrames(20);
+    }
+
+    // Device A colours the fox partly and completes the castle, then opens a bonus pack and a bonus picture by
+    // their links. Returns the fox's work id.
+    private string ColourOnDeviceA()
+    {
+        Device("A");
+        StartGame();
+        Open(Fox);
+        Tap("Canvas/Workbook/ColoringSpace/Picture");
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        Open(Castle);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
+        Tap("Canvas/Workbook/WinScreen/SkipButton");
+        Link("colorbox://bonus?pack=bonus_pack_winter");
+        Link("colorbox://bonus_image?pack=bonus_pack_sea&id=20250701_shell");
+        return MainManager.Instance.SavedWorksList.LastSaveOfImageId(Fox);
     }
 
     [Fact]
-    public void J22_Init_MergesSettings_DownloadsNewerCloudWork_UploadsNewerLocalWork()
+    public void J22_DeviceAUploadsWorksIndexAndSettings_DeviceBRestoresThem()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>> { { Picture, new List<SavedWorkInfo> { Work("mine", 5) } } },
-            new Dictionary<string, List<SavedWorkInfo>> { { "20251202_owl", new List<SavedWorkInfo> { Work("theirs", 9) } } });
-        WriteWork(SavedWorksList.GetPathToSave("mine"), "mine");
-        WriteWork(Cloud("theirs.dat"), "theirs");
+        string fox = ColourOnDeviceA();
+        byte[] foxWork = File.ReadAllBytes(SavedWorksList.GetPathToSave(fox));
+        CloudInfo cloud = Serializer.LoadFromFile<CloudInfo>(Cloud("cloudInfo.swl"));
+        Assert.Equal(fox, cloud.m_dict[Fox].Single(w => !w.Completed).Id);
+        Assert.True(cloud.m_dict[Castle].Single().Completed);
+        Assert.Equal(foxWork, File.ReadAllBytes(Cloud(fox + ".dat")));
+        Assert.Equal(string.Empty, AppData.ChangeSavedWorkId);
+        Assert.Contains("bonus_pack_winter", Serializer.LoadFromFile<Dictionary<string, string>>(Cloud("settings.sav"))["openedBonuses"]);
 
-        StartGame();
+        Device("B");
+        new GameObject("MainManager").AddComponent<MainManager>();
+        Transform view = GameObject.Find("Canvas").transform.Find("MainMenu/Pages/MyWorksPage/Views/MyWorksView");
+        bool[] duringSync = null;
+        ICloudConnector.Instance.OnGetSettings += settings => duringSync = new[]
+        {
+            view.Find("UpdatingBlock").gameObject.activeSelf, view.Find("NoWorksBlock").gameObject.activeSelf
+        };
+        EngineLoop.RunFrames(30);
+        Assert.Equal(new[] { true, false }, duringSync);
+        Assert.False(view.Find("UpdatingBlock").gameObject.activeSelf);
 
-        Assert.Equal(new[] { "packA", "packB" }, AppData.OpenedBonuses.OrderBy(s => s));
-        Assert.Contains("packA", Serializer.LoadFromFile<Dictionary<string, string>>(Cloud("settings.sav"))["openedBonuses"]);
-        Assert.Equal(File.ReadAllBytes(SavedWorksList.GetPathToSave("mine")), File.ReadAllBytes(Cloud("mine.dat")));
-        Assert.Equal("theirs", MainManager.Instance.SavedWorksList.LoadById("theirs").Id);
-        Assert.True(MainManager.Instance.SavedWorksList.Dict["20251202_owl"].Single().IsCloudUpdated);
-        Assert.Contains("20251202_owl", AppData.UnlockedImages);
+        Assert.Equal(foxWork, File.ReadAllBytes(SavedWorksList.GetPathToSave(fox)));
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+        var ticks = view.GetComponentsInChildren<MyWorksViewElement>().Where(e => e.Index >= 0)
+            .ToDictionary(e => e.ViewableInfo.Id, e => e.transform.Find("CompletedTick").gameObject.activeSelf);
+        Assert.False(ticks[fox]);
+        Assert.True(ticks.Single(t => t.Key != fox).Value);
+        Tap("Canvas/MainMenu/TabBar/LibraryTab");
+        Tap(Pages + "LibraryPage/Scroll/Viewport/Content/Header/BonusButton");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<BonusViewPackBlock>(),
+            b => b.transform.Find("TitleBlock/FoldButton/Title").GetComponent<Text>().text == "WINTER");
     }
 
     [Fact]
     public void J22_SaveRecord_QueuesUpload()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>>(), new Dictionary<string, List<SavedWorkInfo>>());
+        Device("A");
         StartGame();
 
         File.WriteAllBytes(AppPathsConfig.SavesPath + "a.dat", new byte[] { 1 });
@@ -97,7 +143,7 @@ public class CloudTests : GameTest
     [Fact]
     public void J22_Pause_HoldsQueuedUpload_ResumeSendsIt()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>>(), new Dictionary<string, List<SavedWorkInfo>>());
+        Device("A");
         StartGame();
 
         File.WriteAllBytes(AppPathsConfig.SavesPath + "a.dat", new byte[] { 1 });
@@ -115,10 +161,12 @@ public class CloudTests : GameTest
     [Fact]
     public void Settings_BonusPicturesMergeWithLocalPictures()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>>(), new Dictionary<string, List<SavedWorkInfo>>());
+        ColourOnDeviceA();
+        Device("B");
+        AppData.OpenedBonusPictures = new List<string> { "picB" };
         StartGame();
 
-        Assert.Equal(new[] { "picA", "picB" }, AppData.OpenedBonusPictures.OrderBy(s => s));
+        Assert.Equal(new[] { "20250701_shell", "picB" }, AppData.OpenedBonusPictures.OrderBy(s => s));
     }
 
     // The download count took the ".dat.his" files, which are never requested, so it never reached zero and
@@ -126,29 +174,31 @@ public class CloudTests : GameTest
     [Fact]
     public void Download_WhenAllArrive_DropsRecordsWithoutFiles()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>> { { Picture, new List<SavedWorkInfo> { Work("lost", 5) } } },
-            new Dictionary<string, List<SavedWorkInfo>> { { "20251202_owl", new List<SavedWorkInfo> { Work("theirs", 9) } } });
-        WriteWork(Cloud("theirs.dat"), "theirs");
+        string fox = ColourOnDeviceA();
+        Device("B");
+        var list = new SavedWorksList();
+        list.Dict["20251202_owl"] = new List<SavedWorkInfo> { new SavedWorkInfo("lost", new DateTime(2025, 3, 5), false, false, 0, false) };
+        list.Save(false);
 
         StartGame();
 
-        Assert.False(MainManager.Instance.SavedWorksList.Dict.ContainsKey(Picture));
-        Assert.True(MainManager.Instance.SavedWorksList.CheckById("theirs"));
+        Assert.False(MainManager.Instance.SavedWorksList.Dict.ContainsKey("20251202_owl"));
+        Assert.True(MainManager.Instance.SavedWorksList.CheckById(fox));
     }
 
     [Fact]
     public void SignInRefused_LeavesLocalAndCloudAlone()
     {
-        Prepare(new Dictionary<string, List<SavedWorkInfo>> { { Picture, new List<SavedWorkInfo> { Work("mine", 5) } } },
-            new Dictionary<string, List<SavedWorkInfo>> { { "20251202_owl", new List<SavedWorkInfo> { Work("theirs", 9) } } });
-        WriteWork(SavedWorksList.GetPathToSave("mine"), "mine");
-        WriteWork(Cloud("theirs.dat"), "theirs");
+        ColourOnDeviceA();
+        byte[] cloud = File.ReadAllBytes(Cloud("cloudInfo.swl"));
+        Device("B");
+        AppData.OpenedBonuses = new List<string> { "packB" };
         PlayGamesPlatform.SignInRefused = true;
 
         StartGame();
 
-        Assert.Equal(new[] { "packA" }, AppData.OpenedBonuses);
-        Assert.False(File.Exists(Cloud("mine.dat")));
-        Assert.False(MainManager.Instance.SavedWorksList.Dict.ContainsKey("20251202_owl"));
+        Assert.Equal(new[] { "packB" }, AppData.OpenedBonuses);
+        Assert.Empty(MainManager.Instance.SavedWorksList.Dict);
+        Assert.Equal(cloud, File.ReadAllBytes(Cloud("cloudInfo.swl")));
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Google Play Games Saved Games API. The cloud is a folder under the data folder
-// (persistentDataPath/SavedGamesCloud), one file per saved game; every answer comes on the next frame.
+// Stand-in for the Google Play Games Saved Games API. The account's cloud is the folder that the environment
+// variable SAVED_GAMES_CLOUD names (default: persistentDataPath/SavedGamesCloud), one file per saved game;
+// every answer comes on the next frame.
 using System;
 using System.IO;
 using UnityEngine;
@@ -65,7 +66,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         private static string CloudPath(string filename)
         {
-            return Path.Combine(Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "SavedGamesCloud")).FullName, filename);
+            string folder = Environment.GetEnvironmentVariable("SAVED_GAMES_CLOUD");
+            if (string.IsNullOrEmpty(folder))
+            {
+                folder = Path.Combine(Application.persistentDataPath, "SavedGamesCloud");
+            }
+            return Path.Combine(Directory.CreateDirectory(folder).FullName, filename);
         }
 
         // Runs the request on the next frame, or answers AuthenticationError when nobody is signed in.

@@ -452,7 +452,8 @@ public class GooglePlayConnector
     void UpdateSave(SavedGameRequestStatus status, ISavedGameMetadata meta)
     {
         // A failed commit is only recorded in debugString3. The request was already removed, so
-        // the commit is not retried.
+        // the commit is not retried here; a changed work (AppData.ChangeSavedWorkId) is sent again at
+        // the next sign-in, and a committed one is cleared.
         if (status != SavedGameRequestStatus.Success)
         {
             // handle updataing error

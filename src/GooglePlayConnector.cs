@@ -94,6 +94,7 @@ public class GooglePlayConnector
         // info (or on a failure), so the icon stays up until the second read finishes.
         Read(new RequestInfo(AppPathsConfig.SavesPath, "settings.sav", false));
         Read(new RequestInfo(AppPathsConfig.SavesPath, cloudInfoName, false));
+        ICloudConnector.Instance.UploadLostFile();
     }
 
     /// <summary>
@@ -451,12 +452,17 @@ public class GooglePlayConnector
     void UpdateSave(SavedGameRequestStatus status, ISavedGameMetadata meta)
     {
         // A failed commit is only recorded in debugString3. The request was already removed, so
-        // the commit is not retried.
+        // the commit is not retried here; a changed work (AppData.ChangeSavedWorkId) is sent again at
+        // the next sign-in, and a committed one is cleared.
         if (status != SavedGameRequestStatus.Success)
         {
             // handle updataing error
 
             debugString3 = "data updated " + status;
+        }
+        else if (meta.Filename == AppData.ChangeSavedWorkId)
+        {
+            ICloudConnector.Instance.OnRecordSaved(meta.Filename);
         }
 
         debugString = "data updated " + status.ToString();

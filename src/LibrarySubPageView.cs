@@ -33,11 +33,6 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     public abstract MainMenuPage GetMenuPage();
     public abstract WindowOpenStyle GetOpenStyle(MainMenuPage prevMenuPage);
 
-    
-    private void Start()
-    {
-        AppData.ChangePopupState += ReInit;
-    }
 
     public override void Init(List<ImageInfo> images)
     {
@@ -144,6 +139,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     protected override void Awake()
     {
         base.Awake();
+        AppData.ChangePopupState += ReInit;
         IAPWrapper.Instance.OnPurchase += OnPurchaseHandler;
     }
 

@@ -16,6 +16,8 @@ public partial class MainManager
         DailyViewElement element = BuildLibraryElement<DailyViewElement>();
         element.Set("m_dayField", SceneLoader.Label("Day", element.transform, ""));
         var monthBlock = BuildPackBlock<DailyViewMonthBlock>("DailyViewMonthBlock", list, block => block.Click);
+        // The big preview sits on the menu, where the daily banner's long tap on the Library page can show it too.
+        view.transform.Find("BigPreview").SetParent(pages.parent, false);
         return view.Set("m_mainMenu", m_mainMenu).Set("m_startToday", todayContainer).Set("m_todayContainer", todayContainer)
             .Set("m_toadyPanel", todayPanel.gameObject).Set("m_whitePlane", whitePlane)
             .Set("m_monthBlockPrefab", monthBlock).Set("m_elementPrefab", element);

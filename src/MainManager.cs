@@ -50,6 +50,12 @@ public partial class MainManager : MonoBehaviour
     // Opens the main menu on a page.
     public void StartLibrary(MainMenuPage page, bool fromWorkbook)
     {
+        if (fromWorkbook)
+        {
+            int index = m_mainMenu.transform.GetSiblingIndex();
+            DestroyImmediate(m_mainMenu.gameObject);
+            BuildMenu(index);
+        }
         m_mainMenu.gameObject.SetActive(true);
         m_mainMenu.Init(page);
     }
@@ -88,11 +94,19 @@ public partial class MainManager : MonoBehaviour
         BuildNetwork();
         m_canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
         m_canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+        new GameObject("WindowManager").AddComponent<WindowManager>().Set("m_canvas", m_canvas);
+        BuildMenu(0);
+    }
+
+    // The menu at its place under the canvas. Back from the colouring screen it comes fresh, as loading its scene
+    // gave it; what it keeps in statics and saves carries over.
+    private void BuildMenu(int index)
+    {
         RectTransform menu = SceneLoader.Node("MainMenu", m_canvas.transform);
+        menu.SetSiblingIndex(index);
         menu.gameObject.SetActive(false);
         m_mainMenu = menu.gameObject.AddComponent<MainMenu>();
-        var windows = new GameObject("WindowManager").AddComponent<WindowManager>();
-        windows.Set("m_canvas", m_canvas).Set("m_mainMenu", m_mainMenu);
+        WindowManager.Instance.Set("m_mainMenu", m_mainMenu);
         BuildMainMenu(menu);
     }
 }

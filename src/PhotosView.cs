@@ -238,6 +238,7 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
                     foreach (var element in m_elements)
                         element.Index = -1;
                 Init(MainManager.Instance.SavedWorksList.GetPhotos());
+                WindowManager.Instance.GetMainMenu().MyWorksViewReinit();
             }
         });
     }

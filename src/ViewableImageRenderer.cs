@@ -62,13 +62,13 @@ public abstract class ViewableImageRenderer<T> : MonoBehaviour where T : IViewab
 
     public void LoadContent(int loadQueue = 0)
     {
-        // Coroutines cannot start on an inactive object, so the request is deferred.
+        // Coroutines cannot start on an inactive object, so the request is deferred; one that a deactivation
+        // stopped before it ran is taken up again in OnEnable too.
+        m_loadQueue = loadQueue;
         if (isActiveAndEnabled)
         {
             StartCoroutine(LoadContentCoroutine(loadQueue));
-            return;
         }
-        m_loadQueue = loadQueue;
     }
 
     private IEnumerator LoadContentCoroutine(int loadQueue = 0)

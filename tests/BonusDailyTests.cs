@@ -149,7 +149,7 @@ public class BonusDailyTests : GameTest
 
         MainManager.Instance.StartLibrary(MainMenuPage.Daily, true);
         EngineLoop.RunSeconds(1f);
-        Assert.True(block.Find("Childs").gameObject.activeSelf);
+        Assert.True(Blocks(Daily, "DailyViewMonthBlock")[0].Find("Childs").gameObject.activeSelf);
     }
 
     [Fact]

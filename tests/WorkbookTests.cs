@@ -31,7 +31,7 @@ public class WorkbookTests : GameTest
         Assert.True(NewWorkbookManager.Instance.DisableSaveOnPause);
 
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
-        EngineLoop.RunFrames(2);
+        EngineLoop.RunSeconds(0.5f);
         Assert.Null(GameObject.Find("Canvas/Workbook"));
         Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
         Assert.Null(GameObject.Find("Canvas/MainMenu/BlockPlane"));

@@ -166,7 +166,7 @@ namespace UnityEngine
             transform.SetParentInternal(null, false, false);
             transform.m_destroyed = true;
             m_destroyed = true;
-            s_all.Remove(this);
+            s_all.RemoveAll(go => ReferenceEquals(go, this));
         }
 
         internal static void DestroyAllSilently()

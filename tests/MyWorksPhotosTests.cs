@@ -52,7 +52,12 @@ public class MyWorksPhotosTests : GameTest
 
     private static void Tap(string path)
     {
-        PointerInput.Tap(GameObject.Find(path));
+        Tap(GameObject.Find(path));
+    }
+
+    private static void Tap(GameObject target)
+    {
+        PointerInput.Tap(target);
         EngineLoop.RunFrames(30);
     }
 
@@ -212,6 +217,47 @@ public class MyWorksPhotosTests : GameTest
         Assert.DoesNotContain((int)ActionSheetResult.Restart, (int[])AndroidJavaObject.CallArguments[sheet][3]);
         Assert.Single(Cells(Photos));
         Assert.False(File.Exists(AppPathsConfig.DownloadsPath + "p1.ast"));
+        Assert.Empty(Debug.Errors);
+    }
+    // Back from the colouring screen the menu is fresh: My Works lists each work once, its tiles open again, the
+    // long-tapped library tile's preview is gone, and a photo deleted on the Create tab leaves My Works.
+    [Fact]
+    public void J10_BackFromColouring_MyWorksListsEachWork_TilesOpenAgain_NoPreviewLeft()
+    {
+        SeedPhoto("p1");
+        Seed("pw", new ImageInfo("p1", "album"), false);
+        StartGame();
+        string library = Pages + "LibraryPage/Scroll/Viewport/Content/Views/NewView";
+        GameObject Tile(string id) => GameObject.Find(library).GetComponentsInChildren<NewViewElement>()
+            .Single(e => e.Index >= 0 && e.ViewableInfo.Id == id).transform.Find("Image").gameObject;
+        Tap(Tile("20250324_spiral"));
+        Tap("Canvas/Workbook/TopPanel/lasso_button");
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
+        Tap("Canvas/Workbook/WinScreen/SkipButton");
+        Tap(Tile("20251020_castle"));
+        Tap("Canvas/Workbook/ColoringSpace/Picture");
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+
+        PointerInput.LongTap(Tile("20251020_castle"), 1f);
+        Send("ActionSheetWrapper", "OnActionSheetResult", ((int)ActionSheetResult.Continue).ToString());
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        Assert.False(GameObject.Find(library + "/BigPreview"));
+
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+        string[] Images() => Cells(MyWorks).Select(c => MainManager.Instance.SavedWorksList
+            .LoadById(c.GetComponent<MyWorksViewElement>().ViewableInfo.Id).ImageInfo.Id).ToArray();
+        Assert.Equal(new[] { "20250324_spiral", "20251020_castle", "p1" }, Images().OrderBy(id => id));
+        Tap(Button(MyWorks, 0));
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        Tap(Button(MyWorks, 0));
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+
+        Tap("Canvas/MainMenu/TabBar/CreateTab");
+        LongTapAndChoose(Photos, 1, ActionSheetResult.Delete);
+        Tap("Canvas/MainMenu/TabBar/MyWorksTab");
+        Assert.DoesNotContain("p1", Images());
         Assert.Empty(Debug.Errors);
     }
 }

@@ -165,4 +165,32 @@ public class BonusDailyTests : GameTest
         Assert.True(old == null);
         Assert.DoesNotContain(LocalizationManager.Instance.LockitUpdated.GetInvocationList(), d => d.Target == (object)old);
     }
+    private static void ColourFully(GameObject tile)
+    {
+        Tap(tile, 1f);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
+        Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"), 2f);
+    }
+
+    // Back from the colouring screen the today panel shows today's picture coloured and a month tile has its
+    // completed mark; on the Library page a long tap on the daily banner shows the big preview.
+    [Fact]
+    public void Daily_BackFromColouring_TodayColoured_TileMarked_BannerLongTapPreviews()
+    {
+        StartGame();
+        Tap(GameObject.Find("Canvas/MainMenu/TabBar/DailyTab"), 1f);
+        Assert.Null(WindowManager.Instance.GetMainMenu().TodayPicColored);
+        ColourFully(GameObject.Find(Daily + "/Scroll/Viewport/Content/TodayPanel/TodayContainer").transform.GetChild(0).Find("background").gameObject);
+        Assert.NotNull(WindowManager.Instance.GetMainMenu().TodayPicColored);
+
+        ColourFully(Blocks(Daily, "DailyViewMonthBlock")[0].Find("Childs").GetChild(0).Find("Image").gameObject);
+        Assert.True(Blocks(Daily, "DailyViewMonthBlock")[0].Find("Childs").GetChild(0).Find("CompletedMark").gameObject.activeSelf);
+
+        Tap(GameObject.Find("Canvas/MainMenu/TabBar/LibraryTab"), 1f);
+        PointerInput.LongTap(GameObject.Find(Library + "BannerFake/TopBanners/Carousel/Pages/TopBannerDaily(Clone)"), 1f);
+        Assert.True(GameObject.Find("Canvas/MainMenu/BigPreview"));
+        Assert.Empty(Debug.Errors);
+    }
 }

@@ -150,6 +150,9 @@ public class LibraryTests : GameTest
         EngineLoop.RunFrames(10);
         Assert.DoesNotContain(Tiles("NewView"), t => t.ViewableInfo.Is3D);
         Assert.Empty(Debug.Errors);
+        // Popular, never opened yet, follows the switch too.
+        Tap(Library + "Header/PopularButton");
+        Assert.DoesNotContain("20251201_fox", Ids("PopularView"));
 
         EngineLoop.Reset();
         StartGame();

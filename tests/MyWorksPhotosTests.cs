@@ -220,7 +220,8 @@ public class MyWorksPhotosTests : GameTest
         Assert.Empty(Debug.Errors);
     }
     // Back from the colouring screen the menu is fresh: My Works lists each work once, its tiles open again, the
-    // long-tapped library tile's preview is gone, and a photo deleted on the Create tab leaves My Works.
+    // long-tapped library tile's preview is gone, a photo deleted on the Create tab leaves My Works, and the library
+    // tiles load when the Library tab opens after a return to another page.
     [Fact]
     public void J10_BackFromColouring_MyWorksListsEachWork_TilesOpenAgain_NoPreviewLeft()
     {
@@ -258,6 +259,9 @@ public class MyWorksPhotosTests : GameTest
         LongTapAndChoose(Photos, 1, ActionSheetResult.Delete);
         Tap("Canvas/MainMenu/TabBar/MyWorksTab");
         Assert.DoesNotContain("p1", Images());
+        Tap("Canvas/MainMenu/TabBar/LibraryTab");
+        Tap(Tile("20251020_castle"));
+        Assert.False(GameObject.Find("Canvas/MainMenu"));
         Assert.Empty(Debug.Errors);
     }
 }

@@ -33,7 +33,6 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     public abstract MainMenuPage GetMenuPage();
     public abstract WindowOpenStyle GetOpenStyle(MainMenuPage prevMenuPage);
 
-
     public override void Init(List<ImageInfo> images)
     {
         base.Init(images);

@@ -166,7 +166,7 @@ namespace UnityEngine
             transform.SetParentInternal(null, false, false);
             transform.m_destroyed = true;
             m_destroyed = true;
-            s_all.RemoveAll(go => ReferenceEquals(go, this));
+            s_all.Remove(this);
         }
 
         internal static void DestroyAllSilently()

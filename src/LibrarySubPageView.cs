@@ -33,12 +33,6 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     public abstract MainMenuPage GetMenuPage();
     public abstract WindowOpenStyle GetOpenStyle(MainMenuPage prevMenuPage);
 
-    
-    private void Start()
-    {
-        AppData.ChangePopupState += ReInit;
-    }
-
     public override void Init(List<ImageInfo> images)
     {
         base.Init(images);
@@ -144,6 +138,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     protected override void Awake()
     {
         base.Awake();
+        AppData.ChangePopupState += ReInit;
         IAPWrapper.Instance.OnPurchase += OnPurchaseHandler;
     }
 

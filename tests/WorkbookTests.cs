@@ -38,7 +38,7 @@ public class WorkbookTests : GameTest
 
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
         PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
-        EngineLoop.RunFrames(2);
+        EngineLoop.RunSeconds(0.5f);
         Assert.Null(GameObject.Find("Canvas/Workbook"));
         Assert.NotNull(GameObject.Find("Canvas/MainMenu"));
         Assert.Null(GameObject.Find("Canvas/MainMenu/BlockPlane"));

@@ -172,6 +172,7 @@ public class BonusDailyTests : GameTest
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
         EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
         Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"), 2f);
+        Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"), 2f);
     }
 
     // Back from the colouring screen the today panel shows today's picture coloured and a month tile has its

@@ -236,6 +236,7 @@ public class MyWorksPhotosTests : GameTest
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
         EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);
         Tap("Canvas/Workbook/WinScreen/SkipButton");
+        Tap("Canvas/ShareWindow/CloseButton");
         Tap(Tile("20251020_castle"));
         Tap("Canvas/Workbook/ColoringSpace/Picture");
         Tap("Canvas/Workbook/TopPanel/BackButton");

@@ -121,7 +121,7 @@ public class WorkbookTests : GameTest
         Assert.Contains(FB.LoggedEvents, e => e.Name == "tutorial_closed");
 
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/BackButton"));
-        EngineLoop.RunFrames(2);
+        EngineLoop.RunSeconds(0.5f);
         TapTile("20251201_fox");
         Assert.NotNull(GameObject.Find("Canvas/Workbook"));
         Assert.Null(GameObject.Find("Canvas/TutorialWindow"));

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     private const string Help = "commands: frames N | seconds S | tap PATH [X Y] | longtap PATH [X Y] | drag PATH DX DY | "
+        + "pinch PATH SCALE [DX DY] | down PATH | move DX DY | up | where PATH | "
         + "message OBJECT METHOD [ARG] | pause | resume | screen [PATH] | quit";
 
     public static void Main()

@@ -51,6 +51,7 @@ public class ShareWrapper : MonoBehaviour
     public static void ShareVideo(string handline, string subject, string text, string filePath, Vector3 butPosition, Action<bool, string> handler)
 	{
 		shareVideoHandler = handler;
+		sharePluginClass.CallStatic("shareVideo", new object[]{handline, subject, text, "file://" + filePath});
 	}
 	public static bool CanFbShare()
 	{

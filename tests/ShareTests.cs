@@ -36,6 +36,8 @@ public class ShareTests : GameTest
         EngineLoop.RunUntil(() => File.Exists(video), 100);
         Assert.Equal((int)VideoCreatorWrapper.ShareType.ShareNative, AndroidCapture.ShareType);
         Assert.Equal(15 + 7 + 2 + 15 + 15, File.ReadAllLines(video).Length);
+        EngineLoop.RunFrames(2);
+        Assert.Equal("file://" + video, ShareToolNative.Shared.Last());
 
         PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
         EngineLoop.RunFrames(2);

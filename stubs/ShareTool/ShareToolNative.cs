@@ -11,7 +11,7 @@ namespace ShareTool
         public const string ClassName = "com.share_tool.ShareTool";
         public const string ClipboardClassName = "com.my.MyClipboardManager";
 
-        // What reached the share sheet, oldest first: the text, or the image's uri.
+        // What reached the share sheet, oldest first: the text, or the image's or video's uri.
         public static readonly List<string> Shared = new List<string>();
 
         public static string Clipboard { get; private set; }
@@ -34,6 +34,7 @@ namespace ShareTool
                 case "share":
                     return Share((string)args[2]);
                 case "shareImage":
+                case "shareVideo":
                     return Share((string)args[3]);
                 case "saveIntoGallery":
                     return SaveIntoGallery((string)args[0], (string)args[1]);

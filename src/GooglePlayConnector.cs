@@ -271,7 +271,7 @@ public class GooglePlayConnector
                     {
                         // сохраняем
                         var updateDescription = new SavedGameMetadataUpdate.Builder().Build();
-                        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(meta, updateDescription, savedData, UpdateSave);
+                        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(meta, updateDescription, savedData, (updated, updatedMeta) => UpdateSave(updated, updatedMeta, feedRequest.isWork));
                     }
                 }
                 catch (Exception e)
@@ -449,18 +449,18 @@ public class GooglePlayConnector
         }
     }
 
-    void UpdateSave(SavedGameRequestStatus status, ISavedGameMetadata meta)
+    void UpdateSave(SavedGameRequestStatus status, ISavedGameMetadata meta, bool isWork)
     {
         // A failed commit is only recorded in debugString3. The request was already removed, so
         // the commit is not retried here; a changed work (AppData.ChangeSavedWorkId) is sent again at
-        // the next sign-in, and a committed one is cleared.
+        // the next sign-in, and a committed work clears it.
         if (status != SavedGameRequestStatus.Success)
         {
             // handle updataing error
 
             debugString3 = "data updated " + status;
         }
-        else if (meta.Filename == AppData.ChangeSavedWorkId)
+        else if (isWork)
         {
             ICloudConnector.Instance.OnRecordSaved(meta.Filename);
         }

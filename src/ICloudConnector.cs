@@ -93,7 +93,7 @@ public class ICloudConnector : MonoBehaviour
     {
         if (gpConnector != null && AppData.GPServiceEnable && Social.localUser.authenticated && !fileName.Contains(".his"))
         {
-            gpConnector.Save(new RequestInfo(shortPath, fileName, true));
+            gpConnector.Save(new RequestInfo(shortPath, fileName, true, isWork));
 
         }
 

@@ -11,11 +11,13 @@ public class RequestInfo
     /// Save and Read overwrite this value, whatever the constructor was given.
     /// </summary>
     public bool isSaving;
+    public bool isWork;
 
-    public RequestInfo(string shortPath, string fileName, bool isSaving)
+    public RequestInfo(string shortPath, string fileName, bool isSaving, bool isWork = false)
     {
         this.shortPath = shortPath;
         this.fileName = fileName;
         this.isSaving = isSaving;
+        this.isWork = isWork;
     }
 }

@@ -100,17 +100,26 @@ public class CloudTests : GameTest
         Assert.Equal(string.Empty, AppData.ChangeSavedWorkId);
         Assert.Contains("bonus_pack_winter", Serializer.LoadFromFile<Dictionary<string, string>>(Cloud("settings.sav"))["openedBonuses"]);
 
+        // Device B turns backup on from the settings page of a menu rebuilt by a return from the colouring screen.
         Device("B");
-        new GameObject("MainManager").AddComponent<MainManager>();
+        AppData.GPServiceEnable = false;
+        StartGame();
+        Open(Castle);
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        Tap(Pages + "LibraryPage/Scroll/Viewport/Content/Header/BonusButton");
         Transform view = GameObject.Find("Canvas").transform.Find("MainMenu/Pages/MyWorksPage/Views/MyWorksView");
         bool[] duringSync = null;
         ICloudConnector.Instance.OnGetSettings += settings => duringSync = new[]
         {
             view.Find("UpdatingBlock").gameObject.activeSelf, view.Find("NoWorksBlock").gameObject.activeSelf
         };
-        EngineLoop.RunFrames(30);
+        Tap("Canvas/MainMenu/TabBar/SettingsTab");
+        Tap(Pages + "SettingsPage/Backup");
         Assert.Equal(new[] { true, false }, duringSync);
         Assert.False(view.Find("UpdatingBlock").gameObject.activeSelf);
+        Tap("Canvas/MainMenu/TabBar/LibraryTab");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<BonusViewPackBlock>(),
+            b => b.transform.Find("TitleBlock/FoldButton/Title").GetComponent<Text>().text == "WINTER");
 
         Assert.Equal(foxWork, File.ReadAllBytes(SavedWorksList.GetPathToSave(fox)));
         Tap("Canvas/MainMenu/TabBar/MyWorksTab");
@@ -118,10 +127,6 @@ public class CloudTests : GameTest
             .ToDictionary(e => e.ViewableInfo.Id, e => e.transform.Find("CompletedTick").gameObject.activeSelf);
         Assert.False(ticks[fox]);
         Assert.True(ticks.Single(t => t.Key != fox).Value);
-        Tap("Canvas/MainMenu/TabBar/LibraryTab");
-        Tap(Pages + "LibraryPage/Scroll/Viewport/Content/Header/BonusButton");
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<BonusViewPackBlock>(),
-            b => b.transform.Find("TitleBlock/FoldButton/Title").GetComponent<Text>().text == "WINTER");
     }
 
     [Fact]

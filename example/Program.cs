@@ -146,7 +146,8 @@ public static class Program
     {
         Camera camera = found.GetComponent<Camera>();
         Console.WriteLine(found.name + " position " + found.transform.position + " rotation " + found.transform.rotation.eulerAngles
-            + (camera != null ? " size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture) : ""));
+            + (camera != null ? " size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture) : "")
+            + (found.transform is RectTransform rect ? " size " + rect.rect.size : ""));
     }
 
     // What is on screen: the active objects under the canvas (or under PATH) with their texts.

@@ -43,8 +43,8 @@ public class ShareWindow : BaseWindow
     public override void CloseButtonClick()
     {
         AnalyticsManager.Instance.ShareAction("close");
-        base.CloseButtonClick();
         m_onClose.SafeInvoke();
+        base.CloseButtonClick();
     }
 
     private static string ShareText

@@ -26,8 +26,11 @@ public partial class WindowManager
         var gray = SceneLoader.Add<Image>("Gray", colour.transform);
         gray.material = new Material(Shader.Find("TutorGray"));
         gray.gameObject.AddComponent<TutorGrayImageAnimationController>().Set("m_material", gray.material);
+        var loupe = SceneLoader.Add<Image>("LoupePicture", colour.transform);
+        // The page's art lets a finger through to the close buttons behind it.
+        picture.raycastTarget = gray.raycastTarget = loupe.raycastTarget = false;
         colour.gameObject.AddComponent<TutorBrushResImageAnimationController>()
-            .Set("m_resImage", picture).Set("m_loupeResImage", SceneLoader.Add<Image>("LoupePicture", colour.transform));
+            .Set("m_resImage", picture).Set("m_loupeResImage", loupe);
 
         TutorialPage model = TutorialPage(window, "ModelPage", "tutorial_3d");
         var vox = new GameObject("Model").AddComponent<Tutorial3DMoveVox>();

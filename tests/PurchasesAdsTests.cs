@@ -191,7 +191,7 @@ public class PurchasesAdsGameTests : GameTest
         Assert.Null(GameObject.Find("Canvas/PromoBoostWindow"));
     }
 
-    // The colouring screen is the workbook scene (2D) or the game scene (3D): the badge shows on it and ends as the menu comes back.
+    // The colouring screen is the workbook scene (2D) or the game scene (3D): the badge shows on it, not under a popup, and ends as the menu comes back.
     [Fact]
     public void ColouringScreenStartsTheBadge_LeavingEndsIt()
     {
@@ -204,7 +204,7 @@ public class PurchasesAdsGameTests : GameTest
             {
                 // The first colouring screen opens the tutorial over it: the badge starts once it closes.
                 Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Contains(".onGameStart"));
-                PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/CloseButton"));
+                PointerInput.Tap(PointerInput.ScreenPoint(GameObject.Find("Canvas/TutorialWindow/CloseButton")));
                 EngineLoop.RunFrames(10);
             }
             Assert.Equal(CalroRexNative.ClassName + ".onGameStart", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
@@ -212,6 +212,18 @@ public class PurchasesAdsGameTests : GameTest
             EngineLoop.RunFrames(10);
             Assert.Equal(CalroRexNative.ClassName + ".onGameEnd", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
         }
+
+        // The share window after the win hides the badge, and its Close leaves without showing it again.
+        PointerInput.Tap(Tile("20251201_fox"));
+        EngineLoop.RunFrames(10);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        EngineLoop.RunUntil(() => GameObject.Find("Canvas/ShareWindow") != null);
+        int shown = AndroidJavaObject.Calls.Count(c => c.Contains(".onGameStart"));
+        Assert.Equal(CalroRexNative.ClassName + ".onGameEnd", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
+        PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
+        EngineLoop.RunFrames(10);
+        Assert.Equal(shown, AndroidJavaObject.Calls.Count(c => c.Contains(".onGameStart")));
     }
 
     [Fact]

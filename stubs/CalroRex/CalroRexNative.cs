@@ -31,7 +31,7 @@ namespace CalroRex
             EngineLoop.Resetting += () => s_groups.Clear();
         }
 
-        // The host's call: the A/B server puts the user in a group, read back by the getter (e.g. "EbGetAbTestGroup").
+        // A test's call: the A/B server puts the user in a group, read back by the getter (e.g. "EbGetAbTestGroup").
         public static void AssignGroup(string getter, string group)
         {
             s_groups[getter] = group;

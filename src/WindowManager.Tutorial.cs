@@ -24,10 +24,13 @@ public partial class WindowManager
         var picture = SceneLoader.Add<Image>("Picture", colour.transform);
         picture.sprite = Sprite.Create(blank, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f));
         var gray = SceneLoader.Add<Image>("Gray", colour.transform);
+        var loupe = SceneLoader.Add<Image>("LoupePicture", colour.transform);
+        // The page's art lets a finger through to the close buttons behind it.
+        picture.raycastTarget = gray.raycastTarget = loupe.raycastTarget = false;
         gray.material = new Material(Shader.Find("TutorGray"));
         gray.gameObject.AddComponent<TutorGrayImageAnimationController>().Set("m_material", gray.material);
         colour.gameObject.AddComponent<TutorBrushResImageAnimationController>()
-            .Set("m_resImage", picture).Set("m_loupeResImage", SceneLoader.Add<Image>("LoupePicture", colour.transform));
+            .Set("m_resImage", picture).Set("m_loupeResImage", loupe);
 
         TutorialPage model = TutorialPage(window, "ModelPage", "tutorial_3d");
         var vox = new GameObject("Model").AddComponent<Tutorial3DMoveVox>();

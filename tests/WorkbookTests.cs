@@ -104,7 +104,7 @@ public class WorkbookTests : GameTest
         Assert.Equal(0.25f, gray.GetComponent<Image>().material.GetFloat("_Alpha"));
 
         colour.EnableCloseButton();
-        PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/ColourPage/CloseButton"));
+        PointerInput.Tap(PointerInput.ScreenPoint(GameObject.Find("Canvas/TutorialWindow/ColourPage/CloseButton")));
         EngineLoop.RunFrames(2);
         Assert.False(colour.gameObject.activeSelf);
         GameObject model = GameObject.Find("Canvas/TutorialWindow/ModelPage");

@@ -310,9 +310,9 @@ namespace UnityEngine.Networking
                 return;
             }
             m_received = m_received.Concat(chunk.Take(count)).ToArray();
-            while (m_connected && m_received.Length >= 6 && m_received.Length >= 6 + BitConverter.ToInt32(m_received, 0))
+            while (m_connected && m_received.Length >= 6 && m_received.Length >= 6L + BitConverter.ToUInt32(m_received, 0))
             {
-                int length = BitConverter.ToInt32(m_received, 0);
+                int length = (int)BitConverter.ToUInt32(m_received, 0);
                 short msgType = BitConverter.ToInt16(m_received, 4);
                 byte[] bytes = m_received.Skip(6).Take(length).ToArray();
                 m_received = m_received.Skip(6 + length).ToArray();

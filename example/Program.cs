@@ -142,13 +142,14 @@ public static class Program
         return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
     }
 
-    // Where an object is (screen pixels under the canvas), how it is turned, and a camera's size.
+    // Where an object is (screen pixels under the canvas), how it is turned, a camera's or a UI object's size, a graphic's colour.
     private static void Where(GameObject found)
     {
         Camera camera = found.GetComponent<Camera>();
         Console.WriteLine(found.name + " position " + found.transform.position + " rotation " + found.transform.rotation.eulerAngles
             + (camera != null ? " size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture) : "")
-            + (found.transform is RectTransform rect ? " size " + rect.rect.size : ""));
+            + (found.transform is RectTransform rect ? " size " + rect.rect.size : "")
+            + (found.GetComponent<Graphic>() is Graphic graphic ? " colour " + graphic.color : ""));
     }
 
     // What is on screen: the active objects under the canvas (or under PATH) with their texts.

@@ -28,7 +28,12 @@ public class SettingsPageTests : GameTest
 
     private static void Tap(string path)
     {
-        PointerInput.Tap(GameObject.Find(path));
+        Tap(GameObject.Find(path));
+    }
+
+    private static void Tap(GameObject target)
+    {
+        PointerInput.Tap(target);
         EngineLoop.RunSeconds(0.5f);
     }
 
@@ -68,7 +73,7 @@ public class SettingsPageTests : GameTest
     }
 
     [Fact]
-    public void J6_SettingsSwitches_HideColouredAnd3D_SendTheirEvents()
+    public void J6_SettingsSwitches_HideColouredAnd3D_SendTheirEvents_ShowTheirStateAfterAReturn()
     {
         OpenSettings();
         Assert.Equal("Hide 3D pictures", GameObject.Find(Page + "Hide3D/Text").GetComponent<Text>().text);
@@ -83,6 +88,14 @@ public class SettingsPageTests : GameTest
         Assert.Equal(1, Events(AnalyticsEvents.moreTab_hide3D_on));
         Assert.Equal(1, Events(AnalyticsEvents.moreTab_hide3D_off));
         Assert.Equal(1, Events(AnalyticsEvents.moreTab_hideColored_on));
+
+        // Back from the colouring screen the menu is built again: the page shows the saved state.
+        Tap("Canvas/MainMenu/TabBar/LibraryTab");
+        Tap(Object.FindObjectsOfType<NewViewElement>().First(e => e.Index >= 0 && e.ViewableInfo.Id == "20250324_spiral").transform.Find("Image").gameObject);
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        Tap("Canvas/MainMenu/TabBar/SettingsTab");
+        Assert.Equal(new[] { 40f, -40f }, new[] { "HideColored", "Hide3D" }
+            .Select(name => ((RectTransform)GameObject.Find(Page + name + "/Switcher/Knob").transform).anchoredPosition.x));
     }
 
     [Fact]

@@ -114,7 +114,10 @@ public class SettingsPageTests : GameTest
 
         Tap(Page + "Backup");
         Assert.False(AppData.GPServiceEnable);
-        Assert.Equal(1, Events(AnalyticsEvents.moreTab_backupEnabled));
+        // Still signed in, the sign-in gives no answer: on again at once.
+        Tap(Page + "Backup");
+        Assert.True(AppData.GPServiceEnable);
+        Assert.Equal(2, Events(AnalyticsEvents.moreTab_backupEnabled));
         Assert.Equal(1, Events(AnalyticsEvents.moreTab_backupDisabled));
     }
 

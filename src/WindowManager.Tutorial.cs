@@ -26,8 +26,9 @@ public partial class WindowManager
         var gray = SceneLoader.Add<Image>("Gray", colour.transform);
         gray.material = new Material(Shader.Find("TutorGray"));
         gray.gameObject.AddComponent<TutorGrayImageAnimationController>().Set("m_material", gray.material);
-        colour.gameObject.AddComponent<TutorBrushResImageAnimationController>()
-            .Set("m_resImage", picture).Set("m_loupeResImage", SceneLoader.Add<Image>("LoupePicture", colour.transform));
+        var loupe = SceneLoader.Add<Image>("LoupePicture", colour.transform);
+        colour.gameObject.AddComponent<TutorBrushResImageAnimationController>().Set("m_resImage", picture).Set("m_loupeResImage", loupe);
+        picture.raycastTarget = gray.raycastTarget = loupe.raycastTarget = false;
 
         TutorialPage model = TutorialPage(window, "ModelPage", "tutorial_3d");
         var vox = new GameObject("Model").AddComponent<Tutorial3DMoveVox>();

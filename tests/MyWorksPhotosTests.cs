@@ -61,6 +61,13 @@ public class MyWorksPhotosTests : GameTest
         EngineLoop.RunFrames(30);
     }
 
+    // A finger at a point X Y pixels from the object's centre: the hit test gives it to the front object there.
+    private static void Finger(GameObject target, float x = 0f, float y = 0f)
+    {
+        PointerInput.Tap(PointerInput.ScreenPoint(target) + new Vector2(x, y));
+        EngineLoop.RunFrames(30);
+    }
+
     private static void Send(string name, string method, string arg)
     {
         EngineLoop.Post(() => GameObject.Find(name).SendMessage(method, arg));
@@ -108,14 +115,17 @@ public class MyWorksPhotosTests : GameTest
     public void J11_CreateNew_PickedPhotoIsSavedAndColoured()
     {
         StartGame();
-        Tap("Canvas/MainMenu/TabBar/CreateTab");
-        PointerInput.Tap(Button(Photos, 0));
-        EngineLoop.RunFrames(30);
-        Tap("Canvas/CreationWindow/AlbumButton");
+        Finger(GameObject.Find("Canvas/MainMenu/TabBar/CreateTab"));
+        Finger(Button(Photos, 0));
+        Finger(GameObject.Find("Canvas/CreationWindow/AlbumButton"));
         Assert.Equal("gallery", ElicitIce.ImagePicker.Request);
 
+        // Four colours, one a quarter (red top left, green top right, blue bottom left, yellow bottom right).
+        var photoTexture = new Texture2D(4, 4);
+        photoTexture.SetPixels(Enumerable.Range(0, 16).Select(i => i < 8 ? (i % 4 < 2 ? Color.blue : Color.yellow)
+            : (i % 4 < 2 ? Color.red : Color.green)).ToArray());
         string picture = Path.Combine(DataPath, "picked.png");
-        File.WriteAllBytes(picture, Png());
+        File.WriteAllBytes(picture, photoTexture.EncodeToPNG());
         Send("ImagePicker", "OnImagePicked", picture);
 
         PhotoInfo photo = MainManager.Instance.SavedWorksList.GetPhotos().Single();
@@ -123,6 +133,20 @@ public class MyWorksPhotosTests : GameTest
         Assert.True(File.Exists(AppPathsConfig.DownloadsPath + photo.Id + ".ast"));
         Assert.False(GameObject.Find("Canvas/CreationWindow"));
         Assert.False(GameObject.Find("Canvas/MainMenu"));
+
+        // Finished colour by colour: the lasso, then a finger on a point of the colour.
+        Finger(GameObject.Find("Canvas/TutorialWindow/CloseButton"));
+        GameObject lasso = GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"), picked = GameObject.Find("Canvas/Workbook/ColoringSpace/Picture");
+        foreach (int x in new[] { -250, 250 })
+        {
+            foreach (int y in new[] { -250, 250 })
+            {
+                Assert.False(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
+                Finger(lasso);
+                Finger(picked, x, y);
+            }
+        }
+        Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null));
         Assert.Empty(Debug.Errors);
     }
 

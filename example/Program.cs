@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     private const string Help = "commands: frames N | seconds S | tap PATH [X Y] | longtap PATH [X Y] | drag PATH DX DY | "
-        + "pinch PATH SCALE [DX DY] | down PATH | move DX DY | up | where PATH | "
+        + "pinch PATH SCALE [DX DY] | down PATH [X Y] | move DX DY | up | where PATH | "
         + "message OBJECT METHOD [ARG] | pause | resume | screen [PATH] | quit";
 
     public static void Main()
@@ -70,7 +70,7 @@ public static class Program
                 EngineLoop.RunSeconds(0.5f);
                 break;
             case "down":
-                PointerInput.Down(Find(words[1]));
+                PointerInput.Down(Point(words));
                 break;
             case "move":
                 Vector2 from = Input.mousePosition;

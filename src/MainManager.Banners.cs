@@ -32,7 +32,7 @@ public partial class MainManager
         row.spacing = 16f;
         row.childAlignment = TextAnchor.MiddleCenter;
         row.childControlWidth = row.childControlHeight = row.childForceExpandWidth = row.childForceExpandHeight = false;
-        var dot = SceneLoader.Node("Dot", SceneLoader.PrefabHolder(), new Vector2(20f, 20f), Vector2.zero).gameObject.AddComponent<Image>();
+        var dot = SceneLoader.Node("Dot", s_templates, new Vector2(20f, 20f), Vector2.zero).gameObject.AddComponent<Image>();
 
         var cover = SceneLoader.Add<Image>("Cover", strip);
         cover.raycastTarget = false;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The picture grids as their scene objects and prefabs would be: a scrolling list whose content is the grid,
-// the block plane over it and the big preview; each grid cell a prefab kept under the prefab holder.
+// the block plane over it and the big preview; each grid cell a prefab kept under the menu's inactive holder.
 public partial class MainManager
 {
     // Views that group their pictures in foldable blocks keep the grid of pooled cells apart from the list.
@@ -41,7 +41,7 @@ public partial class MainManager
     // lock badges and the waiter.
     private static T BuildElement<T>(string name) where T : Component
     {
-        RectTransform cell = SceneLoader.Node(name, SceneLoader.PrefabHolder());
+        RectTransform cell = SceneLoader.Node(name, s_templates);
         var element = cell.gameObject.AddComponent<T>();
         var image = SceneLoader.Add<RawImage>("Image", cell);
         image.gameObject.AddComponent<Button>();

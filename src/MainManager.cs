@@ -13,6 +13,7 @@ public partial class MainManager : MonoBehaviour
 
     private Canvas m_canvas;
     private MainMenu m_mainMenu;
+    private static Transform s_templates;
 
     public SavedWorksList SavedWorksList { get; private set; }
     public FilterManager FilterManager { get; private set; }
@@ -119,6 +120,9 @@ public partial class MainManager : MonoBehaviour
         menu.gameObject.SetActive(false);
         m_mainMenu = menu.gameObject.AddComponent<MainMenu>();
         WindowManager.Instance.Set("m_mainMenu", m_mainMenu);
+        // The menu's cell templates go with it, so a rebuilt menu leaves none behind.
+        s_templates = SceneLoader.Node("Prefabs", menu);
+        s_templates.gameObject.SetActive(false);
         BuildMainMenu(menu);
     }
 }

@@ -36,12 +36,8 @@ public partial class WindowManager
             .Set("mozaic_left_bottom", Tile("LeftBottom", mozaic, new Vector2(0f, -150f)))
             .Set("mozaic_left_bottom_enable", Tile("LeftBottomEnable", mozaic, new Vector2(-450f, -150f)));
 
-        RectTransform switchRect = SceneLoader.Node("Switcher", window.transform, new Vector2(160f, 80f), new Vector2(0f, -300f));
-        switchRect.gameObject.AddComponent<Button>().onClick.AddListener(window.OnClickSwitcher);
-        RectTransform knob = SceneLoader.Node("Knob", switchRect, new Vector2(70f, 70f), Vector2.zero);
-        knob.gameObject.AddComponent<Image>();
-        var switcher = switchRect.gameObject.AddComponent<Switcher>();
-        switcher.Set("m_knob", knob).Set("m_background", switchRect.gameObject.AddComponent<Image>());
+        Switcher switcher = SceneLoader.Switcher(window.transform, new Vector2(0f, -300f));
+        switcher.gameObject.AddComponent<Button>().onClick.AddListener(window.OnClickSwitcher);
         PlaceButton(SceneLoader.TranslatedButton("MoreButton", window.transform, "more", window.ClickButtonMore), -500f);
         window.Set("switcher", switcher);
         Open(window);

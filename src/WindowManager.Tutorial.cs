@@ -50,10 +50,10 @@ public partial class WindowManager
     {
         RectTransform page = SceneLoader.Node(name, window.transform);
         page.gameObject.SetActive(false);
-        Text title = SceneLoader.Label("Title", page, key);
-        title.gameObject.AddComponent<TranslatableText>();
+        Text title = SceneLoader.TranslatedLabel("Title", page, key);
         ((RectTransform)title.transform).anchorMin = new Vector2(0f, 0.85f);
-        Button close = TranslatedButton("CloseButton", page, "ok", window.NextPage, -700f);
+        Button close = SceneLoader.TranslatedButton("CloseButton", page, "ok", window.NextPage);
+        PlaceButton(close, -700f);
         close.gameObject.SetActive(false);
         return page.gameObject.AddComponent<TutorialPage>()
             .Set("m_animator", page.gameObject.AddComponent<Animator>()).Set("m_closeButton", close.gameObject);

@@ -73,12 +73,7 @@ public static class Program
                 PointerInput.Down(Point(words));
                 break;
             case "move":
-                Vector2 from = Input.mousePosition;
-                for (int i = 1; i <= 10; i++)
-                {
-                    PointerInput.Move(from + new Vector2(Number(words[1]), Number(words[2])) * (i / 10f));
-                    EngineLoop.RunFrame();
-                }
+                PointerInput.Slide(Input.mousePosition, new Vector2(Number(words[1]), Number(words[2])), 10);
                 break;
             case "up":
                 PointerInput.Up();

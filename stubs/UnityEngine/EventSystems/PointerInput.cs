@@ -176,6 +176,7 @@ namespace UnityEngine.EventSystems
         {
             Down(from);
             Slide(from, delta, frames);
+            Up();
         }
 
         // Presses at the object's centre, moves by delta in even steps with a frame after each, then releases.
@@ -184,16 +185,17 @@ namespace UnityEngine.EventSystems
             Vector2 from = ScreenPoint(target);
             Down(target, from);
             Slide(from, delta, frames);
+            Up();
         }
 
-        private static void Slide(Vector2 from, Vector2 delta, int frames)
+        // Moves the held pointer from a point by delta in even steps, with a frame after each.
+        public static void Slide(Vector2 from, Vector2 delta, int frames)
         {
             for (int i = 1; i <= frames; i++)
             {
                 Move(from + delta * ((float)i / frames));
                 EngineLoop.RunFrame();
             }
-            Up();
         }
 
         // Two fingers 200 px apart across the object's centre: in even steps, with a frame after each, their spread

@@ -9,6 +9,7 @@ public class AdsWrapper : MonoBehaviour
     private CalroRexPluginWrapper m_ads;
     private bool m_interShown;
     private bool? m_bannerShown;
+    private bool m_windowHidesBanner;
 
     private void Awake()
     {
@@ -40,7 +41,7 @@ public class AdsWrapper : MonoBehaviour
 
     public void UpdateBannerState()
     {
-        bool show = IAPWrapper.Ready && !IAPWrapper.Instance.NoAds && !m_interShown && !m_ads.InterVisible && !m_ads.RewardedVisible;
+        bool show = IAPWrapper.Ready && !IAPWrapper.Instance.NoAds && !m_interShown && !m_ads.InterVisible && !m_ads.RewardedVisible && !m_windowHidesBanner;
         if (show == m_bannerShown)
         {
             return;
@@ -54,6 +55,13 @@ public class AdsWrapper : MonoBehaviour
         {
             m_ads.HideBanner("main");
         }
+    }
+
+    // The window manager's call when a window that turns the banner off (BaseWindow.EnableBanner) opens or closes.
+    public void SetWindowHidesBanner(bool hides)
+    {
+        m_windowHidesBanner = hides;
+        UpdateBannerState();
     }
 
     public void HideBanner(string placement)

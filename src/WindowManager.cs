@@ -57,6 +57,7 @@ public partial class WindowManager : MonoBehaviour
         {
             m_inappWindows.Add(window);
         }
+        UpdateBanner(window);
         window.Open(style);
         ChangePopupState.SafeInvoke(true);
         return window;
@@ -75,6 +76,15 @@ public partial class WindowManager : MonoBehaviour
         return window;
     }
 
+    // While a window that turns the ad banner off is open, the banner is hidden.
+    private void UpdateBanner(BaseWindow window)
+    {
+        if (!window.EnableBanner)
+        {
+            AdsWrapper.Instance.SetWindowHidesBanner(m_windows.Any(w => !w.EnableBanner));
+        }
+    }
+
     public void CloseMe(BaseWindow window)
     {
         if (!m_windows.Remove(window))
@@ -82,6 +92,7 @@ public partial class WindowManager : MonoBehaviour
             return;
         }
         m_inappWindows.Remove(window);
+        UpdateBanner(window);
         window.OnClose += () => Destroy(window.gameObject);
         if (!window.Close(WindowOpenStyle.FromBottom))
         {

@@ -226,6 +226,22 @@ public class PurchasesAdsGameTests : GameTest
         Assert.Equal(shown, AndroidJavaObject.Calls.Count(c => c.Contains(".onGameStart")));
     }
 
+    // The bonus link's window turns the ad banner off while it is open; closing it shows the banner again.
+    [Fact]
+    public void WindowWithoutBannerHidesItUntilClosed()
+    {
+        StartGame();
+        string Banner() => AndroidJavaObject.Calls.Last(c => c.EndsWith("Banner"));
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", Banner());
+        EngineLoop.Post(() => GameObject.Find("NotificationsAndDeepLinksReceiver").SendMessage("OnOpenWithUrl", "colorbox://bonus?pack=bonus_pack_winter"));
+        EngineLoop.RunFrames(10);
+        Assert.Equal(CalroRexNative.ClassName + ".HideBanner", Banner());
+
+        PointerInput.Tap(GameObject.Find("Canvas/UnlockBonusWindow/CloseButton"));
+        EngineLoop.RunFrames(10);
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", Banner());
+    }
+
     [Fact]
     public void J14_BannerPaywallStaysUnpaid_OwnedSubscriptionRefreshesLocksBannersAndSpace()
     {

@@ -1,6 +1,6 @@
 // Stand-in for the device side of the ads / A-B plugin (Java class com.my.CalroRexWrapper): it keeps the A/B groups
 // that the game sets or the A/B server gives (the setting CALROREX_AB_GROUPS, or a test's AssignGroup) and answers
-// their getters; it prints the ads badge's start and end; other calls do nothing.
+// their getters; it prints the ads badge's start and end and the ad banner's show and hide; other calls do nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,6 +53,10 @@ namespace CalroRex
                     return null;
                 case "onGameEnd":
                     Console.WriteLine("ads badge: hidden");
+                    return null;
+                case "ShowBanner":
+                case "HideBanner":
+                    Console.WriteLine("ad banner: " + (method == "ShowBanner" ? "shown" : "hidden"));
                     return null;
             }
             string getter;

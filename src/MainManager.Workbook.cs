@@ -148,7 +148,8 @@ public partial class MainManager
 
         RectTransform lens = SceneLoader.Node("Loupe", root, new Vector2(300f, 300f), Vector2.zero);
         RectTransform lensRect = SceneLoader.Node("Lens", lens);
-        Camera lensCamera = MakeCamera("LoupeCamera", world, 1f);
+        // Under the main camera, so the loupe looks along the view as it turns; the loupe moves it under the finger.
+        Camera lensCamera = MakeCamera("LoupeCamera", camera.transform, 1f);
         var loupe = lens.gameObject.AddComponent<Loupe3D>();
         lens.gameObject.SetActive(false);
 

@@ -29,7 +29,7 @@ public class WorkbookCameraTests : GameTest
     }
 
     // Through the screen's touch handling: a tap colours, two fingers zoom within the limits and move the view, a drag turns it without
-    // colouring, a finger held still shows the loupe over it until it lifts; the centre button frames the model again.
+    // colouring, a finger held still shows the loupe over it, looking along the turned view, until it lifts; the centre button frames the model again.
     [Fact]
     public void J19_TapColours_PinchZoomsWithinLimitsAndMoves_DragTurns_HeldFingerShowsLoupe_CentreButton()
     {
@@ -55,7 +55,8 @@ public class WorkbookCameraTests : GameTest
         PointerInput.Move(new Vector2(300f, 900f));
         EngineLoop.RunFrame();
         Assert.True(m_loupe.gameObject.activeSelf);
-        Assert.Equal(m_camera.ScreenToWorldPoint(new Vector2(300f, 900f)), m_loupeCamera.position);
+        Assert.True(m_camera.ScreenToWorldPoint(new Vector2(300f, 900f)) == m_loupeCamera.position);
+        Assert.True(m_camera.transform.rotation == m_loupeCamera.rotation);
         PointerInput.Up();
         Assert.False(m_loupe.gameObject.activeSelf);
 

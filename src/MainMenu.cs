@@ -83,12 +83,20 @@ public class MainMenu : MonoBehaviour
         m_settingsView.OnStartOpen += () => OnPageStartOpen(m_settingsView);
         ZenDeskWrapper.OnCountChanged += OnSupportCountChanged;
         ICloudConnector.Instance.OnGetSettings += OnCloudSettings;
+        DataManager.Instance.OnLibraryUpdated += OnLibraryUpdated;
     }
 
     private void OnDestroy()
     {
         ZenDeskWrapper.OnCountChanged -= OnSupportCountChanged;
         ICloudConnector.Instance.OnGetSettings -= OnCloudSettings;
+        DataManager.Instance.OnLibraryUpdated -= OnLibraryUpdated;
+    }
+
+    // A forced read found the catalogue changed: the library's views offer the new content.
+    private void OnLibraryUpdated()
+    {
+        DataManager.Instance.GetImages(false, m_libraryPage.UpdateLibrary);
     }
 
     // Settings merged from the cloud: the bonus packs they open show on the Bonus tab.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CalroRex;
 using Facebook.Unity;
@@ -86,6 +87,28 @@ public class LibraryTests : GameTest
         EngineLoop.Reset();
         StartGame();
         Assert.Equal(0, Events("first_library_displayed"));
+    }
+
+    // The catalogue gains a picture and a forced read (DailyView's on a new day) finds it: the New tab shows its "new content"
+    // button, whose tap shows the list from the top, the new picture first.
+    [Fact]
+    public void J3_ForcedReadFindsNewPicture_NewContentButtonShowsIt()
+    {
+        string path = Path.Combine(System.AppContext.BaseDirectory, "Data", "catalogue.json");
+        string catalogue = File.ReadAllText(path);
+        StartGame();
+        try
+        {
+            File.WriteAllText(path, catalogue.Replace("\"images\": [", "\"images\": [{\"id\": \"20990101_owl\", \"category\": 1},"));
+            DataManager.Instance.GetImages(true, null);
+            Tap(Library + "Views/NewView/NewContentButton");
+        }
+        finally
+        {
+            File.WriteAllText(path, catalogue);
+        }
+
+        Assert.Equal("20990101_owl", Ids("NewView")[0]);
     }
 
     [Fact]

@@ -342,6 +342,11 @@ public class ICloudConnector : MonoBehaviour
     {
         AnalyticsManager.Instance.Backup_pictureSaved();
         AppData.ChangeSavedWorkId = String.Empty;
+        if (id.EndsWith(".ast"))
+            PhotoUpdated(id.Replace(".ast", string.Empty));
+        else
+            SaveWorkUpdated(id.Replace(extDat, string.Empty));
+        MainManager.Instance.SavedWorksList.Save(/*isFromCloud*/true);
     }
 
 

@@ -129,6 +129,26 @@ public class CloudTests : GameTest
         Assert.True(ticks.Single(t => t.Key != fox).Value);
     }
 
+    // A committed upload marks the work as in the cloud, so the device that made it takes a copy continued on
+    // another device instead of uploading its own again.
+    [Fact]
+    public void J22_WorkContinuedOnDeviceB_ReachesDeviceA()
+    {
+        string fox = ColourOnDeviceA();
+        Device("B");
+        StartGame();
+        Open(Fox);
+        PointerInput.Tap(PointerInput.ScreenPoint(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture")) + new Vector2(-250, 0));
+        Tap("Canvas/Workbook/TopPanel/BackButton");
+        byte[] foxOnB = File.ReadAllBytes(SavedWorksList.GetPathToSave(fox));
+
+        Device("A");
+        StartGame();
+
+        Assert.Equal(foxOnB, File.ReadAllBytes(SavedWorksList.GetPathToSave(fox)));
+        Assert.Equal(foxOnB, File.ReadAllBytes(Cloud(fox + ".dat")));
+    }
+
     [Fact]
     public void J22_SaveRecord_QueuesUpload()
     {

@@ -10,7 +10,7 @@ public static class Program
 {
     private const string Help = "commands: frames N | seconds S | tap PATH [X Y] | longtap PATH [X Y] | drag PATH DX DY | "
         + "pinch PATH SCALE [DX DY] | down PATH [X Y] | move DX DY | up | where PATH | "
-        + "message OBJECT METHOD [ARG] | pause | resume | screen [PATH] | quit";
+        + "message OBJECT METHOD [ARG] | pause | resume | offline | online | screen [PATH] | quit";
 
     public static void Main()
     {
@@ -93,6 +93,12 @@ public static class Program
             case "resume":
                 EngineLoop.SendApplicationPause(false);
                 EngineLoop.RunSeconds(0.5f);
+                break;
+            case "offline":
+                Application.internetReachability = NetworkReachability.NotReachable;
+                break;
+            case "online":
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
                 break;
             case "screen":
                 Print(words.Length > 1 ? Find(words[1]).transform : null);

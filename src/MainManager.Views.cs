@@ -106,8 +106,11 @@ public partial class MainManager
         T element = BuildElement<T>(typeof(T).Name);
         Transform cell = element.transform;
         var image = cell.Find("Image").GetComponent<RawImage>();
+        // The filter is art over the picture: a finger goes through it to the picture's button.
+        var filter = SceneLoader.Add<RawImage>("Filter", cell);
+        filter.raycastTarget = false;
         return element.Set("m_imageButton", image.GetComponent<Button>()).Set("m_image", image)
-            .Set("m_filterImage", SceneLoader.Add<RawImage>("Filter", cell))
+            .Set("m_filterImage", filter)
             .Set("m_locked", Child("Locked", cell, false)).Set("m_adLocked", Child("AdLocked", cell, false))
             .Set("m_adLocked_mozaic", Child("AdLockedMozaic", cell, false))
             .Set("m_adLocked_mozaic_other_group", Child("AdLockedMozaicOther", cell, false))

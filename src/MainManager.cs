@@ -89,13 +89,13 @@ public partial class MainManager : MonoBehaviour
         OpenWorkbook(savedWork.ImageInfo, savedWork, openType, onStarted);
     }
 
+    // The caller hears the open is over also when the picture's art can't be had, so its view takes taps again.
     private void OpenWorkbook(ImageInfo imageInfo, ISavedWorkData savedWork, ImageOpenType openType, Action onStarted)
     {
-        if (BuildWorkbook(imageInfo, savedWork, openType) == null)
+        if (BuildWorkbook(imageInfo, savedWork, openType) != null)
         {
-            return;
+            m_mainMenu.gameObject.SetActive(false);
         }
-        m_mainMenu.gameObject.SetActive(false);
         onStarted.SafeInvoke();
     }
 

@@ -210,11 +210,28 @@ public class LibraryTests : GameTest
         Application.internetReachability = NetworkReachability.NotReachable;
         StartGame();
 
-        PointerInput.LongTap(Tile("NewView", "20251006_owl"), 1f);
+        // A finger: the hit test finds the tile's picture through the filter that stays on while its art can't load.
+        PointerInput.LongTap(PointerInput.ScreenPoint(Tile("NewView", "20251006_owl")), 1f);
         EngineLoop.RunFrames(5);
 
         Assert.Contains(Dialog, AndroidJavaObject.Calls);
         Assert.DoesNotContain(Sheet, AndroidJavaObject.Calls);
+    }
+
+    [Fact]
+    public void TapOffline_SavedWorkWithoutArt_OpensNothing_LeavesTheViewUsable()
+    {
+        Save("sun1", "20251103_sun");
+        Application.internetReachability = NetworkReachability.NotReachable;
+        StartGame();
+
+        PointerInput.Tap(Tile("NewView", "20251103_sun"));
+        EngineLoop.RunFrames(20);
+        Assert.Null(NewWorkbookManager.Instance);
+
+        PointerInput.Tap(Tile("NewView", "20251201_fox"));
+        EngineLoop.RunFrames(20);
+        Assert.NotNull(NewWorkbookManager.Instance);
     }
 
     [Fact]

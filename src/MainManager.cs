@@ -60,9 +60,17 @@ public partial class MainManager : MonoBehaviour
         }
     }
 
-    // Opens the main menu on a page.
+    // Opens the main menu on a page. Over the colouring screen it stands for the menu scene's load: the screen is
+    // left as its Back leaves it, and the popups over it go.
     public void StartLibrary(MainMenuPage page, bool fromWorkbook)
     {
+        if (!fromWorkbook && NewWorkbookManager.Instance != null)
+        {
+            NewWorkbookManager.Instance.GetComponent<NewWorkbook>().Leave();
+            StartLibrary(page, true);
+            WindowManager.Instance.CloseAll();
+            return;
+        }
         if (fromWorkbook)
         {
             int index = m_mainMenu.transform.GetSiblingIndex();

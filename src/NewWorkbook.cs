@@ -69,6 +69,13 @@ public class NewWorkbook : MonoBehaviour, IPointerClickHandler
     // Back: the work is saved and the library comes back on the page it was left on.
     public void BackButtonClick()
     {
+        Leave();
+        MainManager.Instance.StartLibrary(MainMenu.LastPage, true);
+    }
+
+    // The colouring screen goes, its work saved.
+    public void Leave()
+    {
         NewWorkbookManager.Instance.SaveWork();
         // Leaving a shared picture leaves its room.
         if (HostNetworker.Instance != null && HostNetworker.Instance.IsConnected)
@@ -80,6 +87,5 @@ public class NewWorkbook : MonoBehaviour, IPointerClickHandler
             ClientNetworker.Instance.Disconnect();
         }
         Destroy(NewWorkbookManager.Instance.gameObject);
-        MainManager.Instance.StartLibrary(MainMenu.LastPage, true);
     }
 }

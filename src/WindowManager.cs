@@ -90,6 +90,15 @@ public partial class WindowManager : MonoBehaviour
         ChangePopupState.SafeInvoke(false);
     }
 
+    // A scene load takes every popup with it.
+    public void CloseAll()
+    {
+        foreach (BaseWindow window in m_windows.ToList())
+        {
+            CloseMe(window);
+        }
+    }
+
     public void ShowToast(string text)
     {
         RectTransform panel = SceneLoader.Node("Toast", m_canvas.transform, new Vector2(900f, 160f), new Vector2(0f, -700f));

@@ -65,6 +65,27 @@ public class DeepLinksTests : GameTest
         Assert.Equal(errors, Debug.Errors.Count);
     }
 
+    // Over the colouring screen the window's OK leaves it as its Back does, the work kept, for the menu's Bonus tab.
+    [Fact]
+    public void BonusLinkOverColouringScreen_OkLeavesItWithItsWork_ForTheBonusTab()
+    {
+        StartGame();
+        Transform tiles = GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/NewView/Scroll/Viewport/Content").transform;
+        PointerInput.Tap(tiles.GetChild(1).Find("Image").gameObject);
+        EngineLoop.RunFrames(20);
+        PointerInput.Tap(GameObject.Find("Canvas/TutorialWindow/CloseButton"));
+        EngineLoop.RunFrames(20);
+        PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
+        Native("OnOpenWithUrl", "colorbox://bonus?pack=bonus_pack_winter");
+        PointerInput.Tap(GameObject.Find("Canvas/UnlockBonusWindow/GoToLibraryButton"));
+        EngineLoop.RunFrames(30);
+
+        Assert.Null(GameObject.Find("Canvas/Workbook"));
+        Assert.Null(GameObject.Find("Canvas/UnlockBonusWindow"));
+        Assert.Single(MainManager.Instance.SavedWorksList.GetSavedWorkInfos());
+        Assert.True(UnityEngine.Object.FindObjectOfType<BonusView>().isActiveAndEnabled);
+    }
+
     // A picture link unlocks only its picture (the pack is kept as "pack#"); the window speaks of the picture.
     [Fact]
     public void PictureLinkUnlocksThePictureOnce_LinkWithoutIdUnlocksNothing()

@@ -60,9 +60,17 @@ public partial class MainManager : MonoBehaviour
         }
     }
 
-    // Opens the main menu on a page.
+    // Opens the main menu on a page. Over the colouring screen it stands for the menu scene's load: the screen is
+    // left as its Back leaves it, and the popups over it go.
     public void StartLibrary(MainMenuPage page, bool fromWorkbook)
     {
+        if (!fromWorkbook && NewWorkbookManager.Instance != null)
+        {
+            NewWorkbookManager.Instance.GetComponent<NewWorkbook>().Leave();
+            StartLibrary(page, true);
+            WindowManager.Instance.CloseAll();
+            return;
+        }
         if (fromWorkbook)
         {
             int index = m_mainMenu.transform.GetSiblingIndex();
@@ -89,13 +97,13 @@ public partial class MainManager : MonoBehaviour
         OpenWorkbook(savedWork.ImageInfo, savedWork, openType, onStarted);
     }
 
+    // The caller hears the open is over also when the picture's art can't be had, so its view takes taps again.
     private void OpenWorkbook(ImageInfo imageInfo, ISavedWorkData savedWork, ImageOpenType openType, Action onStarted)
     {
-        if (BuildWorkbook(imageInfo, savedWork, openType) == null)
+        if (BuildWorkbook(imageInfo, savedWork, openType) != null)
         {
-            return;
+            m_mainMenu.gameObject.SetActive(false);
         }
-        m_mainMenu.gameObject.SetActive(false);
         onStarted.SafeInvoke();
     }
 

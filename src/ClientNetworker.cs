@@ -85,7 +85,10 @@ public class ClientNetworker : MonoBehaviour, INetworker
             {
                 Debug.Log("match for join is found");
                 if (match == null)
+                {
+                    m_lockJoin = false;
                     return;
+                }
                 
                 m_currentRoomInfo = RoomInfo.CreateRoomInfo(match);
 
@@ -242,7 +245,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
         if (m_reconnectCoroutine != null)
             StopCoroutine(m_reconnectCoroutine);
 
-        m_reconnectCoroutine = StartCoroutine(WaitForOnlineReconnect(fast));
+        m_reconnectCoroutine = StartCoroutine(m_isLocal ? WaitForLocalReconnect() : WaitForOnlineReconnect(fast));
     }
 
     public void OpenPicture(string id)
@@ -393,6 +396,13 @@ public class ClientNetworker : MonoBehaviour, INetworker
         if (m_isLeftGame)
             return;
 
+        // A first join whose connection never came up has no room to rejoin: the next join is free.
+        if (!m_reconnect)
+        {
+            IsConnected = false;
+            return;
+        }
+
         if (m_isLocal)
         {
             HandleLocalDisconnect();
@@ -405,7 +415,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     private void HandleLocalDisconnect()
     {
-        StartCoroutine(WaitForLocalReconnect());
+        StartReconnecting(false);
     }
 
     public void HandleOnlineDisconnect()
@@ -420,6 +430,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
             if (!m_reconnect)
             {
                 OpenPicture(m_currentRoomInfo.pictureId);
+                m_reconnect = true;
             }
             else
             {
@@ -433,7 +444,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     public void JoinLocal(LanConnectionInfo info, bool isReconnect = false)
     {
-        if (IsConnected)
+        if (IsConnected && !isReconnect)
         {
             Debug.LogError("Already connected");
             return;

@@ -131,6 +131,37 @@ public class SharedColouringTests : GameTest
     }
 
     [Fact]
+    public void ClientNetworker_OnlineJoin_OfAGoneMatch_LeavesTheNextJoinFree()
+    {
+        StartGame();
+        NumberColoring host = HostThenJoinTab("OnlineButton", out _);
+        ClientNetworker.Instance.JoinOnline(new RoomInfo { pictureId = "gone", uHostId = "gone" });
+        EngineLoop.RunFrames(3);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 30));
+        JoinAndColour(host);
+    }
+
+    // Only the joining device pauses; on resume it rejoins the LAN room, and its colours reach the host again.
+    [Fact]
+    public void ClientNetworker_PauseInALanRoom_RejoinsItOnResume()
+    {
+        StartGame();
+        NumberColoring host = HostThenJoinTab("LocalButton", out _);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 120));
+        NumberColoring joiner = JoinAndColour(host);
+
+        ClientNetworker.Instance.OnApplicationPause(true);
+        ClientNetworker.Instance.OnApplicationPause(false);
+        Assert.True(EngineLoop.RunUntil(() => NetworkManager.singleton.client.isConnected, 150));
+        EngineLoop.RunFrames(3);
+        int pixel = FirstNumbered(joiner, FirstNumbered(joiner, FirstNumbered(host) + 1) + 1);
+        NewWorkbookManager.Instance.ColorPixel(pixel, 0, false, false);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(joiner.GetFullTexture().GetPixel(pixel, 0), host.GetResTexture().GetPixel(pixel, 0));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void HostNetworker_HostClientDisconnect_ReachesOnHostDisconnect()
     {
         StartGame();
@@ -145,10 +176,12 @@ public class SharedColouringTests : GameTest
     }
 
     [Fact]
-    public void ClientNetworker_LanJoin_OpensTheBroadcastPictureOnceConnected()
+    public void ClientNetworker_LanJoin_OfAGoneRoomLeavesTheNextFree_OpensTheBroadcastPictureOnceConnected()
     {
         StartGame();
         string id = GameObject.Find(Views + "NewView/Scroll/Viewport/Content").GetComponentInChildren<NewViewElement>().ViewableInfo.Id;
+        ClientNetworker.Instance.JoinLocal(new LanConnectionInfo("127.0.0.1", id));
+        EngineLoop.RunFrames(3);
         HostNetworker.Instance.Create(DataManager.Instance.GetAnyImageInfo(id), true);
         Debug.Errors.Clear();
 

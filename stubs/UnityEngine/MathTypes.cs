@@ -736,8 +736,13 @@ namespace UnityEngine
 
     public static class Random
     {
-        private const int DefaultSeed = 12345;
-        private static System.Random s_Rng = new System.Random(DefaultSeed);
+        // As the engine does, each run starts from its own seed; InitState sets a fixed one.
+        private static System.Random s_Rng = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            s_Rng = new System.Random(seed);
+        }
 
         public static float value => (float)s_Rng.NextDouble();
 

@@ -736,13 +736,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        // As the engine does, each run starts from its own seed; InitState sets a fixed one.
+        // As the engine does, each run starts from its own seed.
         private static System.Random s_Rng = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_Rng = new System.Random(seed);
-        }
 
         public static float value => (float)s_Rng.NextDouble();
 

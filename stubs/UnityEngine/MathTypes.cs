@@ -736,8 +736,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        private const int DefaultSeed = 12345;
-        private static System.Random s_Rng = new System.Random(DefaultSeed);
+        // As the engine does, each run starts from its own seed.
+        private static System.Random s_Rng = new System.Random();
 
         public static float value => (float)s_Rng.NextDouble();
 

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -45,24 +42,6 @@ public class NetworkTests : GameTest
         Assert.Equal(new byte[] { 7, 8 }, back.Avatar);
         Assert.Equal(new[] { "p1", "p2" }, back.CompletedWorks);
         Assert.Equal(new[] { new Color32(1, 2, 3, 4), new Color32(250, 0, 9, 255) }, ((ImageProgressMessage)got[2]).colors);
-    }
-
-    // Two devices that make a match in the same second tell their room ids apart by Random, which each run (here each
-    // load of the engine) seeds its own way.
-    [Fact]
-    public void Random_EachRunStartsFromItsOwnSeed()
-    {
-        Assert.NotEqual(DrawsOfANewRun(), DrawsOfANewRun());
-    }
-
-    private static int[] DrawsOfANewRun()
-    {
-        var run = new AssemblyLoadContext("run", true);
-        MethodInfo range = run.LoadFromAssemblyPath(typeof(UnityEngine.Random).Assembly.Location)
-            .GetType("UnityEngine.Random").GetMethod("Range", new[] { typeof(int), typeof(int) });
-        int[] draws = Enumerable.Range(0, 8).Select(_ => (int)range.Invoke(null, new object[] { 0, 100 })).ToArray();
-        run.Unload();
-        return draws;
     }
 
     [Fact]

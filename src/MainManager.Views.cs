@@ -20,12 +20,13 @@ public partial class MainManager
         return view.Set("m_scrollRect", scroll).Set("m_grid", grid).Set("m_blockPlane", blockPlane).Set("m_bigPreview", BuildBigPreview(root));
     }
 
-    // A list that scrolls its content, which is anchored at the top (or at the left for a horizontal list).
+    // A list whose viewport clips the content it scrolls, which is anchored at the top (or at the left for a horizontal list).
     private static ScrollRect BuildScroll(Transform parent, bool vertical)
     {
         var scroll = SceneLoader.Add<ScrollRect>("Scroll", parent);
         scroll.gameObject.AddComponent<Image>();
         RectTransform viewport = SceneLoader.Node("Viewport", scroll.transform);
+        viewport.gameObject.AddComponent<RectMask2D>();
         RectTransform content = SceneLoader.Node("Content", viewport);
         content.anchorMin = vertical ? new Vector2(0f, 1f) : Vector2.zero;
         content.anchorMax = vertical ? Vector2.one : new Vector2(0f, 1f);

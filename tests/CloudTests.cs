@@ -59,8 +59,12 @@ public class CloudTests : GameTest
     private static void Open(string imageId)
     {
         NewViewElement tile = UnityEngine.Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
-        PointerInput.Tap(tile.transform.Find("Image").gameObject);
+        PointerInput.Tap(InView(tile.transform.Find("Image").gameObject));
         EngineLoop.RunFrames(2);
+        if (GameObject.Find("Canvas/TutorialWindow") != null)
+        {
+            Tap("Canvas/TutorialWindow/CloseButton");
+        }
     }
 
     private static void Link(string url)

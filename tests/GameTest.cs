@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -21,6 +24,23 @@ public abstract class GameTest : IDisposable
         MainMenu.CurrentImagesInfo.Clear();
         MainMenu.CurrentImagesInfoCategory.Clear();
         MainMenu.CurrentImageInfo = null;
+    }
+
+    // A finger drags the tile's list, as a user would, until the tile's centre shows in each list that it lies in.
+    protected static GameObject InView(GameObject tile)
+    {
+        for (int i = 0; i < 10 && !tile.GetComponentsInParent<ScrollRect>(false).All(list => Shows(list.viewport, PointerInput.ScreenPoint(tile))); i++)
+        {
+            Vector2 list = PointerInput.ScreenPoint(tile.GetComponentInParent<ScrollRect>().gameObject);
+            PointerInput.Drag(list, new Vector2(0f, Mathf.Sign(list.y - PointerInput.ScreenPoint(tile).y) * 300f), 10);
+            EngineLoop.RunFrames(30);
+        }
+        return tile;
+    }
+
+    private static bool Shows(RectTransform viewport, Vector2 point)
+    {
+        return viewport.rect.Contains((Vector2)viewport.InverseTransformPoint(point));
     }
 
     public virtual void Dispose()

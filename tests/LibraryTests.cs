@@ -43,7 +43,7 @@ public class LibraryTests : GameTest
 
     private static GameObject Tile(string view, string id)
     {
-        return Tiles(view).Single(t => t.ViewableInfo.Id == id).transform.Find("Image").gameObject;
+        return InView(Tiles(view).Single(t => t.ViewableInfo.Id == id).transform.Find("Image").gameObject);
     }
 
     private static void Tap(string path)
@@ -196,14 +196,13 @@ public class LibraryTests : GameTest
         EngineLoop.RunFrames(5);
         Assert.False(menu.gameObject.activeSelf);
         Assert.Equal("20250324_spiral", MainMenu.CurrentImageInfo.Id);
-        MainManager.Instance.StartLibrary(MainMenuPage.Library, true);
-        EngineLoop.RunFrames(20);
+        Tap("Canvas/TutorialWindow/CloseButton");
+        Tap("Canvas/Workbook/TopPanel/BackButton");
 
         PointerInput.Tap(Tile("NewView", "20251201_fox"));
         EngineLoop.RunFrames(5);
         Assert.Equal("fox1", MainMenu.WorkId);
-        MainManager.Instance.StartLibrary(MainMenuPage.Library, true);
-        EngineLoop.RunFrames(20);
+        Tap("Canvas/Workbook/TopPanel/BackButton");
 
         PointerInput.Tap(Tile("NewView", "20250113_harbor"));
         EngineLoop.RunFrames(20);
@@ -224,6 +223,26 @@ public class LibraryTests : GameTest
         Native("DialogToolWrapper", "OnDialogResult", "1");
         Assert.False(MainManager.Instance.SavedWorksList.CheckById("fox1"));
         Assert.Empty(Debug.Errors);
+    }
+
+    // A list's viewport clips its tiles: one that a drag moved out of view no longer takes a finger over the header.
+    [Fact]
+    public void DraggedListsTilesLeaveTheHeaderButtonItsTap()
+    {
+        StartGame();
+        void DragAndTapPopular(string view)
+        {
+            PointerInput.Drag(PointerInput.ScreenPoint(GameObject.Find(Library + "Views/" + view + "/Scroll")), new Vector2(0f, 700f), 10);
+            EngineLoop.RunFrames(30);
+            PointerInput.Tap(PointerInput.ScreenPoint(GameObject.Find(Library + "Header/PopularButton")));
+            EngineLoop.RunFrames(20);
+        }
+
+        DragAndTapPopular("NewView");
+        Assert.NotNull(GameObject.Find(Library + "Views/PopularView"));
+        Assert.False(WindowManager.Instance.IsAnyInappWindow());
+        DragAndTapPopular("PopularView");
+        Assert.Null(NewWorkbookManager.Instance);
     }
 
     [Fact]

@@ -253,9 +253,10 @@ public class MyWorksPhotosTests : GameTest
         Seed("pw", new ImageInfo("p1", "album"), false);
         StartGame();
         string library = Pages + "LibraryPage/Scroll/Viewport/Content/Views/NewView";
-        GameObject Tile(string id) => GameObject.Find(library).GetComponentsInChildren<NewViewElement>()
-            .Single(e => e.Index >= 0 && e.ViewableInfo.Id == id).transform.Find("Image").gameObject;
+        GameObject Tile(string id) => InView(GameObject.Find(library).GetComponentsInChildren<NewViewElement>()
+            .Single(e => e.Index >= 0 && e.ViewableInfo.Id == id).transform.Find("Image").gameObject);
         Tap(Tile("20250324_spiral"));
+        Tap("Canvas/TutorialWindow/CloseButton");
         Tap("Canvas/Workbook/TopPanel/lasso_button");
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/ColoringSpace/Picture"));
         EngineLoop.RunUntil(() => GameObject.Find("Canvas/Workbook/WinScreen/SkipButton") != null);

@@ -165,8 +165,8 @@ public class PurchasesAdsGameTests : GameTest
 
     private static GameObject Tile(string id)
     {
-        return GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/NewView/Scroll/Viewport/Content")
-            .GetComponentsInChildren<NewViewElement>().First(e => e.ViewableInfo.Id == id).transform.Find("Image").gameObject;
+        return InView(GameObject.Find("Canvas/MainMenu/Pages/LibraryPage/Scroll/Viewport/Content/Views/NewView/Scroll/Viewport/Content")
+            .GetComponentsInChildren<NewViewElement>().First(e => e.ViewableInfo.Id == id).transform.Find("Image").gameObject);
     }
 
     [Fact]

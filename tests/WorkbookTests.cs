@@ -18,7 +18,7 @@ public class WorkbookTests : GameTest
     private static void TapTile(string imageId)
     {
         NewViewElement tile = Object.FindObjectsOfType<NewViewElement>().First(e => e.gameObject.activeInHierarchy && e.ViewableInfo.Id == imageId);
-        PointerInput.Tap(tile.transform.Find("Image").gameObject);
+        PointerInput.Tap(InView(tile.transform.Find("Image").gameObject));
         EngineLoop.RunFrames(2);
     }
 

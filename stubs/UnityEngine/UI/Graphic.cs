@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's graphics: Graphic, MaskableGraphic, Image, RawImage, Text, VertexHelper, BaseMeshEffect, GraphicRaycaster.
+// Stand-in for UnityEngine.UI's graphics: Graphic, MaskableGraphic, Image, RawImage, Text, VertexHelper, BaseMeshEffect, RectMask2D, GraphicRaycaster.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -261,7 +261,19 @@ namespace UnityEngine.UI
         public abstract void ModifyMesh(VertexHelper vh);
     }
 
-    // Hits are the active raycast-target graphics of this canvas whose rect holds the point, front (last drawn) first.
+    // A scroll view's viewport clips its content: nothing is drawn here, so it only keeps the pointer off what it clips.
+    [RequireComponent(typeof(RectTransform))]
+    public class RectMask2D : UIBehaviour
+    {
+        internal bool Clips(Vector2 screenPoint)
+        {
+            var rect = (RectTransform)transform;
+            return isActiveAndEnabled && !rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
+        }
+    }
+
+    // Hits are the active raycast-target graphics of this canvas whose rect holds the point and whose masks above do not
+    // clip it, front (last drawn) first.
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : UIBehaviour
     {
@@ -273,6 +285,7 @@ namespace UnityEngine.UI
             {
                 Graphic g = graphics[depth];
                 if (g.isActiveAndEnabled && g.raycastTarget && g.canvas == canvas && g.Contains(eventData.position)
+                    && !g.gameObject.GetComponentsInParent<RectMask2D>(false).Any(mask => mask.Clips(eventData.position))
                     && CanvasGroup.Allows(g.gameObject, group => group.blocksRaycasts))
                 {
                     resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, depth = depth, sortingOrder = canvas.sortingOrder, screenPosition = eventData.position });

@@ -76,6 +76,8 @@ public partial class MainManager : MonoBehaviour
             int index = m_mainMenu.transform.GetSiblingIndex();
             DestroyImmediate(m_mainMenu.gameObject);
             BuildMenu(index);
+            // The menu scene decides the ad banner again, which the win screen hid on the game scene.
+            AdsWrapper.Instance.UpdateBannerState();
         }
         m_mainMenu.gameObject.SetActive(true);
         m_mainMenu.Init(page);

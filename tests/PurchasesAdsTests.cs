@@ -193,7 +193,7 @@ public class PurchasesAdsGameTests : GameTest
 
     // The colouring screen is the workbook scene (2D) or the game scene (3D): the badge shows on it, not under a popup, and ends as the menu comes back.
     [Fact]
-    public void ColouringScreenStartsTheBadge_LeavingEndsIt()
+    public void ColouringScreenStartsTheBadge_LeavingEndsIt_MenuAfterAWinShowsTheBanner()
     {
         StartGame();
         foreach (string id in new[] { "20251201_fox", "20251103_sun" })
@@ -213,7 +213,8 @@ public class PurchasesAdsGameTests : GameTest
             Assert.Equal(CalroRexNative.ClassName + ".onGameEnd", AndroidJavaObject.Calls.Last(c => c.Contains(".onGame")));
         }
 
-        // The share window after the win hides the badge, and its Close leaves without showing it again.
+        // The share window after the win hides the badge, and its Close leaves without showing it again; back in the
+        // menu the ad banner that the win hid shows again.
         PointerInput.Tap(Tile("20251201_fox"));
         EngineLoop.RunFrames(10);
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/TopPanel/lasso_button"));
@@ -224,6 +225,7 @@ public class PurchasesAdsGameTests : GameTest
         PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
         EngineLoop.RunFrames(10);
         Assert.Equal(shown, AndroidJavaObject.Calls.Count(c => c.Contains(".onGameStart")));
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", AndroidJavaObject.Calls.Last(c => c.EndsWith("Banner")));
     }
 
     // The bonus link's window turns the ad banner off while it is open; closing it shows the banner again.

@@ -29,7 +29,7 @@ public abstract class GameTest : IDisposable
     // A finger drags the tile's list, as a user would, until the tile's centre shows in each list that it lies in.
     protected static GameObject InView(GameObject tile)
     {
-        for (int i = 0; i < 10 && !tile.GetComponentsInParent<ScrollRect>(false).All(list => Shows(list.viewport, PointerInput.ScreenPoint(tile))); i++)
+        for (int i = 0; i < 10 && !Shown(tile); i++)
         {
             Vector2 list = PointerInput.ScreenPoint(tile.GetComponentInParent<ScrollRect>().gameObject);
             PointerInput.Drag(list, new Vector2(0f, Mathf.Sign(list.y - PointerInput.ScreenPoint(tile).y) * 300f), 10);
@@ -38,9 +38,10 @@ public abstract class GameTest : IDisposable
         return tile;
     }
 
-    private static bool Shows(RectTransform viewport, Vector2 point)
+    private static bool Shown(GameObject tile)
     {
-        return viewport.rect.Contains((Vector2)viewport.InverseTransformPoint(point));
+        Vector2 centre = PointerInput.ScreenPoint(tile);
+        return tile.GetComponentsInParent<ScrollRect>(false).All(list => list.viewport.rect.Contains((Vector2)list.viewport.InverseTransformPoint(centre)));
     }
 
     public virtual void Dispose()

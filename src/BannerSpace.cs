@@ -21,11 +21,12 @@ public partial class BannerSpace: MonoBehaviour
 
 	void Awake()
 	{
-		StartCoroutine(InitCoroutine());
 		IAPWrapper.Instance.OnPurchase += OnPurchaseHandler;
 		m_layoutElement = GetComponent<LayoutElement>();
 
 		m_pixels = (MySystemInfo.IsTablet? 90: 50) + m_additionalPixels;
+		// Last: with the store ready and the group known the coroutine ends at once, so it needs the height and element.
+		StartCoroutine(InitCoroutine());
 	}
 
 	IEnumerator InitCoroutine()

@@ -107,6 +107,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
                 AnalyticsManager.Instance.TrackFirstWeekIntersLimit();
             }
         }
+        InterVisible = true;
         AdsWrapper.Instance.UpdateBannerState();
 
     }

@@ -28,7 +28,11 @@ public class TopBannerUrl : TopBanner
 
     protected override void ClickInternal()
     {
-        // Only the Android link is opened, on every platform.
+        // Each platform opens its own link.
+#if UNITY_IOS
+        Application.OpenURL(m_urlIos);
+#else
         Application.OpenURL(m_urlAndroid);
+#endif
     }
 }

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using CalroRex;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 public class PurchasesAdsTests : GameTest
@@ -134,6 +135,10 @@ public class PurchasesAdsTests : GameTest
         Native("OnInterHide");
 
         Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", LastAdsCall());
+        Native("OnInterDidAppear");
+        Assert.Equal(CalroRexNative.ClassName + ".HideBanner", LastAdsCall());
+        Native("OnInterDidDisappear");
+        Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", LastAdsCall());
         Assert.Empty(Debug.Errors);
     }
 
@@ -226,6 +231,25 @@ public class PurchasesAdsGameTests : GameTest
         EngineLoop.RunFrames(10);
         Assert.Equal(shown, AndroidJavaObject.Calls.Count(c => c.Contains(".onGameStart")));
         Assert.Equal(CalroRexNative.ClassName + ".ShowBanner", AndroidJavaObject.Calls.Last(c => c.EndsWith("Banner")));
+    }
+
+    // On a tablet the ad banner's room is 90 density pixels high (the device's 440 dpi), and the menu's layout is told of it.
+    [Fact]
+    public void BannerSpaceOnATabletTakesTheTabletHeightInTheLayout()
+    {
+        Screen.SetResolution(2048, 2732, true);
+        try
+        {
+            StartGame();
+            var space = (RectTransform)GameObject.Find("Canvas/MainMenu/BannerSpace").transform;
+            float canvas = ((RectTransform)GameObject.Find("Canvas").transform).rect.height;
+            Assert.Equal(90f * 440f / 160f * canvas / Screen.height, space.sizeDelta.y, 2);
+            Assert.Equal(space.sizeDelta.y, space.GetComponent<LayoutElement>().preferredHeight);
+        }
+        finally
+        {
+            Screen.SetResolution(1080, 1920, true);
+        }
     }
 
     // The bonus link's window turns the ad banner off while it is open; closing it shows the banner again.

@@ -11,10 +11,10 @@ public class PushWrapper : MonoBehaviour
 		get
 		{
 			Debug.Log ("token: try get userid");
-			AndroidJavaClass fiid = new AndroidJavaClass ("com.google.firebase.iid.FirebaseInstanceId");
+			using AndroidJavaClass fiid = new AndroidJavaClass ("com.google.firebase.iid.FirebaseInstanceId");
 			Debug.Log ("token cl == null: " + (fiid == null));
 			if (fiid != null) {
-				AndroidJavaObject fiidObj = fiid.CallStatic<AndroidJavaObject> ("getInstance");
+				using AndroidJavaObject fiidObj = fiid.CallStatic<AndroidJavaObject> ("getInstance");
 				Debug.Log ("token obj == null: " + (fiidObj == null));
 				if (fiidObj != null) {
 					string token = fiidObj.Call<string> ("getToken");

@@ -12,6 +12,7 @@ public class TopBannerDaily : TopBanner
 
     private MainMenu m_mainMenu;
     private string m_shownPic = string.Empty;
+    private Material m_material;
 
     public override TopBannerTypes BannerType
     {
@@ -57,8 +58,8 @@ public class TopBannerDaily : TopBanner
             mainMenu.OnTodayPicLoaded += SetTodayPic;
         }
 
-		// Each banner gets its own material instance, so setting _ResTex affects only this banner.
-		m_todayPic.material = new Material( Shader.Find("My/GrayAndResComposeShader") );
+		// Each banner gets its own material instance, so setting _ResTex affects only this banner; it goes with the banner.
+		m_todayPic.material = m_material = new Material( Shader.Find("My/GrayAndResComposeShader") );
 
         SetTodayPic();
         MainManager.Instance.SavedWorksList.OnWorkDeleted += SavedWorksListOnOnWorkDeleted;
@@ -67,6 +68,7 @@ public class TopBannerDaily : TopBanner
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        Destroy(m_material);
         if (MainManager.Instance != null)
         {
             MainManager.Instance.SavedWorksList.OnWorkDeleted -= SavedWorksListOnOnWorkDeleted;

@@ -27,6 +27,7 @@ public class TopBannersController : MonoBehaviour
     [SerializeField] private RectTransform m_pointsContainer;
     [SerializeField] private GameObject m_blockPlane;
     private float m_lastBannerDestroyed = -1;
+    private Coroutine m_hideBlockPlaneCoroutine;
 
     private Color m_onDarkBanner = Color.white;
     private Color m_onLightBanner = Color.black;
@@ -177,7 +178,7 @@ public class TopBannersController : MonoBehaviour
         // The switcher is told after the lists and indexes are final, then the cover fades out
         // over the new content.
         m_autoSwitcherComponent.OnInited();
-        CoroutineController.Instance.StartCoroutine(HideBlockPlaneCoroutine());
+        m_hideBlockPlaneCoroutine = CoroutineController.Instance.StartCoroutine(HideBlockPlaneCoroutine());
         m_isInitCoroutine = false;
     }
 
@@ -355,6 +356,9 @@ public class TopBannersController : MonoBehaviour
 
     private void ShowBlockPlane()
     {
+        // A fade still running from the last Reinit would uncover the new cover; the next Reinit fades it.
+        if (m_hideBlockPlaneCoroutine != null)
+            CoroutineController.Instance.StopCoroutine(m_hideBlockPlaneCoroutine);
         if (m_blockPlane != null)
         {
             var point = m_blockPlane.GetComponent<Image>();

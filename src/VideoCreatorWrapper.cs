@@ -79,6 +79,8 @@ public class VideoCreatorWrapper
     public static void CreateVideo(ISavedWorkData swd, VideoCreatorWrapper.ShareType typeShare, Action<string> handler)
     {
         _typeShare = typeShare;
+        if (isStartCreateVideo) return;
+        isStartCreateVideo = true;
         if (!UniAndroidPermission.IsPermitted(AndroidPermission.WRITE_EXTERNAL_STORAGE))
         {
             UniAndroidPermission.RequestPremission(AndroidPermission.WRITE_EXTERNAL_STORAGE, delegate
@@ -94,12 +96,11 @@ public class VideoCreatorWrapper
             }, delegate
             {
                 Debug.LogError("Video Creator Wrapper denied  = WRITE_EXTERNAL_STORAGE");
+                isStartCreateVideo = false;
             });
         }
         else
         {
-            if (isStartCreateVideo) return;
-            isStartCreateVideo = true; ;
             if (swd.ImageInfo.Is3D)
             {
                 MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(swd, handler));

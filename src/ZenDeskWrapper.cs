@@ -158,7 +158,7 @@ public class ZenDeskWrapper : MonoBehaviour
                                 try
                                 {
                                     var count = (long)results1[UpdateCountKey];
-                                    AppData.ZenDeskCount += (int)count;
+                                    AppData.ZenDeskCount = (int)count;
                                     AppData.PrevZenDeskCount = AppData.ZenDeskCount;
                                     OnCountChanged.Invoke(AppData.ZenDeskCount);
                                 }

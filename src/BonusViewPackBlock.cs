@@ -63,8 +63,8 @@ public class BonusViewPackBlock : MonoBehaviour
             ChangeFoldState(FoldState.Unfolded);
         }
         UpdateProgressText();
-        // Example: 7 pictures and 2 columns give (7+1)/2 = 4 rows.
-        m_grid.RowCount = (m_imageInfos.Count + 1) / m_grid.ColumnCount;
+        // Rows rounded up. Example: 7 pictures and 2 columns give (7+1)/2 = 4 rows; 3 columns give (7+2)/3 = 3.
+        m_grid.RowCount = (m_imageInfos.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
     }
 
     private void UpdateProgressText()

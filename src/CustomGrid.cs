@@ -80,8 +80,8 @@ public partial class CustomGrid : LayoutGroup
         {
             RepositChildren();
         }
-        // The row is index/2, which assumes two columns regardless of ColumnCount.
-        float y = padding.top + index / 2 * (m_childSize + m_spacing.y) - m_spacing.y;
+        // Integer division gives the row of the index.
+        float y = padding.top + index / m_columnCount * (m_childSize + m_spacing.y) - m_spacing.y;
         rectTransform.anchoredPosition = new Vector2(0, y);
     }
 
@@ -98,7 +98,7 @@ public partial class CustomGrid : LayoutGroup
 
     public float GetPositionForIndex(int index)
     {
-        float y = padding.top + index/2 * (m_childSize + m_spacing.y) - m_spacing.y;
+        float y = padding.top + index / m_columnCount * (m_childSize + m_spacing.y) - m_spacing.y;
         return y;
     }
 

@@ -55,6 +55,12 @@ public class DailyTabButton : LibraryTabButton
             // Refreshes on resume because the waiting coroutine may not have fired while the app
             // was paused.
             m_dayField.text = DateTime.Today.Day.ToString();
+            // The wait counts game time, which stood still during the pause, so it starts again
+            // for the current time (an inactive button does so in OnEnable).
+            if (isActiveAndEnabled)
+            {
+                OnEnable();
+            }
         }
     }
 }

@@ -75,8 +75,8 @@ public class DailyViewMonthBlock : MonoBehaviour
         // list. A February of a non-leap year shows "x/28".
         int num = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
         m_progressText.text = savedImagesCountFromList + "/" + num;
-        // Integer division. With 2 columns, 7 images give (7+1)/2 = 4 rows.
-        m_grid.RowCount = (m_imageInfos.Count + 1) / m_grid.ColumnCount;
+        // Rows rounded up. With 2 columns, 7 images give (7+1)/2 = 4 rows; with 3 columns, (7+2)/3 = 3.
+        m_grid.RowCount = (m_imageInfos.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
     }
 
     public float GetYPosInDailyViewForElement(DailyImageInfo imageInfo)

@@ -66,8 +66,8 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
     {
         m_images = images;
         m_currentRowIndex = -1;
-        // Integer row count, e.g. 5 images in 2 columns gives 3 rows.
-        m_grid.RowCount = (images.Count + 1) / m_grid.ColumnCount;
+        // Row count rounded up, e.g. 5 images in 2 columns give 3 rows, 4 images in 3 columns 2.
+        m_grid.RowCount = (images.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
         // The pool is built once and reused across later Init calls with new lists.
         if (m_elements == null || m_elements.Count == 0)
         {
@@ -76,6 +76,12 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
             {
                 GenerateElement();
             }
+        }
+        else
+        {
+            // UpdateContentByRow keeps a renderer found at its index, so one whose index now holds
+            // another image, or none, is unbound to be bound again.
+            m_elements.FindAll(a => a.Index >= images.Count || a.Index >= 0 && a.ViewableInfo.Id != images[a.Index].Id).ForEach(a => a.Index = -1);
         }
         ShowIndex(0);
         UpdateContentByRow(true);

@@ -59,6 +59,15 @@ public class JoinViewPackBlock : MonoBehaviour
 
     public void Init(string packName, List<ImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del)
     {
+        // Elements held for images that the new list lacks go back to the pool, as UpdateChilds
+        // no longer walks their ids.
+        foreach (string id in m_elements.Keys.Where(id => !imageInfos.Exists(a => a.Id == id)).ToList())
+        {
+            m_elements[id].Index = -1;
+            m_elements[id].State = JoinViewElement.BusynessState.Free;
+            m_elements[id].transform.SetParent(m_defaultElementsParent);
+            m_elements.Remove(id);
+        }
         GetFreeJoinViewElement = del;
         m_defaultElementsParent = defaultElementsParent;
 
@@ -74,9 +83,9 @@ public class JoinViewPackBlock : MonoBehaviour
 
         UpdateProgressText();
 
-        // Rows are (count + 1) / columns, with integer division. With 7 images and 2 columns that
-        // gives 4 rows; with 3 columns it gives 2, leaving no row for the 7th image.
-        m_grid.RowCount = (m_imageInfos.Count + 1) / m_grid.ColumnCount;
+        // Rows are the count divided by the columns, rounded up. With 7 images and 2 columns that
+        // gives 4 rows; with 3 columns it gives 3.
+        m_grid.RowCount = (m_imageInfos.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
     }
 
     private void UpdateProgressText()
@@ -152,6 +161,7 @@ public class JoinViewPackBlock : MonoBehaviour
                     else
                     {
                         m_elements[m_imageInfos[i].Id].State = JoinViewElement.BusynessState.Busy;
+                        m_elements[m_imageInfos[i].Id].Index = i;
                     }
                 }
             }

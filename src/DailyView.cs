@@ -596,6 +596,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
                 {
                     // The 1x1 size is a placeholder; LoadImage resizes the texture to the saved
                     // preview's encoded size.
+                    Destroy(m_todayPicColored);
                     m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
                     m_todayPicColored.LoadImage(swd.Preview);
                 }
@@ -638,6 +639,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             var swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
             if (swd != null)
             {
+                Destroy(m_todayPicColored);
                 m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
                 m_todayPicColored.LoadImage(swd.Preview);
             }

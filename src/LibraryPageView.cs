@@ -44,6 +44,8 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
 
     private ImageCounters m_imageCounters;
 
+    private Action m_popupStateHandler;
+
     protected override string WindowName
     {
         get
@@ -102,7 +104,7 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
 
     void SetCategoryChange()
     {
-        AppData.ChangePopupState += () =>
+        m_popupStateHandler = () =>
         {
             if (ListCategoryTab != null)
             {
@@ -116,7 +118,13 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
                 }
             }
         };
+        AppData.ChangePopupState += m_popupStateHandler;
+    }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        AppData.ChangePopupState -= m_popupStateHandler;
     }
 
     void DisableCategoryTab()

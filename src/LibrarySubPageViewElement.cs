@@ -447,6 +447,10 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                         }
                         m_loadedIcon = true;
                     }
+                    else
+                    {
+                        UnityEngine.Object.Destroy(resTex);
+                    }
                     if (swd == null && this != null)
                     {
                         m_imageWaiter.SetActive(false);

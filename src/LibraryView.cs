@@ -826,6 +826,10 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
 
                     m_loadedIcon = true;
                 }
+                else
+                {
+                    Destroy(resTex);
+                }
 
                 if (obj == null)
                 {

@@ -215,5 +215,12 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
     {
         if (DebugController.Instance != null)
             DebugController.Instance.OnEnableDebugTexts -= OnEnableDebugTextsHandler;
+        // The cell's own materials and the preview bound to one go with it.
+        if (m_materialsInited)
+        {
+            Destroy(m_image.material.GetTexture("_ResTex"));
+            Destroy(m_image.material);
+            Destroy(m_filterImage.material);
+        }
     }
 }

@@ -24,7 +24,7 @@ public partial class ButtonEffectComponent : MonoBehaviour
 					element.element.color = element.activeColor;
 					break;
 				case ButtonEffectType.HighlightColor:
-					m_tempColor = element.element.color;
+					element.tempColor = element.element.color;
 					element.element.color = element.activeColor;
 					break;
 				case ButtonEffectType.Sprite:
@@ -59,7 +59,7 @@ public partial class ButtonEffectComponent : MonoBehaviour
 					element.element.color = element.defaultColor;
 					break;
 				case ButtonEffectType.HighlightColor:
-					element.element.color = m_tempColor;
+					element.element.color = element.tempColor;
 					break;
 				case ButtonEffectType.Sprite:
 					((Image)element.element).sprite = element.defaultSprite;

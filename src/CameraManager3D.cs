@@ -324,6 +324,7 @@ public class CameraManager3D : MonoBehaviour
 
     private IEnumerator ScrollRectCoroutine()
     {
+        _isAnimating = true;
         var size = m_camera.orthographicSize;
         var pos = m_camera.transform.position;
         var rot = m_camera.transform.rotation;
@@ -354,6 +355,7 @@ public class CameraManager3D : MonoBehaviour
         m_camera.transform.position = targetPos;
         m_camera.transform.rotation = targetRot;
         m_camera.rect = targetRect;
+        _isAnimating = false;
     }
 
     /// <summary>

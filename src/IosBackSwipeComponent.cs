@@ -23,9 +23,10 @@ public class IosBackSwipeComponent : MonoBehaviour, IDragHandler, IBeginDragHand
     //드래그 끝
     public void OnEndDrag(PointerEventData eventData)
     {
-		// Compares a screen-space pointer position against half the parent's rect width, so the
-		// test only lines up when the parent spans the screen from x = 0.
-		if(eventData.position.x > ((RectTransform)transform.parent).rect.width/2f)
+		// Compares a screen-space pointer position against half the parent's rect width, taken from
+		// canvas units to screen pixels by the canvas's scale, so the test only lines up when the
+		// parent spans the screen from x = 0.
+		if(eventData.position.x > ((RectTransform)transform.parent).rect.width * GetComponentInParent<Canvas>().scaleFactor/2f)
 		{
 			if(m_onIosBackSwipe != null)
 			{

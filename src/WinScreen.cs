@@ -420,7 +420,7 @@ public class WinScreen : MonoBehaviour
 
         for(int i=0; i<12; i++)
         {
-            incr = i / 12f;
+            incr = (i + 1) / 12f;
             m_skipButtonGroup.alpha = incr;
 
             yield return null;

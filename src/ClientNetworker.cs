@@ -144,6 +144,11 @@ public class ClientNetworker : MonoBehaviour, INetworker
                 NewWorkbookManager.Instance.SetupClient();   
 				
 			}
+            else
+            {
+                // The match was found but took no join (full, or gone meanwhile): keep looking for it.
+                StartReconnecting(false);
+            }
         });
     }
 
@@ -331,7 +336,8 @@ public class ClientNetworker : MonoBehaviour, INetworker
         UsersInfoMessage message = netMsg.ReadMessage<UsersInfoMessage>();
         m_users.Clear();
         m_users.AddRange(message.usersInfo);
-        CustomNetworkManager.ClientRoomId = m_users.Find(x => x.staticId == CustomNetworkManager.CurrentUserInfo.staticId).roomId;
+        // A list sent before the host heard this device's own info leaves its room id as it is.
+        CustomNetworkManager.ClientRoomId = m_users.Find(x => x.staticId == CustomNetworkManager.CurrentUserInfo.staticId)?.roomId ?? CustomNetworkManager.ClientRoomId;
         if (m_users.Count == 2)
         {
             m_isHostCandidate = true;

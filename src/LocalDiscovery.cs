@@ -11,6 +11,7 @@ public class LocalDiscovery : NetworkDiscovery
     public static LocalDiscovery Instance;
 
     private float timeout = 5f;
+    private Coroutine m_cleanupCoroutine;
 
     private Dictionary<LanConnectionInfo, float> lanAddresses =
         new Dictionary<LanConnectionInfo, float>();
@@ -30,7 +31,10 @@ public class LocalDiscovery : NetworkDiscovery
         clientNetworker = ClientNetworker.Instance;
         Initialize();
         StartAsClient();
-        StartCoroutine(CleanupExpiredEntries());
+        if (m_cleanupCoroutine != null)
+            StopCoroutine(m_cleanupCoroutine);
+
+        m_cleanupCoroutine = StartCoroutine(CleanupExpiredEntries());
     }
 
     public void StartBroadcast(string id)

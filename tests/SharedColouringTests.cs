@@ -161,6 +161,49 @@ public class SharedColouringTests : GameTest
         Assert.Empty(Debug.Errors);
     }
 
+    // Another device joins the online match as the game does: it lists it, joins it and on connecting says who it is.
+    private static NetworkClient AnotherDevice(string staticId)
+    {
+        var other = new NetworkClient();
+        other.RegisterHandler(MsgType.Connect, m => other.Send(206, new UserInfoMessage { userInfo = new UserInfo { staticId = staticId } }));
+        NetworkMatch table = NetworkManager.singleton.matchMaker;
+        table.ListMatches(0, 1, "", true, 0, CustomNetworkManager.Domain, (listed, _, matches) =>
+            table.JoinMatch(matches[0].networkId, "", "", "", 0, CustomNetworkManager.Domain, (joined, __, info) => other.Connect(info)));
+        return other;
+    }
+
+    // Another device joins at the same moment and the host hears it first: the first users list lacks the joiner.
+    [Fact]
+    public void ClientNetworker_JoinAlongsideAnotherDevice_TakesTheRoomIdAfterIt()
+    {
+        StartGame();
+        HostThenJoinTab("OnlineButton", out _);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 30));
+        AnotherDevice("c");
+        PointerInput.Tap(RoomCell().transform.Find("Image").gameObject);
+        Assert.True(EngineLoop.RunUntil(() => CustomNetworkManager.ClientRoomId == 2, 60));
+    }
+
+    // While the joining device is away, three other devices take the match's four seats; it rejoins once one leaves.
+    [Fact]
+    public void ClientNetworker_RejoinOfAFullMatch_RejoinsOnceASeatFrees()
+    {
+        StartGame();
+        NumberColoring host = HostThenJoinTab("OnlineButton", out _);
+        Assert.True(EngineLoop.RunUntil(() => RoomCell() != null, 30));
+        JoinAndColour(host);
+        ClientNetworker.Instance.OnApplicationPause(true);
+        EngineLoop.RunFrames(3);
+
+        NetworkClient[] others = { AnotherDevice("c"), AnotherDevice("d"), AnotherDevice("e") };
+        Assert.True(EngineLoop.RunUntil(() => others.All(c => c.isConnected), 30));
+
+        ClientNetworker.Instance.OnApplicationPause(false);
+        EngineLoop.RunFrames(30);
+        others[0].Disconnect();
+        Assert.True(EngineLoop.RunUntil(() => NetworkManager.singleton.client.isConnected, 150));
+    }
+
     [Fact]
     public void HostNetworker_HostClientDisconnect_ReachesOnHostDisconnect()
     {

@@ -212,9 +212,9 @@ public class ICloudConnector : MonoBehaviour
                 List<SavedWorkInfo> localList = MainManager.Instance.SavedWorksList.GetSavedWorkInfos();
                 List<SavedWorkInfo> cloudList = m_cloudDict.SelectMany(a => a.Value).OrderByDescending(b => b.DateTime).ToList();
 
-                foreach (string key in m_localDict.Keys)
+                foreach (string key in m_localDict.Keys.ToList())
                 {
-                    foreach (SavedWorkInfo localInfo in m_localDict[key])
+                    foreach (SavedWorkInfo localInfo in m_localDict[key].ToList())
                     {
                         SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == localInfo.Id);
                         SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == localInfo.Id);

@@ -215,6 +215,29 @@ public class CloudTests : GameTest
         Assert.True(MainManager.Instance.SavedWorksList.CheckById(fox));
     }
 
+    // A synced device has lost the files of two completed works of a picture that is no longer in the catalogue:
+    // their records went from the list that CheckExistFiles walked, so the walk threw after the first.
+    [Fact]
+    public void CheckExistFiles_DropsCompletedWorksOfAPictureGoneFromTheCatalogue()
+    {
+        Device("A");
+        var list = new SavedWorksList();
+        list.Dict["20240101_gone"] = new List<SavedWorkInfo>
+        {
+            new SavedWorkInfo("g1", new DateTime(2024, 1, 1), true, false, 0, false), new SavedWorkInfo("g2", new DateTime(2024, 1, 2), true, false, 0, false)
+        };
+        list.Save(false);
+        File.WriteAllBytes(SavedWorksList.GetPathToSave("g1"), new byte[] { 1 });
+        File.WriteAllBytes(SavedWorksList.GetPathToSave("g2"), new byte[] { 1 });
+        StartGame();
+        File.Delete(SavedWorksList.GetPathToSave("g1"));
+        File.Delete(SavedWorksList.GetPathToSave("g2"));
+
+        ICloudConnector.Instance.CheckExistFiles();
+
+        Assert.False(MainManager.Instance.SavedWorksList.Dict.ContainsKey("20240101_gone"));
+    }
+
     [Fact]
     public void SignInRefused_LeavesLocalAndCloudAlone()
     {

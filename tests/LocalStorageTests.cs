@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Serialization;
@@ -57,6 +58,18 @@ public class LocalStorageTests : GameTest
         {
             Assert.Equal("later", Serializer.LoadFromStream<Work>(stream).Id);
         }
+    }
+
+    // Two async saves of one file ran at once, each with the file open for the other: their bytes mixed.
+    [Fact]
+    public void Serializer_AsyncSavesOfOneFile_LastOneStaysWhole()
+    {
+        string file = Path.Combine(Application.persistentDataPath, "async.sav");
+        Serializer.SaveToFileAsync(file, new Work { Id = "first", Colors = Enumerable.Repeat(1, 10000000).ToList() });
+        Serializer.SaveToFileAsync(file, new Work { Id = "second", Colors = Enumerable.Repeat(2, 10000000).ToList() });
+        Work loaded = null;
+        Assert.True(SpinWait.SpinUntil(() => (loaded = Serializer.LoadFromFile<Work>(file))?.Id == "second", 10000));
+        Assert.Equal(new[] { 2 }, loaded.Colors.Distinct());
     }
 
     [Fact]

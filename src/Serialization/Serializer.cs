@@ -1,15 +1,22 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Serialization {
 	public static class Serializer {
 
+        // One save or load of a file at a time, and async saves in the order they were asked for, so that no
+        // writer or reader meets another's bytes half written.
+        private static readonly object s_fileLock = new object();
+        private static Task s_lastSave = Task.CompletedTask;
+
         public static void SaveToFile<T>(string fileName, T serializableObject, bool compressed = false)
 		{
             FileStream stream = null;
+            Monitor.Enter(s_fileLock);
 			try
 			{				
                 BinaryFormatter formatter = new BinaryFormatter();
@@ -26,20 +33,22 @@ namespace Serialization {
                 {
                     stream.Close();
                 }
+                Monitor.Exit(s_fileLock);
             }
 		}
 
         public static void SaveToFileAsync<T>(string fileName, T serializableObject, bool compressed = false)
         {
-            Task.Run(() =>
+            s_lastSave = s_lastSave.ContinueWith(t =>
             {
                 SaveToFile<T>(fileName, serializableObject, compressed);
-            });
+            }, TaskScheduler.Default);
         }
 
         public static T LoadFromFile<T>(string fileName)
 		{
             FileStream fileStream = null;
+            Monitor.Enter(s_fileLock);
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
@@ -59,6 +68,7 @@ namespace Serialization {
                 {
                     fileStream.Close();
                 }
+                Monitor.Exit(s_fileLock);
             }
 		}
 

@@ -60,16 +60,23 @@ public class LocalStorageTests : GameTest
         }
     }
 
-    // Two async saves of one file ran at once, each with the file open for the other: their bytes mixed.
+    // Two async saves of one file ran at once, and loads read the file while they wrote it, all with the file open
+    // for the others: a load met a save half written, and the saves mixed their bytes. Being a race, it is run ten
+    // times.
     [Fact]
-    public void Serializer_AsyncSavesOfOneFile_LastOneStaysWhole()
+    public void Serializer_AsyncSavesOfOneFile_LoadsMeetWholeSaves()
     {
         string file = Path.Combine(Application.persistentDataPath, "async.sav");
-        Serializer.SaveToFileAsync(file, new Work { Id = "first", Colors = Enumerable.Repeat(1, 10000000).ToList() });
-        Serializer.SaveToFileAsync(file, new Work { Id = "second", Colors = Enumerable.Repeat(2, 10000000).ToList() });
-        Work loaded = null;
-        Assert.True(SpinWait.SpinUntil(() => (loaded = Serializer.LoadFromFile<Work>(file))?.Id == "second", 10000));
-        Assert.Equal(new[] { 2 }, loaded.Colors.Distinct());
+        Serializer.SaveToFile(file, new Work { Id = "old" });
+        for (int round = 0; round < 10; round++)
+        {
+            Serializer.SaveToFileAsync(file, new Work { Id = "first", Colors = Enumerable.Repeat(1, 10000000).ToList() });
+            Serializer.SaveToFileAsync(file, new Work { Id = "last" + round, Colors = Enumerable.Repeat(2, 10000000).ToList() });
+            Work loaded = null;
+            Assert.True(SpinWait.SpinUntil(() => (loaded = Serializer.LoadFromFile<Work>(file)) == null || loaded.Id == "last" + round, 10000));
+            Assert.NotNull(loaded);
+            Assert.Equal(new[] { 2 }, loaded.Colors.Distinct());
+        }
     }
 
     [Fact]

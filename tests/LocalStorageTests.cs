@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Serialization;
@@ -56,6 +57,25 @@ public class LocalStorageTests : GameTest
         using (FileStream stream = File.OpenRead(file))
         {
             Assert.Equal("later", Serializer.LoadFromStream<Work>(stream).Id);
+        }
+    }
+
+    // Two async saves of one file ran at once, and loads read the file while they wrote it, all with the file open
+    // for the others: a load met a save half written, and the saves mixed their bytes. Being a race, it is run ten
+    // times.
+    [Fact]
+    public void Serializer_AsyncSavesOfOneFile_LoadsMeetWholeSaves()
+    {
+        string file = Path.Combine(Application.persistentDataPath, "async.sav");
+        Serializer.SaveToFile(file, new Work { Id = "old" });
+        for (int round = 0; round < 10; round++)
+        {
+            Serializer.SaveToFileAsync(file, new Work { Id = "first", Colors = Enumerable.Repeat(1, 10000000).ToList() });
+            Serializer.SaveToFileAsync(file, new Work { Id = "last" + round, Colors = Enumerable.Repeat(2, 10000000).ToList() });
+            Work loaded = null;
+            Assert.True(SpinWait.SpinUntil(() => (loaded = Serializer.LoadFromFile<Work>(file)) == null || loaded.Id == "last" + round, 10000));
+            Assert.NotNull(loaded);
+            Assert.Equal(new[] { 2 }, loaded.Colors.Distinct());
         }
     }
 

@@ -37,6 +37,7 @@ public class WorkbookTests : GameTest
         Assert.True(NewWorkbookManager.Instance.DisableSaveOnPause);
 
         PointerInput.Tap(GameObject.Find("Canvas/Workbook/WinScreen/SkipButton"));
+        Assert.False(NewWorkbookManager.Instance.DisableSaveOnPause);
         PointerInput.Tap(GameObject.Find("Canvas/ShareWindow/CloseButton"));
         EngineLoop.RunSeconds(0.5f);
         Assert.Null(GameObject.Find("Canvas/Workbook"));

@@ -13,7 +13,7 @@ public partial class MainManager
         RectTransform strip = SceneLoader.Node("TopBanners", parent);
         strip.anchorMin = new Vector2(0f, 1f);
         strip.pivot = new Vector2(0.5f, 1f);
-        strip.sizeDelta = new Vector2(0f, 360f);
+        strip.sizeDelta = new Vector2(0f, BannerHeight);
 
         var carousel = SceneLoader.Add<PositScrollRectInfinity>("Carousel", strip);
         RectTransform pages = SceneLoader.Node("Pages", carousel.transform);

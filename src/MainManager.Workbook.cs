@@ -146,12 +146,12 @@ public partial class MainManager
         var centrate = centrateButton.gameObject.AddComponent<Animator>();
         centrateButton.gameObject.SetActive(false);
 
-        RectTransform lens = SceneLoader.Node("Loupe", root, new Vector2(300f, 300f), Vector2.zero);
-        RectTransform lensRect = SceneLoader.Node("Lens", lens);
+        RectTransform loupeRoot = SceneLoader.Node("Loupe", root, new Vector2(300f, 300f), Vector2.zero);
+        RectTransform lensRect = SceneLoader.Node("Lens", loupeRoot);
         // Under the main camera, so the loupe looks along the view as it turns; the loupe moves it under the finger.
         Camera lensCamera = MakeCamera("LoupeCamera", camera.transform, 1f);
-        var loupe = lens.gameObject.AddComponent<Loupe3D>();
-        lens.gameObject.SetActive(false);
+        var loupe = loupeRoot.gameObject.AddComponent<Loupe3D>();
+        loupeRoot.gameObject.SetActive(false);
 
         var cameras = root.gameObject.AddComponent<CameraManager3D>();
         cameras.Set("m_canvasRectTransform", (RectTransform)m_canvas.transform).Set("m_camera", camera).Set("m_cameraSpace", space)

@@ -136,7 +136,7 @@ public class MainMenu : MonoBehaviour
             m_currentPage = m_libraryPage;
             return;
         }
-        m_currentPage = page == MainMenuPage.Daily ? m_dailyView : page == MainMenuPage.Photos ? (IMainMenuSubWindow)m_photosView : m_myWorksPage;
+        m_currentPage = page == MainMenuPage.Daily ? m_dailyView : page == MainMenuPage.Photos ? m_photosView : m_myWorksPage;
         if (page == MainMenuPage.Daily || page == MainMenuPage.Photos)
         {
             m_currentPage.FastOpen();

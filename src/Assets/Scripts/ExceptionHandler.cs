@@ -18,7 +18,7 @@ namespace Assets.Scripts
 
         private static readonly object _lockObject = new object();
         
-        private string ver;
+        private string _versionDigits;
 
         private string LogFilePath
         {
@@ -31,7 +31,7 @@ namespace Assets.Scripts
                 {
                     _path = Application.persistentDataPath;
                 }
-                return _path + "/log" + ver + ".txt";
+                return _path + "/log" + _versionDigits + ".txt";
             }
         }
 
@@ -46,8 +46,8 @@ namespace Assets.Scripts
                     {
                         if (_instance == null)
                         {
-                            GameObject goo = new GameObject("Singleton: " + typeof(ExceptionHandler));
-                            _instance = goo.AddComponent<ExceptionHandler>();
+                            GameObject singletonObject = new GameObject("Singleton: " + typeof(ExceptionHandler));
+                            _instance = singletonObject.AddComponent<ExceptionHandler>();
                         }
                     }
                 }
@@ -81,10 +81,10 @@ namespace Assets.Scripts
             }
 
             try {
-                ver = Regex.Replace (Application.version, "[^0-9]", string.Empty);
+                _versionDigits = Regex.Replace (Application.version, "[^0-9]", string.Empty);
 
             } catch (System.Exception) {
-                ver = string.Empty;
+                _versionDigits = string.Empty;
             }
 
             _isNeedSave = true;
@@ -171,18 +171,18 @@ namespace Assets.Scripts
                     _fullLog.Append('\n');
 
                     DirectoryInfo dir = new DirectoryInfo (AppPathsConfig.SavesPath);
-                    FileInfo[] info = dir.GetFiles("*.*");
-                    string str = ".......... Save Files Count = " + info.Length + " ............";
-                    _headerLog.Append(str);
+                    FileInfo[] files = dir.GetFiles("*.*");
+                    string line = ".......... Save Files Count = " + files.Length + " ............";
+                    _headerLog.Append(line);
                     _headerLog.Append('\n');
-                    str = string.Empty;
+                    line = string.Empty;
                     int count = 0;
-                    foreach (FileInfo f in info)
+                    foreach (FileInfo file in files)
                     {
                         if (count < 5)
                         {
-                            str = " File Name = " + f.Name + " File Size = " + f.Length + " File LastAccessTime = " + f.LastAccessTime + " File LastWriteTime = " + f.LastWriteTime;
-                            _headerLog.Append(str);
+                            line = " File Name = " + file.Name + " File Size = " + file.Length + " File LastAccessTime = " + file.LastAccessTime + " File LastWriteTime = " + file.LastWriteTime;
+                            _headerLog.Append(line);
                             _headerLog.Append('\n');
                             count++;
                         }

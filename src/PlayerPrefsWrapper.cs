@@ -45,8 +45,8 @@ public class PlayerPrefsWrapper
 
     public static List<string> GetStringList(string key)
     {
-        string str = GetString(key);
-        return string.IsNullOrEmpty(str) ? new List<string>() : str.Split(new[] { s_listSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
+        string value = GetString(key);
+        return string.IsNullOrEmpty(value) ? new List<string>() : value.Split(new[] { s_listSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
     }
 
     public static void SetStringList(string key, List<string> list)
@@ -54,14 +54,14 @@ public class PlayerPrefsWrapper
         if (list == null)
             return;
 
-        StringBuilder strings = new StringBuilder();
+        StringBuilder builder = new StringBuilder();
 
-        foreach (string str in list)
+        foreach (string item in list)
         {
-            strings.Append(str).Append(s_listSeparator);
+            builder.Append(item).Append(s_listSeparator);
         }
 
-        SetString(key, strings.ToString());
+        SetString(key, builder.ToString());
     }
 
     public static void Clear()

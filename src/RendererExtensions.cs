@@ -13,12 +13,12 @@ public static class RendererExtensions
         rectTransform.GetWorldCorners(objectCorners);
 
         int visibleCorners = 0;
-        Vector3 vec;
+        Vector3 screenPoint;
         for (var i = 0; i < objectCorners.Length; i++) // For each corner in rectTransform
         {
-            vec = camera.WorldToScreenPoint(objectCorners[i]); // Transform world space position of corner to screen space
+            screenPoint = camera.WorldToScreenPoint(objectCorners[i]); // Transform world space position of corner to screen space
             // Only x and y are tested, so the depth from the camera plays no part.
-            if (screenBounds.Contains(vec)) //If the corner is inside the screen
+            if (screenBounds.Contains(screenPoint)) //If the corner is inside the screen
             {
                 visibleCorners++;
             }

@@ -9,11 +9,11 @@ public class UserTracksData
 	public List<Texture2D> textures = new List<Texture2D>();
 	public List<Material> materials = new List<Material>();
 	
-	public void SetMaterialsAlpha(float a)
+	public void SetMaterialsAlpha(float alpha)
 	{
 		foreach (var material in materials)
 		{
-			material.SetFloat("_Alpha", 1-a);
+			material.SetFloat("_Alpha", 1-alpha);
 		}
 	}
 }

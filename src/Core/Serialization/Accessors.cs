@@ -32,9 +32,9 @@ namespace Core.Serialization
     public class PropertyAccessor : IAccessor
     {
         private PropertyInfo m_pi;
-        public PropertyAccessor(PropertyInfo fi)
+        public PropertyAccessor(PropertyInfo pi)
         {
-            m_pi = fi;
+            m_pi = pi;
         }
 
         public object GetValue(object obj)

@@ -54,8 +54,7 @@ namespace Serialization {
                 BinaryFormatter formatter = new BinaryFormatter();
                 fileStream = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);              
                 fileStream.Position = 0;
-                T result = (T)formatter.Deserialize(fileStream);
-                return result;
+                return (T)formatter.Deserialize(fileStream);
 			}
             catch (Exception e)
             {
@@ -75,21 +74,19 @@ namespace Serialization {
         public static T LoadFromStream<T>(Stream stream)
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            T result = (T)formatter.Deserialize(stream);
-            return result;
+            return (T)formatter.Deserialize(stream);
         }
 
         private static void SetNormalAttributesForFile(string fileName)
         {
-            var android_api_level  = SystemToolsWrapper.GetAndroidApiLevel();
-            if (android_api_level == 21 || android_api_level == 22)
+            var apiLevel = SystemToolsWrapper.GetAndroidApiLevel();
+            if (apiLevel == 21 || apiLevel == 22)
             {
                 return;
             }
             if (File.Exists(fileName))
             {
-                FileAttributes attr = FileAttributes.Normal;
-                File.SetAttributes(fileName, attr);
+                File.SetAttributes(fileName, FileAttributes.Normal);
             }
         }
     }

@@ -108,9 +108,9 @@ public class GooglePlayConnector
 
         bool canAdd = true;
 
-        foreach (var feedRequest in requestsList)
+        foreach (var request in requestsList)
         {
-            if (feedRequest.fileName == requestInfo.fileName && feedRequest.isSaving)
+            if (request.fileName == requestInfo.fileName && request.isSaving)
             {
                 canAdd = false;
             }
@@ -136,9 +136,9 @@ public class GooglePlayConnector
     {
         bool canAdd = true;
 
-        foreach (var feedRequest in requestsList)
+        foreach (var request in requestsList)
         {
-            if (feedRequest.fileName == requestInfo.fileName && !feedRequest.isSaving
+            if (request.fileName == requestInfo.fileName && !request.isSaving
                 )
             {
                 canAdd = false;
@@ -234,8 +234,8 @@ public class GooglePlayConnector
 
         // Matches by name only, so the first pending request for that file is taken, whether it is
         // a save or a read.
-        var feedRequest = requestsList.Find(x => x.fileName == meta.Filename);
-        if (feedRequest == null)
+        var request = requestsList.Find(x => x.fileName == meta.Filename);
+        if (request == null)
         {
             if (requestsList.Count > 0) OpenSave(requestsList[0].fileName);
             return;
@@ -243,20 +243,15 @@ public class GooglePlayConnector
 
         // Removed before the status is checked, so a failed open drops the request instead of
         // retrying it.
-        requestsList.Remove(feedRequest);
+        requestsList.Remove(request);
 
-        bool isSaving = feedRequest.isSaving;
-
-        if (isSaving)
+        if (request.isSaving)
         {
             if (status == SavedGameRequestStatus.Success)
             {
-                string shortPath = feedRequest.shortPath;
-                string fileName = feedRequest.fileName;
-
                 try
                 {
-                    FileStream stream = File.Open(shortPath + fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    FileStream stream = File.Open(request.shortPath + request.fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
 
                     byte[] savedData = new byte[stream.Length];
 
@@ -271,7 +266,7 @@ public class GooglePlayConnector
                     {
                         // сохраняем
                         var updateDescription = new SavedGameMetadataUpdate.Builder().Build();
-                        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(meta, updateDescription, savedData, (updated, updatedMeta) => UpdateSave(updated, updatedMeta, feedRequest.isWork));
+                        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(meta, updateDescription, savedData, (updated, updatedMeta) => UpdateSave(updated, updatedMeta, request.isWork));
                     }
                 }
                 catch (Exception e)
@@ -291,7 +286,7 @@ public class GooglePlayConnector
 
                 // Queued before ReadBinaryData so that ReadSave can dequeue the request that
                 // matches each read callback, in the order they were issued.
-                readRequests.Enqueue(feedRequest);
+                readRequests.Enqueue(request);
                 ((PlayGamesPlatform)Social.Active).SavedGame.ReadBinaryData(meta, ReadSave);
             }
         }
@@ -316,7 +311,7 @@ public class GooglePlayConnector
 
         if (isPause)
         {
-            foreach (var feedRequest in requestsList)
+            foreach (var request in requestsList)
             {
 
                 bool canAdd = true;
@@ -324,13 +319,13 @@ public class GooglePlayConnector
                 foreach (var lostRequest in lostRequests)
                 {
                     // Keeps at most one held request per file name and direction.
-                    if (lostRequest.fileName == feedRequest.fileName
-                        & lostRequest.isSaving == feedRequest.isSaving)
+                    if (lostRequest.fileName == request.fileName
+                        & lostRequest.isSaving == request.isSaving)
                         canAdd = false;
                 }
 
                 if (canAdd)
-                    lostRequests.Enqueue(feedRequest);
+                    lostRequests.Enqueue(request);
             }
 
             // Clearing the list means callbacks that arrive while paused find no match and do
@@ -441,11 +436,11 @@ public class GooglePlayConnector
 
     void DisableUpdatingIcon ()
     {
-        var item = WindowManager.Instance.GetMainMenu();
+        var mainMenu = WindowManager.Instance.GetMainMenu();
 
-        if (item != null)
+        if (mainMenu != null)
         {
-            item.SetActiveUpdatingImage(false);
+            mainMenu.SetActiveUpdatingImage(false);
         }
     }
 

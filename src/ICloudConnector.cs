@@ -39,7 +39,7 @@ public class ICloudConnector : MonoBehaviour
     public Action<Dictionary<string, string>> OnGetSettings;
 
     public bool isGotSettings;
-    private int m_coutReqeuests;
+    private int m_pendingWorkDownloads;
 
     public void Awake()
     {
@@ -70,7 +70,7 @@ public class ICloudConnector : MonoBehaviour
         gpConnector.Init(handler);
     }
 
-    IEnumerator WaiForInternetAndSyncCoroutine()
+    IEnumerator WaitForInternetAndSyncCoroutine()
     {
 
         while (!InternetConnection.IsAvailable)
@@ -236,7 +236,7 @@ public class ICloudConnector : MonoBehaviour
                         {
                             if (!localInfo.Completed || localInfo.IsPhoto)
                             {
-                                if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis) || (linfo != null && cinfo != null && hasNewWork != false))
+                                if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis) || (linfo != null && cinfo != null && hasNewWork))
                                 {
                                     GetOneRecordFromCloud(AppPathsConfig.SavesPath, localInfo.Id + extHis, true);
                                 }
@@ -784,7 +784,7 @@ public class ICloudConnector : MonoBehaviour
 
     bool finished;
     private int fCount;
-    private int mCount;
+    private int requestedWorkDownloads;
     private string debugProgress;
 
     private void DownloadCloudToLocal()
@@ -856,15 +856,15 @@ public class ICloudConnector : MonoBehaviour
             }
         }
 
-        m_coutReqeuests = 0;
+        m_pendingWorkDownloads = 0;
         for (int i = 0; i < listToSync.Count; i++)
         {
             if (!listToSync[i].Contains(".his"))
-                m_coutReqeuests++;
+                m_pendingWorkDownloads++;
             GetOneRecordFromCloud(AppPathsConfig.SavesPath, listToSync[i], true);
         }
 
-        mCount = m_coutReqeuests;
+        requestedWorkDownloads = m_pendingWorkDownloads;
 
         AppData.UnlockedImages = unlockedImages;
 
@@ -954,9 +954,9 @@ public class ICloudConnector : MonoBehaviour
         if(message.Contains(".dat"))
         {
 
-            m_coutReqeuests--;
+            m_pendingWorkDownloads--;
 
-            if (m_coutReqeuests <= 0)
+            if (m_pendingWorkDownloads <= 0)
             {
 
 

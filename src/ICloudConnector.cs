@@ -172,23 +172,23 @@ public class ICloudConnector : MonoBehaviour
 
         foreach (string key in m_localDict.Keys)
         {
-            List<SavedWorkInfo> lst = new List<SavedWorkInfo>();
-            m_localDict.TryGetValue(key, out lst);
-            ImageInfo tInfo = DataManager.Instance.GetAnyImageInfo(key);
+            List<SavedWorkInfo> works = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out works);
+            ImageInfo imageInfo = DataManager.Instance.GetAnyImageInfo(key);
 
-            if (lst != null)
+            if (works != null)
             {
-                for (int i = 0; i < lst.Count; i++)
+                for (int i = 0; i < works.Count; i++)
                 {
-                    if (tInfo != null)
+                    if (imageInfo != null)
                     {
-                        lst[i].Is3D = tInfo.Is3D;
-                        lst[i].IsPhoto = tInfo.IsPhoto;
+                        works[i].Is3D = imageInfo.Is3D;
+                        works[i].IsPhoto = imageInfo.IsPhoto;
                     }
                     else
                     {
-                        lst[i].IsPhoto = true;
-                        lst[i].Is3D = false;
+                        works[i].IsPhoto = true;
+                        works[i].Is3D = false;
                     }
                 }
             }
@@ -276,21 +276,21 @@ public class ICloudConnector : MonoBehaviour
     }
 
 
-    public void FileInCloudNotFound(string id)
+    public void FileInCloudNotFound(string fileName)
     {
 
         MainMenu menu = FindObjectOfType<MainMenu>();
-        if (id.Contains(".dat"))
+        if (fileName.Contains(".dat"))
         {
-            string correctId = id.Replace(".dat", string.Empty);
+            string correctId = fileName.Replace(".dat", string.Empty);
             SavedWorkInfo toDelete;
 
-            foreach (List<SavedWorkInfo> s in m_localDict.Values)
+            foreach (List<SavedWorkInfo> works in m_localDict.Values)
             {
-                toDelete = s.Find(x => x.Id == correctId);
+                toDelete = works.Find(x => x.Id == correctId);
                 if (toDelete != null)
                 {
-                    s.Remove(toDelete);
+                    works.Remove(toDelete);
 
                     if (menu != null)
                     {
@@ -303,26 +303,26 @@ public class ICloudConnector : MonoBehaviour
         else
         { 
 
-            string correctId = id.Replace(".ast", string.Empty);
+            string correctId = fileName.Replace(".ast", string.Empty);
             PhotoInfo toDelete;
 
-            List<PhotoInfo> s = MainManager.Instance.SavedWorksList.PhotoList;
+            List<PhotoInfo> photos = MainManager.Instance.SavedWorksList.PhotoList;
         
-            toDelete = s.Find(x => x.Id == correctId);
+            toDelete = photos.Find(x => x.Id == correctId);
             if (toDelete != null)
             {
-                s.Remove(toDelete);
+                photos.Remove(toDelete);
 
-                List<SavedWorkInfo> t = null;
-                m_localDict.TryGetValue(correctId, out t);
-                if (t != null)
+                List<SavedWorkInfo> works = null;
+                m_localDict.TryGetValue(correctId, out works);
+                if (works != null)
                 {
-                    foreach (SavedWorkInfo tt in t)
+                    foreach (SavedWorkInfo work in works)
                     {
-                        if (File.Exists(AppPathsConfig.SavesPath + tt.Id + ".dat"))
-                            File.Delete(AppPathsConfig.SavesPath + tt.Id + ".dat");
-                        if (File.Exists(AppPathsConfig.SavesPath + tt.Id + ".dat.his"))
-                            File.Delete(AppPathsConfig.SavesPath + tt.Id + ".dat.his");
+                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + ".dat"))
+                            File.Delete(AppPathsConfig.SavesPath + work.Id + ".dat");
+                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + ".dat.his"))
+                            File.Delete(AppPathsConfig.SavesPath + work.Id + ".dat.his");
                     }
                     m_localDict.Remove(correctId);
                 }
@@ -721,9 +721,9 @@ public class ICloudConnector : MonoBehaviour
 
         if (imageInfo == null)
         {
-            List<SavedWorkInfo> s = new List<SavedWorkInfo>();
-            m_localDict.TryGetValue(key, out s);
-            if (s != null)
+            List<SavedWorkInfo> works = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out works);
+            if (works != null)
             {
                 if (m_localDict[key].Count == 1)
                 {
@@ -738,13 +738,13 @@ public class ICloudConnector : MonoBehaviour
         }
         else
         {
-            DataManager.Instance.GetImageAsset(imageInfo, (b, s, t) =>
+            DataManager.Instance.GetImageAsset(imageInfo, (loaded, id, texture) =>
             {
-                if (t == null)
+                if (texture == null)
                 {
-                    List<SavedWorkInfo> s2 = new List<SavedWorkInfo>();
-                    m_localDict.TryGetValue(key, out s2);
-                    if (s2 != null)
+                    List<SavedWorkInfo> works = new List<SavedWorkInfo>();
+                    m_localDict.TryGetValue(key, out works);
+                    if (works != null)
                     {
                         if (m_localDict[key].Count == 1)
                         {
@@ -756,15 +756,15 @@ public class ICloudConnector : MonoBehaviour
 
                     return;
                 }
-                byte[] jpgImg = t.EncodeToPNG();
+                byte[] preview = texture.EncodeToPNG();
                 SavedWorkData savedWorkData = new SavedWorkData(element.Id);
-                savedWorkData.Init(imageInfo, jpgImg, 4, true);
+                savedWorkData.Init(imageInfo, preview, 4, true);
 
                 if (element.Is3D)
                 {
                     SavedWorkData3D savedWorkData3D = new SavedWorkData3D(element.Id);
                     savedWorkData3D.SetFile(element.Id);
-                    savedWorkData3D.Init(imageInfo, jpgImg, 4, true);
+                    savedWorkData3D.Init(imageInfo, preview, 4, true);
                     Serializer.SaveToFile(AppPathsConfig.SavesPath + element.Id + extDat, savedWorkData3D);
                 }
                 else
@@ -886,19 +886,19 @@ public class ICloudConnector : MonoBehaviour
             List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
             m_localDict.TryGetValue(key, out lstLocal);
 
-            foreach (SavedWorkInfo lokalInfo in lstLocal)
+            foreach (SavedWorkInfo localInfo in lstLocal)
             {
 
-                if (!lokalInfo.Completed || lokalInfo.IsPhoto)
+                if (!localInfo.Completed || localInfo.IsPhoto)
                 {
-                    if (File.Exists(AppPathsConfig.SavesPath + lokalInfo.Id + extDat))
-                        SaveRecord(AppPathsConfig.SavesPath, lokalInfo.Id + extDat, "Saves", true);
+                    if (File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extDat))
+                        SaveRecord(AppPathsConfig.SavesPath, localInfo.Id + extDat, "Saves", true);
                 }
 
-                if (!lokalInfo.Completed || lokalInfo.IsPhoto)
+                if (!localInfo.Completed || localInfo.IsPhoto)
                 {
-                    if (File.Exists(AppPathsConfig.SavesPath + lokalInfo.Id + extHis))
-                        SaveRecord(AppPathsConfig.SavesPath, lokalInfo.Id + extHis, "Saves", false);
+                    if (File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis))
+                        SaveRecord(AppPathsConfig.SavesPath, localInfo.Id + extHis, "Saves", false);
 
                 }
             }

@@ -73,8 +73,8 @@ public class DailyViewMonthBlock : MonoBehaviour
         int savedImagesCountFromList = MainManager.Instance.SavedWorksList.GetSavedImagesCountFromList(imageInfos.Select(a => a.Id).ToList());
         // The denominator is the number of days in the month, not the number of pictures in the
         // list. A February of a non-leap year shows "x/28".
-        int num = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
-        m_progressText.text = savedImagesCountFromList + "/" + num;
+        int daysInMonth = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
+        m_progressText.text = savedImagesCountFromList + "/" + daysInMonth;
         // Rows rounded up. With 2 columns, 7 images give (7+1)/2 = 4 rows; with 3 columns, (7+2)/3 = 3.
         m_grid.RowCount = (m_imageInfos.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
     }
@@ -82,19 +82,19 @@ public class DailyViewMonthBlock : MonoBehaviour
     public float GetYPosInDailyViewForElement(DailyImageInfo imageInfo)
     {
         RectTransform rectTransform = m_childsBlock;
-        Vector2 one = Vector2.zero;
+        Vector2 offset = Vector2.zero;
         // Sums anchored positions up to the DailyView ancestor to get the block's offset in view
         // space. It assumes such an ancestor exists.
         while (rectTransform.GetComponent<DailyView>() == null)
         {
-            one += rectTransform.anchoredPosition;
+            offset += rectTransform.anchoredPosition;
             rectTransform = (RectTransform)rectTransform.parent;
         }
         // IndexOf returns -1 when the image is not in this month, and that -1 is passed to the
         // grid as is.
         int index = m_imageInfos.IndexOf(imageInfo);
-        float num = -m_grid.GetPositionForIndex(index);
-        return num + one.y;
+        float position = -m_grid.GetPositionForIndex(index);
+        return position + offset.y;
     }
 
     public void UpdateChilds()
@@ -102,21 +102,21 @@ public class DailyViewMonthBlock : MonoBehaviour
         if (m_childsBlock.gameObject.activeSelf)
         {
             RectTransform rectTransform = m_childsBlock;
-            Vector2 one = Vector2.zero;
+            Vector2 offset = Vector2.zero;
             while (rectTransform.GetComponent<DailyView>() == null)
             {
-                one += rectTransform.anchoredPosition;
+                offset += rectTransform.anchoredPosition;
                 rectTransform = (RectTransform)rectTransform.parent;
             }
             Rect rect = ((RectTransform)m_foldImage.canvas.transform).rect;
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
-                float num = -m_grid.GetPositionForIndex(i);
-                float num2 = num + one.y;
+                float position = -m_grid.GetPositionForIndex(i);
+                float positionInView = position + offset.y;
                 // Cells more than 1000 units above the view top, or below its bottom, are released
                 // to the pool. Those inside the margin keep their cell, so short scrolls do not
                 // rebind.
-                if (num2 > 1000f || num2 < -rect.height - 1000f)
+                if (positionInView > 1000f || positionInView < -rect.height - 1000f)
                 {
                     if (m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
@@ -150,15 +150,15 @@ public class DailyViewMonthBlock : MonoBehaviour
         }
         // Folded: every held cell goes back to the pool. The keys are copied first because entries
         // are removed while looping.
-        List<string> list = m_elements.Keys.ToList();
-        for (int num3 = list.Count - 1; num3 >= 0; num3--)
+        List<string> keys = m_elements.Keys.ToList();
+        for (int i = keys.Count - 1; i >= 0; i--)
         {
-            if (m_elements.ContainsKey(list[num3]))
+            if (m_elements.ContainsKey(keys[i]))
             {
-                m_elements[list[num3]].Index = -1;
-                m_elements[list[num3]].State = DailyViewElement.BusynessState.Free;
-                m_elements[list[num3]].transform.SetParent(m_defaultElementsParent);
-                m_elements.Remove(list[num3]);
+                m_elements[keys[i]].Index = -1;
+                m_elements[keys[i]].State = DailyViewElement.BusynessState.Free;
+                m_elements[keys[i]].transform.SetParent(m_defaultElementsParent);
+                m_elements.Remove(keys[i]);
             }
         }
     }
@@ -171,7 +171,7 @@ public class DailyViewMonthBlock : MonoBehaviour
     public void ChangeFoldState(FoldState state = FoldState.Undefined)
     {
         // Undefined (0) means toggle. Any other value is applied as given.
-        if (state != 0)
+        if (state != FoldState.Undefined)
         {
             State = state;
         }

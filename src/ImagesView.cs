@@ -149,13 +149,13 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
             // Scrolling down takes renderers from the lowest indices, which have gone off the top.
             // Scrolling up takes them from the highest. Unbound renderers have Index -1 and sort
             // first.
-            bool flag = currentRow > m_currentRowIndex;
-            List<ViewableImageRenderer<T>> list = m_elements.OrderBy((ViewableImageRenderer<T> a) => a.Index).ToList();
+            bool scrollingDown = currentRow > m_currentRowIndex;
+            List<ViewableImageRenderer<T>> spare = m_elements.OrderBy((ViewableImageRenderer<T> a) => a.Index).ToList();
             m_currentRowIndex = currentRow;
-            int num = 0;
+            int loadDelay = 0;
             // Binds from m_topImagesCount items before the first item of the current row up to
             // m_bottomImagesCount after it. With the defaults of 6 and 14 that is 20 items, which
-            // matches the pool size. A larger window would run list out of spare renderers.
+            // matches the pool size. A larger window would run out of spare renderers.
             for (int i = -m_topImagesCount; i < m_bottomImagesCount; i++)
             {
                 int localIndex = m_currentRowIndex * m_grid.ColumnCount + i;
@@ -166,13 +166,13 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
                 ViewableImageRenderer<T> viewableImageRenderer = m_elements.FirstOrDefault((ViewableImageRenderer<T> a) => a.Index == localIndex);
                 if (viewableImageRenderer == null)
                 {
-                    if (flag)
+                    if (scrollingDown)
                     {
-                        viewableImageRenderer = list[0];
+                        viewableImageRenderer = spare[0];
                     }
                     else
                     {
-                        viewableImageRenderer = list[list.Count - 1];
+                        viewableImageRenderer = spare[spare.Count - 1];
                     }
                     viewableImageRenderer.Index = localIndex;
                     viewableImageRenderer.Clear();
@@ -180,15 +180,15 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
                     viewableImageRenderer.gameObject.SetActive(true);
                     if (m_scrollRect.velocity.y < m_speedForLoading && m_scrollRect.velocity.y > -m_speedForLoading)
                     {
-                        // num staggers loads: each new load waits one more frame than the previous
+                        // loadDelay staggers loads: each new load waits one more frame than the previous
                         // one.
-                        viewableImageRenderer.LoadContent(num++);
+                        viewableImageRenderer.LoadContent(loadDelay++);
                     }
                     else
                     {
                         viewableImageRenderer.ShowWaiter();
                     }
-                    list.Remove(viewableImageRenderer);
+                    spare.Remove(viewableImageRenderer);
                 }
                 else
                 {
@@ -196,14 +196,14 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
                     {
                         if (m_scrollRect.velocity.y < m_speedForLoading && m_scrollRect.velocity.y > -m_speedForLoading)
                         {
-                            viewableImageRenderer.LoadContent(num++);
+                            viewableImageRenderer.LoadContent(loadDelay++);
                         }
                         else
                         {
                             viewableImageRenderer.ShowWaiter();
                         }
                     }
-                    list.Remove(viewableImageRenderer);
+                    spare.Remove(viewableImageRenderer);
                 }
             }
             m_grid.RepositChildren();

@@ -87,9 +87,7 @@ public abstract class ViewableImageRenderer<T> : MonoBehaviour where T : IViewab
 
     public virtual void Clear()
     {
-        ViewableImageRenderer<T> viewableImageRenderer = this;
-        T viewableInfo = default(T);
-        viewableImageRenderer.m_viewableInfo = viewableInfo;
+        m_viewableInfo = default(T);
     }
 
     public void SubscribeClick(Action<T, ViewableImageRenderer<T>> handler)
@@ -102,12 +100,12 @@ public abstract class ViewableImageRenderer<T> : MonoBehaviour where T : IViewab
 
     public void SubscribePointer(ImagesView<T> view)
     {
-        ButtonPointer component = m_button.GetComponent<ButtonPointer>();
+        ButtonPointer buttonPointer = m_button.GetComponent<ButtonPointer>();
         m_view = view;
-        if (component != null)
+        if (buttonPointer != null)
         {
-            component.InitTap(OnTap);
-            component.InitLongTap(OnLongTap);
+            buttonPointer.InitTap(OnTap);
+            buttonPointer.InitLongTap(OnLongTap);
         }
     }
 
@@ -126,7 +124,7 @@ public abstract class ViewableImageRenderer<T> : MonoBehaviour where T : IViewab
 
     public void SubscribePointUp(Action<T, ViewableImageRenderer<T>> handler)
     {
-        ButtonPointer component = m_button.GetComponent<ButtonPointer>();
+        ButtonPointer buttonPointer = m_button.GetComponent<ButtonPointer>();
     }
 
     public abstract void ShowWaiter();

@@ -16,7 +16,7 @@ public class BonusViewPackBlock : MonoBehaviour
     public FoldState State { get; private set; }
 
     public delegate BonusViewElement GetFreeElementDelegate();
-    private GetFreeElementDelegate GetFreeDailyViewElement;
+    private GetFreeElementDelegate GetFreeBonusViewElement;
     public Action OnSizeChanged;
 
     private List<BonusImageInfo> m_imageInfos;
@@ -52,7 +52,7 @@ public class BonusViewPackBlock : MonoBehaviour
 
     public void Init(string packName, List<BonusImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del)
     {
-        GetFreeDailyViewElement = del;
+        GetFreeBonusViewElement = del;
         m_defaultElementsParent = defaultElementsParent;
         m_imageInfos = imageInfos;
         m_title.text = LocalizationManager.Instance.GetString(packName).ToUpper();
@@ -116,7 +116,7 @@ public class BonusViewPackBlock : MonoBehaviour
                 {
                     if (!m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
-                        BonusViewElement el = GetFreeDailyViewElement();
+                        BonusViewElement el = GetFreeBonusViewElement();
                         el.State = BonusViewElement.BusynessState.Busy;
                         // Detaching first makes the element join the grid as a fresh child.
                         el.transform.SetParent(null);

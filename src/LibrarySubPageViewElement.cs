@@ -55,11 +55,10 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
     // Token: 0x0600107B RID: 4219 RVA: 0x000D253C File Offset: 0x000D073C
     public override void Init(ImageInfo viewableInfo)
     {
-        ImageInfo _viewableInfo = viewableInfo;
         // Stops coroutines started on this component, such as the waiter delay. LoadSaveCoroutine
         // runs on CoroutineController and is not stopped here.
         this.StopAllCoroutines();
-        base.Init(_viewableInfo);
+        base.Init(viewableInfo);
         // The tile treats the shown texture as its own and destroys it before the tile is reused
         // for another image.
         if (this.m_image.texture != null)
@@ -71,31 +70,31 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.InitMaterials();
         // _ResTex holds the saved-progress preview made in LoadSaveCoroutine. Destroying and
         // clearing it stops a reused tile from showing old progress.
-        Texture inited = this.m_image.material.GetTexture("_ResTex");
-        if (inited != null)
+        Texture resTex = this.m_image.material.GetTexture("_ResTex");
+        if (resTex != null)
         {
-            UnityEngine.Object.Destroy(inited);
+            UnityEngine.Object.Destroy(resTex);
             this.m_image.material.SetTexture("_ResTex", null);
         }
         if (this.m_title != null && DebugController.Instance.EnableDebugTexts)
         {
             // Tags are joined with a trailing ';'. For example, tags a and b give "a;b;". No tags
             // give an empty line.
-            string str = string.Empty;
-            if (_viewableInfo.Tags != null)
+            string tags = string.Empty;
+            if (viewableInfo.Tags != null)
             {
-                for (int i = 0; i < _viewableInfo.Tags.Count; i++)
+                for (int i = 0; i < viewableInfo.Tags.Count; i++)
                 {
-                    str = str + _viewableInfo.Tags[i] + ";";
+                    tags = tags + viewableInfo.Tags[i] + ";";
                 }
             }
             this.m_title.text = string.Concat(new object[]
             {
-                    _viewableInfo.Id,
+                    viewableInfo.Id,
                     "\nCat: ",
-                    _viewableInfo.Category,
+                    viewableInfo.Category,
                     "\nTags: ",
-                    str
+                    tags
             });
             this.m_title.gameObject.SetActive(true);
         }
@@ -105,10 +104,10 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.m_loadIcon = false;
         this.m_loadedIcon = false;
         this.m_counted = false;
-        if (this.corutine != null)
+        if (this.m_waiterCoroutine != null)
         {
-            this.StopCoroutine(this.corutine);
-            this.corutine = null;
+            this.StopCoroutine(this.m_waiterCoroutine);
+            this.m_waiterCoroutine = null;
         }
         this.m_image.gameObject.SetActive(true);
         this.m_imageButton = this.m_image.gameObject.GetComponent<Button>();
@@ -188,16 +187,16 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
     // Token: 0x0600107E RID: 4222 RVA: 0x000D29B0 File Offset: 0x000D0BB0
     public override void ShowWaiter()
     {
-        if (this.corutine != null)
+        if (this.m_waiterCoroutine != null)
         {
-            this.StopCoroutine(this.corutine);
-            this.corutine = null;
+            this.StopCoroutine(this.m_waiterCoroutine);
+            this.m_waiterCoroutine = null;
         }
         // Unity cannot start a coroutine on an inactive object, so the delay only starts while the
         // tile is active.
         if (base.isActiveAndEnabled)
         {
-            this.corutine = base.StartCoroutine("ShowWaiterDelay");
+            this.m_waiterCoroutine = base.StartCoroutine("ShowWaiterDelay");
         }
     }
 
@@ -474,7 +473,7 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
     }
 
     // Token: 0x04000B74 RID: 2932
-    private Coroutine corutine;
+    private Coroutine m_waiterCoroutine;
 
     // Token: 0x04000B76 RID: 2934
     protected bool m_loadIcon;

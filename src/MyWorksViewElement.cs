@@ -70,10 +70,10 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
 
         InitMaterials();
 
-        Texture rt = m_image.material.GetTexture("_ResTex");
-        if (rt != null)
+        Texture resTex = m_image.material.GetTexture("_ResTex");
+        if (resTex != null)
         {
-            Destroy(rt);
+            Destroy(resTex);
             m_image.material.SetTexture("_ResTex", null);
         }
 

@@ -430,7 +430,7 @@ public class BonusView : LibrarySubPageView
 
     public void OpenFbPage()
     {
-        string webplink2 = "https://facebook.com/100000000000001/";
+        string webLink = "https://facebook.com/100000000000001/";
         string packagePath = "fb://page/100000000000001";
         string packageName = "com.facebook.katana";
 
@@ -441,7 +441,7 @@ public class BonusView : LibrarySubPageView
         }
         else
         {
-            Application.OpenURL(webplink2);
+            Application.OpenURL(webLink);
         }
     }
 }

@@ -220,10 +220,10 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
         // visible when the tab opens again.
         if (imageInfo != null && imageInfo is DailyImageInfo)
         {
-            DailyImageInfo dimg = (DailyImageInfo)imageInfo;
-            if (m_monthBlocks.ContainsKey(dimg.Month))
+            DailyImageInfo dailyImage = (DailyImageInfo)imageInfo;
+            if (m_monthBlocks.ContainsKey(dailyImage.Month))
             {
-                m_monthBlocks[dimg.Month].ChangeFoldState(DailyViewMonthBlock.FoldState.Unfolded);
+                m_monthBlocks[dailyImage.Month].ChangeFoldState(DailyViewMonthBlock.FoldState.Unfolded);
                 ResizeAll();
             }
         }
@@ -283,23 +283,23 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
     private void ResizeAllInternal()
     {
         Vector2 oldContentSize = m_scrollRect.content.sizeDelta;
-        float richSize = 0;
+        float contentHeight = 0;
 
         RectTransform todayRect = m_toadyPanel.GetComponent<RectTransform>();
         // The today panel height is fixed at 510 each time; its height counts only while the panel
         // is active.
         todayRect.sizeDelta = new Vector2(todayRect.sizeDelta.x, 510);
-        richSize = m_toadyPanel.activeSelf ? todayRect.sizeDelta.y : 0;
+        contentHeight = m_toadyPanel.activeSelf ? todayRect.sizeDelta.y : 0;
         // Newest month on top: blocks are stacked down by each block's Size, so a content of 510 +
         // 300 + 400 gives 1210.
         var sorted = m_monthBlocks.Keys.OrderByDescending(a => a).ToList();
         for (int i = 0; i < sorted.Count; i++)
         {
-            m_monthBlocks[sorted[i]].transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -richSize);
-            richSize += m_monthBlocks[sorted[i]].Size;
+            m_monthBlocks[sorted[i]].transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -contentHeight);
+            contentHeight += m_monthBlocks[sorted[i]].Size;
         }
 
-        m_scrollRect.content.sizeDelta = new Vector2(oldContentSize.x, richSize);
+        m_scrollRect.content.sizeDelta = new Vector2(oldContentSize.x, contentHeight);
 
         UpdateContentByRow();
 
@@ -531,11 +531,11 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
         {            
             // With no renderer the preview is built a frame later, anchored to the today start
             // button and using the passed texture.
-            CoroutineController.Instance.StartCoroutine(SelectPreviewDeffered(swd, preview, tex));
+            CoroutineController.Instance.StartCoroutine(SelectPreviewDeferred(swd, preview, tex));
         }
     }
 
-    private IEnumerator SelectPreviewDeffered(ISavedWorkData swd,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
+    private IEnumerator SelectPreviewDeferred(ISavedWorkData swd,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
     {
         yield return null;
         if (preview != null)

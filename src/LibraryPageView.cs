@@ -385,10 +385,9 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
                 foreach (CategoryInfo entry in list.CategoriesSorted)
                 {
                     CategoryTab category = Instantiate(m_categoryTab, m_categoryTab.transform.parent);
-                    var catTab = category.GetComponent<CategoryTab>();
-                    ListCategoryTab.Add(catTab);
+                    ListCategoryTab.Add(category);
                     category.gameObject.SetActive(CategoryHelper.CheckVisibleCategory(ImagesInfo, entry.Id));
-                    catTab.InitCategory(entry, OnClickTab);
+                    category.InitCategory(entry, OnClickTab);
                 }
 
                 // An extra copy of the empty element is added after the last tab.

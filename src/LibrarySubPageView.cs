@@ -223,7 +223,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
         }
         else
         {
-            ISavedWorkData tabletData = MainManager.Instance.SavedWorksList.LoadById(saveId, null);
+            MainManager.Instance.SavedWorksList.LoadById(saveId, null);
             LoadSavedImage(image);
         }
     }

@@ -354,8 +354,8 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
             }
             else
             {
-                AbTestWindow abTestWindow2 = WindowManager.Instance.OpenAbTestWindow();
-                abTestWindow2.Init(imageInfo);
+                AbTestWindow abTestWindow = WindowManager.Instance.OpenAbTestWindow();
+                abTestWindow.Init(imageInfo);
                 m_bigPreview.Close();
             }
 
@@ -410,8 +410,8 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
                             break;
                         }
                     default:
-                        AbTestWindow abTestWindow2 = WindowManager.Instance.OpenAbTestWindow();
-                        abTestWindow2.Init(imageInfo);
+                        AbTestWindow window = WindowManager.Instance.OpenAbTestWindow();
+                        window.Init(imageInfo);
                         m_bigPreview.Close();
                         break;
                 }
@@ -882,13 +882,13 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
 
             // The trial groups check CustomAccessStatus, while the older groups check
             // AccessStatus.
-            bool val = !(m_viewableInfo.CustomAccessStatus == AccessStatus.Free ||
+            bool locked = !(m_viewableInfo.CustomAccessStatus == AccessStatus.Free ||
                 IAPWrapper.Instance.Subscribed ||
                 AppData.UnlockedImages.Contains(m_viewableInfo.Id));
 
-            m_locked.SetActive(val);
+            m_locked.SetActive(locked);
 
-            m_adLocked_mozaic_other_group.SetActive(val);
+            m_adLocked_mozaic_other_group.SetActive(locked);
         }
     }
 

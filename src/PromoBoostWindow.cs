@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class PromoBoostWindow : BaseWindow
 {
-    private bool isBoomb;
+    private bool isBomb;
     private bool isLasso;
     private bool isAnimated;
 
@@ -48,7 +48,7 @@ public class PromoBoostWindow : BaseWindow
         this._lassoActivePointer.SetActive(false);
         this._bombActivePointer.SetActive(true);
         this.isLasso = false;
-        this.isBoomb = true;
+        this.isBomb = true;
     }
 
     public void LassoOnClick()
@@ -56,7 +56,7 @@ public class PromoBoostWindow : BaseWindow
         this._lassoActivePointer.SetActive(true);
         this._bombActivePointer.SetActive(false);
         this.isLasso = true;
-        this.isBoomb = false;
+        this.isBomb = false;
     }
 
     public void BombOnClick()
@@ -64,7 +64,7 @@ public class PromoBoostWindow : BaseWindow
         this._lassoActivePointer.SetActive(false);
         this._bombActivePointer.SetActive(true);
         this.isLasso = false;
-        this.isBoomb = true;
+        this.isBomb = true;
     }
 
     public void Collect()
@@ -74,13 +74,13 @@ public class PromoBoostWindow : BaseWindow
 
     private void StartAnimation()
     {
-        RectTransform rk = this.GetComponent<RectTransform>();
-        var v = new Vector3[4];
-        rk.GetWorldCorners(v);
-        this.targetPosition = v[0];
-        this.targetForMove = isBoomb ? targetForMoveBomb : targetForMoveLasso;
+        RectTransform rectTransform = this.GetComponent<RectTransform>();
+        var corners = new Vector3[4];
+        rectTransform.GetWorldCorners(corners);
+        this.targetPosition = corners[0];
+        this.targetForMove = isBomb ? targetForMoveBomb : targetForMoveLasso;
 
-        if (this.isBoomb)
+        if (this.isBomb)
         {
             // GameObject.Find only returns active objects, so the game screen's button must be
             // active under this exact name.
@@ -128,7 +128,7 @@ public class PromoBoostWindow : BaseWindow
                         WorkbookModel.Instance.SpecBoostersModel.AddLasso();
                     }
                 }
-                if (this.isBoomb)
+                if (this.isBomb)
                 {
                     for (int i = 0; i < this._rewardedCount; i++)
                     {

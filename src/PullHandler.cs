@@ -32,9 +32,9 @@ public partial class PullHandler : MonoBehaviour, IBeginDragHandler, IDragHandle
         }
         // Positive while the pointer is below where the drag began; the panel follows this
         // distance downward.
-        var maxPullDist = m_startDragMousePos.y - Input.mousePosition.y;
+        var pullDist = m_startDragMousePos.y - Input.mousePosition.y;
         // Dragging back above the start point ends the pull and leaves the panel where it is.
-        if (maxPullDist < 0f)
+        if (pullDist < 0f)
         {
             m_isPulling = false;
             return;
@@ -45,10 +45,9 @@ public partial class PullHandler : MonoBehaviour, IBeginDragHandler, IDragHandle
             return;
         }
 
-        var pulledDist = maxPullDist;
         m_TargetRectTransform.anchoredPosition = new Vector2(
             m_TargetRectTransform.anchoredPosition.x,
-            -(pulledDist));
+            -(pullDist));
         Debug.Log("start m pos " + m_startDragMousePos.y + " m pos  " + Input.mousePosition.y + " \n  " + m_TargetRectTransform.anchoredPosition.y);
     }
 
@@ -78,8 +77,8 @@ public partial class PullHandler : MonoBehaviour, IBeginDragHandler, IDragHandle
         while (Time.time < timeToArrive)
         {
             // Progress runs from 0 to 1 over 0.1 seconds; with 0.05 seconds left it is 0.5.
-            var complit = 1 - (timeToArrive - Time.time) / timeLength;
-            m_TargetRectTransform.anchoredPosition = Vector3.Lerp(startPos, Vector2.zero, complit);
+            var progress = 1 - (timeToArrive - Time.time) / timeLength;
+            m_TargetRectTransform.anchoredPosition = Vector3.Lerp(startPos, Vector2.zero, progress);
             yield return null;
         }
         // The loop can end before progress reaches 1, so the panel is set exactly to rest.

@@ -5,11 +5,9 @@ using UnityEngine.UI;
 
 #pragma warning disable 0618
 
-// Token: 0x02000165 RID: 357
 public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInfo>
 {
 
-    // Token: 0x0600106D RID: 4205 RVA: 0x000BAE58 File Offset: 0x000B9058
     private void Awake()
     {
         // Both handlers are removed again in OnDestroy. Without that, the static unlock event
@@ -20,8 +18,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.InitMaterials();
     }
 
-    // Token: 0x17000473 RID: 1139
-    // (get) Token: 0x06001078 RID: 4216 RVA: 0x000D24F0 File Offset: 0x000D06F0
     public override bool Loaded
     {
         get
@@ -30,8 +26,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x17000474 RID: 1140
-    // (get) Token: 0x06001079 RID: 4217 RVA: 0x000D24F8 File Offset: 0x000D06F8
     public override bool Locked
     {
         get
@@ -40,8 +34,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x17000475 RID: 1141
-    // (get) Token: 0x0600107A RID: 4218 RVA: 0x000D2508 File Offset: 0x000D0708
     public override Texture2D Texture
     {
         get
@@ -52,7 +44,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x0600107B RID: 4219 RVA: 0x000D253C File Offset: 0x000D073C
     public override void Init(ImageInfo viewableInfo)
     {
         // Stops coroutines started on this component, such as the waiter delay. LoadSaveCoroutine
@@ -129,7 +120,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.m_3dMark.SetActive(viewableInfo.Is3D);
     }
 
-    // Token: 0x0600107C RID: 4220 RVA: 0x000D2788 File Offset: 0x000D0988
     public void ReloadContent()
     {
         // Clearing the loaded flag skips the "already loaded" branch. m_loadIcon still blocks a
@@ -138,7 +128,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.LoadContentInternal();
     }
 
-    // Token: 0x0600107D RID: 4221 RVA: 0x000D2798 File Offset: 0x000D0998
     public void ReinitLocks()
     {
         // The unlock event can arrive before any Init. Without image info there is nothing to
@@ -184,7 +173,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x0600107E RID: 4222 RVA: 0x000D29B0 File Offset: 0x000D0BB0
     public override void ShowWaiter()
     {
         if (this.m_waiterCoroutine != null)
@@ -200,7 +188,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x0600107F RID: 4223 RVA: 0x000D29F0 File Offset: 0x000D0BF0
     public void ForceUpdateIfThis(string saveId, string id)
     {
         // Only a tile showing this save is refreshed. It reloads only if it had content before. An
@@ -223,7 +210,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x06001080 RID: 4224 RVA: 0x000D2A68 File Offset: 0x000D0C68
     protected override void OnEnable()
     {
         base.OnEnable();
@@ -245,14 +231,12 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.m_needReload = false;
     }
 
-    // Token: 0x06001081 RID: 4225 RVA: 0x000D2B1C File Offset: 0x000D0D1C
     protected virtual string GetSaveId()
     {
         // A null result is treated as "no save" everywhere in this class.
         return MainManager.Instance.SavedWorksList.LastSaveOfImageId(this.m_viewableInfo.Id);
     }
 
-    // Token: 0x06001082 RID: 4226 RVA: 0x000D2B38 File Offset: 0x000D0D38
     private void OnDestroy()
     {
         // During teardown DebugController may already be destroyed. The Unity null check covers
@@ -264,7 +248,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         AppData.UnlockedImagesChanged -= this.ReinitLocks;
     }
 
-    // Token: 0x06001083 RID: 4227 RVA: 0x000D2B70 File Offset: 0x000D0D70
     private void InitMaterials()
     {
         // Each tile gets its own material copies, so setting _ResTex or the texture scale changes
@@ -278,7 +261,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         this.m_initedMaterials = true;
     }
 
-    // Token: 0x06001084 RID: 4228 RVA: 0x000D2BD0 File Offset: 0x000D0DD0
     protected override void LoadContentInternal()
     {
         if (!this.m_loadedIcon && this.m_viewableInfo != null)
@@ -397,7 +379,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x06001087 RID: 4231 RVA: 0x000D2C50 File Offset: 0x000D0E50
     protected IEnumerator LoadSaveCoroutine()
     {
         // This runs on CoroutineController, so it is not stopped with the tile. The tile may be
@@ -463,7 +444,6 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x06001088 RID: 4232 RVA: 0x000D2C6C File Offset: 0x000D0E6C
     private void OnEnableDebugTextsHandler(bool val)
     {
         if (this.m_title != null)
@@ -472,68 +452,50 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    // Token: 0x04000B74 RID: 2932
     private Coroutine m_waiterCoroutine;
 
-    // Token: 0x04000B76 RID: 2934
     protected bool m_loadIcon;
 
-    // Token: 0x04000B77 RID: 2935
     protected bool m_loadedIcon;
 
-    // Token: 0x04000B78 RID: 2936
     protected bool m_initedMaterials;
 
-    // Token: 0x04000B79 RID: 2937
     protected string m_saveId;
 
-    // Token: 0x04000B7A RID: 2938
     protected bool m_counted;
 
-    // Token: 0x04000B7B RID: 2939
     protected bool m_needReload;
 
-    // Token: 0x04000B7C RID: 2940
     [SerializeField]
     protected Button m_imageButton;
 
-    // Token: 0x04000B7D RID: 2941
     [SerializeField]
     protected RawImage m_image;
 
-    // Token: 0x04000B7E RID: 2942
     [SerializeField]
     protected RawImage m_filterImage;
 
-    // Token: 0x04000B7F RID: 2943
     [SerializeField]
     protected GameObject m_locked;
 
-    // Token: 0x04000B80 RID: 2944
     [SerializeField]
     protected GameObject m_adLocked;
 
-    // Token: 0x04000B81 RID: 2945
     [SerializeField]
     protected GameObject m_adLocked_mozaic;
 
-    // Token: 0x04000B82 RID: 2946
     [SerializeField]
     protected GameObject m_adLocked_mozaic_other_group;
 
-    // Token: 0x04000B83 RID: 2947
     [SerializeField]
     protected GameObject m_adLocked_icon;
 
-    // Token: 0x04000B84 RID: 2948
     [SerializeField]
     protected Text m_title;
 
-    // Token: 0x04000B85 RID: 2949
     [SerializeField]
     protected GameObject m_completedMark;
 
-    // Token: 0x04000B86 RID: 2950
     [SerializeField]
     protected GameObject m_3dMark;
 }

@@ -5,13 +5,10 @@ using UnityEngine;
 
 #pragma warning disable 0618
 
-// Token: 0x02000164 RID: 356
 public sealed class NewView : LibrarySubPageView
 {
     private bool m_subscribed;
 
-    // Token: 0x1700046F RID: 1135
-    // (get) Token: 0x06001054 RID: 4180 RVA: 0x000BA7BC File Offset: 0x000B89BC
     protected override string WindowName
     {
         get
@@ -20,13 +17,11 @@ public sealed class NewView : LibrarySubPageView
         }
     }
 
-    // Token: 0x06001056 RID: 4182 RVA: 0x000BA7E8 File Offset: 0x000B89E8
     public override MainMenuPage GetMenuPage()
     {
         return MainMenuPage.Library;
     }
 
-    // Token: 0x06001057 RID: 4183 RVA: 0x000BA7EC File Offset: 0x000B89EC
     public override WindowOpenStyle GetOpenStyle(MainMenuPage prevMenuPage)
     {
         return WindowOpenStyle.FromLeft;
@@ -59,7 +54,6 @@ public sealed class NewView : LibrarySubPageView
         }
     }
 
-    // Token: 0x0600105B RID: 4187 RVA: 0x000BA844 File Offset: 0x000B8A44
     protected override void OnDestroy()
     {
         base.OnDestroy();
@@ -68,7 +62,6 @@ public sealed class NewView : LibrarySubPageView
         Serializer.SaveToFile<ImageCounters>(AppPathsConfig.ImageCountersPath, this.m_libraryPageView.ImageCounters, false);
     }
 
-    // Token: 0x0600105C RID: 4188 RVA: 0x000BA864 File Offset: 0x000B8A64
     private void MarkAsImpressed(ImageInfo imageInfo)
     {
         this.m_libraryPageView.ImageCounters.NewImpression(imageInfo.Id);

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x02000166 RID: 358
 public class NewViewElement : LibrarySubPageViewElement
 {
-    // Token: 0x06001089 RID: 4233 RVA: 0x000D2CFC File Offset: 0x000D0EFC
     private void Update()
     {
         if (!this.m_counted)
@@ -25,6 +23,5 @@ public class NewViewElement : LibrarySubPageViewElement
         }
     }
 
-    // Token: 0x0400090C RID: 2316
     public System.Action<ImageInfo> OnImpressed;
 }

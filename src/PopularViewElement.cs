@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x02000168 RID: 360
 public class PopularViewElement : LibrarySubPageViewElement
 {
-    // Token: 0x06001096 RID: 4246 RVA: 0x000D2F98 File Offset: 0x000D1198
     public override void Init(ImageInfo imageInfo)
     {
         base.Init(imageInfo);

@@ -96,10 +96,10 @@ public class BonusViewPackBlock : MonoBehaviour
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
                 float pos = -m_grid.GetPositionForIndex(i);
-                float concurPos = pos + realPos.y;
+                float posInView = pos + realPos.y;
                 // Rows more than 1000 units above the top or below the bottom of the canvas count
                 // as off-screen, so a margin around the screen stays loaded.
-                if (concurPos > 1000.0f || concurPos < -rt.height - 1000.0f)
+                if (posInView > 1000.0f || posInView < -rt.height - 1000.0f)
                 {
                     if (m_elements.ContainsKey(m_imageInfos[i].Id))
                     {

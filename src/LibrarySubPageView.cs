@@ -440,7 +440,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
         if (DataManager.Instance.LocalImagesInfo != null)
         {
             var localImages = DataManager.Instance.LocalImagesInfo;
-            var counter = 0;
+            var insertIndex = 0;
             var cutDate = AppData.DateOnFirstLauch;
             for (int i = 0; i < actualImages.Count; i++)
             {
@@ -449,7 +449,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
                 var date = int.Parse(idDate);
                 if (date <= cutDate)
                 {
-                    counter = i;
+                    insertIndex = i;
                     break;
                 }
             }
@@ -460,7 +460,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
                 if (imageInfo != null)
                 {
                     actualImages.Remove(imageInfo);
-                    actualImages.Insert(counter, imageInfo);
+                    actualImages.Insert(insertIndex, imageInfo);
                 }
             }
         }

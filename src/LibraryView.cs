@@ -156,8 +156,8 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
         // yyyyMMdd integer, e.g. 20240115.
         if (AppData.DateOnFirstLauch == 0 || AppData.IsFirstLaunchInNewVersion)//Если поле DateOnFirstLauch не заполнено или это первый запуск в обновленной версии
         {
-            string imageData = DateTime.Now.ToString("yyyyMMdd");//Берем дату
-            int date = int.Parse(imageData);
+            string currentDate = DateTime.Now.ToString("yyyyMMdd");//Берем дату
+            int date = int.Parse(currentDate);
             AppData.DateOnFirstLauch = date;//И заполняем 
         }      
 

@@ -16,7 +16,7 @@ public class BonusViewPackBlock : MonoBehaviour
     public FoldState State { get; private set; }
 
     public delegate BonusViewElement GetFreeElementDelegate();
-    private GetFreeElementDelegate GetFreeDailyViewElement;
+    private GetFreeElementDelegate GetFreeBonusViewElement;
     public Action OnSizeChanged;
 
     private List<BonusImageInfo> m_imageInfos;
@@ -52,7 +52,7 @@ public class BonusViewPackBlock : MonoBehaviour
 
     public void Init(string packName, List<BonusImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del)
     {
-        GetFreeDailyViewElement = del;
+        GetFreeBonusViewElement = del;
         m_defaultElementsParent = defaultElementsParent;
         m_imageInfos = imageInfos;
         m_title.text = LocalizationManager.Instance.GetString(packName).ToUpper();
@@ -96,10 +96,10 @@ public class BonusViewPackBlock : MonoBehaviour
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
                 float pos = -m_grid.GetPositionForIndex(i);
-                float concurPos = pos + realPos.y;
+                float posInView = pos + realPos.y;
                 // Rows more than 1000 units above the top or below the bottom of the canvas count
                 // as off-screen, so a margin around the screen stays loaded.
-                if (concurPos > 1000.0f || concurPos < -rt.height - 1000.0f)
+                if (posInView > 1000.0f || posInView < -rt.height - 1000.0f)
                 {
                     if (m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
@@ -116,7 +116,7 @@ public class BonusViewPackBlock : MonoBehaviour
                 {
                     if (!m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
-                        BonusViewElement el = GetFreeDailyViewElement();
+                        BonusViewElement el = GetFreeBonusViewElement();
                         el.State = BonusViewElement.BusynessState.Busy;
                         // Detaching first makes the element join the grid as a fresh child.
                         el.transform.SetParent(null);

@@ -188,17 +188,17 @@ public class CalroRexPluginWrapper : MonoBehaviour
     /// The native side sends JSON whose optional "reward" field sets how many bonuses the badge
     /// grants. It falls back to 1 when the field is absent or parsing throws.
     /// </summary>
-    public void EABadgeClick(string count)
+    public void EABadgeClick(string json)
     {
         int rewardCount = 1;
         try
         {
-            JSONObject param = new JSONObject(count);
+            JSONObject param = new JSONObject(json);
             if (param != null && param["reward"] != null)
             {
                 rewardCount = (int)param["reward"].i;
             }
-            DebugLogger.Log("AdsBadgeModule OnClickBadgeListener" + count);
+            DebugLogger.Log("AdsBadgeModule OnClickBadgeListener" + json);
             DebugLogger.Log("AdsBadgeModule rewardCount " + rewardCount);
         }
         catch (Exception e)
@@ -208,9 +208,9 @@ public class CalroRexPluginWrapper : MonoBehaviour
         }
         // On a successful reward the promo window opens with the parsed count. On failure or
         // close, the badge is restarted at the popup-default position.
-        ShowRewardedVideo("icon", (bool obj) =>
+        ShowRewardedVideo("icon", (bool rewarded) =>
         {
-            if (obj)
+            if (rewarded)
             {
                 WindowManager.Instance.OpenPromoBoostWindow().Init(rewardCount);
             }
@@ -254,7 +254,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
         m_wrapper.CallStatic("Init", appName, AppData.IsOldUser);
         // After any purchase, interstitial caching is re-sent, turned off when the no-ads flag is
         // set.
-        IAPWrapper.Instance.OnPurchase += (arg2, arg3) => EnableInterCaching();
+        IAPWrapper.Instance.OnPurchase += (success, type) => EnableInterCaching();
     }
 
     void EnableInterCaching() {
@@ -277,20 +277,20 @@ public class CalroRexPluginWrapper : MonoBehaviour
     public void DisableAds() {
     }
 
-    public int CheckPlacement(string s, int filter) {
+    public int CheckPlacement(string placement, int filter) {
         return -1;
     }
 
     /// <summary>
     /// Always reports true, whether or not the wrapper exists or an ad is actually shown.
     /// </summary>
-    public bool ShowInter(string s, int filter) {
-        if (m_wrapper != null) m_wrapper.CallStatic("ShowInter", s, false);
+    public bool ShowInter(string placement, int filter) {
+        if (m_wrapper != null) m_wrapper.CallStatic("ShowInter", placement, false);
         return true;
     }
 
-    public void ShowInterOrRate(string s, int filter) {
-        m_wrapper.CallStatic("ShowInter", s, true);
+    public void ShowInterOrRate(string placement, int filter) {
+        m_wrapper.CallStatic("ShowInter", placement, true);
     }
 
     public void ShowRate(string placement) {
@@ -327,7 +327,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
 
     #region ABTesting
 
-    static Dictionary<string, int> dik;
+    static Dictionary<string, int> s_groupIds;
 
     public ABTestGroup GetAbTestGroup() {
         if (m_wrapper != null) {
@@ -335,7 +335,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
             if (groupStr != null) {
                 // The table is built once and shared across instances. Strings not listed here,
                 // and null, yield Undefined.
-                if (dik == null) dik = new Dictionary<string, int>(10) {
+                if (s_groupIds == null) s_groupIds = new Dictionary<string, int>(10) {
                     {"iap_ab_testing_out", 10},
                     {"rewarded_no_content_easy", 5},
                     {"rewarded_no_content_hard", 4},
@@ -348,7 +348,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
                     {"rewarded_no_content_medium_revealed", 9}
                 };
                 int value;
-                if (dik.TryGetValue(groupStr, out value)) {
+                if (s_groupIds.TryGetValue(groupStr, out value)) {
                     // Only "rewarded_no_content_easy" maps to its own group. Every other known
                     // string collapses to the medium-no1screen group.
                     switch (value) {
@@ -372,8 +372,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
     }
     public string GetAbTestGroupStr()
     {
-        var groupStr = m_wrapper.CallStatic<string>("EbGetAbTestGroup");
-        return groupStr;
+        return m_wrapper.CallStatic<string>("EbGetAbTestGroup");
     }
 
     public void SetDefaultAbTestGroup(ABTestGroup group) {
@@ -423,11 +422,11 @@ public class CalroRexPluginWrapper : MonoBehaviour
     /// class handle is used, so this works even before Init.
     /// </summary>
     public bool ShowCrossPromo() {
-        var jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-        var jc1 = new AndroidJavaClass("com.my.CalroRexWrapper");
-        return jc1.CallStatic<bool>("ShowCrossPromo", currentActivity);
+        var wrapper = new AndroidJavaClass("com.my.CalroRexWrapper");
+        return wrapper.CallStatic<bool>("ShowCrossPromo", currentActivity);
     }
 
     public bool isShowCrossPromo() {
@@ -435,11 +434,11 @@ public class CalroRexPluginWrapper : MonoBehaviour
     }
 
     public void ChancelNotification() {
-        var jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-        var jc1 = new AndroidJavaClass("com.my.CalroRexWrapper");
-        jc1.CallStatic("ChancelNotification", currentActivity);
+        var wrapper = new AndroidJavaClass("com.my.CalroRexWrapper");
+        wrapper.CallStatic("ChancelNotification", currentActivity);
     }
 
     #endregion
@@ -447,8 +446,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
     #region Sub promo
 
     public string GetGPSubPromoGroupStr() {
-        var groupStr = "test_sub_promo_out_gp";
-        return groupStr;
+        return "test_sub_promo_out_gp";
     }
     public ABTestGPSubPromoGroup GetGPSubPromoGroup()
     {
@@ -581,7 +579,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
     /// <summary>
     /// When a purchase turns on no-ads, a running badge is stopped at once.
     /// </summary>
-    private void OnPurchaseHandler(bool arg1, SubscriptionType arg2)
+    private void OnPurchaseHandler(bool success, SubscriptionType type)
     {
         if (IAPWrapper.Instance.NoAds)
         {

@@ -192,7 +192,7 @@ public class TopBannersController : MonoBehaviour
         m_mainMenu.OnTodayPicLoaded                       += OnTodayPicLoaded;
         DataManager.Instance.OnBannersLoaded              += DataManagerOnBannersLoaded;
         DataManager.Instance.OnBannersDisposed            += OnBannersDisposed;
-        NotificationsAndDeepLinksReceiver.OnNewBonusOpened += MainManagerOnBonusOpened;
+        NotificationsAndDeepLinksReceiver.OnNewBonusOpened += OnNewBonusOpened;
         // Stamped at startup; OnBannersDisposed later moves it half a second past the disposal
         // time.
         m_lastBannerDestroyed                              =  Time.timeSinceLevelLoad;
@@ -218,7 +218,7 @@ public class TopBannersController : MonoBehaviour
         {
             DataManager.Instance.OnBannersDisposed -= OnBannersDisposed;
         }
-        NotificationsAndDeepLinksReceiver.OnNewBonusOpened -= MainManagerOnBonusOpened;
+        NotificationsAndDeepLinksReceiver.OnNewBonusOpened -= OnNewBonusOpened;
     }
 
     private void OnEnable()
@@ -249,7 +249,7 @@ public class TopBannersController : MonoBehaviour
     private void OnDisable()
     {}
 
-    private void OnPurchase(bool arg1, SubscriptionType arg2)
+    private void OnPurchase(bool success, SubscriptionType type)
     {
         Reinit();
     }
@@ -264,7 +264,7 @@ public class TopBannersController : MonoBehaviour
     }
 
 
-    private void MainManagerOnBonusOpened(string pack, string pictureId)
+    private void OnNewBonusOpened(string pack, string pictureId)
     {
         Reinit();
     }
@@ -321,26 +321,26 @@ public class TopBannersController : MonoBehaviour
             // Fades the cover alpha from 1 to 0 over 1.5 seconds of frame time; the last frame may
             // set a slightly negative alpha.
             var duration   = 1.5f;
-            var durationMs = duration;
-            var point      = m_blockPlane.GetComponent<Image>();
-            var color      = point.color;
+            var timeLeft   = duration;
+            var image      = m_blockPlane.GetComponent<Image>();
+            var color      = image.color;
 
-            while (durationMs > 0)
+            while (timeLeft > 0)
             {
                 // The image may be destroyed along with the menu mid-fade; the coroutine runs on
                 // CoroutineController, not on this object.
-                if (point == null)
+                if (image == null)
                 {
                     yield break;
                 }
 
-                durationMs -= Time.deltaTime;
-                color.a    =  durationMs / duration;
-                point.color = color;
+                timeLeft   -= Time.deltaTime;
+                color.a    =  timeLeft / duration;
+                image.color = color;
                 yield return null;
             }
 
-            if (point == null)
+            if (image == null)
             {
                 yield break;
             }
@@ -348,7 +348,7 @@ public class TopBannersController : MonoBehaviour
             // Alpha is reset to 1 before hiding, so the next ShowBlockPlane or OnEnable check
             // finds an opaque cover.
             color.a     = 1;
-            point.color = color;
+            image.color = color;
 
             m_blockPlane.SetActive(false);
         }
@@ -361,10 +361,10 @@ public class TopBannersController : MonoBehaviour
             CoroutineController.Instance.StopCoroutine(m_hideBlockPlaneCoroutine);
         if (m_blockPlane != null)
         {
-            var point = m_blockPlane.GetComponent<Image>();
-            var color = point.color;
+            var image = m_blockPlane.GetComponent<Image>();
+            var color = image.color;
             color.a     = 1;
-            point.color = color;
+            image.color = color;
             m_blockPlane.SetActive(true);
         }
     }

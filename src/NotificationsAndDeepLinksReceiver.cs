@@ -21,11 +21,11 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
         StartSessionEventParam.LoadByParam = StartSessionEventParam.LoadBy.Local;
 
         DebugLogger.Log("OnReceiveLocalNotification " + json);
-        Dictionary<string, object> obj = (Dictionary < string, object>)MiniJSON.Json.Deserialize(json);
-        if (obj.ContainsKey ("day")) {
-			DebugLogger.Log ("obj.ContainsKey('day') " + obj ["day"]);
-			int day = (int)((long)obj ["day"]);
-			int text = (int)((long)obj ["text"]);
+        Dictionary<string, object> payload = (Dictionary < string, object>)MiniJSON.Json.Deserialize(json);
+        if (payload.ContainsKey ("day")) {
+			DebugLogger.Log ("obj.ContainsKey('day') " + payload ["day"]);
+			int day = (int)((long)payload ["day"]);
+			int text = (int)((long)payload ["text"]);
 			AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
 		}
     }
@@ -42,9 +42,9 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
 		}
     }
 
-	public void OnOpenWithUrl(string s)
+	public void OnOpenWithUrl(string url)
     {
-        Dictionary<string, string> dict = Parse(s);
+        Dictionary<string, string> dict = Parse(url);
 		if (dict == null) {
             return;
         }
@@ -77,19 +77,18 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
                     json = json.Replace ("%7B", "{");
                     json = json.Replace("%7D", "}");
 					DebugLogger.Log ("OnReceiveLocalNotification " + json);
-					Dictionary<string, object> obj = (Dictionary<string, object>)MiniJSON.Json.Deserialize (json);
-					if (obj.ContainsKey ("day")) {
-						DebugLogger.Log ("obj.ContainsKey('day') " + obj ["day"]);
-						int day = (int)((long)obj ["day"]);
-						int text = (int)((long)obj ["text"]);
+					Dictionary<string, object> payload = (Dictionary<string, object>)MiniJSON.Json.Deserialize (json);
+					if (payload.ContainsKey ("day")) {
+						DebugLogger.Log ("obj.ContainsKey('day') " + payload ["day"]);
+						int day = (int)((long)payload ["day"]);
+						int text = (int)((long)payload ["text"]);
 						DebugLogger.Log ("TrackLocalNotificationByDay " + json);
 						AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
 
 					}
-					if (obj.ContainsKey ("type")) {
-						string st = string.Empty;
-						st = (string)obj ["type"];
-						if (st.Equals ("first")) {
+					if (payload.ContainsKey ("type")) {
+						string type = (string)payload ["type"];
+						if (type.Equals ("first")) {
 							DebugLogger.Log ("TrackFirstInappWindowLocalOpened " + json);
 							AnalyticsManager.Instance.TrackFirstInappWindowLocalOpened ();
 						}
@@ -140,7 +139,7 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
                             return;
                         }                        
                     }
-                    var openedBonuses1 = AppData.OpenedBonuses;
+                    var openedPacks = AppData.OpenedBonuses;
 
                     if (picId == null)
                     {
@@ -154,13 +153,13 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
                     {
                         pack += "#";
                     }
-                    if (picId != null || !openedBonuses1.Contains(pack))
+                    if (picId != null || !openedPacks.Contains(pack))
                     {
 						DebugLogger.Log("We're starting campaign \"" + pack + "\" now. exp_date = " + exp_date);
 						AnalyticsManager.Instance.OpenBonusContent(pack);
-                        openedBonuses1.Remove(pack);
-						openedBonuses1.Add (pack);
-						AppData.OpenedBonuses = openedBonuses1;
+                        openedPacks.Remove(pack);
+						openedPacks.Add (pack);
+						AppData.OpenedBonuses = openedPacks;
                         OnNewBonusOpened.SafeInvoke(pack, (picId==null?"":picId));
                         if (ICloudConnector.Instance != null)
                         {
@@ -211,27 +210,27 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
 		}
 	}
 
-    public static Dictionary<string, string> Parse(string par)
+    public static Dictionary<string, string> Parse(string url)
     {
-		Debug.Log ("Parse " + par);
-		if (!string.IsNullOrEmpty(par))
+		Debug.Log ("Parse " + url);
+		if (!string.IsNullOrEmpty(url))
         {
-            Uri uri = new Uri(par);
+            Uri uri = new Uri(url);
             if (uri != null)
             {
                 string query = uri.Query.Replace("?", string.Empty);
-                string[] pars = query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] pairs = query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
 
                 var resDict = new Dictionary<string, string>();
                 resDict.Add("host", uri.Host);
 
-                if (pars.Length > 0)
+                if (pairs.Length > 0)
                 {
 
-                    foreach (string elem in pars)
+                    foreach (string pair in pairs)
                     {
-                        var vars = elem.Split('=');
-                        resDict.Add(vars[0], vars[1]);
+                        var keyValue = pair.Split('=');
+                        resDict.Add(keyValue[0], keyValue[1]);
                     }
                 }
                 return resDict;

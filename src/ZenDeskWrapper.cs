@@ -100,21 +100,21 @@ public class ZenDeskWrapper : MonoBehaviour
         ZDKRequests.ShowRequestList();
     }
 
-    public void GetAllRequestsWithCallBack()
+    public void CheckForUpdates()
     {
-        ZDKRequestProvider.GetUpdatesForDevice(delegate (Hashtable results1, ZDKError error1)
+        ZDKRequestProvider.GetUpdatesForDevice(delegate (Hashtable updates, ZDKError error)
         {
-            if (error1 != null)
+            if (error != null)
             {
-                Log("GetUpdatesForDevice ERROR: ZDKRequestProvider.GetUpdatesForDevice - " + error1.Description);
+                Log("GetUpdatesForDevice ERROR: ZDKRequestProvider.GetUpdatesForDevice - " + error.Description);
             }
             else
             {
                 try
                 {
-                    if ((bool)results1[HasUpdatesKey])
+                    if ((bool)updates[HasUpdatesKey])
                     {
-                        var count = (long)results1[UpdateCountKey];
+                        var count = (long)updates[UpdateCountKey];
 
                         AppData.ZenDeskCount = (int)count;
                         OnCountChanged.Invoke(count);
@@ -145,19 +145,19 @@ public class ZenDeskWrapper : MonoBehaviour
                 }
                 else
                 {
-                    ZDKRequestProvider.GetUpdatesForDevice(delegate (Hashtable results1, ZDKError error1)
+                    ZDKRequestProvider.GetUpdatesForDevice(delegate (Hashtable updates, ZDKError updatesError)
                     {
-                        if (error1 != null)
+                        if (updatesError != null)
                         {
-                            Log("GetAllRequestsWithCallBack ERROR: ZDKRequestProvider.GetAllRequests - " + error1.Description);
+                            Log("GetAllRequestsWithCallBack ERROR: ZDKRequestProvider.GetAllRequests - " + updatesError.Description);
                         }
                         else
                         {
-                            if ((bool)results1[HasUpdatesKey])
+                            if ((bool)updates[HasUpdatesKey])
                             {
                                 try
                                 {
-                                    var count = (long)results1[UpdateCountKey];
+                                    var count = (long)updates[UpdateCountKey];
                                     AppData.ZenDeskCount = (int)count;
                                     AppData.PrevZenDeskCount = AppData.ZenDeskCount;
                                     OnCountChanged.Invoke(AppData.ZenDeskCount);
@@ -215,7 +215,7 @@ public class ZenDeskWrapper : MonoBehaviour
         if (Time.time > NextTime)
         {
             NextTime = Time.time + PauseTime;
-            GetAllRequestsWithCallBack();
+            CheckForUpdates();
         }
     }
 
@@ -258,11 +258,11 @@ public class ZenDeskWrapper : MonoBehaviour
     public void OpenTicket(string ticketId)
     {
         Debug.Log("OpenTicket: " + ticketId);
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         new AndroidJavaClass("com.my.ZendeskWrapper").CallStatic("OpenTicket", new object[2]
         {
-            jo,ticketId
+            activity,ticketId
         });
     }
 }

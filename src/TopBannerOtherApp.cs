@@ -42,23 +42,14 @@ public class TopBannerOtherApp : TopBanner
 
         var platformSettings = PlatformSettings;
 
-        var isAppInstalled = false;
-        
-
-        isAppInstalled = true;
-        
-
         // When installed: open by id if allowed, else the app link, else fall through to the store
         // link.
         if (SystemToolsWrapper.IsOtherAppInstalled(platformSettings.AppId))
         {
-            if (isAppInstalled)
+            if (m_settings.Android.IsOpenAppById)
             {
-                if (m_settings.Android.IsOpenAppById)
-                {
-                    SystemToolsWrapper.OpenOtherApp(platformSettings.AppId);
-                    return;
-                }
+                SystemToolsWrapper.OpenOtherApp(platformSettings.AppId);
+                return;
             }
 
             if (!string.IsNullOrEmpty(platformSettings.AppLink))

@@ -46,7 +46,7 @@ public partial class BannerSpace: MonoBehaviour
 		UpdateVisibility();	 
 	}
 
-	void OnPurchaseHandler(bool arg1, SubscriptionType arg2)
+	void OnPurchaseHandler(bool success, SubscriptionType type)
 	{
 		UpdateVisibility();
 	}

@@ -36,7 +36,7 @@ public class ChangeColorDependsOnAds : MonoBehaviour
         UpdateVisibility();
     }
 
-    private void OnPurchaseHandler(bool arg1, SubscriptionType arg2)
+    private void OnPurchaseHandler(bool success, SubscriptionType type)
     {
         UpdateVisibility();
     }

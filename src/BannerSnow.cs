@@ -43,11 +43,11 @@ public partial class BannerSnow : MonoBehaviour
 			m_curvesY.Add(t.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, t.anchoredPosition.y, 0, 0, 0, 0), new Keyframe(m_time, t.anchoredPosition.y, 0, 0, 0, 0) }));
 			// Alpha is 1 at the top edge and 0 at the vertical centre; for y at centre + height/4
 			// the ratio is 0.5, giving 0.5. Lerp clamps below the centre to 0.
-			float a =Mathf.Lerp(
+			float alpha =Mathf.Lerp(
 				0, 
 				1f,
 				(t.anchoredPosition.y  - m_rectTransform.rect.center.y) / m_rectTransform.rect.height*2 +1);
-			m_curvesA.Add(t.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, a, 0, 0, 0, 0), new Keyframe(m_time, a, 0, 0, 0, 0) }));
+			m_curvesA.Add(t.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, alpha, 0, 0, 0, 0), new Keyframe(m_time, alpha, 0, 0, 0, 0) }));
 		}
         
     }
@@ -88,7 +88,7 @@ public partial class BannerSnow : MonoBehaviour
 				m_curvesA[kvp.Key.name].AddKey(new Keyframe(m_timer , kvp.Key.GetComponent<UnityEngine.UI.Image>().color.a, 0, 0, 0, 0));
 			}
 
-			float a =Mathf.Lerp(
+			float alpha =Mathf.Lerp(
 				0, 
 				1f,
 				(kvp.Key.anchoredPosition.y  - m_rectTransform.rect.center.y) / m_rectTransform.rect.height*2 +1);
@@ -101,10 +101,10 @@ public partial class BannerSnow : MonoBehaviour
 			{
 				if (kvp.Key.GetComponent<UnityEngine.UI.MaskableGraphic>().color.a == 1)
 				{
-					m_curvesA[kvp.Key.name].AddKey(new Keyframe(m_timer, a, 0, 0, 0, 0));
+					m_curvesA[kvp.Key.name].AddKey(new Keyframe(m_timer, alpha, 0, 0, 0, 0));
 				}
 			}
-			kvp.Key.GetComponent<UnityEngine.UI.MaskableGraphic>().SetAlpha(a);
+			kvp.Key.GetComponent<UnityEngine.UI.MaskableGraphic>().SetAlpha(alpha);
 		}
 
 		// Baking happens once, after m_timer reaches m_time; the Animator must have a controller

@@ -110,14 +110,14 @@ public class TopBannersAutoSwitcher : MonoBehaviour
         
         
         // 50000 stands in for infinity; banners farther than that never become nearest.
-        float dist = 50000;
+        float nearestDistance = 50000;
         for (int i = 0; i < TopBannersControllerPtr.ActiveBanners.Count; i++)
         {
-            float tmpdist = xPos - TopBannersControllerPtr.ActiveBanners[i].transform.localPosition.x;
-            tmpdist = Math.Abs(tmpdist);
-            if (tmpdist < dist)
+            float distance = xPos - TopBannersControllerPtr.ActiveBanners[i].transform.localPosition.x;
+            distance = Math.Abs(distance);
+            if (distance < nearestDistance)
             {
-                dist = tmpdist;
+                nearestDistance = distance;
                 nearIndex = i;
             }
         }

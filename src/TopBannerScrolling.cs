@@ -99,8 +99,8 @@ public class TopBannerScrolling : MonoBehaviour, IBeginDragHandler, IDragHandler
         
         if (m_scrollRect.enabled == isActive && !isForce) return;
 
-        var oldScrollRect                                             = isActive ? (ScrollRect) m_libraryPageScroll.ScrollRectPtr : m_scrollRect;
-        var newScrollRect                                             = isActive ? m_scrollRect : (ScrollRect) m_libraryPageScroll.ScrollRectPtr;
+        var oldScrollRect                                             = isActive ? m_libraryPageScroll.ScrollRectPtr : m_scrollRect;
+        var newScrollRect                                             = isActive ? m_scrollRect : m_libraryPageScroll.ScrollRectPtr;
         var velocity                                                  = oldScrollRect.velocity;
         // The old ScrollRect is snapped to the end it was left at before being stopped and
         // disabled.

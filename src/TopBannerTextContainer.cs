@@ -58,9 +58,9 @@ public partial class TopBannerTextContainer : VerticalLayoutGroup
 
         // Measures each text's unwrapped preferred width with its own font settings, independent
         // of its current RectTransform size.
-        var gen = new TextGenerator();
+        var generator = new TextGenerator();
 
-        var genSett = new TextGenerationSettings()
+        var settings = new TextGenerationSettings()
         {
             fontStyle = m_headerText.fontStyle,
             font = m_headerText.font,
@@ -68,9 +68,9 @@ public partial class TopBannerTextContainer : VerticalLayoutGroup
             lineSpacing = m_headerText.lineSpacing
         };
 
-        float headerWidth = gen.GetPreferredWidth(m_headerText.text, genSett);
+        float headerWidth = generator.GetPreferredWidth(m_headerText.text, settings);
 
-        genSett = new TextGenerationSettings()
+        settings = new TextGenerationSettings()
             {
                 fontStyle = m_descrText.fontStyle,
                 font = m_descrText.font,
@@ -78,7 +78,7 @@ public partial class TopBannerTextContainer : VerticalLayoutGroup
                 lineSpacing = m_descrText.lineSpacing
             };
 
-        float descrWidth = gen.GetPreferredWidth(m_descrText.text, genSett);
+        float descrWidth = generator.GetPreferredWidth(m_descrText.text, settings);
 
         // If either text would be at least as wide as the parent minus the overflow paddings, the
         // container stops sizing to content, and both texts get a fixed width so they wrap.

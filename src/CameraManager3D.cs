@@ -172,18 +172,18 @@ public class CameraManager3D : MonoBehaviour
         // The flag is flipped before the animation starts, and the animation goes to the stored
         // target whichever way the flag points.
         _isInCenter = !_isInCenter;
-        string centratePos = string.Empty;
+        string zoomAction = string.Empty;
         if (_isInCenter)
         {
-            centratePos = "zoom_out";
+            zoomAction = "zoom_out";
         }
         else
         {
-            centratePos = "zoom_in";
+            zoomAction = "zoom_in";
         }
         m_centrateButtonAnimator.SetBool("IsInCenter", _isInCenter);
         StartCoroutine(AnimateCentration());
-        AnalyticsManager.Instance.GamescreenZoom(centratePos, "3D");
+        AnalyticsManager.Instance.GamescreenZoom(zoomAction, "3D");
     }
 
     /// <summary>
@@ -286,7 +286,7 @@ public class CameraManager3D : MonoBehaviour
     {
         m_isStartCentrate = false;
         _isInCenter = false;
-        StartCoroutine(ScrollRectCoroutine());
+        StartCoroutine(ZoomOutCoroutine());
     }
 
     /// <summary>
@@ -317,12 +317,12 @@ public class CameraManager3D : MonoBehaviour
         // Computes the normalised viewport bottom and height. With a canvas 1920 high,
         // m_cameraSpace 1200 high and a summed offset of -100, bottom = 1 - (100 + 1200) / 1920 ≈
         // 0.32 and height = (1200 + 150) / 1920 ≈ 0.70.
-        var heightScale = 1f - (-cameraSpaceYPosition + size) / m_canvasRectTransform.rect.height;
+        var bottom = 1f - (-cameraSpaceYPosition + size) / m_canvasRectTransform.rect.height;
         var newHeight = (m_cameraSpace.sizeDelta.y + 150) / m_canvasRectTransform.rect.height;
-        m_camera.rect = new Rect(0, heightScale, 1, newHeight);
+        m_camera.rect = new Rect(0, bottom, 1, newHeight);
     }
 
-    private IEnumerator ScrollRectCoroutine()
+    private IEnumerator ZoomOutCoroutine()
     {
         _isAnimating = true;
         var size = m_camera.orthographicSize;
@@ -331,7 +331,7 @@ public class CameraManager3D : MonoBehaviour
         var rect = m_camera.rect;
         // The saved size is scaled by its height/width pixel ratio, so size 10 on a 1080x1920
         // camera gives about 17.8.
-        var aspect = (float)m_saveCamera.pixelHeight / (float)m_saveCamera.pixelWidth;
+        var aspect = (float)m_saveCamera.pixelHeight / m_saveCamera.pixelWidth;
         var targetSize = m_saveCamera.orthographicSize * aspect;
         var targetPos = m_saveCamera.transform.position;
         var targetRot = m_saveCamera.transform.rotation;

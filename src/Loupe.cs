@@ -15,7 +15,7 @@ public class Loupe : MonoBehaviour
         get { return m_loupeRect.rect.size; }
     }
 
-    protected virtual bool IsLoopEnabled
+    protected virtual bool IsLoupeEnabled
     {
         get { return true; }
     }
@@ -23,7 +23,7 @@ public class Loupe : MonoBehaviour
     // Shown only while the setting allows it.
     public void SwitchOnOff(bool value)
     {
-        gameObject.SetActive(value && IsLoopEnabled);
+        gameObject.SetActive(value && IsLoupeEnabled);
     }
 
     public virtual void UpdatePosition(Vector3 screenPos, Vector3 worldPos)

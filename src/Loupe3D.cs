@@ -22,7 +22,7 @@ public class Loupe3D : Loupe
         SetLoupePrecision3D();
         // Converts screen pixels to canvas units centred on the canvas middle, and raises the lens
         // by half its height so it sits above the finger.
-        Vector2 newPos = (Vector2)(screenPos / m_canvas.scaleFactor);
+        Vector2 newPos = screenPos / m_canvas.scaleFactor;
         Vector2 size = ((RectTransform)transform).sizeDelta;
         float canvasHeight = m_canvas.GetComponent<RectTransform>().rect.height;
         float canvasWidth = m_canvas.GetComponent<RectTransform>().rect.width;
@@ -32,7 +32,7 @@ public class Loupe3D : Loupe
         // The top limit is 130 units plus the summed anchored y offsets of m_workspaceRect's
         // chain. An ancestor named "Canvas" must exist, or the walk runs past the root.
         float minYSpace = 130;
-        var parent = (RectTransform)m_workspaceRect;
+        var parent = m_workspaceRect;
         while (parent.name != "Canvas")
         {
             minYSpace += parent.anchoredPosition.y;
@@ -66,11 +66,11 @@ public class Loupe3D : Loupe
     {
         float canvasHeight = m_canvas.GetComponent<RectTransform>().rect.height;
         // Обновление размера области захвата камерой лупы
-        float sizeLenz = m_loupeRect.rect.height / (canvasHeight * m_cameraManager.MainCamera.rect.height) *
+        float lensSize = m_loupeRect.rect.height / (canvasHeight * m_cameraManager.MainCamera.rect.height) *
         m_cameraManager.MinOrtoSize;
         // Nothing is applied until Awake has cached the camera component.
         if (m_loupeCameraComponent == null) { return; }
-        m_loupeCameraComponent.orthographicSize = sizeLenz * .9f;
+        m_loupeCameraComponent.orthographicSize = lensSize * .9f;
     }
 
     private void Awake()
@@ -78,5 +78,5 @@ public class Loupe3D : Loupe
         m_loupeCameraComponent = m_loupeCamera.GetComponent<Camera>();
     }
 
-    protected override bool IsLoopEnabled { get { return AppData.LoupeEnabled; } }
+    protected override bool IsLoupeEnabled { get { return AppData.LoupeEnabled; } }
 }

@@ -236,10 +236,10 @@ public class WinScreen : MonoBehaviour
 
         var posColors = new bool[width, height];
 
-        int frameRate = 0;
+        int pixelsPerFrame = 0;
 
         // divisor for animation (fast = smaller)
-        frameRate = history == null || history.Steps == null ? 0 : history.Steps.Count / 5 / 5;
+        pixelsPerFrame = history == null || history.Steps == null ? 0 : history.Steps.Count / 5 / 5;
 
         var fullPixels = m_fullTex.GetPixels();
 
@@ -281,7 +281,7 @@ public class WinScreen : MonoBehaviour
 
                 framePixelFillIncrement += currentStep.Vectors.Count;
 
-                if (framePixelFillIncrement >= frameRate)
+                if (framePixelFillIncrement >= pixelsPerFrame)
                 {
                     resTexture.Apply();
                     framePixelFillIncrement = 0;
@@ -296,18 +296,17 @@ public class WinScreen : MonoBehaviour
         framePixelFillIncrement = 0;
 
         // Then color into place
-        frameRate = 0;
+        pixelsPerFrame = 0;
 
         var pixelsRes = resTexture.GetPixels();
 
         yield return null;
 
         var recalculatedToColorPositions = new List<int>();
-        var white = new Color(1, 1, 1, 1);
         for (int i = 0; i < pixelsRes.Length; i++)
         {
             // Exact colour comparison; only pixels not pure white in the full image are filled.
-            if(fullPixels[i] != white)
+            if(fullPixels[i] != Color.white)
             {
                 recalculatedToColorPositions.Add(i);
             }
@@ -315,10 +314,10 @@ public class WinScreen : MonoBehaviour
         // shuffle
         recalculatedToColorPositions.Shuffle();
 
-        if (frameRate == 0)
+        if (pixelsPerFrame == 0)
         {
             // 5s of animation for final filling
-            frameRate = recalculatedToColorPositions.Count / 5 / 20;
+            pixelsPerFrame = recalculatedToColorPositions.Count / 5 / 20;
         }
 
         // fill missing pixels correct color
@@ -331,7 +330,7 @@ public class WinScreen : MonoBehaviour
                 framePixelFillIncrement++;
                 var color = fullPixels[recalculatedToColorPositions[i]];
                 resTexture.SetPixel(recalculatedToColorPositions[i] % width, recalculatedToColorPositions[i] / width, color);
-                if (framePixelFillIncrement >= frameRate)
+                if (framePixelFillIncrement >= pixelsPerFrame)
                 {
                     resTexture.Apply();
                     framePixelFillIncrement = 0;
@@ -350,23 +349,23 @@ public class WinScreen : MonoBehaviour
     /// </summary>
     IEnumerator AnimateProgress3d()
     {
-        var visibleCubes = UnitySingleton<GameController>.Instance.VoxCubeItems;
+        var cubes = UnitySingleton<GameController>.Instance.VoxCubeItems;
 
-        for (int i = 0; i < visibleCubes.Count; i++)
+        for (int i = 0; i < cubes.Count; i++)
         {
-            visibleCubes[i].SetVisible(false);
+            cubes[i].SetVisible(false);
         }
         
-        int totalSegments = UnitySingleton<GameController>.Instance.ColorSettings.GetColorPalleteList().Count();
+        int colorCount = UnitySingleton<GameController>.Instance.ColorSettings.GetColorPalleteList().Count();
         
-        int colorIterator = 1;
-        while (colorIterator < totalSegments + 1)
+        int colorIndex = 1;
+        while (colorIndex < colorCount + 1)
         {
-            for (int j = 0; j < visibleCubes.Count; j++)
+            for (int j = 0; j < cubes.Count; j++)
             {
-                if (visibleCubes[j].ColorIndex == colorIterator)
+                if (cubes[j].ColorIndex == colorIndex)
                 {
-                    visibleCubes[j].SetVisible(true);
+                    cubes[j].SetVisible(true);
 
                     // Yields depend on the cube's list position, not on how many cubes were
                     // revealed, so the pace varies per colour.
@@ -376,7 +375,7 @@ public class WinScreen : MonoBehaviour
                     }
                 }
             }
-            colorIterator++;
+            colorIndex++;
         }
     }
 
@@ -463,10 +462,10 @@ public class WinScreen : MonoBehaviour
 
         if (is3d)
         {
-            var visibleCubesInstance = UnitySingleton<GameController>.Instance.VoxCubeItems;
-            for (int i = 0; i < visibleCubesInstance.Count; i++)
+            var cubes = UnitySingleton<GameController>.Instance.VoxCubeItems;
+            for (int i = 0; i < cubes.Count; i++)
             {
-                visibleCubesInstance[i].SetVisible(true);
+                cubes[i].SetVisible(true);
             }
         }
         else

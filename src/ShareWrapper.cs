@@ -59,11 +59,11 @@ public class ShareWrapper : MonoBehaviour
 		return fbPluginClass.CallStatic<bool>("CanSharePhoto");
 	}
 
-	public static void ShareImageFb(string handline, string subject, string text, string uri)
+	public static void ShareImageFb(string handline, string subject, string text, string filePath)
 	{
 		// Loads the whole file into memory and passes the bytes to Java. A missing file throws
 		// here.
-		byte[] data = File.ReadAllBytes( uri );
+		byte[] data = File.ReadAllBytes( filePath );
 		Debug.Log( subject + "   " + data.Length );
 		AndroidJavaClass fbPluginClass = new AndroidJavaClass("com.myfb.myfb");
 		fbPluginClass.CallStatic("ShareImage", new object[]{data});
@@ -76,15 +76,15 @@ public class ShareWrapper : MonoBehaviour
 
 	public static bool CanInstShare()
 	{
-		AndroidJavaClass fbPluginClass = new AndroidJavaClass("com.myinst.myinst");
-		return fbPluginClass.CallStatic<bool>("CanSharePhoto");
+		AndroidJavaClass instPluginClass = new AndroidJavaClass("com.myinst.myinst");
+		return instPluginClass.CallStatic<bool>("CanSharePhoto");
 	}
 
 	public static void ShareImageInstagram(string handline, string subject, string text, string filePath)
 	{
 		string uri = "file://" + filePath;
-		AndroidJavaClass fbPluginClass = new AndroidJavaClass("com.myinst.myinst");
-		fbPluginClass.CallStatic("ShareImage", new object[]{uri});
+		AndroidJavaClass instPluginClass = new AndroidJavaClass("com.myinst.myinst");
+		instPluginClass.CallStatic("ShareImage", new object[]{uri});
 	}
 
     public static void ShareVideoInstagram(string handline, string subject, string text, string filePath, Vector3 butPosition)
@@ -105,8 +105,8 @@ public class ShareWrapper : MonoBehaviour
 			MainManager.Instance.StartCoroutine(SaveIntoGalleryCoroutine(imagePath, title, description, handler));
 			return;
 		}
-		bool res = sharePluginClass.CallStatic<bool>("saveIntoGallery", new object[]{imagePath, title, description});
-		if(res)
+		bool saved = sharePluginClass.CallStatic<bool>("saveIntoGallery", new object[]{imagePath, title, description});
+		if(saved)
 			handler.SafeInvoke(true);
 		else
 			handler.SafeInvoke(false);
@@ -127,8 +127,8 @@ public class ShareWrapper : MonoBehaviour
 		Debug.Log("write_permission: " + hasPermission);
 		if(hasPermission)
 		{
-			bool res = sharePluginClass.CallStatic<bool>("saveIntoGallery", new object[]{imagePath, title, description});
-			if(res)
+			bool saved = sharePluginClass.CallStatic<bool>("saveIntoGallery", new object[]{imagePath, title, description});
+			if(saved)
 				handler.SafeInvoke(true);
 			else
 				handler.SafeInvoke(false);
@@ -159,9 +159,9 @@ public class ShareWrapper : MonoBehaviour
 	{
 		// Resolves the activity on each call instead of using currActivity, so this works without
 		// Init.
-		AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaClass javaClass = new AndroidJavaClass("com.my.MyClipboardManager");
-		javaClass.CallStatic("copyToClipboard", jo, s);
+		AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaClass clipboardClass = new AndroidJavaClass("com.my.MyClipboardManager");
+		clipboardClass.CallStatic("copyToClipboard", activity, s);
 	}
 }

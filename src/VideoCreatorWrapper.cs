@@ -24,11 +24,11 @@ public class VideoCreatorWrapper
     private static Texture2D m_lastTex;
 
     private static ISavedWorkData _swd;
-    private static Popup _m_popup;
+    private static Popup _popup;
 
     private static ShareType _typeShare = ShareType.SaveToDisk;
 
-    private static bool isStartCreateVideo;
+    private static bool isCreatingVideo;
 
     public static void Init(Action<string> handle)
     {
@@ -52,9 +52,9 @@ public class VideoCreatorWrapper
         AndroidCapture.AddFrame(bytes);
     }
 
-    public static void Init(ISavedWorkData swd, Popup m_popup)
+    public static void Init(ISavedWorkData swd, Popup popup)
     {
-        _m_popup = m_popup;
+        _popup = popup;
         _swd = swd;
         VideoCreatorWrapper.m_frames = new List<byte[]>();
         VideoCreatorWrapper.m_filter = MainManager.Instance.FilterManager.GetFilter(swd.FilterId);
@@ -79,8 +79,8 @@ public class VideoCreatorWrapper
     public static void CreateVideo(ISavedWorkData swd, VideoCreatorWrapper.ShareType typeShare, Action<string> handler)
     {
         _typeShare = typeShare;
-        if (isStartCreateVideo) return;
-        isStartCreateVideo = true;
+        if (isCreatingVideo) return;
+        isCreatingVideo = true;
         if (!UniAndroidPermission.IsPermitted(AndroidPermission.WRITE_EXTERNAL_STORAGE))
         {
             UniAndroidPermission.RequestPremission(AndroidPermission.WRITE_EXTERNAL_STORAGE, delegate
@@ -96,7 +96,7 @@ public class VideoCreatorWrapper
             }, delegate
             {
                 Debug.LogError("Video Creator Wrapper denied  = WRITE_EXTERNAL_STORAGE");
-                isStartCreateVideo = false;
+                isCreatingVideo = false;
             });
         }
         else
@@ -114,9 +114,9 @@ public class VideoCreatorWrapper
 
     void ShowMessage(string text)
     {
-        if (_m_popup != null)
+        if (_popup != null)
         {
-            _m_popup.Show(LocalizationManager.Instance.GetString(text));
+            _popup.Show(LocalizationManager.Instance.GetString(text));
         }
     }
 
@@ -135,7 +135,7 @@ public class VideoCreatorWrapper
         {
             // Without the art the video is made without the pale hints.
             bool done = false;
-            DataManager.Instance.GetImageAsset(swd.ImageInfo, (res1, id, tex1) => { if (res1) fullTex = tex1; done = true; });
+            DataManager.Instance.GetImageAsset(swd.ImageInfo, (loaded, id, asset) => { if (loaded) fullTex = asset; done = true; });
             while (!done)
             {
                 yield return null;
@@ -154,10 +154,9 @@ public class VideoCreatorWrapper
         tex.filterMode = FilterMode.Point;
         Color[] pix = new Color[m_size * m_size];
 
-        Color white = Color.white;
         for (int i = 0, imax = pix.Length; i < imax; i++)
         {
-            pix[i] = white;
+            pix[i] = Color.white;
         }
         tex.SetPixels(pix);
         tex.Apply();
@@ -187,7 +186,7 @@ public class VideoCreatorWrapper
         VideoCreatorWrapper.CreateVideo();
 
         yield return new WaitForSeconds(1);
-        isStartCreateVideo = false;
+        isCreatingVideo = false;
     }
 
     private static IEnumerator CreateVideo3DCoroutine(ISavedWorkData swd, Action<string> handler)
@@ -211,10 +210,9 @@ public class VideoCreatorWrapper
         tex.filterMode = FilterMode.Point;
         Color[] pix = new Color[m_size * m_size];
 
-        Color white = Color.white;
         for (int i = 0, imax = pix.Length; i < imax; i++)
         {
-            pix[i] = white;
+            pix[i] = Color.white;
         }
         tex.SetPixels(pix);
         tex.Apply();
@@ -245,6 +243,6 @@ public class VideoCreatorWrapper
         VideoCreatorWrapper.CreateVideo();
 
         yield return new WaitForSeconds(1);
-        isStartCreateVideo = false;
+        isCreatingVideo = false;
     }    
 }

@@ -9,9 +9,9 @@ public class HintRemoveWindow : MonoBehaviour
     [SerializeField]
     Text uiText;
 
-    public void Show(string mess = null)
+    public void Show(string message = null)
     {
-        uiText.text = mess;
+        uiText.text = message;
 
         m_canvasGroup = GetComponent<CanvasGroup>();
 

@@ -25,7 +25,7 @@ public class HintWindow : BaseWindow {
 	[SerializeField] private Transform mozaic_top_pos;
 
 	private bool isShow;
-	private bool isProccess;
+	private bool isMoving;
 	private int movesRunning;
 	private float speed = 1000;
 
@@ -57,7 +57,7 @@ public class HintWindow : BaseWindow {
 
 	public void OnClickSwitcher () {
 		// Ignores clicks until every tile move ends, so tiles never get two overlapping moves.
-		if (isProccess) return;
+		if (isMoving) return;
 
 		AppData.HideCompleted = !AppData.HideCompleted;
 		switcher.UpdateState(AppData.HideCompleted, false);
@@ -67,14 +67,14 @@ public class HintWindow : BaseWindow {
 		// in, and each move ends where the other branch starts.
 		if (AppData.HideCompleted) {
 			isShow = true;
-			isProccess = true;
+			isMoving = true;
 			StartCoroutine(MoveFromTo(mozaic_right_top_enable, mozaic_top_pos.position, mozaic_top_top_pos.position, speed));
 			StartCoroutine(MoveFromTo(mozaic_right_top, mozaic_top_right_pos.position, mozaic_top_pos.position, speed));
 			StartCoroutine(MoveFromTo(mozaic_left_bottom, mozaic_bottom_bottom_pos.position, mozaic_bottom_pos.position, speed));
 			StartCoroutine(MoveFromTo(mozaic_left_bottom_enable, mozaic_bottom_pos.position, mozaic_bottom_left_pos.position, speed));
 		} else if (!AppData.HideCompleted) {
 			isShow = false;
-			isProccess = true;
+			isMoving = true;
 			StartCoroutine(MoveFromTo(mozaic_right_top_enable, mozaic_top_top_pos.position, mozaic_top_pos.position, speed));
 			StartCoroutine(MoveFromTo(mozaic_right_top, mozaic_top_pos.position, mozaic_top_right_pos.position, speed));
 			StartCoroutine(MoveFromTo(mozaic_left_bottom, mozaic_bottom_pos.position, mozaic_bottom_bottom_pos.position, speed));
@@ -119,7 +119,7 @@ public class HintWindow : BaseWindow {
 	        yield return new WaitForFixedUpdate(); // Leave the routine and return here at the next fixed update
 	    }
 	    objectToMove.position = b;
-	    isProccess = --movesRunning > 0;
+	    isMoving = --movesRunning > 0;
 	}
 
 	#endregion

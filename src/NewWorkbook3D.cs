@@ -108,10 +108,10 @@ public class NewWorkbook3D : NewWorkbook, IPointerDownHandler, IPointerUpHandler
 
     private void ShowColored()
     {
-        Color32[] res = Coloring.GetImageProgress();
+        Color32[] progress = Coloring.GetImageProgress();
         foreach (KeyValuePair<int, VoxCubeItem> pair in m_cubes)
         {
-            pair.Value.SetColored(res[pair.Key]);
+            pair.Value.SetColored(progress[pair.Key]);
         }
     }
 

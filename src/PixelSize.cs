@@ -22,7 +22,6 @@ public class PixelSize : MonoBehaviour
         // Scales pixels by density and by canvas width over height relative to 16:9. For example,
         // 10 px at density 2 on a 1080×1920 canvas gives 20.
         float newSize = m_pixels * density * 1.777778f / (m_canvas.rect.height / m_canvas.rect.width);
-        Vector2 size = new Vector2(newSize, newSize);
-        (transform as RectTransform).sizeDelta = size;
+        (transform as RectTransform).sizeDelta = new Vector2(newSize, newSize);
     }
 }

@@ -28,11 +28,11 @@ public class TutorBrushResImageAnimationController : MonoBehaviour
 		}
 		// An uncompressed copy that SetPixel can edit; point filtering keeps each painted pixel a
 		// sharp square.
-		Texture2D tmpTex = new Texture2D (m_startTex.width, m_startTex.height, TextureFormat.ARGB32, false);
-		tmpTex.filterMode = FilterMode.Point;
-		tmpTex.SetPixels (m_startTex.GetPixels ());
-		tmpTex.Apply ();
-		m_resImage.sprite = Sprite.Create (tmpTex, new Rect (0, 0, m_startTex.width, m_startTex.height), new Vector2 (0.5f, 0.5f));
+		Texture2D copy = new Texture2D (m_startTex.width, m_startTex.height, TextureFormat.ARGB32, false);
+		copy.filterMode = FilterMode.Point;
+		copy.SetPixels (m_startTex.GetPixels ());
+		copy.Apply ();
+		m_resImage.sprite = Sprite.Create (copy, new Rect (0, 0, m_startTex.width, m_startTex.height), new Vector2 (0.5f, 0.5f));
 		// The loupe shares the same sprite, so every painted pixel shows in both images.
 		m_loupeResImage.sprite = m_resImage.sprite;
 	}

@@ -33,8 +33,6 @@ public partial class Tutorial3DMoveVoxCube : MonoBehaviour
     {
         s_materials.Clear();
 
-        MeshRenderer mr = GetComponentInChildren<MeshRenderer>();
-
         // MeshFilter.mesh returns a per-object copy, so the UV and colour edits stay on this cube.
         m_mesh = GetComponentInChildren<MeshFilter>().mesh;
         SetNumbers();
@@ -50,7 +48,7 @@ public partial class Tutorial3DMoveVoxCube : MonoBehaviour
         int countColumns = 5;
         int countRows = 5;
 
-        int numbers = Mathf.Max(countColumns, countRows);
+        int gridSize = Mathf.Max(countColumns, countRows);
 
         float letWidth = 1.0f / countColumns;
         float letHeight = 1.0f / countRows;
@@ -59,7 +57,7 @@ public partial class Tutorial3DMoveVoxCube : MonoBehaviour
         Vector2 letSizeW = new Vector2(letWidth, letHeight);
         // The number atlas is a 5x5 grid, with the column from index / 5 and the row from index %
         // 5. For example, index 7 gives column 1, row 2, so the cell origin is (0.2, 0.4).
-        Vector2 up = new Vector2(m_colorIndex / numbers * letWidth, m_colorIndex % numbers * letHeight);
+        Vector2 up = new Vector2(m_colorIndex / gridSize * letWidth, m_colorIndex % gridSize * letHeight);
 
         // Each face's four vertices get the same cell, so the mesh needs at least 24 UVs.
         uvs[6] = up + letSize0;
@@ -73,7 +71,7 @@ public partial class Tutorial3DMoveVoxCube : MonoBehaviour
         uvs[2] = up + letSize1;
 
 
-        up = new Vector2(m_colorIndex / numbers * letWidth, m_colorIndex % numbers * letHeight);
+        up = new Vector2(m_colorIndex / gridSize * letWidth, m_colorIndex % gridSize * letHeight);
 
         uvs[4] = up + letSize0;
         uvs[5] = up;
@@ -86,7 +84,7 @@ public partial class Tutorial3DMoveVoxCube : MonoBehaviour
         uvs[15] = up + letSize1;
 
 
-        up = new Vector2(m_colorIndex / numbers * letWidth, m_colorIndex % numbers * letHeight);
+        up = new Vector2(m_colorIndex / gridSize * letWidth, m_colorIndex % gridSize * letHeight);
 
         uvs[23] = up + letSize0;
         uvs[20] = up;

@@ -255,7 +255,7 @@ namespace UnityEngine
         private Vector2 m_anchoredPosition = Vector2.zero;
         private Vector2 m_sizeDelta = new Vector2(100f, 100f);
         private Vector2 m_pivot = new Vector2(0.5f, 0.5f);
-        private float m_z;
+        private float m_anchoredPositionZ;
 
         internal override void CopyFrom(Transform source, bool withHierarchy = true)
         {
@@ -267,7 +267,7 @@ namespace UnityEngine
                 m_anchoredPosition = rt.m_anchoredPosition;
                 m_sizeDelta = rt.m_sizeDelta;
                 m_pivot = rt.m_pivot;
-                m_z = rt.m_z;
+                m_anchoredPositionZ = rt.m_anchoredPositionZ;
             }
         }
 
@@ -291,11 +291,11 @@ namespace UnityEngine
 
         public Vector3 anchoredPosition3D
         {
-            get { return new Vector3(m_anchoredPosition.x, m_anchoredPosition.y, m_z); }
+            get { return new Vector3(m_anchoredPosition.x, m_anchoredPosition.y, m_anchoredPositionZ); }
             set
             {
                 m_anchoredPosition = value;
-                m_z = value.z;
+                m_anchoredPositionZ = value.z;
             }
         }
 
@@ -339,13 +339,13 @@ namespace UnityEngine
             get
             {
                 Vector2 reference = AnchorReference();
-                return new Vector3(reference.x + m_anchoredPosition.x, reference.y + m_anchoredPosition.y, m_z);
+                return new Vector3(reference.x + m_anchoredPosition.x, reference.y + m_anchoredPosition.y, m_anchoredPositionZ);
             }
             set
             {
                 Vector2 reference = AnchorReference();
                 m_anchoredPosition = new Vector2(value.x - reference.x, value.y - reference.y);
-                m_z = value.z;
+                m_anchoredPositionZ = value.z;
             }
         }
 

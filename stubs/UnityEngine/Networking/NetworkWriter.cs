@@ -105,9 +105,9 @@ namespace UnityEngine.Networking
             }
             else
             {
-                bool three = value <= 0xFFFFFF;
-                Write(three ? (byte)250 : (byte)251);
-                for (int i = 0; i < (three ? 3 : 4); i++)
+                bool threeBytes = value <= 0xFFFFFF;
+                Write(threeBytes ? (byte)250 : (byte)251);
+                for (int i = 0; i < (threeBytes ? 3 : 4); i++)
                 {
                     Write((byte)(value >> (8 * i)));
                 }

@@ -61,7 +61,7 @@ public class CustomContentSizeFitter : ContentSizeFitter{
         }
     }
 
-    private void HandleSelfFittingAlongAxis1(int axis){
+    private void HandleSelfFittingAlongAxis(int axis){
         FitMode fitting = (axis == 0 ? horizontalFit : verticalFit);
         if (fitting == FitMode.Unconstrained){
             // Keep a reference to the tracked transform, but don't control its properties:
@@ -104,14 +104,14 @@ public class CustomContentSizeFitter : ContentSizeFitter{
         // The tracker is cleared only here. The horizontal pass runs before the vertical one, so
         // both axes' driven properties are kept.
         m_Tracker.Clear();
-        HandleSelfFittingAlongAxis1(0);
+        HandleSelfFittingAlongAxis(0);
     }
 
     /// <summary>
     /// Calculate and apply the vertical component of the size to the RectTransform
     /// </summary>
     public override void SetLayoutVertical(){
-        HandleSelfFittingAlongAxis1(1);
+        HandleSelfFittingAlongAxis(1);
     }
 
     private void Disable(){

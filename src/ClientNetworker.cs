@@ -158,13 +158,13 @@ public class ClientNetworker : MonoBehaviour, INetworker
         m_client.RegisterHandler(MsgType.Connect, OnClientConnect);
         m_client.RegisterHandler(MsgType.Disconnect, OnClientDisconnect);
         m_client.RegisterHandler(MsgType.Error, OnClientError);
-        m_client.RegisterHandler(202, OnSetPixel);
-        m_client.RegisterHandler(205, OnImageProgressResponse);
-        m_client.RegisterHandler(204, OnImageProgressRequest);
-        m_client.RegisterHandler(206, OnUserInfoReceived);
-        m_client.RegisterHandler(208, OnHostInBackground);
-        m_client.RegisterHandler(209, OnHostFromBackground);
-        m_client.RegisterHandler(207, OnUsersInfoReceived);
+        m_client.RegisterHandler(CustomMessageType.SetPixel, OnSetPixel);
+        m_client.RegisterHandler(CustomMessageType.ImageProgressResponse, OnImageProgressResponse);
+        m_client.RegisterHandler(CustomMessageType.ImageProgressRequest, OnImageProgressRequest);
+        m_client.RegisterHandler(CustomMessageType.UserInfoData, OnUserInfoReceived);
+        m_client.RegisterHandler(CustomMessageType.HostInBackground, OnHostInBackground);
+        m_client.RegisterHandler(CustomMessageType.HostFromBackground, OnHostFromBackground);
+        m_client.RegisterHandler(CustomMessageType.UsersInfoData, OnUsersInfoReceived);
     }
 
     public void FindInternetMatch(string filter = "")
@@ -289,7 +289,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
                 senderId = CustomNetworkManager.ClientRoomId
             };
             
-            m_client.Send(202, setPixelMessage);
+            m_client.Send(CustomMessageType.SetPixel, setPixelMessage);
         } 
     }
 
@@ -303,7 +303,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
         {
             userInfo = m_currentUserInfo
         };
-        m_client.Send(206, userInfoMessage);
+        m_client.Send(CustomMessageType.UserInfoData, userInfoMessage);
     }
 
     private void OnImageProgressRequest(NetworkMessage netMsg)
@@ -311,7 +311,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
         if (NumberColoring != null)
         {
             var imageProgressMessage = new ImageProgressMessage { colors = NumberColoring.GetImageProgress() };
-            m_client.Send(205, imageProgressMessage);
+            m_client.Send(CustomMessageType.ImageProgressResponse, imageProgressMessage);
         }
     }
 
@@ -387,8 +387,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     public void SendImageProgressRequest()
     {
-        EmptyMessage msg = new EmptyMessage();
-        m_client.Send(204, msg);
+        m_client.Send(CustomMessageType.ImageProgressRequest, new EmptyMessage());
     }
 
     private void OnClientError(NetworkMessage netMsg)

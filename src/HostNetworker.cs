@@ -136,10 +136,10 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (m_hostClient != null)
 			m_hostClient.RegisterHandler(MsgType.Disconnect, OnHostDisconnect);
 
-		NetworkServer.RegisterHandler(204, OnImageProgressRequest);
-		NetworkServer.RegisterHandler(205, OnImageProgressResponse);
-	    NetworkServer.RegisterHandler(206, OnUserInfoReceived);
-		NetworkServer.RegisterHandler(202, OnSetPixel);
+		NetworkServer.RegisterHandler(CustomMessageType.ImageProgressRequest, OnImageProgressRequest);
+		NetworkServer.RegisterHandler(CustomMessageType.ImageProgressResponse, OnImageProgressResponse);
+	    NetworkServer.RegisterHandler(CustomMessageType.UserInfoData, OnUserInfoReceived);
+		NetworkServer.RegisterHandler(CustomMessageType.SetPixel, OnSetPixel);
 	}
 
 	void Update()
@@ -267,14 +267,14 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		msgResponse.colors = NumberColoring.GetImageProgress();
 
         Debug.Log("host img progress request");
-        SendToOneClient(205, msgResponse, netMsg.conn);
+        SendToOneClient(CustomMessageType.ImageProgressResponse, msgResponse, netMsg.conn);
     }
 
     void OnImageProgressResponse(NetworkMessage netMsg)
     {
 		ImageProgressMessage msg = netMsg.ReadMessage<ImageProgressMessage>();
         NumberColoring.OnGetImageProgress(msg.colors);
-        SendToAnotherClients(205, msg, netMsg.conn);
+        SendToAnotherClients(CustomMessageType.ImageProgressResponse, msg, netMsg.conn);
     }
 
     void OnSetPixel(NetworkMessage netMsg)
@@ -282,7 +282,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		PixelColorMessage msg = netMsg.ReadMessage<PixelColorMessage>();
         NumberColoring.SetPixelColorFromPartner(msg.pos, msg.color, msg.isLasso, msg.isBomb, msg.senderId);
 
-		SendToAnotherClients(202, msg, netMsg.conn);
+		SendToAnotherClients(CustomMessageType.SetPixel, msg, netMsg.conn);
         Debug.Log("Host on set pixel");
     }
 
@@ -297,12 +297,12 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	    }
 
 	    UsersInfoMessage response = new UsersInfoMessage {usersInfo = m_users.ToArray()};
-        SendAllClient(207, response);
+        SendAllClient(CustomMessageType.UsersInfoData, response);
     }
 
 	public void SendImageProgressRequest()
 	{
-		SendAllClient(204, new EmptyMessage());
+		SendAllClient(CustomMessageType.ImageProgressRequest, new EmptyMessage());
 	}
 
 	public void SendSetPixelColor(Vector2 pixelPos, Color color, bool isLasso, bool isBomb)
@@ -315,19 +315,17 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		    isBomb = isBomb,
 			senderId = 0//host always 0
 	    };
-        SendAllClient(202, msg);
+        SendAllClient(CustomMessageType.SetPixel, msg);
     }
 
     public void SendHostInBackground()
     {
-	    EmptyMessage msg = new EmptyMessage();
-        SendAllClient(208, msg);
+        SendAllClient(CustomMessageType.HostInBackground, new EmptyMessage());
     }
 
     public void SendHostFromBackground()
     {
-	    EmptyMessage msg = new EmptyMessage();
-        SendAllClient(209, msg);
+        SendAllClient(CustomMessageType.HostFromBackground, new EmptyMessage());
     }
 
 	void SendAllClient(short msgType, MessageBase message)
@@ -386,9 +384,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
     void OnConnectedClientConnect(NetworkMessage netMsg)
 	{
 		Debug.Log("client connected");
-		NetworkConnection conn = netMsg.conn;
-
-		conn.Send(204, new EmptyMessage());
+		netMsg.conn.Send(CustomMessageType.ImageProgressRequest, new EmptyMessage());
 	}
 
 	void OnHostConnect(NetworkMessage netMsg)

@@ -11,7 +11,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	public string PictureId;
 	public static HostNetworker Instance;
 
-	int noNullCOunt;
+	int m_nonNullConnectionsCount;
 	
 	NetworkClient m_hostClient;
 	
@@ -26,7 +26,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	public bool m_isHostReconnect;
 	DateTime m_backTime;
 	uint m_disconnectTimeout = 20; //seconds
-	int m_ActiveCoonnectionsCount;
+	int m_activeConnectionsCount;
 	bool m_needToFindNewHost;
 
 	UserInfo m_currentUserInfo;
@@ -46,7 +46,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		{	
 			if (IsConnected)
             {
-                m_needToFindNewHost = m_ActiveCoonnectionsCount > 2;
+                m_needToFindNewHost = m_activeConnectionsCount > 2;
 				m_backTime = DateTime.Now;
 				m_isHostReconnect = true;
 				SendHostInBackground();
@@ -87,7 +87,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
             m_currentRoomInfo.uHostId = DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(0, 100);
         }
         string roomName = m_currentRoomInfo.pictureId + "," + m_currentRoomInfo.uHostId;
-        var matchCreate = NetworkManager.singleton.matchMaker.CreateMatch(roomName, 
+        NetworkManager.singleton.matchMaker.CreateMatch(roomName, 
 					4, 
 					true,
 					string.Empty, 
@@ -95,7 +95,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 					string.Empty,
 					0, 
 					domain,
-					(success, externedInfo, matchInfo) => 
+					(success, extendedInfo, matchInfo) => 
 					{
 						if (success)
 						{
@@ -147,8 +147,8 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (!IsConnected)
 			return;
 
-		m_ActiveCoonnectionsCount = NetworkServer.connections.Count(x => x != null);
-		noNullCOunt = NetworkServer.connections.Count(x => x != null);
+		m_activeConnectionsCount = NetworkServer.connections.Count(x => x != null);
+		m_nonNullConnectionsCount = NetworkServer.connections.Count(x => x != null);
 	}
 
 	public void Disconnect()
@@ -174,7 +174,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (m_currentMatchInfo != null && NetworkManager.singleton.matchMaker != null)
 		{
 			Debug.Log("try2 to DESTROY");
-			NetworkManager.singleton.matchMaker.DestroyMatch(m_currentMatchInfo.networkId, domain, (success, a) => 
+			NetworkManager.singleton.matchMaker.DestroyMatch(m_currentMatchInfo.networkId, domain, (success, extendedInfo) => 
 			{
 				Debug.Log("DESTROYED");
 			});
@@ -201,8 +201,8 @@ public class HostNetworker : MonoBehaviour, INetworker {
 
 	IEnumerator RestartServerCoroutine ()
 	{
-	    int dif = (DateTime.Now - m_backTime).Seconds;
-		if(dif > m_disconnectTimeout)
+	    int secondsInBackground = (DateTime.Now - m_backTime).Seconds;
+		if(secondsInBackground > m_disconnectTimeout)
         {
 			BreakServerOnPause();
 
@@ -333,11 +333,11 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;
 		
-		foreach (NetworkConnection t in NetworkServer.connections)
+		foreach (NetworkConnection connection in NetworkServer.connections)
 		{
-			if (t == null)
+			if (connection == null)
 			    continue;
-            t.Send(msgType, message);
+            connection.Send(msgType, message);
 		}	
 	}
 
@@ -357,14 +357,14 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;
 
-		foreach (NetworkConnection t in NetworkServer.connections)
+		foreach (NetworkConnection connection in NetworkServer.connections)
 		{
-			if (t == null)
+			if (connection == null)
 			    continue;
             
-			if (t != fromConnection)
+			if (connection != fromConnection)
 			{
-				t.Send(msgType, message);
+				connection.Send(msgType, message);
 			}
 		}	
 	}
@@ -409,8 +409,7 @@ public class RoomInfo
 
     public static RoomInfo CreateRoomInfo(MatchInfoSnapshot match)
     {
-        string[] roomNames = match.name.Split(',');
-        RoomInfo roomInfo = new RoomInfo {pictureId = roomNames[0], uHostId = roomNames[1]};
-        return roomInfo;
+        string[] nameParts = match.name.Split(',');
+        return new RoomInfo {pictureId = nameParts[0], uHostId = nameParts[1]};
     }
 }

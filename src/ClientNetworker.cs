@@ -16,8 +16,8 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     private int domain = 5;
     private bool firstJoin;
-    private string m_fromAdress;
-    private string m_broadcatData;
+    private string m_fromAddress;
+    private string m_broadcastData;
     
     private LanConnectionInfo currentLanConnectionInfo;
 
@@ -179,11 +179,9 @@ public class ClientNetworker : MonoBehaviour, INetworker
             {
                 if (matches.Count != 0)
                 {
-                    foreach(MatchInfoSnapshot m in matches)
+                    foreach(MatchInfoSnapshot match in matches)
                     {
-                        RoomInfo ri = RoomInfo.CreateRoomInfo(m);
-
-                        m_roomInfos.Add(ri);
+                        m_roomInfos.Add(RoomInfo.CreateRoomInfo(match));
                     }
                 }
                 else
@@ -455,19 +453,19 @@ public class ClientNetworker : MonoBehaviour, INetworker
             return;
         }
 
-        m_broadcatData = info.broadcastData;
-        m_fromAdress = info.ipAddress;
+        m_broadcastData = info.broadcastData;
+        m_fromAddress = info.ipAddress;
 
         currentLanConnectionInfo = info;
 
-        NetworkManager.singleton.networkAddress = m_fromAdress;
+        NetworkManager.singleton.networkAddress = m_fromAddress;
         m_client = NetworkManager.singleton.StartClient();
 
         RegisterHandlers();
 
         m_reconnect = isReconnect;
         m_currentUserInfo = CustomNetworkManager.CurrentUserInfo;
-        SetupRoomInfo(new RoomInfo { pictureId = m_broadcatData });
+        SetupRoomInfo(new RoomInfo { pictureId = m_broadcastData });
 
         IsConnected = true;
         m_isLeftGame = false;

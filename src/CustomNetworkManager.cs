@@ -9,7 +9,7 @@ public class CustomNetworkManager : NetworkManager
     public static UserInfo CurrentUserInfo;
     public static int ClientRoomId;
 
-    public static void SetDisconectTimeOut(uint seconds)
+    public static void SetDisconnectTimeout(uint seconds)
     {
         singleton.connectionConfig.DisconnectTimeout = seconds * 1000;
     }

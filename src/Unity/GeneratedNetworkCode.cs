@@ -22,8 +22,8 @@ namespace Unity
 				writer.Write((UInt16)0);
 				return;
 			}
-			UInt16 num = (UInt16)value.Length;
-			writer.Write(num);
+			UInt16 count = (UInt16)value.Length;
+			writer.Write(count);
 			for (UInt16 i = 0; i < value.Length; ++i)
 			{
 				writer.Write(value[i]);
@@ -36,17 +36,17 @@ namespace Unity
 		/// </summary>
 		public static UnityEngine.Color32[] _ReadArrayColor32_None(UnityEngine.Networking.NetworkReader reader)
 		{
-			int num = reader.ReadUInt16();
-			if (num == 0)
+			int count = reader.ReadUInt16();
+			if (count == 0)
 			{
 				return new UnityEngine.Color32[0];
 			}
-			UnityEngine.Color32[] array = new UnityEngine.Color32[num];
-			for (int i = 0; i < num; ++i)
+			UnityEngine.Color32[] result = new UnityEngine.Color32[count];
+			for (int i = 0; i < count; ++i)
 			{
-				array[i] = reader.ReadColor32();
+				result[i] = reader.ReadColor32();
 			}
-			return array;
+			return result;
 		}
 		
 		public static void _WriteArrayString_None(UnityEngine.Networking.NetworkWriter writer, System.String[] value)
@@ -56,8 +56,8 @@ namespace Unity
 				writer.Write((UInt16)0);
 				return;
 			}
-			UInt16 num = (UInt16)value.Length;
-			writer.Write(num);
+			UInt16 count = (UInt16)value.Length;
+			writer.Write(count);
 			for (UInt16 i = 0; i < value.Length; ++i)
 			{
 				writer.Write(value[i]);
@@ -83,17 +83,17 @@ namespace Unity
 		
 		public static System.String[] _ReadArrayString_None(UnityEngine.Networking.NetworkReader reader)
 		{
-			int num = reader.ReadUInt16();
-			if (num == 0)
+			int count = reader.ReadUInt16();
+			if (count == 0)
 			{
 				return new System.String[0];
 			}
-			System.String[] array = new System.String[num];
-			for (int i = 0; i < num; ++i)
+			System.String[] result = new System.String[count];
+			for (int i = 0; i < count; ++i)
 			{
-				array[i] = reader.ReadString();
+				result[i] = reader.ReadString();
 			}
-			return array;
+			return result;
 		}
 		
 		public static UserInfo _ReadUserInfo_None(UnityEngine.Networking.NetworkReader reader)
@@ -114,8 +114,8 @@ namespace Unity
 				writer.Write((UInt16)0);
 				return;
 			}
-			UInt16 num = (UInt16)value.Length;
-			writer.Write(num);
+			UInt16 count = (UInt16)value.Length;
+			writer.Write(count);
 			for (UInt16 i = 0; i < value.Length; ++i)
 			{
 				_WriteUserInfo_None(writer, value[i]);
@@ -124,17 +124,17 @@ namespace Unity
 		
 		public static UserInfo[] _ReadArrayUserInfo_None(UnityEngine.Networking.NetworkReader reader)
 		{
-			int num = reader.ReadUInt16();
-			if (num == 0)
+			int count = reader.ReadUInt16();
+			if (count == 0)
 			{
 				return new UserInfo[0];
 			}
-			UserInfo[] array = new UserInfo[num];
-			for (int i = 0; i < num; ++i)
+			UserInfo[] result = new UserInfo[count];
+			for (int i = 0; i < count; ++i)
 			{
-				array[i] = _ReadUserInfo_None(reader);
+				result[i] = _ReadUserInfo_None(reader);
 			}
-			return array;
+			return result;
 		}
 	}
 }

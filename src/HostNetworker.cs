@@ -297,12 +297,12 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	    }
 
 	    UsersInfoMessage response = new UsersInfoMessage {usersInfo = m_users.ToArray()};
-        SendAllClient(CustomMessageType.UsersInfoData, response);
+        SendToAllClients(CustomMessageType.UsersInfoData, response);
     }
 
 	public void SendImageProgressRequest()
 	{
-		SendAllClient(CustomMessageType.ImageProgressRequest, new EmptyMessage());
+		SendToAllClients(CustomMessageType.ImageProgressRequest, new EmptyMessage());
 	}
 
 	public void SendSetPixelColor(Vector2 pixelPos, Color color, bool isLasso, bool isBomb)
@@ -315,20 +315,20 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		    isBomb = isBomb,
 			senderId = 0//host always 0
 	    };
-        SendAllClient(CustomMessageType.SetPixel, msg);
+        SendToAllClients(CustomMessageType.SetPixel, msg);
     }
 
     public void SendHostInBackground()
     {
-        SendAllClient(CustomMessageType.HostInBackground, new EmptyMessage());
+        SendToAllClients(CustomMessageType.HostInBackground, new EmptyMessage());
     }
 
     public void SendHostFromBackground()
     {
-        SendAllClient(CustomMessageType.HostFromBackground, new EmptyMessage());
+        SendToAllClients(CustomMessageType.HostFromBackground, new EmptyMessage());
     }
 
-	void SendAllClient(short msgType, MessageBase message)
+	void SendToAllClients(short msgType, MessageBase message)
 	{
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;

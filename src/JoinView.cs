@@ -11,7 +11,7 @@ public class JoinView : LibrarySubPageView
 {
     [SerializeField] private HostElementView elementViewPrefab;
     [SerializeField] private Transform parent;
-    private bool once;
+    private bool m_baseEnabled;
 
     public JoinViewPackBlock localBlock;
     public JoinViewPackBlock onlineBlock;
@@ -36,10 +36,10 @@ public class JoinView : LibrarySubPageView
     {
         // Base enabling runs only on the first enable; later enables only resubscribe to the
         // networker and pull handler.
-        if (!once)
+        if (!m_baseEnabled)
         {
             base.OnEnable();
-            once = true;
+            m_baseEnabled = true;
         }
 
         // Subscriptions are paired with OnDisable, so room lists arrive only while this page is

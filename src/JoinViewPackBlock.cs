@@ -109,12 +109,12 @@ public class JoinViewPackBlock : MonoBehaviour
         if (m_childsBlock.gameObject.activeSelf)
         {
             RectTransform rectTransform = m_childsBlock;
-            Vector2 point = Vector2.zero;
+            Vector2 blockOffset = Vector2.zero;
             // Sums anchored positions up to the BonusView ancestor to get the block's offset.
             // Without such an ancestor the loop runs past the root and fails.
             while (rectTransform.GetComponent<BonusView>() == null)
             {
-                point += rectTransform.anchoredPosition;
+                blockOffset += rectTransform.anchoredPosition;
                 rectTransform = (RectTransform)rectTransform.parent;
             }
 
@@ -123,7 +123,7 @@ public class JoinViewPackBlock : MonoBehaviour
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
                 float posY = -m_grid.GetPositionForIndex(i);
-                float posResult = posY + point.y;
+                float posResult = posY + blockOffset.y;
 
                 // A 1000-unit margin above and below the canvas height keeps elements alive just
                 // off screen, so scrolling does not rebuild them constantly.

@@ -16,8 +16,8 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     private int domain = 5;
     private bool firstJoin;
-    private string m_fromAdress;
-    private string m_broadcatData;
+    private string m_fromAddress;
+    private string m_broadcastData;
     
     private LanConnectionInfo currentLanConnectionInfo;
 
@@ -158,13 +158,13 @@ public class ClientNetworker : MonoBehaviour, INetworker
         m_client.RegisterHandler(MsgType.Connect, OnClientConnect);
         m_client.RegisterHandler(MsgType.Disconnect, OnClientDisconnect);
         m_client.RegisterHandler(MsgType.Error, OnClientError);
-        m_client.RegisterHandler(202, OnSetPixel);
-        m_client.RegisterHandler(205, OnImageProgressResponse);
-        m_client.RegisterHandler(204, OnImageProgressRequest);
-        m_client.RegisterHandler(206, OnUserInfoReceived);
-        m_client.RegisterHandler(208, OnHostInBackground);
-        m_client.RegisterHandler(209, OnHostFromBackground);
-        m_client.RegisterHandler(207, OnUsersInfoReceived);
+        m_client.RegisterHandler(CustomMessageType.SetPixel, OnSetPixel);
+        m_client.RegisterHandler(CustomMessageType.ImageProgressResponse, OnImageProgressResponse);
+        m_client.RegisterHandler(CustomMessageType.ImageProgressRequest, OnImageProgressRequest);
+        m_client.RegisterHandler(CustomMessageType.UserInfoData, OnUserInfoReceived);
+        m_client.RegisterHandler(CustomMessageType.HostInBackground, OnHostInBackground);
+        m_client.RegisterHandler(CustomMessageType.HostFromBackground, OnHostFromBackground);
+        m_client.RegisterHandler(CustomMessageType.UsersInfoData, OnUsersInfoReceived);
     }
 
     public void FindInternetMatch(string filter = "")
@@ -179,11 +179,9 @@ public class ClientNetworker : MonoBehaviour, INetworker
             {
                 if (matches.Count != 0)
                 {
-                    foreach(MatchInfoSnapshot m in matches)
+                    foreach(MatchInfoSnapshot match in matches)
                     {
-                        RoomInfo ri = RoomInfo.CreateRoomInfo(m);
-
-                        m_roomInfos.Add(ri);
+                        m_roomInfos.Add(RoomInfo.CreateRoomInfo(match));
                     }
                 }
                 else
@@ -289,7 +287,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
                 senderId = CustomNetworkManager.ClientRoomId
             };
             
-            m_client.Send(202, setPixelMessage);
+            m_client.Send(CustomMessageType.SetPixel, setPixelMessage);
         } 
     }
 
@@ -303,7 +301,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
         {
             userInfo = m_currentUserInfo
         };
-        m_client.Send(206, userInfoMessage);
+        m_client.Send(CustomMessageType.UserInfoData, userInfoMessage);
     }
 
     private void OnImageProgressRequest(NetworkMessage netMsg)
@@ -311,7 +309,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
         if (NumberColoring != null)
         {
             var imageProgressMessage = new ImageProgressMessage { colors = NumberColoring.GetImageProgress() };
-            m_client.Send(205, imageProgressMessage);
+            m_client.Send(CustomMessageType.ImageProgressResponse, imageProgressMessage);
         }
     }
 
@@ -387,8 +385,7 @@ public class ClientNetworker : MonoBehaviour, INetworker
 
     public void SendImageProgressRequest()
     {
-        EmptyMessage msg = new EmptyMessage();
-        m_client.Send(204, msg);
+        m_client.Send(CustomMessageType.ImageProgressRequest, new EmptyMessage());
     }
 
     private void OnClientError(NetworkMessage netMsg)
@@ -456,19 +453,19 @@ public class ClientNetworker : MonoBehaviour, INetworker
             return;
         }
 
-        m_broadcatData = info.broadcastData;
-        m_fromAdress = info.ipAddress;
+        m_broadcastData = info.broadcastData;
+        m_fromAddress = info.ipAddress;
 
         currentLanConnectionInfo = info;
 
-        NetworkManager.singleton.networkAddress = m_fromAdress;
+        NetworkManager.singleton.networkAddress = m_fromAddress;
         m_client = NetworkManager.singleton.StartClient();
 
         RegisterHandlers();
 
         m_reconnect = isReconnect;
         m_currentUserInfo = CustomNetworkManager.CurrentUserInfo;
-        SetupRoomInfo(new RoomInfo { pictureId = m_broadcatData });
+        SetupRoomInfo(new RoomInfo { pictureId = m_broadcastData });
 
         IsConnected = true;
         m_isLeftGame = false;

@@ -11,7 +11,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	public string PictureId;
 	public static HostNetworker Instance;
 
-	int noNullCOunt;
+	int m_nonNullConnectionsCount;
 	
 	NetworkClient m_hostClient;
 	
@@ -26,7 +26,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	public bool m_isHostReconnect;
 	DateTime m_backTime;
 	uint m_disconnectTimeout = 20; //seconds
-	int m_ActiveCoonnectionsCount;
+	int m_activeConnectionsCount;
 	bool m_needToFindNewHost;
 
 	UserInfo m_currentUserInfo;
@@ -46,7 +46,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		{	
 			if (IsConnected)
             {
-                m_needToFindNewHost = m_ActiveCoonnectionsCount > 2;
+                m_needToFindNewHost = m_activeConnectionsCount > 2;
 				m_backTime = DateTime.Now;
 				m_isHostReconnect = true;
 				SendHostInBackground();
@@ -87,7 +87,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
             m_currentRoomInfo.uHostId = DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(0, 100);
         }
         string roomName = m_currentRoomInfo.pictureId + "," + m_currentRoomInfo.uHostId;
-        var matchCreate = NetworkManager.singleton.matchMaker.CreateMatch(roomName, 
+        NetworkManager.singleton.matchMaker.CreateMatch(roomName, 
 					4, 
 					true,
 					string.Empty, 
@@ -95,7 +95,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 					string.Empty,
 					0, 
 					domain,
-					(success, externedInfo, matchInfo) => 
+					(success, extendedInfo, matchInfo) => 
 					{
 						if (success)
 						{
@@ -136,10 +136,10 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (m_hostClient != null)
 			m_hostClient.RegisterHandler(MsgType.Disconnect, OnHostDisconnect);
 
-		NetworkServer.RegisterHandler(204, OnImageProgressRequest);
-		NetworkServer.RegisterHandler(205, OnImageProgressResponse);
-	    NetworkServer.RegisterHandler(206, OnUserInfoReceived);
-		NetworkServer.RegisterHandler(202, OnSetPixel);
+		NetworkServer.RegisterHandler(CustomMessageType.ImageProgressRequest, OnImageProgressRequest);
+		NetworkServer.RegisterHandler(CustomMessageType.ImageProgressResponse, OnImageProgressResponse);
+	    NetworkServer.RegisterHandler(CustomMessageType.UserInfoData, OnUserInfoReceived);
+		NetworkServer.RegisterHandler(CustomMessageType.SetPixel, OnSetPixel);
 	}
 
 	void Update()
@@ -147,8 +147,8 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (!IsConnected)
 			return;
 
-		m_ActiveCoonnectionsCount = NetworkServer.connections.Count(x => x != null);
-		noNullCOunt = NetworkServer.connections.Count(x => x != null);
+		m_activeConnectionsCount = NetworkServer.connections.Count(x => x != null);
+		m_nonNullConnectionsCount = NetworkServer.connections.Count(x => x != null);
 	}
 
 	public void Disconnect()
@@ -174,7 +174,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (m_currentMatchInfo != null && NetworkManager.singleton.matchMaker != null)
 		{
 			Debug.Log("try2 to DESTROY");
-			NetworkManager.singleton.matchMaker.DestroyMatch(m_currentMatchInfo.networkId, domain, (success, a) => 
+			NetworkManager.singleton.matchMaker.DestroyMatch(m_currentMatchInfo.networkId, domain, (success, extendedInfo) => 
 			{
 				Debug.Log("DESTROYED");
 			});
@@ -201,8 +201,8 @@ public class HostNetworker : MonoBehaviour, INetworker {
 
 	IEnumerator RestartServerCoroutine ()
 	{
-	    int dif = (DateTime.Now - m_backTime).Seconds;
-		if(dif > m_disconnectTimeout)
+	    int secondsInBackground = (DateTime.Now - m_backTime).Seconds;
+		if(secondsInBackground > m_disconnectTimeout)
         {
 			BreakServerOnPause();
 
@@ -267,14 +267,14 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		msgResponse.colors = NumberColoring.GetImageProgress();
 
         Debug.Log("host img progress request");
-        SendToOneClient(205, msgResponse, netMsg.conn);
+        SendToOneClient(CustomMessageType.ImageProgressResponse, msgResponse, netMsg.conn);
     }
 
     void OnImageProgressResponse(NetworkMessage netMsg)
     {
 		ImageProgressMessage msg = netMsg.ReadMessage<ImageProgressMessage>();
         NumberColoring.OnGetImageProgress(msg.colors);
-        SendToAnotherClients(205, msg, netMsg.conn);
+        SendToAnotherClients(CustomMessageType.ImageProgressResponse, msg, netMsg.conn);
     }
 
     void OnSetPixel(NetworkMessage netMsg)
@@ -282,7 +282,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		PixelColorMessage msg = netMsg.ReadMessage<PixelColorMessage>();
         NumberColoring.SetPixelColorFromPartner(msg.pos, msg.color, msg.isLasso, msg.isBomb, msg.senderId);
 
-		SendToAnotherClients(202, msg, netMsg.conn);
+		SendToAnotherClients(CustomMessageType.SetPixel, msg, netMsg.conn);
         Debug.Log("Host on set pixel");
     }
 
@@ -297,12 +297,12 @@ public class HostNetworker : MonoBehaviour, INetworker {
 	    }
 
 	    UsersInfoMessage response = new UsersInfoMessage {usersInfo = m_users.ToArray()};
-        SendAllClient(207, response);
+        SendToAllClients(CustomMessageType.UsersInfoData, response);
     }
 
 	public void SendImageProgressRequest()
 	{
-		SendAllClient(204, new EmptyMessage());
+		SendToAllClients(CustomMessageType.ImageProgressRequest, new EmptyMessage());
 	}
 
 	public void SendSetPixelColor(Vector2 pixelPos, Color color, bool isLasso, bool isBomb)
@@ -315,31 +315,29 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		    isBomb = isBomb,
 			senderId = 0//host always 0
 	    };
-        SendAllClient(202, msg);
+        SendToAllClients(CustomMessageType.SetPixel, msg);
     }
 
     public void SendHostInBackground()
     {
-	    EmptyMessage msg = new EmptyMessage();
-        SendAllClient(208, msg);
+        SendToAllClients(CustomMessageType.HostInBackground, new EmptyMessage());
     }
 
     public void SendHostFromBackground()
     {
-	    EmptyMessage msg = new EmptyMessage();
-        SendAllClient(209, msg);
+        SendToAllClients(CustomMessageType.HostFromBackground, new EmptyMessage());
     }
 
-	void SendAllClient(short msgType, MessageBase message)
+	void SendToAllClients(short msgType, MessageBase message)
 	{
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;
 		
-		foreach (NetworkConnection t in NetworkServer.connections)
+		foreach (NetworkConnection connection in NetworkServer.connections)
 		{
-			if (t == null)
+			if (connection == null)
 			    continue;
-            t.Send(msgType, message);
+            connection.Send(msgType, message);
 		}	
 	}
 
@@ -359,14 +357,14 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;
 
-		foreach (NetworkConnection t in NetworkServer.connections)
+		foreach (NetworkConnection connection in NetworkServer.connections)
 		{
-			if (t == null)
+			if (connection == null)
 			    continue;
             
-			if (t != fromConnection)
+			if (connection != fromConnection)
 			{
-				t.Send(msgType, message);
+				connection.Send(msgType, message);
 			}
 		}	
 	}
@@ -386,9 +384,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
     void OnConnectedClientConnect(NetworkMessage netMsg)
 	{
 		Debug.Log("client connected");
-		NetworkConnection conn = netMsg.conn;
-
-		conn.Send(204, new EmptyMessage());
+		netMsg.conn.Send(CustomMessageType.ImageProgressRequest, new EmptyMessage());
 	}
 
 	void OnHostConnect(NetworkMessage netMsg)
@@ -413,8 +409,7 @@ public class RoomInfo
 
     public static RoomInfo CreateRoomInfo(MatchInfoSnapshot match)
     {
-        string[] roomNames = match.name.Split(',');
-        RoomInfo roomInfo = new RoomInfo {pictureId = roomNames[0], uHostId = roomNames[1]};
-        return roomInfo;
+        string[] nameParts = match.name.Split(',');
+        return new RoomInfo {pictureId = nameParts[0], uHostId = nameParts[1]};
     }
 }

@@ -349,7 +349,7 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
             (ImagesInfo images) =>
             {
                 m_bonusView.Init(images, null);
-                if (open == true)
+                if (open)
                 {
                     m_mainMenu.MenuPage = MainMenuPage.Bonus;
                     OpenWindowFast(m_bonusView);

@@ -56,7 +56,7 @@ public class TopBannerScrolling : MonoBehaviour, IBeginDragHandler, IDragHandler
         {
                 SetScrollActiveAndTranslateVelocity(true, true);
         }
-        else if (eventData.delta.y > 0 && m_topBanners.IsOpened && (m_scrollRect.enabled == true || !m_libraryPageScroll.ScrollRectPtr.enabled))
+        else if (eventData.delta.y > 0 && m_topBanners.IsOpened && (m_scrollRect.enabled || !m_libraryPageScroll.ScrollRectPtr.enabled))
         {
             SetScrollActiveAndTranslateVelocity(false, true);
         }

@@ -47,12 +47,12 @@ public abstract class BaseWindow : MonoBehaviour, IBaseWindow
         StartCoroutine(Slide(style, true, () => OnOpen.SafeInvoke()));
     }
 
-    public void DefferedOpen(float time = 0.1f)
+    public void DeferredOpen(float time = 0.1f)
     {
-        DefferedOpen(WindowOpenStyle.None, time);
+        DeferredOpen(WindowOpenStyle.None, time);
     }
 
-    public void DefferedOpen(WindowOpenStyle style, float time = 0.1f)
+    public void DeferredOpen(WindowOpenStyle style, float time = 0.1f)
     {
         gameObject.SetActive(true);
         StartCoroutine(OpenLater(style, time));

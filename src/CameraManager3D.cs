@@ -89,7 +89,7 @@ public class CameraManager3D : MonoBehaviour
     public void Init()
     {
         IAPWrapper.Instance.OnPurchase += OnPurchaseHandler;
-        StartCoroutine(DefferedUpdate());
+        StartCoroutine(DeferredUpdate());
         m_centrateButtonAnimator.gameObject.SetActive(true);
         m_centrateButtonAnimator.SetBool("IsInCenter", true);
     }
@@ -99,7 +99,7 @@ public class CameraManager3D : MonoBehaviour
     /// layout after Init's frame. The refitted pose is then recorded both as the initial framing
     /// and as the first centring target.
     /// </summary>
-    private IEnumerator DefferedUpdate()
+    private IEnumerator DeferredUpdate()
     {
         yield return null;
         UpdateCameraView();
@@ -263,7 +263,7 @@ public class CameraManager3D : MonoBehaviour
 
     /// <summary>
     /// After manual input, the centring target returns to the initial framing recorded in
-    /// DefferedUpdate, so the button brings that view back.
+    /// DeferredUpdate, so the button brings that view back.
     /// </summary>
     private void OnDecentrate()
     {

@@ -66,7 +66,7 @@ public partial class DataManager : UnitySingleton<DataManager>
         callback.SafeInvoke(LocalImagesInfo);
     }
 
-    public void GetCaterories(bool force, Action<CategoriesInfo> callback)
+    public void GetCategories(bool force, Action<CategoriesInfo> callback)
     {
         if (force)
         {

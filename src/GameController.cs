@@ -24,7 +24,7 @@ public class ColorSettings
     [SerializeField]
     private List<Color32> m_palette = new List<Color32>();
 
-    public List<Color32> GetColorPalleteList()
+    public List<Color32> GetColorPaletteList()
     {
         return m_palette;
     }

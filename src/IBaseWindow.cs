@@ -23,9 +23,9 @@ public interface IBaseWindow
 
 	void Open(WindowOpenStyle style);
 
-	void DefferedOpen(float time = 0.1f);
+	void DeferredOpen(float time = 0.1f);
 
-	void DefferedOpen(WindowOpenStyle style, float time = 0.1f);
+	void DeferredOpen(WindowOpenStyle style, float time = 0.1f);
 
 	void FastOpen();
 

@@ -378,7 +378,7 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
         // from the template tab under the same parent.
         if (CalroRexPluginWrapper.Instance.GetAbTestCatGroup() == ABTestCatGroup.test_categories_displayed)
         {
-            DataManager.Instance.GetCaterories(false, (CategoriesInfo list) =>
+            DataManager.Instance.GetCategories(false, (CategoriesInfo list) =>
             {
                 ListCategoryTab = new List<CategoryTab>();
                 

@@ -115,7 +115,7 @@ public partial class MainManager
         controller.transform.SetParent(world, false);
         var material = new Material(Shader.Find("Vox"));
         controller.Set("m_cubeMaterial", material);
-        controller.ColorSettings.GetColorPalleteList().AddRange(coloring.Palette);
+        controller.ColorSettings.GetColorPaletteList().AddRange(coloring.Palette);
         Transform model = new GameObject("Model").transform;
         model.SetParent(world, false);
         Texture2D full = coloring.GetFullTexture();

@@ -356,7 +356,7 @@ public class WinScreen : MonoBehaviour
             cubes[i].SetVisible(false);
         }
         
-        int colorCount = UnitySingleton<GameController>.Instance.ColorSettings.GetColorPalleteList().Count();
+        int colorCount = UnitySingleton<GameController>.Instance.ColorSettings.GetColorPaletteList().Count();
         
         int colorIndex = 1;
         while (colorIndex < colorCount + 1)

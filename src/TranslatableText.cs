@@ -29,8 +29,7 @@ public class TranslatableText : MonoBehaviour
 		{
 			// The text holds the key; after this it holds the translation, so a second Translate
 			// looks up the translated text as a key.
-			string translatedString = LocalizationManager.Instance.GetString( m_text.text );
-			m_text.text = translatedString;
+			m_text.text = LocalizationManager.Instance.GetString( m_text.text );
 		}
 		
 		// If we have the BestFit component, ask to refit the string to its new size

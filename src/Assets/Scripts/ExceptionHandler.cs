@@ -24,14 +24,14 @@ namespace Assets.Scripts
         {
             get
             {
-                string _path;
+                string path;
                 if (Application.platform == RuntimePlatform.IPhonePlayer)
-                    _path = Application.persistentDataPath;
+                    path = Application.persistentDataPath;
                 else
                 {
-                    _path = Application.persistentDataPath;
+                    path = Application.persistentDataPath;
                 }
-                return _path + "/log" + _versionDigits + ".txt";
+                return path + "/log" + _versionDigits + ".txt";
             }
         }
 

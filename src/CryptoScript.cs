@@ -26,13 +26,13 @@ public static class CryptoScript
         return Algorithm(bytes, Encoding.UTF8.GetBytes(password), password.Length, Encoding.UTF8);
     }
 
-    private static string Algorithm(byte[] text, byte[] password, int passworLength, Encoding encoding)
+    private static string Algorithm(byte[] text, byte[] password, int passwordLength, Encoding encoding)
     {
         byte[] crypted = new byte[text.Length];
         // Применение пароля (XOR)
         for (int j = 0; j < text.Length; j++)
         {
-            crypted[j] = (byte)(text[j] ^ password[j % passworLength]);
+            crypted[j] = (byte)(text[j] ^ password[j % passwordLength]);
         }
         return encoding.GetString(crypted, 0, crypted.Length);
     }

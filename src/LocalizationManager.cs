@@ -77,8 +77,7 @@ public class LocalizationManager {
 		{
 			// Only CR and LF are stripped, not spaces: "TITLE\r\n" becomes "TITLE".
 			key = key.Trim('\r', '\n');
-			string localizedString = m_newLockitInfo[key, null];
-			return localizedString.Trim('\r', '\n');
+			return m_newLockitInfo[key, null].Trim('\r', '\n');
 		}
 		catch(Exception ex)
 		{
@@ -93,8 +92,7 @@ public class LocalizationManager {
 		try
 		{
 			key = key.Trim('\r', '\n');
-			string localizedString = m_newLockitInfo[key, locale];
-			return localizedString.Trim('\r', '\n');
+			return m_newLockitInfo[key, locale].Trim('\r', '\n');
 		}
 		catch(Exception ex)
 		{

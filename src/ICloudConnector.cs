@@ -216,17 +216,17 @@ public class ICloudConnector : MonoBehaviour
                 {
                     foreach (SavedWorkInfo localInfo in m_localDict[key].ToList())
                     {
-                        SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == localInfo.Id);
-                        SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == localInfo.Id);
+                        SavedWorkInfo localWork = localList.FirstOrDefault(a => a.Id == localInfo.Id);
+                        SavedWorkInfo cloudWork = cloudList.FirstOrDefault(a => a.Id == localInfo.Id);
 
                         bool hasNewWork = false;
 
                         if (!localInfo.Completed || localInfo.IsPhoto)
                         {
-                            if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extDat) || (linfo != null && cinfo != null && cinfo.DateTime > linfo.DateTime))
+                            if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extDat) || (localWork != null && cloudWork != null && cloudWork.DateTime > localWork.DateTime))
                             {
-                                if (linfo != null && cinfo != null)
-                                    linfo.DateTime = cinfo.DateTime;
+                                if (localWork != null && cloudWork != null)
+                                    localWork.DateTime = cloudWork.DateTime;
                                 GetOneRecordFromCloud(AppPathsConfig.SavesPath, localInfo.Id + extDat, true);
                                 hasNewWork = true;
                             }
@@ -236,7 +236,7 @@ public class ICloudConnector : MonoBehaviour
                         {
                             if (!localInfo.Completed || localInfo.IsPhoto)
                             {
-                                if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis) || (linfo != null && cinfo != null && hasNewWork))
+                                if (!File.Exists(AppPathsConfig.SavesPath + localInfo.Id + extHis) || (localWork != null && cloudWork != null && hasNewWork))
                                 {
                                     GetOneRecordFromCloud(AppPathsConfig.SavesPath, localInfo.Id + extHis, true);
                                 }
@@ -280,9 +280,9 @@ public class ICloudConnector : MonoBehaviour
     {
 
         MainMenu menu = FindObjectOfType<MainMenu>();
-        if (fileName.Contains(".dat"))
+        if (fileName.Contains(extDat))
         {
-            string correctId = fileName.Replace(".dat", string.Empty);
+            string correctId = fileName.Replace(extDat, string.Empty);
             SavedWorkInfo toDelete;
 
             foreach (List<SavedWorkInfo> works in m_localDict.Values)
@@ -319,10 +319,10 @@ public class ICloudConnector : MonoBehaviour
                 {
                     foreach (SavedWorkInfo work in works)
                     {
-                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + ".dat"))
-                            File.Delete(AppPathsConfig.SavesPath + work.Id + ".dat");
-                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + ".dat.his"))
-                            File.Delete(AppPathsConfig.SavesPath + work.Id + ".dat.his");
+                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + extDat))
+                            File.Delete(AppPathsConfig.SavesPath + work.Id + extDat);
+                        if (File.Exists(AppPathsConfig.SavesPath + work.Id + extHis))
+                            File.Delete(AppPathsConfig.SavesPath + work.Id + extHis);
                     }
                     m_localDict.Remove(correctId);
                 }
@@ -369,11 +369,11 @@ public class ICloudConnector : MonoBehaviour
     }
 
 
-    public void CheckSettings(string message)
+    public void CheckSettings(string path)
     {
-        if (message != "empty")
+        if (path != "empty")
         {
-            Dictionary<string, string> cloudSettings = Serializer.LoadFromFile<Dictionary<string, string>>(message);
+            Dictionary<string, string> cloudSettings = Serializer.LoadFromFile<Dictionary<string, string>>(path);
 
             if (cloudSettings == null)
             {
@@ -460,7 +460,7 @@ public class ICloudConnector : MonoBehaviour
     
 
 
-    public void CheckCloudInfo(string message)
+    public void CheckCloudInfo(string path)
     {
         debugProgress = "SYNC WORKS START";
 
@@ -468,9 +468,9 @@ public class ICloudConnector : MonoBehaviour
         m_localPhotoList = MainManager.Instance.SavedWorksList.PhotoList;
         m_localDict = MainManager.Instance.SavedWorksList.Dict;
 
-        if (message != "empty")
+        if (path != "empty")
         {
-            m_cloudInfo = Serializer.LoadFromFile<CloudInfo>(message);
+            m_cloudInfo = Serializer.LoadFromFile<CloudInfo>(path);
 
             if (m_cloudInfo == null)
             {
@@ -518,33 +518,33 @@ public class ICloudConnector : MonoBehaviour
 
 
 
-    private void ToAddDeleteDict()
+    private void AddToDeleteDict()
     {
         Dictionary<string, List<SavedWorkInfo>> deleteDict = MainManager.Instance.SavedWorksList.DeleteDict;
 
         foreach (string key in deleteDict.Keys)
         {
-            List<SavedWorkInfo> lst;
-            deleteDict.TryGetValue(key, out lst);
+            List<SavedWorkInfo> deletedWorks;
+            deleteDict.TryGetValue(key, out deletedWorks);
 
-            if (lst != null)
+            if (deletedWorks != null)
             {
                 if (!m_cloudDeleteDict.ContainsKey(key))
                 {
-                    m_cloudDeleteDict.Add(key, lst);
+                    m_cloudDeleteDict.Add(key, deletedWorks);
                 }
                 else
                 {
-                    List<SavedWorkInfo> lstCloud;
-                    m_cloudDeleteDict.TryGetValue(key, out lstCloud);
+                    List<SavedWorkInfo> cloudDeletedWorks;
+                    m_cloudDeleteDict.TryGetValue(key, out cloudDeletedWorks);
 
-                    if (lstCloud != null)
+                    if (cloudDeletedWorks != null)
                     {
-                        foreach (SavedWorkInfo item in lst)
+                        foreach (SavedWorkInfo item in deletedWorks)
                         {
-                            if (!lstCloud.Exists(x => item.Id == x.Id))
+                            if (!cloudDeletedWorks.Exists(x => item.Id == x.Id))
                             {
-                                lstCloud.Add(item);
+                                cloudDeletedWorks.Add(item);
                             }
                         }
                     }
@@ -556,7 +556,7 @@ public class ICloudConnector : MonoBehaviour
         }
     }
 
-    private void ToAddDeletePhotoList()
+    private void AddToDeletePhotoList()
     {
         List<PhotoInfo> deleteList = MainManager.Instance.SavedWorksList.DeletePhotoList;
 
@@ -572,7 +572,7 @@ public class ICloudConnector : MonoBehaviour
 
     private void CheckSaves()
     {
-        ToAddDeleteDict();
+        AddToDeleteDict();
 
         foreach (string key in m_cloudDeleteDict.Keys)
         {
@@ -621,7 +621,7 @@ public class ICloudConnector : MonoBehaviour
 
     private void CheckPhotos()
     {
-        ToAddDeletePhotoList();
+        AddToDeletePhotoList();
 
         foreach (PhotoInfo item in m_cloudDeleteList)
         {
@@ -679,24 +679,24 @@ public class ICloudConnector : MonoBehaviour
         for (int i = 0; i < localList.Count; i++)
         {
 
-            SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == localList[i].Id);
-            SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == localList[i].Id);
+            SavedWorkInfo localWork = localList.FirstOrDefault(a => a.Id == localList[i].Id);
+            SavedWorkInfo cloudWork = cloudList.FirstOrDefault(a => a.Id == localList[i].Id);
 
 
 
-            if (cinfo == null || (cinfo != null && linfo != null && (cinfo.DateTime < linfo.DateTime || !linfo.IsCloudUpdated)))
+            if (cloudWork == null || (cloudWork != null && localWork != null && (cloudWork.DateTime < localWork.DateTime || !localWork.IsCloudUpdated)))
             {
                 
-                if (!linfo.Completed || linfo.IsPhoto)
+                if (!localWork.Completed || localWork.IsPhoto)
                 {
-                    if (File.Exists(AppPathsConfig.SavesPath + linfo.Id + extDat))
-                        SaveRecord(AppPathsConfig.SavesPath, linfo.Id + extDat, "Saves", true);
+                    if (File.Exists(AppPathsConfig.SavesPath + localWork.Id + extDat))
+                        SaveRecord(AppPathsConfig.SavesPath, localWork.Id + extDat, "Saves", true);
                 }
 
-                if (!linfo.Completed || linfo.IsPhoto)
+                if (!localWork.Completed || localWork.IsPhoto)
                 {
-                    if (File.Exists(AppPathsConfig.SavesPath + linfo.Id + extHis))
-                        SaveRecord(AppPathsConfig.SavesPath, linfo.Id + extHis, "Saves", false);
+                    if (File.Exists(AppPathsConfig.SavesPath + localWork.Id + extHis))
+                        SaveRecord(AppPathsConfig.SavesPath, localWork.Id + extHis, "Saves", false);
 
                 }
 
@@ -814,10 +814,10 @@ public class ICloudConnector : MonoBehaviour
                 foreach (SavedWorkInfo info in lstCloud)
                 {
 
-                    SavedWorkInfo linfo = localList.FirstOrDefault(a => a.Id == info.Id);
-                    SavedWorkInfo cinfo = cloudList.FirstOrDefault(a => a.Id == info.Id);
+                    SavedWorkInfo localWork = localList.FirstOrDefault(a => a.Id == info.Id);
+                    SavedWorkInfo cloudWork = cloudList.FirstOrDefault(a => a.Id == info.Id);
                     
-                    if (lstLocal == null || (lstLocal != null && (!lstLocal.Exists(x => x.Id == info.Id) || (linfo != null && cinfo != null && cinfo.DateTime > linfo.DateTime)|| !MainManager.Instance.SavedWorksList.CheckById(info.Id))))
+                    if (lstLocal == null || (lstLocal != null && (!lstLocal.Exists(x => x.Id == info.Id) || (localWork != null && cloudWork != null && cloudWork.DateTime > localWork.DateTime)|| !MainManager.Instance.SavedWorksList.CheckById(info.Id))))
                     {
 
 
@@ -912,10 +912,10 @@ public class ICloudConnector : MonoBehaviour
     public void SaveWorkUpdated(string saveId)
     {
 
-        List<SavedWorkInfo> savedWork = m_localDict.Values.FirstOrDefault(x => x.Exists(y => y.Id == saveId));
-        if (savedWork != null)
+        List<SavedWorkInfo> works = m_localDict.Values.FirstOrDefault(x => x.Exists(y => y.Id == saveId));
+        if (works != null)
         {
-            SavedWorkInfo saveInfo = savedWork.FirstOrDefault(z => z.Id == saveId);
+            SavedWorkInfo saveInfo = works.FirstOrDefault(z => z.Id == saveId);
 
             if (saveInfo != null)
             {
@@ -926,19 +926,19 @@ public class ICloudConnector : MonoBehaviour
 
     }
 
-    public void PhotoUpdated(string saveId)
+    public void PhotoUpdated(string photoId)
     {
        
-            PhotoInfo saveInfo = m_localPhotoList.FirstOrDefault(z => z.Id == saveId);
-            if(saveInfo != null)
-            saveInfo.IsCloudUpdated = true;
+            PhotoInfo photo = m_localPhotoList.FirstOrDefault(z => z.Id == photoId);
+            if(photo != null)
+            photo.IsCloudUpdated = true;
 
     }
 
 
-    public void FinishDownload(string message)
+    public void FinishDownload(string fileName)
     {
-        if (message == null)
+        if (fileName == null)
         {
             return;
         }
@@ -951,7 +951,7 @@ public class ICloudConnector : MonoBehaviour
             mainMenu = WindowManager.Instance.GetMainMenu();
         }
 
-        if(message.Contains(".dat"))
+        if(fileName.Contains(extDat))
         {
 
             m_pendingWorkDownloads--;
@@ -974,9 +974,9 @@ public class ICloudConnector : MonoBehaviour
             }
 
 
-            if (message.EndsWith(".dat"))
+            if (fileName.EndsWith(extDat))
             {
-                string id = message.Replace(".dat", string.Empty);
+                string id = fileName.Replace(extDat, string.Empty);
                 SaveWorkUpdated(id);
                 ISavedWorkData data = MainManager.Instance.SavedWorksList.LoadById(id);
 
@@ -993,9 +993,9 @@ public class ICloudConnector : MonoBehaviour
 
         }
 
-        if(message.EndsWith(".ast"))
+        if(fileName.EndsWith(".ast"))
         {
-            string id = message.Replace(".ast", string.Empty);
+            string id = fileName.Replace(".ast", string.Empty);
 
             PhotoUpdated(id);
 

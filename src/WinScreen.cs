@@ -114,20 +114,20 @@ public class WinScreen : MonoBehaviour
 
     /// <summary>
     /// The localized string is a comma-separated list, e.g. "Great, Wow" yields "Great" or "Wow".
-    /// Only one leading space is trimmed, and an empty entry makes s[0] throw.
+    /// Only one leading space is trimmed, and an empty entry makes word[0] throw.
     /// </summary>
     public string GetRandomMessage()
     {
         string message = LocalizationManager.Instance.GetString("congratz_words");
         string[] words = message.Split(',');
         int index = Random.Range(0, words.Length);
-        string s = words[index];
-        if (s[0] == ' ')
+        string word = words[index];
+        if (word[0] == ' ')
         {
-            s = s.Remove(0, 1);
+            word = word.Remove(0, 1);
         }
-        CongratulationWord = s;
-        return s;
+        CongratulationWord = word;
+        return word;
     }
 
     IEnumerator AnimateHidePanels()
@@ -234,7 +234,7 @@ public class WinScreen : MonoBehaviour
 
         yield return null;
 
-        var posColors = new bool[width, height];
+        var coloredFromHistory = new bool[width, height];
 
         int pixelsPerFrame = 0;
 
@@ -261,17 +261,17 @@ public class WinScreen : MonoBehaviour
                 {
                     for (int i = 0; i < currentStep.Vectors.Count; i++)
                     {
-                        var sv = currentStep.Vectors[i];
-                        if (sv == null)
+                        var vector = currentStep.Vectors[i];
+                        if (vector == null)
                         {
                             continue;
                         }
 
                         // Assumes the result and full textures are the same size. A vector out of
                         // range throws, and the rest of that step is skipped.
-                        resTexture.SetPixel(sv.X, sv.Y, fullPixels[sv.X + sv.Y * width]);
+                        resTexture.SetPixel(vector.X, vector.Y, fullPixels[vector.X + vector.Y * width]);
 
-                        posColors[sv.X, sv.Y] = true;
+                        coloredFromHistory[vector.X, vector.Y] = true;
                     }
                 }
                 catch (System.Exception ex)
@@ -325,7 +325,7 @@ public class WinScreen : MonoBehaviour
         {
             // Index i maps to (i % width, i / width); pixels already painted from history are
             // skipped.
-            if (!posColors[recalculatedToColorPositions[i] % width, recalculatedToColorPositions[i] / width])
+            if (!coloredFromHistory[recalculatedToColorPositions[i] % width, recalculatedToColorPositions[i] / width])
             {
                 framePixelFillIncrement++;
                 var color = fullPixels[recalculatedToColorPositions[i]];
@@ -415,12 +415,9 @@ public class WinScreen : MonoBehaviour
 
     IEnumerator ShowSkipButtonCoroutine()
     {
-        float incr = 0;
-
         for(int i=0; i<12; i++)
         {
-            incr = (i + 1) / 12f;
-            m_skipButtonGroup.alpha = incr;
+            m_skipButtonGroup.alpha = (i + 1) / 12f;
 
             yield return null;
         }
@@ -437,11 +434,9 @@ public class WinScreen : MonoBehaviour
         m_skipButtonGroup.GetComponent<Button>().enabled = false;
 
         int frames = 12;
-        float incr = 0f;
         for (int i=0; i<frames; i++)
         {
-            incr = (frames - i) / (float)frames;
-            m_skipButtonGroup.alpha = incr;
+            m_skipButtonGroup.alpha = (frames - i) / (float)frames;
 
             yield return null;
         }

@@ -30,15 +30,15 @@ public class HintRemoveWindow : MonoBehaviour
         // 0.7 s delay before the fade-in; alpha is not reset until it ends.
         yield return new WaitForSeconds(0.7f);
 
-        float a = 0;
+        float alpha = 0;
         m_canvasGroup.alpha = 0;
 
         int frames = 12;
         for (int i = 0; i < frames; i++)
         {
             // 12 steps of 1/12 per frame, so about 12 frames from 0 to 1.
-            a += 1.0f / frames;
-            m_canvasGroup.alpha = a;
+            alpha += 1.0f / frames;
+            m_canvasGroup.alpha = alpha;
             yield return null;
         }
 
@@ -53,14 +53,14 @@ public class HintRemoveWindow : MonoBehaviour
 
     IEnumerator FadeHide()
     {
-        float a = 1;
+        float alpha = 1;
         m_canvasGroup.alpha = 1;
 
         int frames = 12;
         for (int i = 0; i < frames; i++)
         {
-            a -= 1.0f / frames;
-            m_canvasGroup.alpha = a;
+            alpha -= 1.0f / frames;
+            m_canvasGroup.alpha = alpha;
             yield return null;
         }
         m_canvasGroup.alpha = 0;

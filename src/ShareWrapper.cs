@@ -35,23 +35,23 @@ public class ShareWrapper : MonoBehaviour
 		sharePluginClass.CallStatic("share", new object[]{ string.Empty, "title", LocalizationManager.Instance.GetString("share_app_text") });
 	}
 
-	public static void ShareText(string handline, string subject, string text)
+	public static void ShareText(string headline, string subject, string text)
 	{
-		sharePluginClass.CallStatic("share", new object[]{handline, subject, text});
+		sharePluginClass.CallStatic("share", new object[]{headline, subject, text});
 	}
 
-	public static void ShareImage(string handline, string subject, string text, string filePath, Vector3 butPosition, Action<bool, string> handler)
+	public static void ShareImage(string headline, string subject, string text, string filePath, Vector3 butPosition, Action<bool, string> handler)
 	{
 		// Only the most recent handler is kept, and ShareImageCallback invokes it.
 		shareImageHandler = handler;
 		string uri = "file://" + filePath;
-		sharePluginClass.CallStatic("shareImage", new object[]{handline, subject, text, uri});
+		sharePluginClass.CallStatic("shareImage", new object[]{headline, subject, text, uri});
 	}
 
-    public static void ShareVideo(string handline, string subject, string text, string filePath, Vector3 butPosition, Action<bool, string> handler)
+    public static void ShareVideo(string headline, string subject, string text, string filePath, Vector3 butPosition, Action<bool, string> handler)
 	{
 		shareVideoHandler = handler;
-		sharePluginClass.CallStatic("shareVideo", new object[]{handline, subject, text, "file://" + filePath});
+		sharePluginClass.CallStatic("shareVideo", new object[]{headline, subject, text, "file://" + filePath});
 	}
 	public static bool CanFbShare()
 	{
@@ -59,7 +59,7 @@ public class ShareWrapper : MonoBehaviour
 		return fbPluginClass.CallStatic<bool>("CanSharePhoto");
 	}
 
-	public static void ShareImageFb(string handline, string subject, string text, string filePath)
+	public static void ShareImageFb(string headline, string subject, string text, string filePath)
 	{
 		// Loads the whole file into memory and passes the bytes to Java. A missing file throws
 		// here.
@@ -69,7 +69,7 @@ public class ShareWrapper : MonoBehaviour
 		fbPluginClass.CallStatic("ShareImage", new object[]{data});
 	}
 
-	public static void ShareVideoFb(string handline, string subject, string text, string filePath)
+	public static void ShareVideoFb(string headline, string subject, string text, string filePath)
 	{
 
 	}
@@ -80,14 +80,14 @@ public class ShareWrapper : MonoBehaviour
 		return instPluginClass.CallStatic<bool>("CanSharePhoto");
 	}
 
-	public static void ShareImageInstagram(string handline, string subject, string text, string filePath)
+	public static void ShareImageInstagram(string headline, string subject, string text, string filePath)
 	{
 		string uri = "file://" + filePath;
 		AndroidJavaClass instPluginClass = new AndroidJavaClass("com.myinst.myinst");
 		instPluginClass.CallStatic("ShareImage", new object[]{uri});
 	}
 
-    public static void ShareVideoInstagram(string handline, string subject, string text, string filePath, Vector3 butPosition)
+    public static void ShareVideoInstagram(string headline, string subject, string text, string filePath, Vector3 butPosition)
 	{
 
 	}
@@ -139,29 +139,29 @@ public class ShareWrapper : MonoBehaviour
 		}
 	}
 
-	public void SaveIntoGalleryCallbachHandler(string res)
+	public void SaveIntoGalleryCallbachHandler(string result)
 	{
 		saveIntoGalleryHandler.SafeInvoke(true);
 	}
 
-	public void ShareImageCallback(string res)
+	public void ShareImageCallback(string result)
 	{
 		// Always reports success and passes the Java result string through unchanged.
-		shareImageHandler.SafeInvoke(true, res);
+		shareImageHandler.SafeInvoke(true, result);
 	}
 
-	public void ShareVideoCallback(string res)
+	public void ShareVideoCallback(string result)
 	{
 	}
 
 
-	public static void CopyToClipboard(string s)
+	public static void CopyToClipboard(string text)
 	{
 		// Resolves the activity on each call instead of using currActivity, so this works without
 		// Init.
 		AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
 		AndroidJavaClass clipboardClass = new AndroidJavaClass("com.my.MyClipboardManager");
-		clipboardClass.CallStatic("copyToClipboard", activity, s);
+		clipboardClass.CallStatic("copyToClipboard", activity, text);
 	}
 }

@@ -23,16 +23,16 @@ public class VideoCreatorWrapper
 
     private static Texture2D m_lastTex;
 
-    private static ISavedWorkData _swd;
+    private static ISavedWorkData _savedWork;
     private static Popup _popup;
 
     private static ShareType _typeShare = ShareType.SaveToDisk;
 
     private static bool isCreatingVideo;
 
-    public static void Init(Action<string> handle)
+    public static void Init(Action<string> handler)
     {
-        AndroidCapture.Init(handle, (int)_typeShare);
+        AndroidCapture.Init(handler, (int)_typeShare);
     }
 
     public static void CreateVideo()
@@ -52,12 +52,12 @@ public class VideoCreatorWrapper
         AndroidCapture.AddFrame(bytes);
     }
 
-    public static void Init(ISavedWorkData swd, Popup popup)
+    public static void Init(ISavedWorkData savedWork, Popup popup)
     {
         _popup = popup;
-        _swd = swd;
+        _savedWork = savedWork;
         VideoCreatorWrapper.m_frames = new List<byte[]>();
-        VideoCreatorWrapper.m_filter = MainManager.Instance.FilterManager.GetFilter(swd.FilterId);
+        VideoCreatorWrapper.m_filter = MainManager.Instance.FilterManager.GetFilter(savedWork.FilterId);
     }
 
     public static void AddHistoryStep(Texture2D fullTex, Texture2D tex)
@@ -76,7 +76,7 @@ public class VideoCreatorWrapper
         AddFrameFromPrepare(png);
     }
 
-    public static void CreateVideo(ISavedWorkData swd, VideoCreatorWrapper.ShareType typeShare, Action<string> handler)
+    public static void CreateVideo(ISavedWorkData savedWork, VideoCreatorWrapper.ShareType typeShare, Action<string> handler)
     {
         _typeShare = typeShare;
         if (isCreatingVideo) return;
@@ -85,13 +85,13 @@ public class VideoCreatorWrapper
         {
             UniAndroidPermission.RequestPremission(AndroidPermission.WRITE_EXTERNAL_STORAGE, delegate
             {
-                if (swd.ImageInfo.Is3D)
+                if (savedWork.ImageInfo.Is3D)
                 {
-                    MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(swd, handler));
+                    MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(savedWork, handler));
                 }
                 else
                 {
-                    MainManager.Instance.StartCoroutine(CreateVideoCoroutine(swd, handler));
+                    MainManager.Instance.StartCoroutine(CreateVideoCoroutine(savedWork, handler));
                 }
             }, delegate
             {
@@ -101,13 +101,13 @@ public class VideoCreatorWrapper
         }
         else
         {
-            if (swd.ImageInfo.Is3D)
+            if (savedWork.ImageInfo.Is3D)
             {
-                MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(swd, handler));
+                MainManager.Instance.StartCoroutine(CreateVideo3DCoroutine(savedWork, handler));
             }
             else
             {
-                MainManager.Instance.StartCoroutine(CreateVideoCoroutine(swd, handler));
+                MainManager.Instance.StartCoroutine(CreateVideoCoroutine(savedWork, handler));
             }
         }
     }
@@ -120,22 +120,22 @@ public class VideoCreatorWrapper
         }
     }
 
-    private static IEnumerator CreateVideoCoroutine(ISavedWorkData swd, Action<string> handler)
+    private static IEnumerator CreateVideoCoroutine(ISavedWorkData savedWork, Action<string> handler)
     {
         VideoCreatorWrapper.Init(handler);
 
         Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
         tex.filterMode = FilterMode.Point;
-        tex.LoadImage(swd.Preview);
+        tex.LoadImage(savedWork.Preview);
         byte[] resImage = null;
 
         Texture2D fullTex = null;
 
-        if (!swd.Completed)
+        if (!savedWork.Completed)
         {
             // Without the art the video is made without the pale hints.
             bool done = false;
-            DataManager.Instance.GetImageAsset(swd.ImageInfo, (loaded, id, asset) => { if (loaded) fullTex = asset; done = true; });
+            DataManager.Instance.GetImageAsset(savedWork.ImageInfo, (loaded, id, asset) => { if (loaded) fullTex = asset; done = true; });
             while (!done)
             {
                 yield return null;
@@ -189,12 +189,12 @@ public class VideoCreatorWrapper
         isCreatingVideo = false;
     }
 
-    private static IEnumerator CreateVideo3DCoroutine(ISavedWorkData swd, Action<string> handler)
+    private static IEnumerator CreateVideo3DCoroutine(ISavedWorkData savedWork, Action<string> handler)
     {
         VideoCreatorWrapper.Init(handler);
         Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
         tex.filterMode = FilterMode.Point;
-        tex.LoadImage(swd.Preview);
+        tex.LoadImage(savedWork.Preview);
 
         byte[] resImage = null;
         UnityEngine.Debug.Log("Phone Wait!!!");

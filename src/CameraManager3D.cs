@@ -145,7 +145,7 @@ public class CameraManager3D : MonoBehaviour
         // Keeps the world origin inside the viewport. Its viewport position is clamped to 0..1,
         // and the camera is shifted so the origin lands on that clamped point. A pan that would
         // put the origin at viewport x 1.2 leaves it on the right edge at x 1.
-        Vector3 viewPos = m_camera.WorldToViewportPoint(new Vector3(0, 0, 0));
+        Vector3 viewPos = m_camera.WorldToViewportPoint(Vector3.zero);
         viewPos.x = Mathf.Clamp01(viewPos.x);
         viewPos.y = Mathf.Clamp01(viewPos.y);
         m_camera.transform.position += -m_camera.ViewportToWorldPoint(viewPos);

@@ -26,7 +26,7 @@ public class Loupe3D : Loupe
         Vector2 size = ((RectTransform)transform).sizeDelta;
         float canvasHeight = m_canvas.GetComponent<RectTransform>().rect.height;
         float canvasWidth = m_canvas.GetComponent<RectTransform>().rect.width;
-        newPos.x = newPos.x - m_canvas.GetComponent<RectTransform>().rect.width / 2;
+        newPos.x = newPos.x - canvasWidth / 2;
         newPos.y = newPos.y - canvasHeight / 2;
         newPos.y = newPos.y + size.y / 2;
         // The top limit is 130 units plus the summed anchored y offsets of m_workspaceRect's

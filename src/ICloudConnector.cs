@@ -577,29 +577,29 @@ public class ICloudConnector : MonoBehaviour
         foreach (string key in m_cloudDeleteDict.Keys)
         {
             debugString2 = "foreach key " + key;
-            List<SavedWorkInfo> lstCloudDel = new List<SavedWorkInfo>();
-            m_cloudDeleteDict.TryGetValue(key, out lstCloudDel);
+            List<SavedWorkInfo> cloudDeletedWorks = new List<SavedWorkInfo>();
+            m_cloudDeleteDict.TryGetValue(key, out cloudDeletedWorks);
 
-            foreach (SavedWorkInfo info in lstCloudDel)
+            foreach (SavedWorkInfo info in cloudDeletedWorks)
             {
-                List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
-                m_localDict.TryGetValue(key, out lstLocal);
+                List<SavedWorkInfo> localWorks = new List<SavedWorkInfo>();
+                m_localDict.TryGetValue(key, out localWorks);
 
-                List<SavedWorkInfo> lstCloud = new List<SavedWorkInfo>();
-                m_cloudDict.TryGetValue(key, out lstCloud);
+                List<SavedWorkInfo> cloudWorks = new List<SavedWorkInfo>();
+                m_cloudDict.TryGetValue(key, out cloudWorks);
 
-                if (lstLocal != null)
+                if (localWorks != null)
                 {
-                    if (lstLocal.Exists(x => x != null && x.Id == info.Id))
+                    if (localWorks.Exists(x => x != null && x.Id == info.Id))
                         MainManager.Instance.SavedWorksList.Delete(info.Id);
                 }
 
-                if (lstCloud != null)
+                if (cloudWorks != null)
                 {
-                    if (lstCloud.Exists(x => x != null && x.Id == info.Id))
+                    if (cloudWorks.Exists(x => x != null && x.Id == info.Id))
                     {
-                        SavedWorkInfo itemForRemove = lstCloud.Find(x => x.Id == info.Id);
-                        lstCloud.Remove(itemForRemove);
+                        SavedWorkInfo itemForRemove = cloudWorks.Find(x => x.Id == info.Id);
+                        cloudWorks.Remove(itemForRemove);
 
                     }
                 }
@@ -800,24 +800,24 @@ public class ICloudConnector : MonoBehaviour
 
         foreach (string key in m_cloudDict.Keys)
         {
-            List<SavedWorkInfo> lstCloud = new List<SavedWorkInfo>();
-            m_cloudDict.TryGetValue(key, out lstCloud);
-            List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
-            m_localDict.TryGetValue(key, out lstLocal);
+            List<SavedWorkInfo> cloudWorks = new List<SavedWorkInfo>();
+            m_cloudDict.TryGetValue(key, out cloudWorks);
+            List<SavedWorkInfo> localWorks = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out localWorks);
 
             if (!unlockedImages.Contains(key))
                 unlockedImages.Add(key);
 
-            if (lstCloud != null)
+            if (cloudWorks != null)
             {
 
-                foreach (SavedWorkInfo info in lstCloud)
+                foreach (SavedWorkInfo info in cloudWorks)
                 {
 
                     SavedWorkInfo localWork = localList.FirstOrDefault(a => a.Id == info.Id);
                     SavedWorkInfo cloudWork = cloudList.FirstOrDefault(a => a.Id == info.Id);
                     
-                    if (lstLocal == null || (lstLocal != null && (!lstLocal.Exists(x => x.Id == info.Id) || (localWork != null && cloudWork != null && cloudWork.DateTime > localWork.DateTime)|| !MainManager.Instance.SavedWorksList.CheckById(info.Id))))
+                    if (localWorks == null || (localWorks != null && (!localWorks.Exists(x => x.Id == info.Id) || (localWork != null && cloudWork != null && cloudWork.DateTime > localWork.DateTime)|| !MainManager.Instance.SavedWorksList.CheckById(info.Id))))
                     {
 
 
@@ -883,10 +883,10 @@ public class ICloudConnector : MonoBehaviour
 
         foreach (string key in m_localDict.Keys)
         {
-            List<SavedWorkInfo> lstLocal = new List<SavedWorkInfo>();
-            m_localDict.TryGetValue(key, out lstLocal);
+            List<SavedWorkInfo> localWorks = new List<SavedWorkInfo>();
+            m_localDict.TryGetValue(key, out localWorks);
 
-            foreach (SavedWorkInfo localInfo in lstLocal)
+            foreach (SavedWorkInfo localInfo in localWorks)
             {
 
                 if (!localInfo.Completed || localInfo.IsPhoto)

@@ -123,11 +123,11 @@ public class JoinViewPackBlock : MonoBehaviour
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
                 float posY = -m_grid.GetPositionForIndex(i);
-                float posResult = posY + blockOffset.y;
+                float posInView = posY + blockOffset.y;
 
                 // A 1000-unit margin above and below the canvas height keeps elements alive just
                 // off screen, so scrolling does not rebuild them constantly.
-                if (posResult > 1000 || posResult < -viewRect.height - 1000)
+                if (posInView > 1000 || posInView < -viewRect.height - 1000)
                 {
                     // Returned elements get Index -1 and Free state and go back under the default
                     // parent, so GetFreeJoinViewElement can reuse them.

@@ -363,19 +363,19 @@ public class ClientNetworker : MonoBehaviour, INetworker
                 yield break;
 
             bool findComplete = false;
-            MatchInfoSnapshot tempMatch = null;
+            MatchInfoSnapshot foundMatch = null;
 
             FindDirectInternetMatch(m_currentRoomInfo.uHostId, delegate (MatchInfoSnapshot match)
             {
                 findComplete = true;
-                tempMatch = match;
+                foundMatch = match;
             });
             yield return new WaitUntil(() => findComplete);
 
-            if (tempMatch != null)
+            if (foundMatch != null)
             {
-                m_currentRoomInfo = RoomInfo.CreateRoomInfo(tempMatch);
-                ReconnectOnline(tempMatch);
+                m_currentRoomInfo = RoomInfo.CreateRoomInfo(foundMatch);
+                ReconnectOnline(foundMatch);
                 yield break;
             }
 

@@ -274,7 +274,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
     {
 		ImageProgressMessage msg = netMsg.ReadMessage<ImageProgressMessage>();
         NumberColoring.OnGetImageProgress(msg.colors);
-        SendToAnotherClients(CustomMessageType.ImageProgressResponse, msg, netMsg.conn);
+        SendToOtherClients(CustomMessageType.ImageProgressResponse, msg, netMsg.conn);
     }
 
     void OnSetPixel(NetworkMessage netMsg)
@@ -282,7 +282,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		PixelColorMessage msg = netMsg.ReadMessage<PixelColorMessage>();
         NumberColoring.SetPixelColorFromPartner(msg.pos, msg.color, msg.isLasso, msg.isBomb, msg.senderId);
 
-		SendToAnotherClients(CustomMessageType.SetPixel, msg, netMsg.conn);
+		SendToOtherClients(CustomMessageType.SetPixel, msg, netMsg.conn);
         Debug.Log("Host on set pixel");
     }
 
@@ -352,7 +352,7 @@ public class HostNetworker : MonoBehaviour, INetworker {
 		}
 	}
 
-	void SendToAnotherClients(short msgType, MessageBase message, NetworkConnection fromConnection)
+	void SendToOtherClients(short msgType, MessageBase message, NetworkConnection fromConnection)
 	{
 		if (NetworkServer.connections.Count < 1 || !IsConnected)
 			return;

@@ -35,7 +35,7 @@ public class TopBannerDaily : TopBanner
     {
         base.Awake();
 
-        var tap = base.gameObject.AddComponent<ButtonPointer>();
+        var tap = gameObject.AddComponent<ButtonPointer>();
         tap.InitLongTap(OnLongTap);
         tap.InitTap(OnTap);
     }
@@ -62,7 +62,7 @@ public class TopBannerDaily : TopBanner
 		m_todayPic.material = m_material = new Material( Shader.Find("My/GrayAndResComposeShader") );
 
         SetTodayPic();
-        MainManager.Instance.SavedWorksList.OnWorkDeleted += SavedWorksListOnOnWorkDeleted;
+        MainManager.Instance.SavedWorksList.OnWorkDeleted += OnWorkDeleted;
     }
 
     protected override void OnDestroy()
@@ -71,7 +71,7 @@ public class TopBannerDaily : TopBanner
         Destroy(m_material);
         if (MainManager.Instance != null)
         {
-            MainManager.Instance.SavedWorksList.OnWorkDeleted -= SavedWorksListOnOnWorkDeleted;
+            MainManager.Instance.SavedWorksList.OnWorkDeleted -= OnWorkDeleted;
         }
 
         var mainMenu = GetMainMenu();
@@ -85,7 +85,7 @@ public class TopBannerDaily : TopBanner
     /// Clears the coloured overlay only when the deleted work is the picture on show; the texture
     /// is destroyed before the slot is cleared.
     /// </summary>
-    private void SavedWorksListOnOnWorkDeleted(ImageInfo imageInfo)
+    private void OnWorkDeleted(ImageInfo imageInfo)
     {
         if (imageInfo.Id == m_shownPic)
         {
@@ -113,11 +113,11 @@ public class TopBannerDaily : TopBanner
         var mainMenu = GetMainMenu();
         if (mainMenu != null)
         {
-            m_todayPic.texture = GetMainMenu().TodayPic;
-            m_shownPic = GetMainMenu().TodayPicId;
+            m_todayPic.texture = mainMenu.TodayPic;
+            m_shownPic = mainMenu.TodayPicId;
 
-			if (GetMainMenu ().TodayPicColored != null) {
-				m_todayPic.material.SetTexture ("_ResTex", GetMainMenu ().TodayPicColored);
+			if (mainMenu.TodayPicColored != null) {
+				m_todayPic.material.SetTexture ("_ResTex", mainMenu.TodayPicColored);
 			}
         }
 

@@ -159,11 +159,11 @@ public class TopBannersController : MonoBehaviour
         {
             for (var i = 0; i < 2; i++)
             {
-                var b = Instantiate(m_banners[i], m_topBannerContainer);
-                if (b == null || b.transform as RectTransform == null || m_rectTransform == null) continue;
-                (b.transform as RectTransform).sizeDelta = new Vector2(m_rectTransform.rect.width, (b.transform as RectTransform).rect.height);
-                b.BannersController                      = this;
-                m_banners.Add(b);
+                var clone = Instantiate(m_banners[i], m_topBannerContainer);
+                if (clone == null || clone.transform as RectTransform == null || m_rectTransform == null) continue;
+                (clone.transform as RectTransform).sizeDelta = new Vector2(m_rectTransform.rect.width, (clone.transform as RectTransform).rect.height);
+                clone.BannersController                      = this;
+                m_banners.Add(clone);
             }
             for (var i = 0; i < m_banners.Count; i++) m_banners[i].Index = i % 2;
         }
@@ -187,7 +187,7 @@ public class TopBannersController : MonoBehaviour
         m_rectTransform                                   =  transform as RectTransform;
         m_autoSwitcherComponent.TopBannersControllerPtr   =  this;
         m_movementComponent.TopBannersControllerPtr       =  this;
-        m_movementComponent.OnChanging                    += MovementComponentOnOnChanging;
+        m_movementComponent.OnChanging                    += OnMovementChanging;
         IAPWrapper.Instance.OnPurchase                    += OnPurchase;
         m_mainMenu.OnTodayPicLoaded                       += OnTodayPicLoaded;
         DataManager.Instance.OnBannersLoaded              += DataManagerOnBannersLoaded;
@@ -299,7 +299,7 @@ public class TopBannersController : MonoBehaviour
         }
     }
 
-    private void MovementComponentOnOnChanging(float progress)
+    private void OnMovementChanging(float progress)
     {
         if (!isActiveAndEnabled) return;
         // Past 60% of the movement the status bar switches to dark content; below that the current

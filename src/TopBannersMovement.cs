@@ -62,12 +62,12 @@ public class TopBannersMovement : MonoBehaviour
         }
 
         m_libraryPageScroll.ScrollRectPtr.verticalNormalizedPosition = 1f;
-        UpdateAlfa();
+        UpdateAlpha();
     }
     public void HideBanners()
     {
         m_libraryPageScroll.ScrollRectPtr.verticalNormalizedPosition = 0f;
-        UpdateAlfa();
+        UpdateAlpha();
     }
 
     public void OnEndDragLibraryPage()
@@ -105,7 +105,7 @@ public class TopBannersMovement : MonoBehaviour
             m_isBannerOpening = m_libraryPageScroll.ScrollRectPtr.velocity.y < 0f;
         }
 
-        UpdateAlfa();
+        UpdateAlpha();
 
         // While dragging, or once an end is reached, no push is applied, so the strip comes to
         // rest at the end.
@@ -143,7 +143,7 @@ public class TopBannersMovement : MonoBehaviour
     /// At position 0 the curve gives 0 and the panel is fully transparent; at 1 it is opaque white.
     /// Listeners receive the resulting alpha.
     /// </summary>
-    private void UpdateAlfa()
+    private void UpdateAlpha()
     {
         m_blockPlane.color = Color.Lerp(TRANSPARENT_COLOR, WHITE_COLOR, m_alfaCurve.Evaluate(m_libraryPageScroll.ScrollRectPtr.verticalNormalizedPosition));
         OnChanging.SafeInvoke(m_blockPlane.color.a);

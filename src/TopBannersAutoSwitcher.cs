@@ -10,7 +10,7 @@ using System.Collections;
 public class TopBannersAutoSwitcher : MonoBehaviour
 {
 	TopBanner nearestBanner;
-    int nearIndex;
+    int nearestIndex;
     private float minDistance = 0;
     
 	[SerializeField] private PositScrollRectInfinity m_positScrollRect;
@@ -69,7 +69,7 @@ public class TopBannersAutoSwitcher : MonoBehaviour
         m_positScrollRect.onValueChanged.AddListener(OnScrollChanged);
     }
 
-    public void OnScrollChanged(Vector2 vec)
+    public void OnScrollChanged(Vector2 pos)
     {
         OnScrollValueChanged();
     }
@@ -103,7 +103,7 @@ public class TopBannersAutoSwitcher : MonoBehaviour
         if (nearestBanner == null)
         {
             nearestBanner = TopBannersControllerPtr.ActiveBanners[m_currentIndex];
-            nearIndex = 0;
+            nearestIndex = 0;
         }
 
         float xPos = Math.Abs(TopBannersControllerPtr.TopBannerContainer.anchoredPosition.x);
@@ -118,13 +118,13 @@ public class TopBannersAutoSwitcher : MonoBehaviour
             if (distance < nearestDistance)
             {
                 nearestDistance = distance;
-                nearIndex = i;
+                nearestIndex = i;
             }
         }
 
-        if (nearestBanner != TopBannersControllerPtr.ActiveBanners[nearIndex])
+        if (nearestBanner != TopBannersControllerPtr.ActiveBanners[nearestIndex])
         {
-            nearestBanner = TopBannersControllerPtr.ActiveBanners[nearIndex];
+            nearestBanner = TopBannersControllerPtr.ActiveBanners[nearestIndex];
             nearestBanner.OnSelected();
         }
     }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class StartTimeImageEventParam : UnitySingleton<StartTimeImageEventParam>
 {
-    Coroutine corutine;
+    Coroutine m_timerCoroutine;
     ISavedWorkData _saved;
     
     public bool IsColoring { get; set; }
@@ -13,7 +13,7 @@ public class StartTimeImageEventParam : UnitySingleton<StartTimeImageEventParam>
     {
 
         // Stops the previous timer first, so only one timer coroutine runs per opened image.
-        if (corutine != null)
+        if (m_timerCoroutine != null)
         {
             StopColoringImage();
         }
@@ -21,7 +21,7 @@ public class StartTimeImageEventParam : UnitySingleton<StartTimeImageEventParam>
         _saved = saved;
         IsColoring = true;
 
-        corutine = StartCoroutine(StartTimer());
+        m_timerCoroutine = StartCoroutine(StartTimer());
     }
 
     public void StopColoringImage()
@@ -30,10 +30,10 @@ public class StartTimeImageEventParam : UnitySingleton<StartTimeImageEventParam>
 
         // The flag is cleared before stopping, so a loop still running would end on its next
         // check.
-        if (corutine != null)
-            StopCoroutine(corutine);
+        if (m_timerCoroutine != null)
+            StopCoroutine(m_timerCoroutine);
 
-        corutine = null;
+        m_timerCoroutine = null;
     }
 
     IEnumerator StartTimer()

@@ -24,7 +24,7 @@ public class StartSessionEventParam : MonoBehaviour {
     {
         // Only a resume marks the session as a return from background; pausing leaves the load
         // type unchanged.
-        if (pause == false)
+        if (!pause)
             LoadTypeParam = LoadType.AltTab;
 
     }

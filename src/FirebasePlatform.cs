@@ -18,9 +18,8 @@ public class FirebasePlatform : AnalyticsPlatform
         m_androidFirebaseWrapper = new AndroidJavaClass("com.my.FirebaseWrapper");
         var allEvents = System.Enum.GetValues(typeof(AnalyticsEvents));
         PlatformEvents = new List<AnalyticsEvents>();
-        foreach (var e in allEvents)
+        foreach (AnalyticsEvents eventType in allEvents)
         {
-            var eventType = (AnalyticsEvents)e;
             // Relies on enum order: any member declared with a value at or above PURCHASE_START is
             // forwarded automatically.
             if (eventType >= AnalyticsEvents.PURCHASE_START)

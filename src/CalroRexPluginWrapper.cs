@@ -232,9 +232,9 @@ public class CalroRexPluginWrapper : MonoBehaviour
     public static CalroRexPluginWrapper Instance {
         get {
             if (s_instance == null) {
-                GameObject obj = new GameObject("CalroRexPluginWrapper");
-                DontDestroyOnLoad(obj);
-                s_instance = obj.AddComponent<CalroRexPluginWrapper>();
+                GameObject hostObject = new GameObject("CalroRexPluginWrapper");
+                DontDestroyOnLoad(hostObject);
+                s_instance = hostObject.AddComponent<CalroRexPluginWrapper>();
             }
 
             return s_instance;
@@ -603,7 +603,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
         }
     }
 
-    private void OnPopupChangeState(bool res)
+    private void OnPopupChangeState(bool opened)
     {
         DebugLogger.Log("AdsBadgeModule OnChangePopupState = " + WindowManager.Instance.GetCountActiveWindows());
         // One active window is treated as the bare game screen. Any additional popup hides the

@@ -24,11 +24,11 @@ public class DialogToolWrapper : UnitySingleton<DialogToolWrapper>
     private void Show(string title, string message, string confirm, string cancel, Action<bool> callback)
     {
         m_callback = callback;
-        LocalizationManager lockit = LocalizationManager.Instance;
+        LocalizationManager localization = LocalizationManager.Instance;
         using (var plugin = new AndroidJavaClass(PluginClass))
         {
-            plugin.CallStatic("showDialog", name, "OnDialogResult", lockit.GetString(title), lockit.GetString(message),
-                lockit.GetString(confirm), cancel == null ? null : lockit.GetString(cancel));
+            plugin.CallStatic("showDialog", name, "OnDialogResult", localization.GetString(title), localization.GetString(message),
+                localization.GetString(confirm), cancel == null ? null : localization.GetString(cancel));
         }
     }
 

@@ -27,27 +27,27 @@ public partial class BannerSnow : MonoBehaviour
 		m_rectTransform = (RectTransform)transform;
 		for (int i = 0; i < m_rectTransform.childCount; i++)
 		{
-			RectTransform t = m_rectTransform.GetChild(i).GetComponent<RectTransform>();
-			t.anchoredPosition = new Vector2(
+			RectTransform flake = m_rectTransform.GetChild(i).GetComponent<RectTransform>();
+			flake.anchoredPosition = new Vector2(
 				m_rectTransform.rect.min.x+m_rectTransform.rect.width*Random.Range(0,1f),
 				m_rectTransform.rect.max.y - m_rectTransform.rect.height * Random.Range(0, 1f));
 
 			// m_randomSpeedDelta is zero here, so every flake gets the same speed unless that
 			// field changes.
-			m_snowflakes.Add(t, new SnowflakeParams(m_speed + Random.Range(-0.5f, 0.5f) * m_randomSpeedDelta));
+			m_snowflakes.Add(flake, new SnowflakeParams(m_speed + Random.Range(-0.5f, 0.5f) * m_randomSpeedDelta));
 
 			
 			// Curves are keyed by child name, so two children with the same name make Add throw;
 			// each curve starts flat at the spawn position.
-			m_curvesX.Add(t.name,new AnimationCurve(new Keyframe[] {new Keyframe( 0f, t.anchoredPosition.x, 0, 0, 0, 0),new Keyframe( m_time, t.anchoredPosition.x, 0, 0, 0, 0)}));
-			m_curvesY.Add(t.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, t.anchoredPosition.y, 0, 0, 0, 0), new Keyframe(m_time, t.anchoredPosition.y, 0, 0, 0, 0) }));
+			m_curvesX.Add(flake.name,new AnimationCurve(new Keyframe[] {new Keyframe( 0f, flake.anchoredPosition.x, 0, 0, 0, 0),new Keyframe( m_time, flake.anchoredPosition.x, 0, 0, 0, 0)}));
+			m_curvesY.Add(flake.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, flake.anchoredPosition.y, 0, 0, 0, 0), new Keyframe(m_time, flake.anchoredPosition.y, 0, 0, 0, 0) }));
 			// Alpha is 1 at the top edge and 0 at the vertical centre; for y at centre + height/4
 			// the ratio is 0.5, giving 0.5. Lerp clamps below the centre to 0.
 			float alpha =Mathf.Lerp(
 				0, 
 				1f,
-				(t.anchoredPosition.y  - m_rectTransform.rect.center.y) / m_rectTransform.rect.height*2 +1);
-			m_curvesA.Add(t.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, alpha, 0, 0, 0, 0), new Keyframe(m_time, alpha, 0, 0, 0, 0) }));
+				(flake.anchoredPosition.y  - m_rectTransform.rect.center.y) / m_rectTransform.rect.height*2 +1);
+			m_curvesA.Add(flake.name, new AnimationCurve(new Keyframe[] { new Keyframe(0f, alpha, 0, 0, 0, 0), new Keyframe(m_time, alpha, 0, 0, 0, 0) }));
 		}
         
     }
@@ -58,8 +58,7 @@ public partial class BannerSnow : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        float deltaTime = Time.deltaTime;
-		m_timer += deltaTime;
+		m_timer += Time.deltaTime;
 		foreach (KeyValuePair<RectTransform,SnowflakeParams> kvp in m_snowflakes)
 		{
 			kvp.Key.Translate(kvp.Value.Speed * Time.deltaTime);
@@ -131,8 +130,8 @@ public partial class BannerSnow : MonoBehaviour
         m_rectTransform = (RectTransform)transform;
         for (int i = 0; i < transform.childCount; i++)
         {
-			RectTransform t = transform.GetChild(i).GetComponent<RectTransform>();
-            t.anchoredPosition = new Vector2(
+			RectTransform flake = transform.GetChild(i).GetComponent<RectTransform>();
+            flake.anchoredPosition = new Vector2(
                 m_rectTransform.rect.min.x + m_rectTransform.rect.width * Random.Range(0, 1f),
                 m_rectTransform.rect.max.y - m_rectTransform.rect.height * Random.Range(0, 1f));
         }

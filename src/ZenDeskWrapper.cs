@@ -16,9 +16,9 @@ public class ZenDeskWrapper : MonoBehaviour
         {
             if (_instance == null)
             {
-                go = new GameObject("ZenDeskWrapper");
-                _instance = go.AddComponent<ZenDeskWrapper>();
-                DontDestroyOnLoad(go);
+                s_hostObject = new GameObject("ZenDeskWrapper");
+                _instance = s_hostObject.AddComponent<ZenDeskWrapper>();
+                DontDestroyOnLoad(s_hostObject);
             }
             return _instance;
         }
@@ -32,7 +32,7 @@ public class ZenDeskWrapper : MonoBehaviour
 
     private bool isInit = false;
 
-    private static GameObject go;
+    private static GameObject s_hostObject;
 
     private static string UserId;
 

@@ -135,9 +135,9 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
         Send(AnalyticsEvents.push_opened);
     }
 
-    public void TrackLocalNotificationByDay(int day, int text)
+    public void TrackLocalNotificationByDay(int day, int textId)
     {
-        Send(AnalyticsEvents.local_push_opened, new Dictionary<string, object> { { "day", day }, { "text", text } });
+        Send(AnalyticsEvents.local_push_opened, new Dictionary<string, object> { { "day", day }, { "text", textId } });
     }
 
     public void TrackFirstInappWindowLocalOpened()

@@ -25,8 +25,8 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
         if (payload.ContainsKey ("day")) {
 			DebugLogger.Log ("obj.ContainsKey('day') " + payload ["day"]);
 			int day = (int)((long)payload ["day"]);
-			int text = (int)((long)payload ["text"]);
-			AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
+			int textId = (int)((long)payload ["text"]);
+			AnalyticsManager.Instance.TrackLocalNotificationByDay (day, textId);
 		}
     }
 
@@ -81,9 +81,9 @@ public class NotificationsAndDeepLinksReceiver : MonoBehaviour
 					if (payload.ContainsKey ("day")) {
 						DebugLogger.Log ("obj.ContainsKey('day') " + payload ["day"]);
 						int day = (int)((long)payload ["day"]);
-						int text = (int)((long)payload ["text"]);
+						int textId = (int)((long)payload ["text"]);
 						DebugLogger.Log ("TrackLocalNotificationByDay " + json);
-						AnalyticsManager.Instance.TrackLocalNotificationByDay (day, text);
+						AnalyticsManager.Instance.TrackLocalNotificationByDay (day, textId);
 
 					}
 					if (payload.ContainsKey ("type")) {

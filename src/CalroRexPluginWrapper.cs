@@ -347,11 +347,11 @@ public class CalroRexPluginWrapper : MonoBehaviour
                     {"rewarded_yes_content_hard_no1screen", 8},
                     {"rewarded_no_content_medium_revealed", 9}
                 };
-                int value;
-                if (s_groupIds.TryGetValue(groupStr, out value)) {
+                int groupId;
+                if (s_groupIds.TryGetValue(groupStr, out groupId)) {
                     // Only "rewarded_no_content_easy" maps to its own group. Every other known
                     // string collapses to the medium-no1screen group.
-                    switch (value) {
+                    switch (groupId) {
                         case 5: return ABTestGroup.RewardedNo_ContentEasy;
                         case 1:
                         case 2:

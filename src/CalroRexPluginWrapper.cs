@@ -232,9 +232,9 @@ public class CalroRexPluginWrapper : MonoBehaviour
     public static CalroRexPluginWrapper Instance {
         get {
             if (s_instance == null) {
-                GameObject obj = new GameObject("CalroRexPluginWrapper");
-                DontDestroyOnLoad(obj);
-                s_instance = obj.AddComponent<CalroRexPluginWrapper>();
+                GameObject hostObject = new GameObject("CalroRexPluginWrapper");
+                DontDestroyOnLoad(hostObject);
+                s_instance = hostObject.AddComponent<CalroRexPluginWrapper>();
             }
 
             return s_instance;
@@ -347,11 +347,11 @@ public class CalroRexPluginWrapper : MonoBehaviour
                     {"rewarded_yes_content_hard_no1screen", 8},
                     {"rewarded_no_content_medium_revealed", 9}
                 };
-                int value;
-                if (s_groupIds.TryGetValue(groupStr, out value)) {
+                int groupId;
+                if (s_groupIds.TryGetValue(groupStr, out groupId)) {
                     // Only "rewarded_no_content_easy" maps to its own group. Every other known
                     // string collapses to the medium-no1screen group.
-                    switch (value) {
+                    switch (groupId) {
                         case 5: return ABTestGroup.RewardedNo_ContentEasy;
                         case 1:
                         case 2:
@@ -603,7 +603,7 @@ public class CalroRexPluginWrapper : MonoBehaviour
         }
     }
 
-    private void OnPopupChangeState(bool res)
+    private void OnPopupChangeState(bool opened)
     {
         DebugLogger.Log("AdsBadgeModule OnChangePopupState = " + WindowManager.Instance.GetCountActiveWindows());
         // One active window is treated as the bare game screen. Any additional popup hides the

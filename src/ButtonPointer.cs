@@ -35,15 +35,15 @@ public partial class ButtonPointer : MonoBehaviour, IPointerDownHandler, IPointe
     public void OnPointerUp(PointerEventData eventData)
     {
         Vector2 currentPos = Input.mousePosition;
-        float ScreenMove = Vector2.Distance(currentPos, mousePos);
-        float ScreenTap = 3;
+        float moveDistance = Vector2.Distance(currentPos, mousePos);
+        float tapDistance = 3;
 
 
 #if UNITY_ANDROID
-        ScreenTap = 4.5f;
+        tapDistance = 4.5f;
 #endif
 
-        if (ScreenMove > ScreenTap) {
+        if (moveDistance > tapDistance) {
             longTapPressed = false;
             isPressed = false;
             return;
@@ -60,7 +60,7 @@ public partial class ButtonPointer : MonoBehaviour, IPointerDownHandler, IPointe
 
     public void OnPointUp()
     {
-        if (longTapPressed == false)
+        if (!longTapPressed)
             actionTap.SafeInvoke();
 
         longTapPressed = false;

@@ -39,32 +39,32 @@ public partial class CustomGrid : LayoutGroup
 
     public override void CalculateLayoutInputVertical()
     {
-        RepositChildren();
+        RepositionChildren();
     }
 
-    public void RepositChildren()
+    public void RepositionChildren()
     {
         // Cell width fills the inner width evenly; example: width 500, padding 10+10, 2 columns,
         // spacing 20 give (500-20-20)/2 = 230.
         m_childSize = (rectTransform.rect.width - padding.left - padding.right - (m_columnCount - 1) * m_spacing.x) / m_columnCount;
-        var childs = rectChildren.Select(a => a.GetComponent<CustomGridChild>()).Where(b => b != null);
-        foreach (var ch in childs)
+        var gridChildren = rectChildren.Select(rect => rect.GetComponent<CustomGridChild>()).Where(gridChild => gridChild != null);
+        foreach (var child in gridChildren)
         {
-            if (ch.Index < 0)
+            if (child.Index < 0)
             {
                 // Children with a negative Index are parked off-screen instead of being laid out.
-                ch.transform.rectTransform().anchoredPosition = new Vector2(float.MaxValue, float.MaxValue);
+                child.transform.rectTransform().anchoredPosition = new Vector2(float.MaxValue, float.MaxValue);
                 continue;
             }
-            ch.transform.rectTransform().sizeDelta = new Vector2(m_childSize, m_childSize);
-            ch.transform.rectTransform().pivot = Vector2.up;
-            ch.transform.rectTransform().anchorMin = Vector2.up;
-            ch.transform.rectTransform().anchorMax = Vector2.up;
-            float x = ch.Index % m_columnCount * (m_childSize + m_spacing.x) + padding.left;
+            child.transform.rectTransform().sizeDelta = new Vector2(m_childSize, m_childSize);
+            child.transform.rectTransform().pivot = Vector2.up;
+            child.transform.rectTransform().anchorMin = Vector2.up;
+            child.transform.rectTransform().anchorMax = Vector2.up;
+            float x = child.Index % m_columnCount * (m_childSize + m_spacing.x) + padding.left;
             // Integer division gives the row; the top-left anchor and pivot make downward offsets
             // negative.
-            float y = -ch.Index / m_columnCount *(m_childSize + m_spacing.y) - padding.top;
-            ch.transform.rectTransform().anchoredPosition3D = new Vector3(x, y, 0);
+            float y = -child.Index / m_columnCount *(m_childSize + m_spacing.y) - padding.top;
+            child.transform.rectTransform().anchoredPosition3D = new Vector3(x, y, 0);
         }
 
         {
@@ -78,7 +78,7 @@ public partial class CustomGrid : LayoutGroup
         // A zero cell size means no layout has run yet, so it is computed before use.
         if (m_childSize < 0.1f)
         {
-            RepositChildren();
+            RepositionChildren();
         }
         // Integer division gives the row of the index.
         float y = padding.top + index / m_columnCount * (m_childSize + m_spacing.y) - m_spacing.y;
@@ -89,17 +89,15 @@ public partial class CustomGrid : LayoutGroup
     {
         if (m_childSize < 0.1f)
         {
-            RepositChildren();
+            RepositionChildren();
         }
         float curPos = rectTransform.anchoredPosition.y;
-        int index = (int)((curPos + padding.top)/ (m_childSize + m_spacing.y));
-        return index;
+        return (int)((curPos + padding.top)/ (m_childSize + m_spacing.y));
     }
 
     public float GetPositionForIndex(int index)
     {
-        float y = padding.top + index / m_columnCount * (m_childSize + m_spacing.y) - m_spacing.y;
-        return y;
+        return padding.top + index / m_columnCount * (m_childSize + m_spacing.y) - m_spacing.y;
     }
 
     /// <summary>

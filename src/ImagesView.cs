@@ -206,7 +206,7 @@ public abstract class ImagesView<T> : BaseWindow where T : IViewableImage
                     spare.Remove(viewableImageRenderer);
                 }
             }
-            m_grid.RepositChildren();
+            m_grid.RepositionChildren();
         }
     }
 

@@ -57,14 +57,14 @@ namespace UnityEngine.UI
                 return;
             }
 
-            string[] strings = text.text.Split('\n');
+            string[] lines = text.text.Split('\n');
 
             Vector3 letterOffset;
             // For example, spacing 10 at font size 40 moves each letter 4 units further than the
             // one before it.
             float distance = spacing * text.fontSize / 100;
             float alignmentFactor = 0f;
-            int vCount = 0;
+            int charIndex = 0;
 
             switch (text.alignment)
             {
@@ -85,32 +85,32 @@ namespace UnityEngine.UI
                     break;
             }
 
-            for (int j = 0; j < strings.Length; j++)
+            for (int j = 0; j < lines.Length; j++)
             {
                 // Pulls centered or right-aligned lines back by the added width. For example, 5
                 // letters, distance 4, centered gives (5 − 1) × 4 × 0.5 = 8, so offsets run from
                 // −8 to 8.
-                float halfSize = ((float)strings[j].Length - 1) * distance * alignmentFactor;
-                for (int i = 0; i < strings[j].Length; i++)
+                float lineOffset = (lines[j].Length - 1) * distance * alignmentFactor;
+                for (int i = 0; i < lines[j].Length; i++)
                 {
-                    int count0 = vCount * 6;
-                    int count1 = vCount * 6 + 1;
-                    int count2 = vCount * 6 + 2;
-                    int count3 = vCount * 6 + 3;
-                    int count4 = vCount * 6 + 4;
-                    int count5 = vCount * 6 + 5;
+                    int index0 = charIndex * 6;
+                    int index1 = charIndex * 6 + 1;
+                    int index2 = charIndex * 6 + 2;
+                    int index3 = charIndex * 6 + 3;
+                    int index4 = charIndex * 6 + 4;
+                    int index5 = charIndex * 6 + 5;
                     // Stops once the stream has fewer vertices than the characters counted so far
                     // need.
-                    if (count5 > verts.Count - 1)
+                    if (index5 > verts.Count - 1)
                         return;
-                    UIVertex v0 = verts[count0];
-                    UIVertex v1 = verts[count1];
-                    UIVertex v2 = verts[count2];
-                    UIVertex v3 = verts[count3];
-                    UIVertex v4 = verts[count4];
-                    UIVertex v5 = verts[count5];
+                    UIVertex v0 = verts[index0];
+                    UIVertex v1 = verts[index1];
+                    UIVertex v2 = verts[index2];
+                    UIVertex v3 = verts[index3];
+                    UIVertex v4 = verts[index4];
+                    UIVertex v5 = verts[index5];
 
-                    letterOffset = Vector3.right * (distance * i - halfSize);
+                    letterOffset = Vector3.right * (distance * i - lineOffset);
 
                     v0.position += letterOffset;
                     v1.position += letterOffset;
@@ -119,18 +119,18 @@ namespace UnityEngine.UI
                     v4.position += letterOffset;
                     v5.position += letterOffset;
 
-                    verts[count0] = v0;
-                    verts[count1] = v1;
-                    verts[count2] = v2;
-                    verts[count3] = v3;
-                    verts[count4] = v4;
-                    verts[count5] = v5;
+                    verts[index0] = v0;
+                    verts[index1] = v1;
+                    verts[index2] = v2;
+                    verts[index3] = v3;
+                    verts[index4] = v4;
+                    verts[index5] = v5;
 
-                    vCount++;
+                    charIndex++;
                 }
                 // Skips one six-vertex slot per line break, assuming each newline takes a
                 // character slot in the stream.
-                vCount++;
+                charIndex++;
             }
 
         }

@@ -13,9 +13,9 @@ public class ScreenFormatLayoutElement3_2 : MonoBehaviour
 
         // Only portrait screens close to 2:3 qualify, such as 640×960 at 1.5. Landscape gives a
         // value below 1 and never matches.
-        float scale = Screen.height / (float)Screen.width;
+        float aspectRatio = Screen.height / (float)Screen.width;
 
-        if(scale > 1.49f && scale < 1.51f)
+        if(aspectRatio > 1.49f && aspectRatio < 1.51f)
         {
             // Setting min height as well as preferred height keeps the layout from shrinking the
             // element below the new height.

@@ -13,31 +13,31 @@ public partial class ButtonEffectComponent : MonoBehaviour
 		if(!enabled)
 			return;
 
-		foreach (var element in m_elements)
+		foreach (var effect in m_elements)
 		{
-			if(element.element == null)
+			if(effect.element == null)
 				continue;
 
-			switch (element.buttonEffectType)
+			switch (effect.buttonEffectType)
 			{
 				case ButtonEffectType.Color:
-					element.element.color = element.activeColor;
+					effect.element.color = effect.activeColor;
 					break;
 				case ButtonEffectType.HighlightColor:
-					element.tempColor = element.element.color;
-					element.element.color = element.activeColor;
+					effect.tempColor = effect.element.color;
+					effect.element.color = effect.activeColor;
 					break;
 				case ButtonEffectType.Sprite:
-					((Image)element.element).sprite = element.activeSprite;
+					((Image)effect.element).sprite = effect.activeSprite;
 					break;
 				case ButtonEffectType.OnOff:
-					element.element.gameObject.SetActive(false);
+					effect.element.gameObject.SetActive(false);
 					break;
 				case ButtonEffectType.OffOn:
-					element.element.gameObject.SetActive(true);
+					effect.element.gameObject.SetActive(true);
 					break;
 				case ButtonEffectType.SetBold:
-					((Text)element.element).fontStyle = FontStyle.Bold;
+					((Text)effect.element).fontStyle = FontStyle.Bold;
 					break;
 			}
 		}
@@ -48,30 +48,30 @@ public partial class ButtonEffectComponent : MonoBehaviour
 		if(!enabled)
 			return;
 
-		foreach (var element in m_elements)
+		foreach (var effect in m_elements)
 		{
-			if(element.element == null)
+			if(effect.element == null)
 				continue;
 
-			switch (element.buttonEffectType)
+			switch (effect.buttonEffectType)
 			{
 				case ButtonEffectType.Color:
-					element.element.color = element.defaultColor;
+					effect.element.color = effect.defaultColor;
 					break;
 				case ButtonEffectType.HighlightColor:
-					element.element.color = element.tempColor;
+					effect.element.color = effect.tempColor;
 					break;
 				case ButtonEffectType.Sprite:
-					((Image)element.element).sprite = element.defaultSprite;
+					((Image)effect.element).sprite = effect.defaultSprite;
 					break;
 				case ButtonEffectType.OnOff:
-					element.element.gameObject.SetActive(true);
+					effect.element.gameObject.SetActive(true);
 					break;
 				case ButtonEffectType.OffOn:
-					element.element.gameObject.SetActive(false);
+					effect.element.gameObject.SetActive(false);
 					break;
 				case ButtonEffectType.SetBold:
-					((Text)element.element).fontStyle = FontStyle.Normal;
+					((Text)effect.element).fontStyle = FontStyle.Normal;
 					break;
 			}
 		}

@@ -42,12 +42,12 @@ public class IosBackSwipeComponent : MonoBehaviour, IDragHandler, IBeginDragHand
 		List<RaycastResult> hits = new List<RaycastResult>();
 		raycaster.Raycast(eventData, hits);
 		
-		bool findSelf = false;
+		bool foundSelf = false;
 		// Raycast results come sorted front to back, so the hit just after this object is the
 		// element directly beneath it; only that one receives the click.
 		for(int i=0; i<hits.Count; ++i)
 		{
-			if(findSelf)
+			if(foundSelf)
 			{
 				RaycastResult hit = hits[i];
 				// Sends the message upward so a parent can handle the click when the hit object
@@ -57,7 +57,7 @@ public class IosBackSwipeComponent : MonoBehaviour, IDragHandler, IBeginDragHand
 			}
 			
 			if(hits[i].gameObject == this.gameObject)
-				findSelf = true;
+				foundSelf = true;
 		}
     }
 

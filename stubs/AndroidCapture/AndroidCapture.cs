@@ -9,7 +9,7 @@ public static class AndroidCapture
     private static readonly List<string> s_frames = new List<string>();
     private static string s_folder;
     private static Action<string> s_handler;
-    private static int s_files;
+    private static int s_fileCount;
 
     // The share type the last session was opened with, and the video it made (stand-in only).
     public static int ShareType { get; private set; }
@@ -27,7 +27,7 @@ public static class AndroidCapture
         s_handler = handler;
         ShareType = shareType;
         s_frames.Clear();
-        s_files = 0;
+        s_fileCount = 0;
     }
 
     public static void AddFrame(byte[] png)
@@ -43,7 +43,7 @@ public static class AndroidCapture
             Debug.LogWarning("AndroidCapture: a frame before Init is dropped.");
             return;
         }
-        string name = "frame_" + (s_files++).ToString("D5") + ".png";
+        string name = "frame_" + (s_fileCount++).ToString("D5") + ".png";
         File.WriteAllBytes(Path.Combine(s_folder, name), png);
         for (int i = 0; i < count; i++)
         {

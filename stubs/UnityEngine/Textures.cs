@@ -213,8 +213,8 @@ namespace UnityEngine
                 int target = (m_Height - 1 - row) * m_Width;
                 for (int x = 0; x < m_Width; x++)
                 {
-                    int s = source + x * 4;
-                    m_Pixels[target + x] = Store(new Color32(bytes[s], bytes[s + 1], bytes[s + 2], bytes[s + 3]));
+                    int offset = source + x * 4;
+                    m_Pixels[target + x] = Store(new Color32(bytes[offset], bytes[offset + 1], bytes[offset + 2], bytes[offset + 3]));
                 }
             }
             return true;
@@ -233,13 +233,13 @@ namespace UnityEngine
                 for (int x = 0; x < m_Width; x++)
                 {
                     Color32 c = m_Pixels[source + x];
-                    int t = target + x * channels;
-                    bytes[t] = c.r;
-                    bytes[t + 1] = c.g;
-                    bytes[t + 2] = c.b;
+                    int offset = target + x * channels;
+                    bytes[offset] = c.r;
+                    bytes[offset + 1] = c.g;
+                    bytes[offset + 2] = c.b;
                     if (withAlpha)
                     {
-                        bytes[t + 3] = c.a;
+                        bytes[offset + 3] = c.a;
                     }
                 }
             }

@@ -203,15 +203,15 @@ namespace UnityEngine.EventSystems
         public static void Pinch(GameObject target, float scale, Vector2 delta, int frames)
         {
             Vector2 centre = ScreenPoint(target), half = new Vector2(100f, 0f);
-            Vector2 a = centre - half, b = centre + half;
+            Vector2 left = centre - half, right = centre + half;
             for (int i = 1; i <= frames; i++)
             {
                 float t = (float)i / frames;
                 Vector2 mid = centre + delta * t, spread = half * Mathf.Lerp(1f, scale, t);
-                Input.SetTouches(new Touch { position = mid - spread, deltaPosition = mid - spread - a },
-                    new Touch { position = mid + spread, deltaPosition = mid + spread - b });
-                a = mid - spread;
-                b = mid + spread;
+                Input.SetTouches(new Touch { position = mid - spread, deltaPosition = mid - spread - left },
+                    new Touch { position = mid + spread, deltaPosition = mid + spread - right });
+                left = mid - spread;
+                right = mid + spread;
                 EngineLoop.RunFrame();
             }
             Input.SetTouches();

@@ -80,9 +80,9 @@ namespace UnityEngine.Networking.Match
         {
             try
             {
-                string[] f = File.ReadAllLines(PathOf(id));
-                return new Entry { Name = f[0], Size = uint.Parse(f[1]), Advertise = bool.Parse(f[2]), Password = f[3],
-                    Domain = int.Parse(f[4]), Port = int.Parse(f[5]), Players = int.Parse(f[6]) };
+                string[] lines = File.ReadAllLines(PathOf(id));
+                return new Entry { Name = lines[0], Size = uint.Parse(lines[1]), Advertise = bool.Parse(lines[2]), Password = lines[3],
+                    Domain = int.Parse(lines[4]), Port = int.Parse(lines[5]), Players = int.Parse(lines[6]) };
             }
             catch (Exception e) when (e is IOException || e is IndexOutOfRangeException || e is FormatException)
             {

@@ -59,7 +59,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
         if (m_currentIndexAfterUpdateSettings < 0)
             m_currentIndexAfterUpdateSettings = 0;
 
-        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == 0)
+        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == MainMenuPage.None)
         {
             MainMenu.LastPage = MainMenuPage.Library;
             if (m_currentIndexAfterUpdateSettings < 2)

@@ -126,7 +126,7 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
 
         // Banners are toggled only when returning to this tab or on the first show; elsewhere
         // their state is left alone.
-        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == 0)//Когда последняя страница была MainMenu.LastPage == GetMenuPage() или текущая страница - MainMenu.LastPage == 0
+        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == MainMenuPage.None)//Когда последняя страница была MainMenu.LastPage == GetMenuPage() или текущая страница - MainMenu.LastPage == MainMenuPage.None
         {
             if (index == 0)
             {

@@ -573,7 +573,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             return;
         }
 
-        DataManager.Instance.GetImageAsset(imageInfo, (res, str, tex) =>
+        DataManager.Instance.GetImageAsset(imageInfo, (loaded, id, tex) =>
         {
             // The texture is always stored, but the coloured preview and listeners are refreshed
             // only when today's image is new or was missing before.

@@ -290,11 +290,11 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
             }
             else
             {
-                DataManager.Instance.GetImageAsset(this.m_viewableInfo, delegate (bool res, string id, Texture2D tex)
+                DataManager.Instance.GetImageAsset(this.m_viewableInfo, delegate (bool loaded, string id, Texture2D tex)
                 {
                     // The tile may be destroyed or hidden before the asset arrives. A hidden tile
                     // keeps m_loadedIcon false, so a later call loads again.
-                    if (res && this != null && this.isActiveAndEnabled)
+                    if (loaded && this != null && this.isActiveAndEnabled)
                     {
                         try
                         {
@@ -351,13 +351,13 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                 });
                 if (m_viewableInfo.Is3D)
                 {
-                    DataManager.Instance.GetImageAsset3D(m_viewableInfo, delegate (bool res, CustomVox vox)
+                    DataManager.Instance.GetImageAsset3D(m_viewableInfo, delegate (bool loaded, CustomVox vox)
                     {
                         // Checked again because the tile may have been re-initialised with a 2D
                         // image before the vox arrived.
                         if (m_viewableInfo.Is3D)
                         {
-                            if (res && this != null)
+                            if (loaded && this != null)
                             {
                                 is3dAssetLoaded = true;
                                 if (isPreviewLoaded)

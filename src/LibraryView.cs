@@ -732,9 +732,9 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
                     m_loadIcon = false;
                     return;
                 }
-                DataManager.Instance.GetImageAsset(m_viewableInfo, (res, id, tex) =>
+                DataManager.Instance.GetImageAsset(m_viewableInfo, (loaded, id, tex) =>
                 {
-                    if (res && this != null && isActiveAndEnabled)
+                    if (loaded && this != null && isActiveAndEnabled)
                     {
                         try
                         {

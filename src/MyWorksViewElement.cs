@@ -123,7 +123,7 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
         if (m_image.texture == null && m_viewableInfo != null)
         {
             m_imageWaiter.SetActive(true);
-            DataManager.Instance.GetImageAsset(m_swd.ImageInfo, (res, id, texture) =>
+            DataManager.Instance.GetImageAsset(m_swd.ImageInfo, (loaded, id, texture) =>
             {
                 if (m_image == null || m_swd == null ||
                     m_imageWaiter == null)
@@ -131,7 +131,7 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
 
                 // The result is dropped if the cell became inactive while loading; the waiter
                 // stays on until a later load.
-                if (res && isActiveAndEnabled)
+                if (loaded && isActiveAndEnabled)
                 {
                     m_image.texture = texture;
                     m_image.enabled = true;

@@ -71,10 +71,10 @@ public class PhotosViewElement : ViewableImageRenderer<PhotoInfo>
         }
         PhotoInfo photo = m_viewableInfo;
         var info = new ImageInfo(photo.Id, photo.Source.ToString().ToLower());
-        DataManager.Instance.GetImageAsset(info, (res, id, texture) =>
+        DataManager.Instance.GetImageAsset(info, (loaded, id, texture) =>
         {
             // A recycled cell drops the picture of the photo it showed before.
-            if (this == null || m_viewableInfo != photo || !res)
+            if (this == null || m_viewableInfo != photo || !loaded)
             {
                 return;
             }

@@ -316,8 +316,8 @@ public class BonusView : LibrarySubPageView
     {
         m_bigPreview.Close();
 
-        DialogToolWrapper.ShowDeleteDialog(res => {
-            if (res)
+        DialogToolWrapper.ShowDeleteDialog(confirmed => {
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.Delete(saveId);

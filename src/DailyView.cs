@@ -449,9 +449,9 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog((res) =>
+        DialogToolWrapper.ShowDeleteDialog((confirmed) =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.Delete(saveId);

@@ -298,9 +298,9 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog((res) =>
+        DialogToolWrapper.ShowDeleteDialog((confirmed) =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.Delete(saveId);

@@ -196,9 +196,9 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 ImageInfo info = MainManager.Instance.SavedWorksList.LoadById(saveId).ImageInfo;

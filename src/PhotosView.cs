@@ -224,9 +224,9 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
     public void DeleteAction(string photoId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.DeletePhoto(photoId);
@@ -256,9 +256,9 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
     public void CleanAction(string photoId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 // Clears only the photo's saved progress and keeps the photo in the list.
                 MainManager.Instance.SavedWorksList.DeletePhotoSavedWork(photoId);

@@ -402,9 +402,9 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                 m_3dMark.SetActive(false);
                 // swd is set both from the return value and in the callback. A null save falls
                 // back to the plain preview with no filter.
-                swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData obj)
+                swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData loadedSave)
                 {
-                    swd = obj;
+                    swd = loadedSave;
                     if (swd != null && this != null)
                     {
                         m_imageWaiter.SetActive(false);

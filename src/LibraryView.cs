@@ -802,21 +802,21 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
         {
             m_imageWaiter.SetActive(true);
             m_3dMark.SetActive(false);
-            ISavedWorkData swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, (obj) =>
+            ISavedWorkData swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, (save) =>
             {
-                if (obj != null && this != null)
+                if (save != null && this != null)
                 {
                     m_imageWaiter.SetActive(false);
-                    m_3dMark.SetActive(obj.ImageInfo.Is3D);
-                    resTex.LoadImage(obj.Preview);
+                    m_3dMark.SetActive(save.ImageInfo.Is3D);
+                    resTex.LoadImage(save.Preview);
                     m_image.material.SetTexture("_ResTex", resTex);
-                    m_completedMark.SetActive(obj.Completed);
+                    m_completedMark.SetActive(save.Completed);
 
-                    Texture2D tex = MainManager.Instance.FilterManager.GetFilter(obj.FilterId);
-                    if (tex != null)
+                    Texture2D filter = MainManager.Instance.FilterManager.GetFilter(save.FilterId);
+                    if (filter != null)
                     {
                         m_filterImage.material.mainTextureScale = new Vector2(resTex.width, resTex.height);
-                        m_filterImage.texture = tex;
+                        m_filterImage.texture = filter;
                         m_filterImage.enabled = true;
                     }
                     else
@@ -831,7 +831,7 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
                     Destroy(resTex);
                 }
 
-                if (obj == null)
+                if (save == null)
                 {
                     m_imageWaiter.SetActive(false);
                     m_3dMark.SetActive(m_viewableInfo.Is3D);

@@ -89,9 +89,9 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
         m_completedTick.SetActive(false);
         // The markers stay hidden until the save loads asynchronously; the callback then replaces
         // m_swd and starts the image load.
-        m_swd = MainManager.Instance.SavedWorksList.LoadById(m_viewableInfo.Id, obj =>
+        m_swd = MainManager.Instance.SavedWorksList.LoadById(m_viewableInfo.Id, loadedSave =>
         {
-            m_swd = obj;
+            m_swd = loadedSave;
             // A null field here means the cell was destroyed before the load finished.
             if (m_completedTick == null)
                 return;

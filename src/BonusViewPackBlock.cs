@@ -50,9 +50,9 @@ public class BonusViewPackBlock : MonoBehaviour
         get { return m_titleBlock.sizeDelta.y + (!m_childsBlock.gameObject.activeSelf ? 0.0f : m_grid.SizeY); }
     }
 
-    public void Init(string packName, List<BonusImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del)
+    public void Init(string packName, List<BonusImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate getFreeElement)
     {
-        GetFreeBonusViewElement = del;
+        GetFreeBonusViewElement = getFreeElement;
         m_defaultElementsParent = defaultElementsParent;
         m_imageInfos = imageInfos;
         m_title.text = LocalizationManager.Instance.GetString(packName).ToUpper();
@@ -82,24 +82,24 @@ public class BonusViewPackBlock : MonoBehaviour
     {
         if (m_childsBlock.gameObject.activeSelf)
         {
-            RectTransform tr = m_childsBlock;
+            RectTransform rectTransform = m_childsBlock;
             Vector2 realPos = new Vector2();
             // Sums anchored offsets up to the BonusView ancestor to get the block's position
             // within the scroll content.
-            while (tr.GetComponent<BonusView>() == null)
+            while (rectTransform.GetComponent<BonusView>() == null)
             {
-                realPos += tr.anchoredPosition;
-                tr = (RectTransform)tr.parent;
+                realPos += rectTransform.anchoredPosition;
+                rectTransform = (RectTransform)rectTransform.parent;
             }
 
-            Rect rt = m_foldImage.canvas.transform.GetRectTransform().rect;
+            Rect canvasRect = m_foldImage.canvas.transform.GetRectTransform().rect;
             for (int i = 0; i < m_imageInfos.Count; i++)
             {
                 float pos = -m_grid.GetPositionForIndex(i);
                 float posInView = pos + realPos.y;
                 // Rows more than 1000 units above the top or below the bottom of the canvas count
                 // as off-screen, so a margin around the screen stays loaded.
-                if (posInView > 1000.0f || posInView < -rt.height - 1000.0f)
+                if (posInView > 1000.0f || posInView < -canvasRect.height - 1000.0f)
                 {
                     if (m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
@@ -116,14 +116,14 @@ public class BonusViewPackBlock : MonoBehaviour
                 {
                     if (!m_elements.ContainsKey(m_imageInfos[i].Id))
                     {
-                        BonusViewElement el = GetFreeBonusViewElement();
-                        el.State = BonusViewElement.BusynessState.Busy;
+                        BonusViewElement element = GetFreeBonusViewElement();
+                        element.State = BonusViewElement.BusynessState.Busy;
                         // Detaching first makes the element join the grid as a fresh child.
-                        el.transform.SetParent(null);
-                        el.transform.SetParent(m_grid.transform);
-                        el.Init(m_imageInfos[i]);
-                        el.LoadContent(0);
-                        m_elements.Add(m_imageInfos[i].Id, el);
+                        element.transform.SetParent(null);
+                        element.transform.SetParent(m_grid.transform);
+                        element.Init(m_imageInfos[i]);
+                        element.LoadContent(0);
+                        m_elements.Add(m_imageInfos[i].Id, element);
                         // Index is set after Add so CustomGrid places the element in cell i.
                         m_elements[m_imageInfos[i].Id].Index = i;
                     }

@@ -153,18 +153,18 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             foreach (var group in m_groupsByDate)
             {
                 bool isCurrentMonth = DateTime.Today.Year == group.Key.Year && DateTime.Today.Month == group.Key.Month;
-                List<DailyImageInfo> groupToList = group.ToList();
+                List<DailyImageInfo> monthImages = group.ToList();
                 // Exact date match, so DateTime on the image must be midnight-based like
                 // DateTime.Today.
-                DailyImageInfo todayImage = groupToList.FirstOrDefault(a => a.DateTime == DateTime.Today);
+                DailyImageInfo todayImage = monthImages.FirstOrDefault(a => a.DateTime == DateTime.Today);
                 if (todayImage != null)
                 {
                     // Today's picture is removed from its month so it does not appear twice, once
                     // in the grid and once on the today panel.
-                    groupToList.Remove(todayImage);
+                    monthImages.Remove(todayImage);
                 }
 
-                if (groupToList.Count == 0)
+                if (monthImages.Count == 0)
                 {
                     // A month whose only picture is today's gets no block.
                     continue;
@@ -173,7 +173,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
                 if (!m_monthBlocks.ContainsKey(group.Key))
                 {
                     var block = Instantiate(m_monthBlockPrefab, m_monthBlockPrefab.transform.parent);
-                    block.Init(group.Key, groupToList, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
+                    block.Init(group.Key, monthImages, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
                     block.gameObject.SetActive(true);
                     block.OnSizeChanged += ResizeAll;
                     m_monthBlocks.Add(group.Key, block);
@@ -182,7 +182,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
                 {
                     // Existing blocks are reused and re-initialised, so calling Init again does
                     // not duplicate month blocks.
-                    m_monthBlocks[group.Key].Init(group.Key, groupToList, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
+                    m_monthBlocks[group.Key].Init(group.Key, monthImages, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
                 }
             }
 
@@ -681,10 +681,10 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             }
 
             // The wide daily banner is preferred and the normal one is the fallback.
-            var banner = banners.FirstOrDefault(banner1 => banner1 != null && banner1.BannerType == TopBannerTypes.DailyForDailyTabWide);
+            var banner = banners.FirstOrDefault(candidate => candidate != null && candidate.BannerType == TopBannerTypes.DailyForDailyTabWide);
             if (banner == null)
             {
-                banner = banners.FirstOrDefault(banner1 => banner1 != null && banner1.BannerType == TopBannerTypes.DailyForDailyTab);  
+                banner = banners.FirstOrDefault(candidate => candidate != null && candidate.BannerType == TopBannerTypes.DailyForDailyTab);  
             }
 
             var dailyBanner = banner as TopBannerDailyForDailyTab;

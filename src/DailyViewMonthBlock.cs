@@ -57,9 +57,9 @@ public class DailyViewMonthBlock : MonoBehaviour
         }
     }
 
-    public void Init(DateTime dateTime, List<DailyImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate del, bool thisMonth)
+    public void Init(DateTime dateTime, List<DailyImageInfo> imageInfos, Transform defaultElementsParent, GetFreeElementDelegate getFreeElement, bool thisMonth)
     {
-        GetFreeDailyViewElement = del;
+        GetFreeDailyViewElement = getFreeElement;
         m_defaultElementsParent = defaultElementsParent;
         m_imageInfos = imageInfos;
         // Month keys are zero-padded to two digits, e.g. March gives "month_03".
@@ -70,11 +70,11 @@ public class DailyViewMonthBlock : MonoBehaviour
         {
             ChangeFoldState(FoldState.Unfolded);
         }
-        int savedImagesCountFromList = MainManager.Instance.SavedWorksList.GetSavedImagesCountFromList(imageInfos.Select(a => a.Id).ToList());
+        int savedCount = MainManager.Instance.SavedWorksList.GetSavedImagesCountFromList(imageInfos.Select(a => a.Id).ToList());
         // The denominator is the number of days in the month, not the number of pictures in the
         // list. A February of a non-leap year shows "x/28".
         int daysInMonth = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
-        m_progressText.text = savedImagesCountFromList + "/" + daysInMonth;
+        m_progressText.text = savedCount + "/" + daysInMonth;
         // Rows rounded up. With 2 columns, 7 images give (7+1)/2 = 4 rows; with 3 columns, (7+2)/3 = 3.
         m_grid.RowCount = (m_imageInfos.Count + m_grid.ColumnCount - 1) / m_grid.ColumnCount;
     }

@@ -378,11 +378,11 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
         // from the template tab under the same parent.
         if (CalroRexPluginWrapper.Instance.GetAbTestCatGroup() == ABTestCatGroup.test_categories_displayed)
         {
-            DataManager.Instance.GetCategories(false, (CategoriesInfo list) =>
+            DataManager.Instance.GetCategories(false, (CategoriesInfo categories) =>
             {
                 ListCategoryTab = new List<CategoryTab>();
                 
-                foreach (CategoryInfo entry in list.CategoriesSorted)
+                foreach (CategoryInfo entry in categories.CategoriesSorted)
                 {
                     CategoryTab category = Instantiate(m_categoryTab, m_categoryTab.transform.parent);
                     ListCategoryTab.Add(category);

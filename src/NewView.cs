@@ -39,9 +39,9 @@ public sealed class NewView : LibrarySubPageView
         // Every element must be a NewViewElement.
         if (!this.m_subscribed)
         {
-            foreach (ViewableImageRenderer<ImageInfo> viewableImageRenderer in this.m_elements)
+            foreach (ViewableImageRenderer<ImageInfo> element in this.m_elements)
             {
-                ((NewViewElement)viewableImageRenderer).OnImpressed += this.MarkAsImpressed;
+                ((NewViewElement)element).OnImpressed += this.MarkAsImpressed;
             }
             this.m_subscribed = true;
             // The first-library event is sent at most once and never for users flagged

@@ -55,9 +55,9 @@ public class PopularView : LibrarySubPageView
 
     private void Reset()
     {
-        foreach (ViewableImageRenderer<ImageInfo> viewableImageRenderer in this.m_elements)
+        foreach (ViewableImageRenderer<ImageInfo> element in this.m_elements)
         {
-            viewableImageRenderer.Index = -1;
+            element.Index = -1;
         }
     }
 }

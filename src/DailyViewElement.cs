@@ -32,11 +32,9 @@ public class DailyViewElement : NewViewElement
         // Awake.
         if (!_materialsInited)
         {
-            Material filterMaterial = new Material(Shader.Find("My/SimpleTiledShader"));
-            (m_filterImage).material = filterMaterial;
+            m_filterImage.material = new Material(Shader.Find("My/SimpleTiledShader"));
 
-            Material mat = new Material(Shader.Find("My/GrayAndResComposeShader"));
-            (m_image).material = mat;
+            m_image.material = new Material(Shader.Find("My/GrayAndResComposeShader"));
 
             _materialsInited = true;
         }

@@ -23,7 +23,6 @@ public class InProgressView : MyWorksSubPageView
     public override void Init(List<SavedWorkInfo> images)
     {
         // This tab lists only works not yet completed.
-        List<SavedWorkInfo> localList = images.FindAll(info => !info.Completed);
-        base.Init(localList);
+        base.Init(images.FindAll(info => !info.Completed));
     }
 }

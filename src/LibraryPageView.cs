@@ -397,7 +397,7 @@ public class LibraryPageView : PageViewContainer<LibrarySubPageView>
         }
 
         bool isLibraryView = m_subViews.Any((LibrarySubPageView view) => view.GetMenuPage() == page);
-        if (isLibraryView == false)
+        if (!isLibraryView)
         {
         // Banners show only while the main sub-view's index after the settings update is below 2.
         if (m_mainSubView.CurrentIndexAfterUpdateSettings < 2)

@@ -61,8 +61,7 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
         {
             // The cast assumes every element was made from the MyWorksViewElement prefab returned
             // by GetPrefab.
-            MyWorksViewElement myWorksElement = (MyWorksViewElement)element;
-            myWorksElement.ForceUpdateIfThis(workId, id);
+            ((MyWorksViewElement)element).ForceUpdateIfThis(workId, id);
         }
     }
 

@@ -59,7 +59,7 @@ public sealed class NewView : LibrarySubPageView
         base.OnDestroy();
         // Impression counts collected by MarkAsImpressed are written to disk when the view is
         // destroyed.
-        Serializer.SaveToFile<ImageCounters>(AppPathsConfig.ImageCountersPath, this.m_libraryPageView.ImageCounters, false);
+        Serializer.SaveToFile(AppPathsConfig.ImageCountersPath, this.m_libraryPageView.ImageCounters, false);
     }
 
     private void MarkAsImpressed(ImageInfo imageInfo)

@@ -278,8 +278,7 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
             foreach (var element in m_elements)
             {
                 // The cast assumes every element was made from the PhotosViewElement prefab.
-                PhotosViewElement photosViewElement = (PhotosViewElement)element;
-                photosViewElement.ForceUpdateIfThis(workId, id);
+                ((PhotosViewElement)element).ForceUpdateIfThis(workId, id);
             }
     }
 }

@@ -31,14 +31,14 @@ public class PopularView : LibrarySubPageView
     {
         List<ImageInfo> images = base.FilterAndOrderImages(imagesInfo);
         // OrderByDescending is stable, so pictures with equal popularity keep the base order.
-        return images.OrderByDescending((ImageInfo info) => info.Popularity).ToList<ImageInfo>();
+        return images.OrderByDescending(info => info.Popularity).ToList();
     }
 
     public override void Init(List<ImageInfo> images)
     {
         base.Init(images);
         // If every popularity is zero, or the list is empty, bundled pictures are shown instead.
-        if (images.All((ImageInfo a) => a.Popularity == 0))
+        if (images.All(a => a.Popularity == 0))
         {
             DataManager.Instance.GetEmbeddedImages(delegate (ImagesInfo embeddedImages)
             {

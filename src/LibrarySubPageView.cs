@@ -173,24 +173,24 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
 
     protected virtual List<ImageInfo> FilterAndOrderImages(ImagesInfo imagesInfo)
     {
-        List<ImageInfo> res = new List<ImageInfo>();
+        List<ImageInfo> images = new List<ImageInfo>();
         if (!AppData.Hide3D && !AppData.HideCompleted)
         {
-            res.AddRange(imagesInfo.Images);
+            images.AddRange(imagesInfo.Images);
         }
         else if (AppData.Hide3D && !AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !a.Is3D);
+            images = imagesInfo.Images.FindAll((a) => !a.Is3D);
         }
         else if (!AppData.Hide3D && AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
+            images = imagesInfo.Images.FindAll((a) => !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
         }
         else if (AppData.Hide3D && AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !a.Is3D && !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
+            images = imagesInfo.Images.FindAll((a) => !a.Is3D && !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
         }
-        return res;
+        return images;
     }
 
     protected override void ClickElementHandler(ImageInfo image, ViewableImageRenderer<ImageInfo> renderer)
@@ -444,8 +444,8 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
             var cutDate = AppData.DateOnFirstLauch;
             for (int i = 0; i < actualImages.Count; i++)
             {
-                string imageName = actualImages[i].Id;
-                var idDate = imageName.Remove(8);
+                string imageId = actualImages[i].Id;
+                var idDate = imageId.Remove(8);
                 var date = int.Parse(idDate);
                 if (date <= cutDate)
                 {

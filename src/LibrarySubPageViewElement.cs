@@ -444,11 +444,11 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    private void OnEnableDebugTextsHandler(bool val)
+    private void OnEnableDebugTextsHandler(bool show)
     {
         if (this.m_title != null)
         {
-            this.m_title.gameObject.SetActive(val);
+            this.m_title.gameObject.SetActive(show);
         }
     }
 

@@ -948,11 +948,11 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
         m_needReload = false;
     }
 
-    private void OnEnableDebugTextsHandler(bool val)
+    private void OnEnableDebugTextsHandler(bool show)
     {
         if (m_title != null)
         {
-            m_title.gameObject.SetActive(val);
+            m_title.gameObject.SetActive(show);
         }
     }
 

@@ -192,12 +192,12 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
         }
     }
 
-    private void OnEnableDebugTextsHandler(bool val)
+    private void OnEnableDebugTextsHandler(bool show)
     {
         if (m_title == null)
             return;
 
-        m_title.gameObject.SetActive(val);
+        m_title.gameObject.SetActive(show);
     }
 
     protected override void OnEnable()

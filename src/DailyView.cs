@@ -505,11 +505,11 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
         string saveId = MainManager.Instance.SavedWorksList.LastSaveOfImageIdWithCompleted(imageInfo.Id);
 
         // Assumes a save exists; callers reach here only after finding one.
-        ISavedWorkData swd = MainManager.Instance.SavedWorksList.Load(SavedWorksList.GetPathToSave(saveId));
+        ISavedWorkData savedWork = MainManager.Instance.SavedWorksList.Load(SavedWorksList.GetPathToSave(saveId));
         MainMenu.LastPage = MainMenuPage.Daily;
-        MainMenu.ImageId = swd.ImageInfo.Id;
-        MainMenu.WorkId = swd.Id;
-        MainManager.Instance.StartWorkbook(swd, ImageOpenType.Continued, () =>
+        MainMenu.ImageId = savedWork.ImageInfo.Id;
+        MainMenu.WorkId = savedWork.Id;
+        MainManager.Instance.StartWorkbook(savedWork, ImageOpenType.Continued, () =>
         {
             m_lock = false;
         });
@@ -518,33 +518,33 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
     private void SelectPreview(string saveId, ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
     {
-        ISavedWorkData swd = null;
+        ISavedWorkData savedWork = null;
         if (saveId != null)
         {
-            swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
+            savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
         }
         if (preview != null)
         {
-            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, swd);
+            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, savedWork);
         }
         else
         {            
             // With no renderer the preview is built a frame later, anchored to the today start
             // button and using the passed texture.
-            CoroutineController.Instance.StartCoroutine(SelectPreviewDeferred(swd, preview, tex));
+            CoroutineController.Instance.StartCoroutine(SelectPreviewDeferred(savedWork, preview, tex));
         }
     }
 
-    private IEnumerator SelectPreviewDeferred(ISavedWorkData swd,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
+    private IEnumerator SelectPreviewDeferred(ISavedWorkData savedWork,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
     {
         yield return null;
         if (preview != null)
         {
-            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, swd);
+            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, savedWork);
         }
         else
         {
-            m_bigPreview.Init(m_startToday, tex, false, swd);
+            m_bigPreview.Init(m_startToday, tex, false, savedWork);
         }
     }
 
@@ -591,14 +591,14 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
             if (!string.IsNullOrEmpty(saveId))
             {
-                var swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
-                if (swd != null)
+                var savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
+                if (savedWork != null)
                 {
                     // The 1x1 size is a placeholder; LoadImage resizes the texture to the saved
                     // preview's encoded size.
                     Destroy(m_todayPicColored);
                     m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
-                    m_todayPicColored.LoadImage(swd.Preview);
+                    m_todayPicColored.LoadImage(savedWork.Preview);
                 }
             }
             else
@@ -636,12 +636,12 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
         if (!string.IsNullOrEmpty(saveId))
         {
-            var swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
-            if (swd != null)
+            var savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
+            if (savedWork != null)
             {
                 Destroy(m_todayPicColored);
                 m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
-                m_todayPicColored.LoadImage(swd.Preview);
+                m_todayPicColored.LoadImage(savedWork.Preview);
             }
         }
         else

@@ -395,24 +395,24 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
             resTex.filterMode = m_viewableInfo.Is3D ? FilterMode.Bilinear : FilterMode.Point;
             if (m_saveId != null)
             {
-                ISavedWorkData swd = null;
+                ISavedWorkData savedWork = null;
 
                 m_imageWaiter.SetActive(true);
                 m_completedMark.SetActive(false);
                 m_3dMark.SetActive(false);
-                // swd is set both from the return value and in the callback. A null save falls
+                // savedWork is set both from the return value and in the callback. A null save falls
                 // back to the plain preview with no filter.
-                swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData loadedSave)
+                savedWork = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData loadedSave)
                 {
-                    swd = loadedSave;
-                    if (swd != null && this != null)
+                    savedWork = loadedSave;
+                    if (savedWork != null && this != null)
                     {
                         m_imageWaiter.SetActive(false);
-                        m_3dMark.SetActive(swd.ImageInfo.Is3D);
-                        resTex.LoadImage(swd.Preview);
+                        m_3dMark.SetActive(savedWork.ImageInfo.Is3D);
+                        resTex.LoadImage(savedWork.Preview);
                         m_image.material.SetTexture("_ResTex", resTex);
-                        m_completedMark.SetActive(swd.Completed);
-                        Texture2D filter = MainManager.Instance.FilterManager.GetFilter(swd.FilterId);
+                        m_completedMark.SetActive(savedWork.Completed);
+                        Texture2D filter = MainManager.Instance.FilterManager.GetFilter(savedWork.FilterId);
                         if (filter != null)
                         {
                             // The filter repeats once per preview pixel. For example, a 64x64
@@ -431,7 +431,7 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                     {
                         UnityEngine.Object.Destroy(resTex);
                     }
-                    if (swd == null && this != null)
+                    if (savedWork == null && this != null)
                     {
                         m_imageWaiter.SetActive(false);
                         m_3dMark.SetActive(m_viewableInfo.Is3D);

@@ -135,20 +135,20 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
         }
     }
 
-    private void SelectPreview(ViewableImageRenderer<PhotoInfo> preview, ISavedWorkData swd)
+    private void SelectPreview(ViewableImageRenderer<PhotoInfo> preview, ISavedWorkData savedWork)
     {
-        // swd may be null for a photo without a save.
-        m_bigPreview.Init((RectTransform)preview.transform, preview.Texture, false, swd);
+        // savedWork may be null for a photo without a save.
+        m_bigPreview.Init((RectTransform)preview.transform, preview.Texture, false, savedWork);
     }
 
-    public void DrawAction(PhotoInfo photoInfo, ISavedWorkData swd)
+    public void DrawAction(PhotoInfo photoInfo, ISavedWorkData savedWork)
     {
         if (!m_lock && m_currentRowIndex >= 0)
         {
             m_lock = true;
             // Photos without a save get a sheet with no Restart, since there is no progress to
             // reset.
-            if (swd == null)
+            if (savedWork == null)
             {
                 ActionSheetWrapper.ShowEmptyPhotoActionSheet(a =>
                 {
@@ -173,7 +173,7 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
                     switch (a)
                     {
                         case ActionSheetResult.Continue:
-                            LoadSavedImage(swd.Id);
+                            LoadSavedImage(savedWork.Id);
                             break;
                         case ActionSheetResult.Restart:
                             // Restart on a photo starts a new workbook and then clears the photo's

@@ -13,7 +13,7 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
     [SerializeField] private GameObject m_completedTick;
     [SerializeField] private RawImage m_filterImage;
     [SerializeField] private GameObject m_3dMark;
-    private ISavedWorkData m_swd;
+    private ISavedWorkData m_savedWork;
     private bool m_needReload;
 
     public override bool Loaded
@@ -88,18 +88,18 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
         m_3dMark.SetActive(false);
         m_completedTick.SetActive(false);
         // The markers stay hidden until the save loads asynchronously; the callback then replaces
-        // m_swd and starts the image load.
-        m_swd = MainManager.Instance.SavedWorksList.LoadById(m_viewableInfo.Id, loadedSave =>
+        // m_savedWork and starts the image load.
+        m_savedWork = MainManager.Instance.SavedWorksList.LoadById(m_viewableInfo.Id, loadedSave =>
         {
-            m_swd = loadedSave;
+            m_savedWork = loadedSave;
             // A null field here means the cell was destroyed before the load finished.
             if (m_completedTick == null)
                 return;
 
-            if (m_swd != null)
+            if (m_savedWork != null)
             {
-                m_completedTick.SetActive(m_swd.Completed);
-                m_3dMark.SetActive(m_swd.ImageInfo.Is3D);
+                m_completedTick.SetActive(m_savedWork.Completed);
+                m_3dMark.SetActive(m_savedWork.ImageInfo.Is3D);
             }
             else
             {
@@ -116,16 +116,16 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
     /// </summary>
     protected override void LoadContentInternal()
     {
-        if (m_image == null || m_swd == null ||
+        if (m_image == null || m_savedWork == null ||
             m_imageWaiter == null)
             return;
 
         if (m_image.texture == null && m_viewableInfo != null)
         {
             m_imageWaiter.SetActive(true);
-            DataManager.Instance.GetImageAsset(m_swd.ImageInfo, (loaded, id, texture) =>
+            DataManager.Instance.GetImageAsset(m_savedWork.ImageInfo, (loaded, id, texture) =>
             {
-                if (m_image == null || m_swd == null ||
+                if (m_image == null || m_savedWork == null ||
                     m_imageWaiter == null)
                     return;
 
@@ -140,11 +140,11 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
                     // size. 3D works use bilinear filtering and flat works point filtering.
                     Texture2D tex = new Texture2D(1, 1, TextureFormat.ARGB32, false)
                     {
-                        filterMode = m_swd.ImageInfo.Is3D ? FilterMode.Bilinear : FilterMode.Point
+                        filterMode = m_savedWork.ImageInfo.Is3D ? FilterMode.Bilinear : FilterMode.Point
                     };
-                    tex.LoadImage(m_swd.Preview);
+                    tex.LoadImage(m_savedWork.Preview);
                     m_image.material.SetTexture("_ResTex", tex);
-                    Texture2D filterTexture = MainManager.Instance.FilterManager.GetFilter(m_swd.FilterId);
+                    Texture2D filterTexture = MainManager.Instance.FilterManager.GetFilter(m_savedWork.FilterId);
                     if (filterTexture != null)
                     {
                         // The filter tiles once per preview pixel; for example, a 64x64 preview
@@ -171,7 +171,7 @@ public class MyWorksViewElement : ViewableImageRenderer<SavedWorkInfo>
 
     public void ForceUpdateIfThis(string saveId, string id)
     {
-        if (m_swd == null || m_swd.Id != saveId)
+        if (m_savedWork == null || m_savedWork.Id != saveId)
             return;
 
         // Only cells that had content are reloaded, so cells that never loaded stay lazy.

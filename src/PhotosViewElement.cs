@@ -8,7 +8,7 @@ public class PhotosViewElement : ViewableImageRenderer<PhotoInfo>
     [SerializeField] private RawImage m_image;
     [SerializeField] private GameObject m_createNew;
     private Material m_material;
-    private ISavedWorkData m_swd;
+    private ISavedWorkData m_savedWork;
 
     private bool IsPlaceholder
     {
@@ -51,14 +51,14 @@ public class PhotosViewElement : ViewableImageRenderer<PhotoInfo>
         m_image.enabled = !IsPlaceholder;
         m_createNew.SetActive(IsPlaceholder);
         m_imageWaiter.SetActive(!IsPlaceholder);
-        m_swd = null;
+        m_savedWork = null;
         if (!IsPlaceholder)
         {
             // The latest save of the photo, completed or not, is the progress shown.
             string saveId = MainManager.Instance.SavedWorksList.LastSaveOfImageIdWithCompleted(viewableInfo.Id);
             if (saveId != null)
             {
-                m_swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
+                m_savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
             }
         }
     }
@@ -80,10 +80,10 @@ public class PhotosViewElement : ViewableImageRenderer<PhotoInfo>
             }
             m_image.texture = texture;
             m_imageWaiter.SetActive(false);
-            if (m_swd != null)
+            if (m_savedWork != null)
             {
                 var tex = new Texture2D(1, 1, TextureFormat.ARGB32, false) { filterMode = FilterMode.Point };
-                tex.LoadImage(m_swd.Preview);
+                tex.LoadImage(m_savedWork.Preview);
                 m_image.material.SetTexture("_ResTex", tex);
             }
         });
@@ -103,7 +103,7 @@ public class PhotosViewElement : ViewableImageRenderer<PhotoInfo>
             return;
         }
         string photoId = m_viewableInfo.Id;
-        string oldSave = m_swd != null ? m_swd.Id : null;
+        string oldSave = m_savedWork != null ? m_savedWork.Id : null;
         string lastSave = MainManager.Instance.SavedWorksList.LastSaveOfImageIdWithCompleted(photoId);
         System.Func<string, bool> mine = s => s != null && (s == photoId || s == oldSave || s == lastSave);
         if (!mine(workId) && !mine(id))

@@ -153,18 +153,18 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             foreach (var group in m_groupsByDate)
             {
                 bool isCurrentMonth = DateTime.Today.Year == group.Key.Year && DateTime.Today.Month == group.Key.Month;
-                List<DailyImageInfo> groupToList = group.ToList();
+                List<DailyImageInfo> monthImages = group.ToList();
                 // Exact date match, so DateTime on the image must be midnight-based like
                 // DateTime.Today.
-                DailyImageInfo todayImage = groupToList.FirstOrDefault(a => a.DateTime == DateTime.Today);
+                DailyImageInfo todayImage = monthImages.FirstOrDefault(a => a.DateTime == DateTime.Today);
                 if (todayImage != null)
                 {
                     // Today's picture is removed from its month so it does not appear twice, once
                     // in the grid and once on the today panel.
-                    groupToList.Remove(todayImage);
+                    monthImages.Remove(todayImage);
                 }
 
-                if (groupToList.Count == 0)
+                if (monthImages.Count == 0)
                 {
                     // A month whose only picture is today's gets no block.
                     continue;
@@ -173,7 +173,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
                 if (!m_monthBlocks.ContainsKey(group.Key))
                 {
                     var block = Instantiate(m_monthBlockPrefab, m_monthBlockPrefab.transform.parent);
-                    block.Init(group.Key, groupToList, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
+                    block.Init(group.Key, monthImages, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
                     block.gameObject.SetActive(true);
                     block.OnSizeChanged += ResizeAll;
                     m_monthBlocks.Add(group.Key, block);
@@ -182,7 +182,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
                 {
                     // Existing blocks are reused and re-initialised, so calling Init again does
                     // not duplicate month blocks.
-                    m_monthBlocks[group.Key].Init(group.Key, groupToList, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
+                    m_monthBlocks[group.Key].Init(group.Key, monthImages, m_grid.transform, GetFreeDailyViewElement, isCurrentMonth);
                 }
             }
 
@@ -449,9 +449,9 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog((res) =>
+        DialogToolWrapper.ShowDeleteDialog((confirmed) =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.Delete(saveId);
@@ -505,11 +505,11 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
         string saveId = MainManager.Instance.SavedWorksList.LastSaveOfImageIdWithCompleted(imageInfo.Id);
 
         // Assumes a save exists; callers reach here only after finding one.
-        ISavedWorkData swd = MainManager.Instance.SavedWorksList.Load(SavedWorksList.GetPathToSave(saveId));
+        ISavedWorkData savedWork = MainManager.Instance.SavedWorksList.Load(SavedWorksList.GetPathToSave(saveId));
         MainMenu.LastPage = MainMenuPage.Daily;
-        MainMenu.ImageId = swd.ImageInfo.Id;
-        MainMenu.WorkId = swd.Id;
-        MainManager.Instance.StartWorkbook(swd, ImageOpenType.Continued, () =>
+        MainMenu.ImageId = savedWork.ImageInfo.Id;
+        MainMenu.WorkId = savedWork.Id;
+        MainManager.Instance.StartWorkbook(savedWork, ImageOpenType.Continued, () =>
         {
             m_lock = false;
         });
@@ -518,33 +518,33 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
     private void SelectPreview(string saveId, ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
     {
-        ISavedWorkData swd = null;
+        ISavedWorkData savedWork = null;
         if (saveId != null)
         {
-            swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
+            savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
         }
         if (preview != null)
         {
-            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, swd);
+            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, savedWork);
         }
         else
         {            
             // With no renderer the preview is built a frame later, anchored to the today start
             // button and using the passed texture.
-            CoroutineController.Instance.StartCoroutine(SelectPreviewDeferred(swd, preview, tex));
+            CoroutineController.Instance.StartCoroutine(SelectPreviewDeferred(savedWork, preview, tex));
         }
     }
 
-    private IEnumerator SelectPreviewDeferred(ISavedWorkData swd,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
+    private IEnumerator SelectPreviewDeferred(ISavedWorkData savedWork,ViewableImageRenderer<ImageInfo> preview, Texture2D tex)
     {
         yield return null;
         if (preview != null)
         {
-            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, swd);
+            m_bigPreview.Init(preview.transform.GetComponent<RectTransform>(), preview.Texture, preview.Locked, savedWork);
         }
         else
         {
-            m_bigPreview.Init(m_startToday, tex, false, swd);
+            m_bigPreview.Init(m_startToday, tex, false, savedWork);
         }
     }
 
@@ -573,7 +573,7 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             return;
         }
 
-        DataManager.Instance.GetImageAsset(imageInfo, (res, str, tex) =>
+        DataManager.Instance.GetImageAsset(imageInfo, (loaded, id, tex) =>
         {
             // The texture is always stored, but the coloured preview and listeners are refreshed
             // only when today's image is new or was missing before.
@@ -591,14 +591,14 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
             if (!string.IsNullOrEmpty(saveId))
             {
-                var swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
-                if (swd != null)
+                var savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
+                if (savedWork != null)
                 {
                     // The 1x1 size is a placeholder; LoadImage resizes the texture to the saved
                     // preview's encoded size.
                     Destroy(m_todayPicColored);
                     m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
-                    m_todayPicColored.LoadImage(swd.Preview);
+                    m_todayPicColored.LoadImage(savedWork.Preview);
                 }
             }
             else
@@ -636,12 +636,12 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
 
         if (!string.IsNullOrEmpty(saveId))
         {
-            var swd = MainManager.Instance.SavedWorksList.LoadById(saveId);
-            if (swd != null)
+            var savedWork = MainManager.Instance.SavedWorksList.LoadById(saveId);
+            if (savedWork != null)
             {
                 Destroy(m_todayPicColored);
                 m_todayPicColored = new Texture2D(1, 1, TextureFormat.RGB24, false) { filterMode = FilterMode.Point };
-                m_todayPicColored.LoadImage(swd.Preview);
+                m_todayPicColored.LoadImage(savedWork.Preview);
             }
         }
         else
@@ -681,10 +681,10 @@ public class DailyView : ImagesView<ImageInfo>, IMainMenuSubWindow
             }
 
             // The wide daily banner is preferred and the normal one is the fallback.
-            var banner = banners.FirstOrDefault(banner1 => banner1 != null && banner1.BannerType == TopBannerTypes.DailyForDailyTabWide);
+            var banner = banners.FirstOrDefault(candidate => candidate != null && candidate.BannerType == TopBannerTypes.DailyForDailyTabWide);
             if (banner == null)
             {
-                banner = banners.FirstOrDefault(banner1 => banner1 != null && banner1.BannerType == TopBannerTypes.DailyForDailyTab);  
+                banner = banners.FirstOrDefault(candidate => candidate != null && candidate.BannerType == TopBannerTypes.DailyForDailyTab);  
             }
 
             var dailyBanner = banner as TopBannerDailyForDailyTab;

@@ -59,7 +59,7 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
         if (m_currentIndexAfterUpdateSettings < 0)
             m_currentIndexAfterUpdateSettings = 0;
 
-        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == 0)
+        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == MainMenuPage.None)
         {
             MainMenu.LastPage = MainMenuPage.Library;
             if (m_currentIndexAfterUpdateSettings < 2)
@@ -173,24 +173,24 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
 
     protected virtual List<ImageInfo> FilterAndOrderImages(ImagesInfo imagesInfo)
     {
-        List<ImageInfo> res = new List<ImageInfo>();
+        List<ImageInfo> images = new List<ImageInfo>();
         if (!AppData.Hide3D && !AppData.HideCompleted)
         {
-            res.AddRange(imagesInfo.Images);
+            images.AddRange(imagesInfo.Images);
         }
         else if (AppData.Hide3D && !AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !a.Is3D);
+            images = imagesInfo.Images.FindAll((a) => !a.Is3D);
         }
         else if (!AppData.Hide3D && AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
+            images = imagesInfo.Images.FindAll((a) => !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
         }
         else if (AppData.Hide3D && AppData.HideCompleted)
         {
-            res = imagesInfo.Images.FindAll((a) => !a.Is3D && !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
+            images = imagesInfo.Images.FindAll((a) => !a.Is3D && !MainManager.Instance.SavedWorksList.CheckSaveOfImageId(a.Id));
         }
-        return res;
+        return images;
     }
 
     protected override void ClickElementHandler(ImageInfo image, ViewableImageRenderer<ImageInfo> renderer)
@@ -298,9 +298,9 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog((res) =>
+        DialogToolWrapper.ShowDeleteDialog((confirmed) =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.Delete(saveId);
@@ -444,8 +444,8 @@ public abstract class LibrarySubPageView : ImagesView<ImageInfo>, IMainMenuSubWi
             var cutDate = AppData.DateOnFirstLauch;
             for (int i = 0; i < actualImages.Count; i++)
             {
-                string imageName = actualImages[i].Id;
-                var idDate = imageName.Remove(8);
+                string imageId = actualImages[i].Id;
+                var idDate = imageId.Remove(8);
                 var date = int.Parse(idDate);
                 if (date <= cutDate)
                 {

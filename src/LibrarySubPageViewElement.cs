@@ -290,11 +290,11 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
             }
             else
             {
-                DataManager.Instance.GetImageAsset(this.m_viewableInfo, delegate (bool res, string id, Texture2D tex)
+                DataManager.Instance.GetImageAsset(this.m_viewableInfo, delegate (bool loaded, string id, Texture2D tex)
                 {
                     // The tile may be destroyed or hidden before the asset arrives. A hidden tile
                     // keeps m_loadedIcon false, so a later call loads again.
-                    if (res && this != null && this.isActiveAndEnabled)
+                    if (loaded && this != null && this.isActiveAndEnabled)
                     {
                         try
                         {
@@ -351,13 +351,13 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                 });
                 if (m_viewableInfo.Is3D)
                 {
-                    DataManager.Instance.GetImageAsset3D(m_viewableInfo, delegate (bool res, CustomVox vox)
+                    DataManager.Instance.GetImageAsset3D(m_viewableInfo, delegate (bool loaded, CustomVox vox)
                     {
                         // Checked again because the tile may have been re-initialised with a 2D
                         // image before the vox arrived.
                         if (m_viewableInfo.Is3D)
                         {
-                            if (res && this != null)
+                            if (loaded && this != null)
                             {
                                 is3dAssetLoaded = true;
                                 if (isPreviewLoaded)
@@ -395,24 +395,24 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
             resTex.filterMode = m_viewableInfo.Is3D ? FilterMode.Bilinear : FilterMode.Point;
             if (m_saveId != null)
             {
-                ISavedWorkData swd = null;
+                ISavedWorkData savedWork = null;
 
                 m_imageWaiter.SetActive(true);
                 m_completedMark.SetActive(false);
                 m_3dMark.SetActive(false);
-                // swd is set both from the return value and in the callback. A null save falls
+                // savedWork is set both from the return value and in the callback. A null save falls
                 // back to the plain preview with no filter.
-                swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData obj)
+                savedWork = MainManager.Instance.SavedWorksList.LoadById(m_saveId, delegate (ISavedWorkData loadedSave)
                 {
-                    swd = obj;
-                    if (swd != null && this != null)
+                    savedWork = loadedSave;
+                    if (savedWork != null && this != null)
                     {
                         m_imageWaiter.SetActive(false);
-                        m_3dMark.SetActive(swd.ImageInfo.Is3D);
-                        resTex.LoadImage(swd.Preview);
+                        m_3dMark.SetActive(savedWork.ImageInfo.Is3D);
+                        resTex.LoadImage(savedWork.Preview);
                         m_image.material.SetTexture("_ResTex", resTex);
-                        m_completedMark.SetActive(swd.Completed);
-                        Texture2D filter = MainManager.Instance.FilterManager.GetFilter(swd.FilterId);
+                        m_completedMark.SetActive(savedWork.Completed);
+                        Texture2D filter = MainManager.Instance.FilterManager.GetFilter(savedWork.FilterId);
                         if (filter != null)
                         {
                             // The filter repeats once per preview pixel. For example, a 64x64
@@ -431,7 +431,7 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
                     {
                         UnityEngine.Object.Destroy(resTex);
                     }
-                    if (swd == null && this != null)
+                    if (savedWork == null && this != null)
                     {
                         m_imageWaiter.SetActive(false);
                         m_3dMark.SetActive(m_viewableInfo.Is3D);
@@ -444,11 +444,11 @@ public abstract class LibrarySubPageViewElement : ViewableImageRenderer<ImageInf
         }
     }
 
-    private void OnEnableDebugTextsHandler(bool val)
+    private void OnEnableDebugTextsHandler(bool show)
     {
         if (this.m_title != null)
         {
-            this.m_title.gameObject.SetActive(val);
+            this.m_title.gameObject.SetActive(show);
         }
     }
 

@@ -126,7 +126,7 @@ public class LibraryView : ImagesView<ImageInfo>, IMainMenuSubWindow, IBaseWindo
 
         // Banners are toggled only when returning to this tab or on the first show; elsewhere
         // their state is left alone.
-        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == 0)//Когда последняя страница была MainMenu.LastPage == GetMenuPage() или текущая страница - MainMenu.LastPage == 0
+        if (MainMenu.LastPage == GetMenuPage() || MainMenu.LastPage == MainMenuPage.None)//Когда последняя страница была MainMenu.LastPage == GetMenuPage() или текущая страница - MainMenu.LastPage == MainMenuPage.None
         {
             if (index == 0)
             {
@@ -732,9 +732,9 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
                     m_loadIcon = false;
                     return;
                 }
-                DataManager.Instance.GetImageAsset(m_viewableInfo, (res, id, tex) =>
+                DataManager.Instance.GetImageAsset(m_viewableInfo, (loaded, id, tex) =>
                 {
-                    if (res && this != null && isActiveAndEnabled)
+                    if (loaded && this != null && isActiveAndEnabled)
                     {
                         try
                         {
@@ -802,21 +802,21 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
         {
             m_imageWaiter.SetActive(true);
             m_3dMark.SetActive(false);
-            ISavedWorkData swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, (obj) =>
+            ISavedWorkData swd = MainManager.Instance.SavedWorksList.LoadById(m_saveId, (save) =>
             {
-                if (obj != null && this != null)
+                if (save != null && this != null)
                 {
                     m_imageWaiter.SetActive(false);
-                    m_3dMark.SetActive(obj.ImageInfo.Is3D);
-                    resTex.LoadImage(obj.Preview);
+                    m_3dMark.SetActive(save.ImageInfo.Is3D);
+                    resTex.LoadImage(save.Preview);
                     m_image.material.SetTexture("_ResTex", resTex);
-                    m_completedMark.SetActive(obj.Completed);
+                    m_completedMark.SetActive(save.Completed);
 
-                    Texture2D tex = MainManager.Instance.FilterManager.GetFilter(obj.FilterId);
-                    if (tex != null)
+                    Texture2D filter = MainManager.Instance.FilterManager.GetFilter(save.FilterId);
+                    if (filter != null)
                     {
                         m_filterImage.material.mainTextureScale = new Vector2(resTex.width, resTex.height);
-                        m_filterImage.texture = tex;
+                        m_filterImage.texture = filter;
                         m_filterImage.enabled = true;
                     }
                     else
@@ -831,7 +831,7 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
                     Destroy(resTex);
                 }
 
-                if (obj == null)
+                if (save == null)
                 {
                     m_imageWaiter.SetActive(false);
                     m_3dMark.SetActive(m_viewableInfo.Is3D);
@@ -948,11 +948,11 @@ public class LibraryViewElement : ViewableImageRenderer<ImageInfo>
         m_needReload = false;
     }
 
-    private void OnEnableDebugTextsHandler(bool val)
+    private void OnEnableDebugTextsHandler(bool show)
     {
         if (m_title != null)
         {
-            m_title.gameObject.SetActive(val);
+            m_title.gameObject.SetActive(show);
         }
     }
 

@@ -61,8 +61,7 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
         {
             // The cast assumes every element was made from the MyWorksViewElement prefab returned
             // by GetPrefab.
-            MyWorksViewElement myWorksElement = (MyWorksViewElement)element;
-            myWorksElement.ForceUpdateIfThis(workId, id);
+            ((MyWorksViewElement)element).ForceUpdateIfThis(workId, id);
         }
     }
 
@@ -196,9 +195,9 @@ public abstract class MyWorksSubPageView : ImagesView<SavedWorkInfo>, IMainMenuS
     private void DeleteAction(string saveId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 ImageInfo info = MainManager.Instance.SavedWorksList.LoadById(saveId).ImageInfo;

@@ -135,20 +135,20 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
         }
     }
 
-    private void SelectPreview(ViewableImageRenderer<PhotoInfo> preview, ISavedWorkData swd)
+    private void SelectPreview(ViewableImageRenderer<PhotoInfo> preview, ISavedWorkData savedWork)
     {
-        // swd may be null for a photo without a save.
-        m_bigPreview.Init((RectTransform)preview.transform, preview.Texture, false, swd);
+        // savedWork may be null for a photo without a save.
+        m_bigPreview.Init((RectTransform)preview.transform, preview.Texture, false, savedWork);
     }
 
-    public void DrawAction(PhotoInfo photoInfo, ISavedWorkData swd)
+    public void DrawAction(PhotoInfo photoInfo, ISavedWorkData savedWork)
     {
         if (!m_lock && m_currentRowIndex >= 0)
         {
             m_lock = true;
             // Photos without a save get a sheet with no Restart, since there is no progress to
             // reset.
-            if (swd == null)
+            if (savedWork == null)
             {
                 ActionSheetWrapper.ShowEmptyPhotoActionSheet(a =>
                 {
@@ -173,7 +173,7 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
                     switch (a)
                     {
                         case ActionSheetResult.Continue:
-                            LoadSavedImage(swd.Id);
+                            LoadSavedImage(savedWork.Id);
                             break;
                         case ActionSheetResult.Restart:
                             // Restart on a photo starts a new workbook and then clears the photo's
@@ -224,9 +224,9 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
     public void DeleteAction(string photoId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 AnalyticsManager.Instance.PictureDeleted();
                 MainManager.Instance.SavedWorksList.DeletePhoto(photoId);
@@ -256,9 +256,9 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
     public void CleanAction(string photoId)
     {
         m_bigPreview.Close();
-        DialogToolWrapper.ShowDeleteDialog(res =>
+        DialogToolWrapper.ShowDeleteDialog(confirmed =>
         {
-            if (res)
+            if (confirmed)
             {
                 // Clears only the photo's saved progress and keeps the photo in the list.
                 MainManager.Instance.SavedWorksList.DeletePhotoSavedWork(photoId);
@@ -278,8 +278,7 @@ public class PhotosView : ImagesView<PhotoInfo>, IMainMenuSubWindow
             foreach (var element in m_elements)
             {
                 // The cast assumes every element was made from the PhotosViewElement prefab.
-                PhotosViewElement photosViewElement = (PhotosViewElement)element;
-                photosViewElement.ForceUpdateIfThis(workId, id);
+                ((PhotosViewElement)element).ForceUpdateIfThis(workId, id);
             }
     }
 }
